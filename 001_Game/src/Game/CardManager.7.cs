@@ -1,0 +1,657 @@
+using BJSYGameCore;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using TouhouCardEngine;
+using TouhouCardEngine.Interfaces;
+using TouhouHeartstone;
+using Debug = UnityEngine.Debug;
+
+namespace Game
+{
+    public partial class CardManager : Manager
+    {
+        /// <summary>
+        /// A node is reported when its define is missing or marks itself obsolete; nodes that are
+        /// not action nodes are never reported.
+        /// </summary>
+        void checkObsoleteNode(Node node, ObsoleteNodeHintInfo hintInfo)
+        {
+            if (!(node is ActionNode actionNode))
+            {
+                return;
+            }
+            var define = getLocalActionDefine(actionNode.defineRef);
+            if (define == null || define.obsoleteMsg != null)
+            {
+                list.Add(hintInfo);
+            }
+        }
+
+        void checkCardEffect(CardDefine card, GeneratedEffect effect)
+        {
+            foreach (var node in effect.graph.nodes)
+            {
+                checkObsoleteNode(node, ObsoleteNodeHintInfo.card(card.id));
+            }
+        }
+
+        void checkBuffEffect(BuffDefine buff, GeneratedEffect effect)
+        {
+            foreach (var node in effect.graph.nodes)
+            {
+                checkObsoleteNode(node, ObsoleteNodeHintInfo.buff(buff.id));
+            }
+        }
+
+        void checkActionDefine(GeneratedActionDefine define)
+        {
+            foreach (var node in define.graph.nodes)
+            {
+                checkObsoleteNode(node, ObsoleteNodeHintInfo.action(define.defineId));
+            }
+        }
+
+        void checkRuleLogic(GeneratedRuleLogic logic)
+        {
+            foreach (var node in logic.graph.nodes)
+            {
+                checkObsoleteNode(node, ObsoleteNodeHintInfo.rule(logic.id));
+            }
+        }
+
+        void collectCardEffectGraph(CardDefine card, GeneratedEffect effect)
+        {
+            collectEffectGraph(effect);
+        }
+
+        void collectBuffEffectGraph(BuffDefine buff, GeneratedEffect effect)
+        {
+            collectEffectGraph(effect);
+        }
+
+        void collectRuleGraph(GeneratedRuleLogic logic)
+        {
+            collectGraph(logic.graph);
+        }
+
+        void collectEffectGraph(GeneratedEffect effect)
+        {
+            if (effect is GeneratedActiveEffect activeEffect)
+            {
+                migrateEntryNode(activeEffect.entryNode);
+            }
+            collectGraph(effect.graph);
+        }
+
+        void collectActionDefineGraph(GeneratedActionDefine define)
+        {
+            collectGraph(define.graph);
+        }
+
+        void collectGraph(ActionGraph graph)
+        {
+            collectedGraphs.Add(graph);
+        }
+
+        /// <summary>
+        /// Nodes are snapshotted with ToArray because migration can add nodes to the graph
+        /// (resource nodes before a replaced timer node); iterating the live collection while it
+        /// grows would throw.
+        /// </summary>
+        async Task MigrateActionGraph(ActionGraph graph)
+        {
+            foreach (var node in graph.nodes.ToArray())
+            {
+                await MigrateNode(node);
+            }
+            // Invalid connections are dropped only after every node is migrated, so rewiring steps
+            // can still read an invalid connection's destNodeId to find the node it pointed at.
+            foreach (var invalidConnection in graph.connections.OfType<InvalidNodeConnection>().ToArray())
+            {
+                graph.disconnect(invalidConnection);
+            }
+        }
+
+        async Task MigrateNode(Node node)
+        {
+            if (node is ActionNode actionNode)
+            {
+                await RecartActionNode(actionNode);
+            }
+        }
+
+        /// <summary>
+        /// Order matters: the node is first renamed to a current define, so every later step tests
+        /// the resolved defineRef; each replacement step then matches only its own old builtin id.
+        /// </summary>
+        async Task RecartActionNode(ActionNode actionNode)
+        {
+            await RedefineActionNode(actionNode);
+            MigrateActionNode_SelectCardInMassEvent(actionNode);
+            MigrateActionNode_StdOptionalCard(actionNode);
+            MigrateActionNode_SelectCardByRule(actionNode);
+            ReplaceActionNodeCardRef(actionNode);
+            ReplaceActionNode_MakeControlChoice(actionNode);
+            MigrateActionNode_Builtin(actionNode);
+            ReplaceActionNode_PauseTimer(actionNode);
+            ReplaceActionNode_CardArrangement(actionNode);
+        }
+        
+        /// <summary>
+        /// A node is redirected only when its stored defineRef no longer resolves. Builtin actions
+        /// are searched for the old name before the current pool, so a builtin match wins. An
+        /// unknown name is logged and the node is left unchanged.
+        /// </summary>
+        async Task RedefineActionNode(ActionNode actionNode)
+        {
+            // 处理名称变更的动作
+            if (!string.IsNullOrEmpty(actionNode.defineName))
+            {
+                var defineRef = actionNode.defineRef;
+                var existCurrentActionDefine = false;
+                if (defineRef != null)
+                {
+                    IEnumerable<ActionDefine> actionDefines = null;
+                    // Pool id 0 marks builtin actions; any other id has to be resolved and
+                    // possibly loaded from the environment's pool references.
+                    if (defineRef.cardPoolId == 0)
+                    {
+                        actionDefines = builtinActions;
+                    }
+                    else
+                    {
+                        var cardPoolRef = getCardPoolReferenceInEnv(defineRef.cardPoolId, getAllCardPoolReferences());
+                        (_, var refCardPool) = await getOrLoadCardPool(cardPoolRef, true);
+                        if (refCardPool != null)
+                        {
+                            actionDefines = refCardPool.actionDefineList;
+                        }
+                    }
+                    if (actionDefines != null)
+                    {
+                        existCurrentActionDefine = actionDefines.Any(a => a.defineId == defineRef.defineId);
+                    }
+                }
+                if (!existCurrentActionDefine)
+                {
+                    ActionReference replaceRef = null;
+                    // 在内置动作中搜索过期命名
+                    foreach(var actionDefine in builtinActions)
+                    {
+                        if (actionDefine.obsoleteNames?.Contains(actionNode.defineName) == true)
+                        {
+                            replaceRef = new ActionReference(0, actionDefine.defineId);
+                            break;
+                        }
+                    }
+                    // 在当前脚本文件里搜索过期命名
+                    if (replaceRef == null)
+                    {
+                        foreach(var actionDefine in cardPool.actionDefineList)
+                        {
+                            if (actionDefine.obsoleteNames?.Contains(actionNode.defineName) == true)
+                            {
+                                replaceRef = new ActionReference(actionDefine.cardPoolId, actionDefine.defineId);
+                                break;
+                            }
+                        }
+                    }
+                    // 名称失效，很可能是该动作在新版本里已被移除
+                    if (replaceRef == null)
+                    {
+                        Debug.LogError($"动作节点{actionNode.id}的名称未知：{actionNode.defineName}");
+                        return;
+                    }
+                    Debug.LogWarning($"将动作节点{actionNode.id}过期的动作名称{actionNode.defineName}替换为{replaceRef}");
+                    actionNode.defineRef = replaceRef;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Applies only when some IEventArg[] output of the node is actually connected; a mapped
+        /// node with no such live connection keeps its define.
+        /// </summary>
+        void MigrateActionNode_SelectCardInMassEvent(ActionNode actionNode)
+        {
+            if (actionNode.defineRef == null) { return; }
+            foreach (var kvp in massEventNodeMap)
+            {
+                var localDefineId = kvp.Key;
+                var targetDefineId = kvp.Value;
+                if (actionNode.defineRef.isBuiltinReference(localDefineId))
+                {
+                    var hasInput =
+                             actionNode.getOutputPorts<ValueOutput>()
+                               .Any(o => o?.define?.type != null 
+                                      && typeof(IEventArg[]).IsAssignableFrom(o?.define?.type)
+                                      && o.connections.Count() > 0);
+                    if (hasInput)
+                    {
+                        actionNode.defineRef = new ActionReference(0, targetDefineId);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Rewrites every CardReference default into a DefineReference carrying the same pool and
+        /// card ids; other default values are untouched.
+        /// </summary>
+        void MigrateActionNode_StdOptionalCard(ActionNode actionNode)
+        {
+            foreach (var idl in actionNode.inputDefaultValues)
+            {
+                if (idl.value is CardReference defaultRef)
+                {
+                    actionNode.setInputDefaultValue(idl.name, idl.paramIndex, new DefineReference(defaultRef.cardPoolId, defaultRef.cardId));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Here defineRef is dereferenced without a null check, so this step relies on the node
+        /// still having a reference at this point.
+        /// </summary>
+        void MigrateActionNode_SelectCardByRule(ActionNode actionNode)
+        {
+            if (actionNode.defineRef.isBuiltinReference(106002))
+            {
+                var defineParam = actionNode.getInputDefaultValue("buffDefine");
+                // Only a bare int is treated as the old format; it is scoped to the current pool,
+                // e.g. 5 becomes (current pool id, 5).
+                if (defineParam is int defineId)
+                {
+                    actionNode.setInputDefaultValue("buffDefine", new DefineReference(cardPoolInfo.cardPoolId, defineId));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Each old builtin action maps to a replacement whose condition is a value input instead
+        /// of a control output; the node that fed the old port is reconnected by its first value
+        /// output.
+        /// </summary>
+        void ReplaceActionNodeCardRef(ActionNode actionNode)
+        {
+            if (actionNode.defineRef == null) { return; }
+            if (actionNode.defineRef.cardPoolId == 0)
+            {
+                // 更改动作
+                var newDefineId = 0;
+                var oldConditionName = default(string);
+                var newConditionName = default(string);
+                
+                switch (actionNode.defineRef.defineId)
+                {
+                    case 111003:
+                        newDefineId = 111012;
+                        oldConditionName = "condition";
+                        newConditionName = "condition";
+                        break;
+                    case 111006:
+                        newDefineId = 111013;
+                        oldConditionName = "condition";
+                        newConditionName = "condition";
+                        break;
+                    case 212003:
+                        newDefineId = 212005;
+                        oldConditionName = "condition";
+                        newConditionName = "condition";
+                        break;
+                    case 201011:
+                        newDefineId = 201012;
+                        oldConditionName = "filter";
+                        newConditionName = "filter";
+                        break;
+                }
+
+                if (newDefineId != 0)
+                {
+                    // 备份原有的连接
+                    var oldConditionControlOutput = actionNode.getOutputPort<ControlOutput>(oldConditionName);
+                    // The connection is found by source port name; when the target node no longer
+                    // resolves, its id is taken from the invalid connection so the node can still
+                    // be rewired.
+                    var oldCondNodeConn = actionNode.graph.getNodeConnections(actionNode).FirstOrDefault(c => c.source.name == oldConditionName);
+                    var targetValueInput = oldCondNodeConn?.destination;
+                    Node targetNode = null;
+                    if (targetValueInput != null)
+                    {
+                        targetNode = targetValueInput.node;
+                    }
+                    else if (oldCondNodeConn is InvalidNodeConnection invalidConn)
+                    {
+                        targetNode = THHActionGraph.findNodeById(actionNode.graph, invalidConn.destNodeId);
+                    }
+                    var sourceValue = targetNode?.getOutputPorts<ValueOutput>()?.FirstOrDefault();
+                    
+                    // 移除原有的连接
+                    if (oldConditionControlOutput != null && targetValueInput != null)
+                    {
+                        actionNode.graph.disconnect(oldConditionControlOutput, targetValueInput);
+                    }
+                    
+                    // 需要先将节点的动作类型改变，否则无法获取对应的输入参数
+                    actionNode.defineRef = new ActionReference(0, newDefineId);
+                    // Redefining rebuilds the ports from the new define; without it the new
+                    // condition input would not exist yet.
+                    getLocalNodeDefiner().Define(actionNode);
+                    var conditionPort = actionNode.getInputPort<ValueInput>(newConditionName);
+                    // 改写连线
+                    if (conditionPort != null && sourceValue != null)
+                    {
+                        actionNode.graph.connect(sourceValue, conditionPort);
+                    }
+                }
+            }
+        }
+
+        void ReplaceActionNode_MakeControlChoice(ActionNode actionNode)
+        {
+            var defineRef = actionNode.defineRef;
+            if (defineRef == null)
+            {
+                return;
+            }
+
+            // For these two builtin actions, every input default that points at a builtin card
+            // with a classic alternative is swapped for the classic reference; others stay as they
+            // are.
+            if (defineRef.isBuiltinReference(103002) || defineRef.isBuiltinReference(103003))
+            {
+                foreach (var entry in actionNode.inputDefaultValues.ToArray())
+                {
+                    var migratedValue = updateDefineRef(entry.value);
+                    if (migratedValue != null)
+                    {
+                        actionNode.setInputDefaultValue(entry.name, entry.paramIndex, migratedValue);
+                    }
+                }
+            }
+        }
+
+        void ReplaceActionNode_PauseTimer(ActionNode actionNode)
+        {
+            if (actionNode.defineRef == null)
+            {
+                return;
+            }
+            // Graph and position are captured before redefinition so the helper nodes can be
+            // placed to the left of the original node.
+            var graph = actionNode.graph;
+            var posX = actionNode.posX;
+            var posY = actionNode.posY;
+            if (actionNode.defineRef.isBuiltinReference(201005))
+            {
+                actionNode.defineRef = new ActionReference(0, 201017);
+                actionNode.define = getActionDefine(builtinCardPoolReference, actionNode.defineRef.defineId);
+                actionNode.Define();
+                addResourceConsumer("player");
+                return;
+            }
+            if (actionNode.defineRef.isBuiltinReference(201004))
+            {
+                actionNode.defineRef = new ActionReference(0, 201016);
+                actionNode.define = getActionDefine(builtinCardPoolReference, actionNode.defineRef.defineId);
+                actionNode.Define();
+                addResourceConsumer("player");
+                return;
+            }
+            if (actionNode.defineRef.isBuiltinReference(202039))
+            {
+                actionNode.defineRef = new ActionReference(0, 202047);
+                actionNode.define = getActionDefine(builtinCardPoolReference, actionNode.defineRef.defineId);
+                actionNode.Define();
+                addResource("source");
+                return;
+            }
+            
+            // Builds a two-node chain: the resource node at x-800 feeds the consumption node's
+            // card input at x-500, whose return feeds the given input of the replaced node.
+            void addResourceConsumer(string inputName)
+            {
+                const int newestConsumptionResourceDefine = 102001;
+                const int selectResourceConsumption = 102010;
+    
+                // 在招式节点前增加一个用来可用值的消耗资源，并将输出连入招式端口
+                var definePlayerResource = getActionDefine(builtinCardPoolReference, newestConsumptionResourceDefine);
+                var nodeSelectResource = graph.createActionNode(definePlayerResource, posX - 800, posY);
+                var defineSelectResource = getActionDefine(builtinCardPoolReference, selectResourceConsumption);
+                var nodeConsumptionResource = graph.createActionNode(defineSelectResource, posX - 500, posY);
+    
+                // 连接动作
+                var fromPort = nodeSelectResource.getOutputPort("return");
+                var toPort = nodeConsumptionResource.getInputPort("card");
+                var fromPort2 = nodeConsumptionResource.getOutputPort("return");
+                var toPort2 = actionNode.getInputPort(inputName);
+                graph.connect(fromPort, toPort);
+                graph.connect(fromPort2, toPort2);
+            }
+
+            // Single-node variant: a resource node at x-500 feeds the given input directly.
+            void addResource(string inputName)
+            {
+                const int newestConsumptionResourceDefine = 102001;
+
+                var defineResource = getActionDefine(builtinCardPoolReference, newestConsumptionResourceDefine);
+                var fromPort = graph.createActionNode(defineResource, posX - 500, posY).getOutputPort("return");
+                var toPort = actionNode.getInputPort(inputName);
+                graph.connect(fromPort, toPort);
+            }
+        }
+
+        /// <summary>
+        /// Each old arrangement action is swapped for its replacement, then its ports are remapped;
+        /// at most one branch applies per node.
+        /// </summary>
+        void ReplaceActionNode_CardArrangement(ActionNode actionNode)
+        {
+            if (actionNode.defineRef == null)
+            {
+                return;
+            }
+            if (actionNode.defineRef.isBuiltinReference(102002))
+            {
+                actionNode.defineRef = new ActionReference(0, 102032);
+                actionNode.define = getActionDefine(builtinCardPoolReference, actionNode.defineRef.defineId);
+                actionNode.Define();
+                migrateCardArrangementPorts(actionNode);
+                return;
+            }
+            if (actionNode.defineRef.isBuiltinReference(103005))
+            {
+                actionNode.defineRef = new ActionReference(0, 103024);
+                actionNode.define = getActionDefine(builtinCardPoolReference, actionNode.defineRef.defineId);
+                actionNode.Define();
+                migrateCardArrangementPorts(actionNode);
+                return;
+            }
+            if (actionNode.defineRef.isBuiltinReference(104003))
+            {
+                actionNode.defineRef = new ActionReference(0, 104017);
+                actionNode.define = getActionDefine(builtinCardPoolReference, actionNode.defineRef.defineId);
+                actionNode.Define();
+                migrateCardArrangementPorts(actionNode);
+            }
+        }
+
+        /// <summary>
+        /// The card itself is converted first, then its own properties, then every generated
+        /// effect, so all references end up pointing into the classic pool.
+        /// </summary>
+        void applyConvert(CardDefine define)
+        {
+            // 老牌改新牌
+            migrateCardToClassic(define);
+            // 更改定义中对老牌的引用
+            updateCardRefInDefine(define);
+            var effects = define.getGeneratedEffects();
+            foreach (var effect in effects)
+            {
+                // 更改脚本图中对老牌的引用
+                updateCardRefInEffect(effect);
+            }
+        }
+
+        void applyBuffConvert(GeneratedBuffDefine define)
+        {
+            foreach (var effect in define.effectList)
+            {
+                // 更改脚本图中对老牌的引用
+                updateCardRefInEffect(effect);
+            }
+        }
+
+        void updateCardRefInEffect(GeneratedEffect effect)
+        {
+            // 效果属性中的引用
+            updateDefineRefInProperties(effect);
+        }
+
+        void updateDefineRefInProperties(GeneratedEffect node)
+        {
+            foreach (var propName in node.getPropNames())
+            {
+                var value = node.getProp<object>(propName);
+                var result = updateDefineRef(value);
+                if (result != null)
+                {
+                    node.setProp(propName, result);
+                }
+            }
+        }
+
+        void updateCardRefInDefine(CardDefine define)
+        {
+            // CATEGORY.character
+            var charRef = CATEGORY.getCharacterRef(define);
+            // Only builtin references with a known classic alternative are rewritten; the classic
+            // pool is addressed by pool id 1.
+            if (charRef != null && isBuiltinCardPool(charRef.cardPoolId))
+            {
+                if (ClassicCardID.tryGetClassicAlternateOfBuiltin(charRef.defineId, out var classicId))
+                {
+                    var classicRef = new DefineReference(1, classicId);
+                    CATEGORY.setCharacterRef(define, classicRef);
+                }
+            }
+            // THHCard.SkillRef
+            var skillRef = THHCard.getSkillRef(define);
+            if (skillRef != null && isBuiltinCardPool(skillRef.cardPoolId))
+            {
+                if (ClassicCardID.tryGetClassicAlternateOfBuiltin(skillRef.defineId, out var classicId))
+                {
+                    var classicRef = new DefineReference(1, classicId);
+                    THHCard.setSkillRef(define, classicRef);
+                }
+            }
+            foreach (var propName in define.getPropNames())
+            {
+                var value = define.getProp<object>(propName);
+                var update = updateDefineRef(value);
+                if(update != null)
+                {
+                    define.setProp<object>(propName, update);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Returns the replacement value, or null when nothing changed, so callers write back only
+        /// on a non-null result. A collection is copied to an array and returned only when at least
+        /// one element changed; null elements are skipped.
+        /// </summary>
+        object updateDefineRef(object value)
+        {
+            if (value is DefineReference defineRef)
+            {
+                if (isBuiltinCardPool(defineRef.cardPoolId))
+                {
+                    if (ClassicCardID.tryGetClassicAlternateOfBuiltin(defineRef.defineId, out var classicId))
+                    {
+                        // 牌坐标
+                        return new DefineReference(1, classicId);
+                    }
+                }
+            }
+            else if (value is IEnumerable<DefineReference> _enumerable)
+            {
+                var _modified = false;
+                var _defineRefArray = _enumerable.ToArray();
+                for (var i = 0; i < _defineRefArray.Length; i++)
+                {
+                    var _item = _defineRefArray[i];
+                    if (_item == null)
+                    {
+                        continue;
+                    }
+                    if (isBuiltinCardPool(_item.cardPoolId))
+                    {
+                        if (ClassicCardID.tryGetClassicAlternateOfBuiltin(_item.defineId, out var classicId))
+                        {
+                            // 牌坐标
+                            _defineRefArray[i] = new DefineReference(1, classicId);
+                            _modified = true;
+                        }
+                    }
+                }
+                if (_modified)
+                {
+                    return _defineRefArray;
+                }
+            }
+            else
+            {
+                // 其他类型（string、int等）直接返回null（不修改）
+                return null;
+            }
+
+            return null;
+        }
+
+        int getLanguageOrder(IGrouping<string, string> group)
+        {
+            // Returns -1 for a language not in the game's list, which sorts such groups before
+            // known ones.
+            return Array.IndexOf(game.lang.getLanguages(), group.Key);
+        }
+
+        bool isMainLangCardSkin(SerializableCardSkinData skin)
+        {
+            return skin._language == mainLang;
+        }
+
+        bool isMainLangBuffSkin(SerializableBuffSkin skin)
+        {
+            return skin.language == mainLang;
+        }
+
+        /// <summary>
+        /// An empty key is ignored. An entry is found by its key, stored in the value field, or
+        /// created; the translation for the given language is then overwritten.
+        /// </summary>
+        void setGlobalLocKeyValue(string key, string language, string value)
+        {
+            if (string.IsNullOrEmpty(key))
+            {
+                return;
+            }
+            if (serializablePool.localizedStringList == null)
+            {
+                serializablePool.localizedStringList = new List<SerializableLocalizedString>();
+            }
+            var item = serializablePool.localizedStringList.FirstOrDefault(s => s.value == key);
+            if (item == null)
+            {
+                item = new SerializableLocalizedString() { value = key };
+                serializablePool.localizedStringList.Add(item);
+            }
+            // Entries loaded without a dictionary get one here before writing.
+            item.dictionary = item.dictionary ?? new Dictionary<string, string>();
+            item.dictionary[language] = value;
+        }
+    }
+}

@@ -1,0 +1,1123 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using BJSYGameCore;
+using Controllers;
+using MongoDB.Bson;
+using MongoDB.Bson.Serialization;
+using MukioI18n;
+using TouhouCardEngine;
+using TouhouCardEngine.Shared;
+using TouhouHeartstone;
+using UI;
+using UnityEngine;
+
+namespace Game
+{
+	public partial class CardManager : Manager
+	{
+		#region 卡池
+
+		/// <summary> 返指定的卡池 </summary>
+		public ICardPoolReference getCardPoolReferenceInEnv(long cardPoolId, IEnumerable<ICardPoolReference> set)
+		{
+			if (set == null)
+			{
+				return null;
+			}
+
+			if (isBuiltinCardPool(cardPoolId))
+			{
+				return builtinCardPoolReference;
+			}
+
+			ICardPoolReference res = set.FirstOrDefault(p => p.CardPoolID == cardPoolId);
+			if (res != null)
+			{
+				return CardPoolReferenceHelper.ToReference(res);
+			}
+
+			return null;
+		}
+
+		/// <summary> 获取本地卡池的引用 </summary>
+		public ICardPoolReference getLocalCardPoolReference(long cardPoolId)
+		{
+			if (isCreatingCardPool(cardPoolId))
+			{
+				return new CardPoolReference(cardPoolId, 0);
+			}
+
+			if (isBuiltinCardPool(cardPoolId))
+			{
+				return builtinCardPoolReference;
+			}
+
+			CardPoolInfo info = _localCardPoolInfoDict.Values.FirstOrDefault(p => p.cardPoolId == cardPoolId);
+			if (info == null)
+			{
+				return null;
+			}
+
+			return CardPoolReferenceHelper.ToReference(info);
+		}
+
+		/// <summary> 获取所有的卡池的引用，用于比较两个环境是否相同 </summary>
+		public ICardPoolReference[] getAllCardPoolReferences()
+		{
+			var res = getAllCardPoolInfos().Select(i => CardPoolReferenceHelper.ToReference(i)).ToArray();
+			return res;
+		}
+
+		/// <summary> 获取所有本地卡池的引用 </summary>
+		public ICardPoolReference[] getLocalCardPoolReferences()
+		{
+			var res = getLocalCardPoolInfos().Select(i => CardPoolReferenceHelper.ToReference(i)).ToArray();
+			return res;
+		}
+
+		/// <summary>
+		///     分析卡池中过期的节点
+		/// </summary>
+		/// <returns></returns>
+		public ObsoleteNodeHintInfo[] getObsoleteNodeGraphs(CardPool cardPool)
+		{
+			HashSet<ObsoleteNodeHintInfo> list = new HashSet<ObsoleteNodeHintInfo>();
+			Action<CardDefine, GeneratedEffect> onCardEffectAction = (def, effect) =>
+			{
+				foreach (EffectScriptData script in effect.scriptList)
+				{
+					if (ObsoleteNodes.cardActionNodes.Contains(script.key))
+					{
+						var info = new ObsoleteNodeHintInfo(def.name, effect.name, script.key);
+						list.Add(info);
+					}
+
+					if (script.key == ViewActions.playAnimClip)
+					{
+						if (script.args[2].value is string elementName)
+						{
+							if (ObsoleteNodes.animationElementChecks.TryGetValue(elementName, out AnimClipGraph[] validClips))
+							{
+								var animClip = script.args[4].value as AnimationClip;
+								if (!validClips.Any(c => c.animationClip == animClip))
+								{
+									var info = new ObsoleteNodeHintInfo(def.name, effect.name, "playAnimClip".translate() + $"({elementName})");
+									list.Add(info);
+								}
+							}
+						}
+					}
+				}
+			};
+			Action<BuffDefine, GeneratedEffect> onBuffEffectAction = (def, effect) =>
+			{
+				foreach (EffectScriptData script in effect.scriptList)
+				{
+					if (ObsoleteNodes.buffActionNodes.Contains(script.key))
+					{
+						var info = new ObsoleteNodeHintInfo(def.name, effect.name, script.key);
+						list.Add(info);
+					}
+				}
+			};
+			Action<GeneratedActionDefine> onCardActionDefAction = (def) =>
+			{
+				List<TaskScriptData> tasks = def.taskList;
+				for (int i = 0; i < tasks.Count; i++)
+				{
+					TaskScriptData script = tasks[i];
+					if (TouhouCardEngineAux.isMassBuiltinAction(def))
+					{
+						if (ObsoleteNodes.massActionNodes.Contains(script.actionKey))
+						{
+							var info = new ObsoleteNodeHintInfo(def.name, null, script.actionKey);
+							list.Add(info);
+						}
+					}
+					else
+					{
+						if (ObsoleteNodes.cardActionNodes.Contains(script.actionKey))
+						{
+							var info = new ObsoleteNodeHintInfo(def.name, null, script.actionKey);
+							list.Add(info);
+						}
+					}
+
+					if (script.actionKey == ViewActions.playAnimClip)
+					{
+						if (script.args[2].value is string elementName)
+						{
+							if (ObsoleteNodes.animationElementChecks.TryGetValue(elementName, out AnimClipGraph[] validClips))
+							{
+								var animClip = script.args[4].value as AnimationClip;
+								if (!validClips.Any(c => c.animationClip == animClip))
+								{
+									var info = new ObsoleteNodeHintInfo(def.name, null, "playAnimClip".translate() + $"({elementName})");
+									list.Add(info);
+								}
+							}
+						}
+					}
+				}
+			};
+			Action<GeneratedRuleLogic> onRuleLogicAction = (def) =>
+			{
+				if (ObsoleteNodes.ruleLogicNodes.Contains(def.eventEntry))
+				{
+					var info = new ObsoleteNodeHintInfo(def.name, null, def.eventEntry);
+					list.Add(info);
+				}
+			};
+			iterateActionGraphs(cardPool, onCardEffectAction, onBuffEffectAction, onCardActionDefAction, onRuleLogicAction);
+			var res = list.ToArray();
+			return res;
+		}
+
+		/// <summary>
+		///     从json解析卡池信息
+		/// </summary>
+		public CardPoolInfo parseCardPoolInfo(string line)
+		{
+			try
+			{
+				// The newer serializable info format is tried first. A BsonSerializationException
+				// falls back to the plain CardPoolInfo layout used by older files.
+				var serInfo = JsonHelper.fromJson<SerializableCardPoolInfo>(line);
+				return serInfo.toInfo();
+			}
+			catch (BsonSerializationException)
+			{
+				return JsonHelper.fromJson<CardPoolInfo>(line);
+			}
+		}
+
+		/// <summary>
+		///     从Stream解析卡池信息，并自动判断是否是二进制格式
+		/// </summary>
+		public (CardPoolInfo, bool) parseCardPoolInfo(Stream stream)
+		{
+			byte[] headBuff = new byte[5];
+			// The binary layout is 'z','p', a 2-byte Int16 info length, one extra byte, the info
+			// bytes, then the pool bytes. Any other start is treated as the text format.
+			if (stream.Read(headBuff, 0, headBuff.Length) == 5 && headBuff[0] == 'z' && headBuff[1] == 'p')
+			{
+				// BitConverter uses machine byte order, matching serializeCardPool. Because the
+				// length is an Int16, info blocks over 32767 bytes do not fit this header.
+				short infoLength = BitConverter.ToInt16(headBuff, 2);
+				headBuff = new byte[infoLength];
+				stream.Read(headBuff, 0, infoLength);
+				try
+				{
+					var serInfo = JsonHelper.fromBytes<SerializableCardPoolInfo>(headBuff);
+					return (serInfo.toInfo(), true);
+				}
+				catch (System.Exception ex)
+				{
+					throw new FormatException($"反序列化卡池的信息失败：{ex}", ex);
+				}
+			}
+			else
+			{
+				// For the text format, the stream is rewound because the 5-byte header probe
+				// already consumed input.
+				stream.Seek(0, SeekOrigin.Begin);
+				using StreamReader reader = new StreamReader(stream, Encoding.UTF8, true, 1024, true);
+				try
+				{
+					string line = reader.ReadLine();
+					// The reader buffers ahead, so the stream position is recomputed from the byte
+					// length of the first line. The loop below then skips the newline and
+					// whitespace after it.
+					var offset = reader.CurrentEncoding.GetByteCount(line);
+					stream.Seek(offset, SeekOrigin.Begin);
+					char chr;
+					do
+					{
+						chr = (char) stream.ReadByte();
+					} while (char.IsControl(chr) || char.IsWhiteSpace(chr));
+
+					// The loop reads one byte past the whitespace, so the position is stepped back
+					// to the first byte of the pool body.
+					stream.Seek(stream.Position - 1, SeekOrigin.Begin);
+					var res = parseCardPoolInfo(line);
+					return (res, false);
+				}
+				catch (System.Exception e)
+				{
+					throw new FormatException($"反序列化卡池失败：{e}", e);
+				}
+			}
+		}
+
+		/// <summary>
+		///     从Stream解析卡池
+		/// </summary>
+		public CardPool parseCardPoolStream(CardPoolInfo cardPoolInfo, bool isBinary, Stream stream)
+		{
+			if (isBinary)
+			{
+				byte[] str = new byte[stream.Length - stream.Position];
+				stream.Read(str, 0, str.Length);
+
+				try
+				{
+					var seriPool = JsonHelper.fromBytes<SerializableCardPool>(str);
+					fixSerializableCardPool(seriPool);
+					var pool = seriPool.toCardPool(cardPoolInfo.cardPoolId, game, GraphTypes.getTypeByName);
+					return pool;
+				}
+				catch (System.Exception e)
+				{
+					throw new FormatException($"反序列化卡池{getCardPoolName(cardPoolInfo)}失败：{e}", e);
+				}
+			}
+			else
+			{
+				StreamReader reader = new StreamReader(stream);
+				List<string> list = new List<string>();
+				while (!reader.EndOfStream)
+				{
+					string line = reader.ReadLine();
+					list.Add(line);
+				}
+
+				try
+				{
+					var cardPool = parseCardPool(cardPoolInfo, list.ToArray());
+					return cardPool;
+				}
+				catch (System.Exception e)
+				{
+					throw new FormatException($"反序列化卡池失败：{e}", e);
+				}
+			}
+		}
+
+		/// <summary>
+		///     解析卡池
+		/// </summary>
+		public CardPool parseCardPool(CardPoolInfo cardPoolInfo, string[] lines)
+		{
+			if (!JsonHelper.isInited)
+			{
+				JsonHelper.init();
+			}
+
+			long cardPoolID = cardPoolInfo.cardPoolId;
+
+			// Branches are ordered from newest to oldest format. versionNumber takes precedence,
+			// and the string version is checked only for pools that have no versionNumber.
+			if (cardPoolInfo.versionNumber >= 2)
+			{
+				var json = String.Join("\n", lines);
+				return parseCardPool_v2(json, cardPoolID);
+			}
+
+			if (cardPoolInfo.versionNumber >= 1 || cardPoolInfo.version >= CARD_POOL_VERSION_0_3)
+			{
+				var json = String.Join("\n", lines);
+				return parseCardPool_v1(json, cardPoolID);
+			}
+
+			if (cardPoolInfo.version >= CARD_POOL_VERSION_0_2)
+			{
+				var json = String.Join("\n", lines);
+				return parseCardPool_v0_12(json);
+			}
+
+			if (cardPoolInfo.version == CARD_POOL_VERSION_0_1)
+			{
+				// Version 0.1 keeps the whole pool on the first line. Any further lines are
+				// ignored.
+				return parseCardPool_v0_12(lines[0]);
+			}
+
+			return parseCardPool_v0_0(lines);
+		}
+
+		/// <summary>
+		///     检查二进制是不是卡池的二进制
+		/// </summary>
+		public bool checkCardPoolHeaderBytes(byte[] data)
+		{
+			// A buffer shorter than 2 bytes is never a pool. Only the two magic bytes are checked,
+			// not the length field.
+			return data.Length >= 2 && data[0] == 'z' && data[1] == 'p';
+		}
+
+		/// <summary>
+		///     尝试解析卡池的字节序列
+		/// </summary>
+		public bool tryParseCardPoolBytes(byte[] data, out CardPoolInfo cardPoolInfo, out CardPool cardPool)
+		{
+			using (MemoryStream stream = new MemoryStream(data))
+			{
+				return tryParseCardPoolBytesStream(stream, out cardPoolInfo, out cardPool);
+			}
+		}
+
+		/// <summary>
+		///     尝试解析卡池的字节流
+		/// </summary>
+		public bool tryParseCardPoolBytesStream(Stream stream, out CardPoolInfo cardPoolInfo, out CardPool cardPool)
+		{
+			cardPoolInfo = null;
+			cardPool = null;
+			byte[] buffer = new byte[5];
+			// A stream shorter than 5 bytes leaves zeros in the buffer, so the header check fails
+			// and false is returned.
+			stream.Read(buffer, 0, buffer.Length);
+			if (!checkCardPoolHeaderBytes(buffer))
+			{
+				return false;
+			}
+
+			short infoLength = BitConverter.ToInt16(buffer, 2);
+			buffer = new byte[infoLength];
+			stream.Read(buffer, 0, buffer.Length);
+			cardPoolInfo = parseCardPoolInfoBytes(buffer);
+
+			buffer = new byte[stream.Length - stream.Position];
+			stream.Read(buffer, 0, buffer.Length);
+			cardPool = parseCardPoolBytes(cardPoolInfo.cardPoolId, buffer);
+			return true;
+		}
+
+		/// <summary>
+		///     从字节序列解析卡池的信息
+		/// </summary>
+		public CardPoolInfo parseCardPoolInfoBytes(byte[] bytes)
+		{
+			var seriInfo = JsonHelper.fromBytes<SerializableCardPoolInfo>(bytes);
+			var info = seriInfo.toInfo();
+			return info;
+		}
+
+		/// <summary>
+		///     从字节序列解析卡池
+		/// </summary>
+		public CardPool parseCardPoolBytes(long cardPoolId, byte[] bytes)
+		{
+			var seriPool = JsonHelper.fromBytes<SerializableCardPool>(bytes);
+			var pool = seriPool.toCardPool(cardPoolId, game, GraphTypes.getTypeByName);
+			return pool;
+		}
+
+		/// <returns> cardPoolRef是否是内建卡池 </returns>
+		public bool isBuiltinCardPool(ICardPoolReference cardPoolRef)
+		{
+			if (cardPoolRef == null)
+			{
+				return false;
+			}
+
+			return isBuiltinCardPool(cardPoolRef.CardPoolID);
+		}
+
+		/// <returns> cardPoolRef是否是内建卡池 </returns>
+		public bool isBuiltinCardPool(long cardPoolId)
+		{
+			// Id 0 is reserved for the built-in pool. Every lookup here short-circuits on it
+			// before searching any collections.
+			return cardPoolId == 0;
+		}
+
+		/// <returns> cardPoolRef是否是标准卡池 </returns>
+		public bool isInnateCardPool(ICardPoolReference cardPoolRef)
+		{
+			if (cardPoolRef == null)
+			{
+				return false;
+			}
+
+			return isInnateCardPool(cardPoolRef.CardPoolID);
+		}
+
+		/// <returns> cardPoolRef是否是标准卡池 </returns>
+		public bool isInnateCardPool(long cardPoolId)
+		{
+			return _standardCardPoolsId.Contains(cardPoolId);
+		}
+
+		/// <summary>
+		///     引用的卡池是不是被隐藏了
+		/// </summary>
+		public bool isCardPoolHidden(long cardPoolId)
+		{
+			// The pool currently being created is never hidden, even if its id is also listed in
+			// _hiddenCardPoolsId.
+			if (_creatingCardPoolInfo != null && _creatingCardPoolInfo.cardPoolId == cardPoolId)
+			{
+				return false;
+			}
+
+			var localPoolRef = getLocalCardPoolReference(cardPoolId);
+			if (localPoolRef != null)
+			{
+				// Paths are normalized to backslashes on both sides so that the prefix comparison
+				// works whatever separator was stored.
+				string poolPath = getCardPoolPath(localPoolRef)?.Replace("/", "\\");
+				string editorDirPath = game.pve.getCardPoolFileDirectory()?.Replace("/", "\\");
+				// Local pools stored under the PvE editor directory are hidden from normal
+				// listings.
+				if (!string.IsNullOrEmpty(poolPath) && poolPath.StartsWith(editorDirPath))
+				{
+					return true;
+				}
+			}
+
+			return _hiddenCardPoolsId.Contains(cardPoolId);
+		}
+
+		/// <summary>
+		///     卡池是不是本地卡池（第三方卡池）。如果是本地卡池，那么可以重命名或者删除
+		/// </summary>
+		public bool isLocalCardPoolPath(string path)
+		{
+			if (string.IsNullOrEmpty(path))
+			{
+				return false;
+			}
+
+			// 全部换成反斜杠
+			path = path.Replace("/", "\\");
+
+			// 检查是否是StreamingAssets或Resources
+			if (PathExtensions.isStreamingAssetsPath(path, out _) || PathExtensions.isResourcesPath(path, out _))
+			{
+				return true;
+			}
+
+			if (Application.isEditor)
+			{
+				// 检查是否是编辑器路径
+				var editorPath = Path.GetFullPath(_editorCardPoolDirName).Replace("/", "\\");
+				if (path.StartsWith(editorPath))
+				{
+					return true;
+				}
+			}
+
+			//检查是否是AppData路径
+			var appDataPath = Path.Combine(_persistentDataPath, cardPoolDirName).Replace("/", "\\");
+			// Both the relative directory name and its absolute form under persistent data count
+			// as local.
+			if (path.StartsWith(cardPoolDirName) || path.StartsWith(appDataPath))
+			{
+				return true;
+			}
+
+			//检查是否是编辑器路径
+			var editorPath2 = Path.Combine(_persistentDataPath, game.pve.directory).Replace("/", "\\");
+			if (path.StartsWith(game.pve.directory) || path.StartsWith(editorPath2))
+			{
+				return true;
+			}
+
+			return false;
+		}
+
+		/// <summary>
+		///     卡池是不是本地卡池（第三方卡池）。如果是本地卡池，那么可以重命名或者删除
+		/// </summary>
+		public bool isLocalCardPool(ICardPoolReference cardPoolRef)
+		{
+			if (cardPoolRef == null)
+			{
+				return false;
+			}
+
+			if (isBuiltinCardPool(cardPoolRef) || isInnateCardPool(cardPoolRef))
+			{
+				return true;
+			}
+
+			if (isCreatingCardPool(cardPoolRef))
+			{
+				return true;
+			}
+
+			string path = getCardPoolPath(cardPoolRef);
+			return isLocalCardPoolPath(path);
+		}
+
+		/// <summary>
+		///     检查卡池是否是最新的本地卡池
+		/// </summary>
+		public bool isLocalCardPoolRefExists(ICardPoolReference cardPoolRef)
+		{
+			if (cardPoolRef == null)
+			{
+				return false;
+			}
+
+			var loacalPoolInfo = game.card.getLocalCardPoolInfo(cardPoolRef.CardPoolID);
+			return loacalPoolInfo != null && loacalPoolInfo.editTime == cardPoolRef.CardPoolVersion;
+		}
+
+		/// <summary>
+		///     清除未使用的资源
+		/// </summary>
+		public async Task clearUnusedResources()
+		{
+			//获取安全外部资源
+			List<string> safeImages = new List<string>();
+			List<string> safeSounds = new List<string>();
+			foreach (CardPoolInfo poolInfo in getLocalCardPoolInfos())
+			{
+				// The assets of every local pool are gathered before anything is deleted. A pool
+				// that fails to load adds no entries, so its images and sounds are deleted as
+				// unused.
+				var pool = (await getOrLoadCardPool(poolInfo, true)).Item2;
+				if (pool != null)
+				{
+					safeImages.AddRange(getCardPoolImages(poolInfo, pool));
+					safeSounds.AddRange(getCardPoolSounds(pool));
+				}
+			}
+
+			// 清除未使用的图片
+			string imgDir = getExternalImageDirectory();
+			string[] imgPaths = Directory.GetFiles(imgDir);
+			for (int i = 0; i < imgPaths.Length; i++)
+			{
+				var path = imgPaths[i];
+				// The comparison uses paths relative to the directory, so the lists returned by
+				// getCardPoolImages and getCardPoolSounds must be in that relative form.
+				var relativePath = Path.GetRelativePath(imgDir, path);
+				if (!safeImages.Contains(relativePath))
+				{
+					File.Delete(path);
+				}
+			}
+
+			// 清除未使用的声音
+			string sndDir = getExternalSoundDirectory();
+			string[] sndPaths = Directory.GetFiles(sndDir);
+			for (int i = 0; i < sndPaths.Length; i++)
+			{
+				var path = sndPaths[i];
+				var relativePath = Path.GetRelativePath(sndDir, path);
+				if (!safeSounds.Contains(relativePath))
+				{
+					File.Delete(path);
+				}
+			}
+		}
+
+		/// <summary>
+		///     分配一个以卡池名字命名的路径，防止重复
+		/// </summary>
+		public string allocCardPoolPathByName(CardPoolInfo cardPool)
+		{
+			var poolName = game.card.getCardPoolName(cardPool);
+			string path = Path.Combine(_persistentDataPath, cardPoolDirName, poolName + "." + cardPoolFilePostfix);
+			// The file name is bumped at most 100 times: "name.ext", then "name (0).ext", "name
+			// (1).ext", and so on. If the 100th candidate still exists, an IOException is thrown.
+			for (int i = 0; i < 100; i++)
+			{
+				// 自增编号，直到不重复
+				if (File.Exists(path))
+				{
+					if (i == 99)
+					{
+						throw new IOException("达到最大文件存储上限");
+					}
+
+					var match = Regex.Match(path, @"(?<path>.+)\s\((?<num>\d+)\)\." + cardPoolFilePostfix);
+					if (match.Success)
+					{
+						var num = int.Parse(match.Groups["num"].Value);
+						// Every "(num)" in the whole path is replaced, not only the suffix, so a
+						// directory or pool name containing the same "(n)" would also change.
+						path = path.Replace($"({num})", $"({num + 1})");
+					}
+					else
+					{
+						// The " (0)" suffix is inserted just before the last dot, which is the
+						// extension separator of the file name.
+						path = path.Insert(path.LastIndexOf('.'), " (0)");
+					}
+				}
+			}
+
+			return path;
+		}
+
+		/// <summary>
+		///     分配一个以卡池Id命名的路径，防止重复，需要保证唯一性
+		/// </summary>
+		public string allocCardPoolPathById(CardPoolInfo cardPool)
+		{
+			string path = Path.Combine(_persistentDataPath, cardPoolDirName, $"{cardPool.cardPoolId}.{cardPoolFilePostfix}");
+			return path;
+		}
+
+		/// <summary>
+		///     弹出一个报错文件已损坏的卡池
+		/// </summary>
+		public void showCardPoolLoadErrorDialog()
+		{
+			var title = game.lang._("错误");
+			var text = game.lang._(CARD_POOL_LOAD_ERROR_DESC);
+			game.ui.dialog.ShowConfirm(title, text, null);
+		}
+
+		public async Task fixCardPool(CardPoolInfo cardPoolInfo, CardPool cardPool)
+		{
+			// Old event node keys are mapped to their replacement keys. The same map is used for
+			// effect scripts and for camp-builder graph inputs.
+			Dictionary<int, int> massEventNodeMap = new Dictionary<int, int>
+			{
+				{202002, 202038},
+				{202013, 202047},
+				{202015, 202040},
+				{202034, 202041},
+				{202035, 202042},
+				{202036, 202043}
+			};
+			var builtinActions = this.builtinActionDefines;
+
+			List<ActionGraph> collectedGraphs = new List<ActionGraph>();
+			// Graphs are first collected by the local callbacks, then fixed one by one with
+			// awaits. The callbacks therefore only gather graphs and never mutate them.
+			iterateActionGraphs(cardPool, onCardEffectAction, onBuffEffectAction, onCardActionDefAction, onRuleLogicAction);
+			foreach (ActionGraph graph in collectedGraphs)
+			{
+				await collectNodeGraph(graph);
+			}
+
+			// 修复卡牌效果
+			foreach (var def in cardPool.cardDefineList)
+			{
+				fixCardActions(def);
+			}
+
+			// 修复增益效果
+			foreach (var def in cardPool.buffDefineList)
+			{
+				fixBuffActions(def);
+			}
+
+			onCardPoolFixed();
+
+			void onCardEffectAction(CardDefine def, GeneratedEffect effect)
+			{
+				collectedGraphs.AddRange(effect.actionGraphs);
+			}
+
+			void onBuffEffectAction(BuffDefine def, GeneratedEffect effect)
+			{
+				collectedGraphs.AddRange(effect.actionGraphs);
+			}
+
+			void onCardActionDefAction(GeneratedActionDefine def)
+			{
+				collectedGraphs.AddRange(def.actionGraphs);
+			}
+
+			void onRuleLogicAction(GeneratedRuleLogic def)
+			{
+				collectedGraphs.AddRange(def.actionGraphs);
+			}
+
+			void fixCardActions(CardDefine cardDef)
+			{
+				List<EffectData> effectList = cardDef.effectList;
+				for (int i = 0; i < effectList.Count; i++)
+				{
+					EffectData effect = effectList[i];
+					fixEffectActions(effect);
+				}
+			}
+
+			void fixBuffActions(BuffDefine buffDef)
+			{
+				List<EffectData> effectList = buffDef.effectList;
+				for (int i = 0; i < effectList.Count; i++)
+				{
+					EffectData effect = effectList[i];
+					fixEffectActions(effect);
+				}
+			}
+
+			void fixEffectActions(EffectData effect)
+			{
+				for (var j = 0; j < effect.scriptList.Count; j++)
+				{
+					var script = effect.scriptList[j];
+					if (massEventNodeMap.TryGetValue(script.key, out var targetKey))
+					{
+						script.key = targetKey;
+					}
+				}
+			}
+
+			async Task collectNodeGraph(ActionGraph nodeGraph)
+			{
+				// Content 0 is taken as the graph's action node. Every branch below edits only
+				// that node.
+				var actionNode = nodeGraph.getContent(0);
+				switch (nodeGraph.title)
+				{
+					case TouhouCardEngineAux.playerCampBuilderActionKey:
+					case TouhouCardEngineAux.enemyCampBuilderActionKey:
+					case TouhouCardEngineAux.battlerCampBuilderActionKey:
+					{
+						for (var j = 0; j < actionNode.multiInputConnections.Length; j++)
+						{
+							var entry = actionNode.multiInputConnections[j];
+							if (massEventNodeMap.TryGetValue(entry.execNodeKey, out var targetKey))
+							{
+								entry.execNodeKey = targetKey;
+							}
+						}
+
+						break;
+					}
+					default:
+					{
+						if (nodeGraph.title == ViewActions.playAnimClip)
+						{
+							// These argument indexes follow the playAnimClip layout: 2 is the
+							// element name, 3 the clip name, 4 the clip object and 13 the sound.
+							string elementName = (string) actionNode.getArg(2).value;
+							string clipName = (string) actionNode.getArg(3).value;
+
+							AnimClipGraph[] animElement;
+							if (ObsoleteNodes.animationElementChecks.TryGetValue(elementName, out animElement))
+							{
+								var found = animElement.FirstOrDefault(e => e.animationClipName == clipName);
+								if (found != null)
+								{
+									// The clip object is re-resolved by name, because the stored
+									// reference may point at an obsolete clip.
+									actionNode.setArg(4, new GraphArgument {type = DataType.unityObject.fullName, value = found.animationClip});
+								}
+							}
+							else
+							{
+								Debug.LogError("无效动画" + Path.Combine(elementName, clipName));
+							}
+
+							string playEffectSound = (string) actionNode.getArg(13).value;
+							if (!ObsoleteNodes.animationSoundChecks.Contains(playEffectSound))
+							{
+								// An unknown sound is reset to "无音效" so that the node stays valid.
+								actionNode.setArg(13, new GraphArgument {type = DataType.varName.name, value = "无音效"});
+							}
+						}
+
+						if (!ObsoleteNodes.cardActionNodes.Contains(nodeGraph.title) && !ObsoleteNodes.buffActionNodes.Contains(nodeGraph.title))
+						{
+							if (!nodeGraph.isFuncDef)
+							{
+								var index = TouhouCardEngineAux.builtinActionDefines.FindIndex(d => d.name == nodeGraph.title);
+								var newNodeTitle = TouhouCardEngineAux.builtinActionDefines[index].name;
+								// This waits until game is set, because findColor and
+								// findEvaluation below are reached through it.
+								await TouhouCardEngine.Utils.AsyncUtil.WaitUntil(() => game != null);
+								actionNode.elements["BackgroundColor"].SetValue(game.card.findColor(graph =>
+								{
+									graph.titleFormator = newNodeTitle;
+									graph.tipTextFormator = TouhouCardEngineAux.builtinActionDefines[index].desc;
+									graph.exampleParameter = TouhouCardEngineAux.builtinActionDefines[index].returnValue;
+								}).var);
+
+								actionNode.elements["NodeEval"].SetValue(game.card.findEvaluation(graph =>
+								{
+									graph.titleFormator = newNodeTitle;
+									graph.tipTextFormator = TouhouCardEngineAux.builtinActionDefines[index].name;
+									graph.exampleParameter = TouhouCardEngineAux.builtinActionDefines[index].returnValue;
+								}).var);
+
+								actionNode.elements["Title"].SetValue(newNodeTitle);
+							}
+						}
+
+						break;
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		///     序列化
+		/// </summary>
+		public byte[] serializeCardPool(CardPoolInfo cardPoolInfo, CardPool cardPool)
+		{
+			var seriCardPoolInfo = new SerializableCardPoolInfo(cardPoolInfo);
+			var seriCardPool = new SerializableCardPool(cardPool);
+			return serializeCardPool(seriCardPoolInfo, seriCardPool);
+		}
+
+		/// <summary>
+		///     序列化
+		/// </summary>
+		public byte[] serializeCardPool(SerializableCardPoolInfo seriCardPoolInfo, SerializableCardPool seriCardPool)
+		{
+			var infoBuff = JsonHelper.toBytes(seriCardPoolInfo);
+			var poolBuff = JsonHelper.toBytes(seriCardPool);
+			// The header size of 5 must match the 5-byte probe in parseCardPoolInfo and
+			// tryParseCardPoolBytesStream. Byte 4 is written as 146, and the readers never check
+			// it.
+			var datas = new byte[5 + infoBuff.Length + poolBuff.Length];
+			datas[0] = (byte) 'z';
+			datas[1] = (byte) 'p';
+			// The cast truncates silently if infoBuff is longer than 32767 bytes, and the readers
+			// would then misparse the file.
+			BitConverter.GetBytes((short) infoBuff.Length).CopyTo(datas, 2);
+			datas[4] = 146;
+			infoBuff.CopyTo(datas, 5);
+			poolBuff.CopyTo(datas, 5 + infoBuff.Length);
+			return datas;
+		}
+
+		/// <summary>
+		///     初始化与卡池相关的东西
+		/// </summary>
+		void onAwake_CardPool()
+		{
+			var allAssemblies = System.AppDomain.CurrentDomain.GetAssemblies();
+			foreach (Assembly assembly in allAssemblies)
+			{
+				var allTypes = assembly.GetTypes();
+				foreach (var type in allTypes)
+				{
+					// Every GeneratedEffect and PropModifier subclass is registered with BSON so
+					// that polymorphic effects can be deserialized. Already-mapped types are
+					// skipped, because registering a type twice throws.
+					if (type.IsSubclassOf(typeof(GeneratedEffect)) || type.IsSubclassOf(typeof(PropModifier)))
+					{
+						if (!BsonClassMap.IsClassMapRegistered(type))
+						{
+							var b = new BsonClassMap(type);
+							b.AutoMap();
+							BsonClassMap.RegisterClassMap(b);
+						}
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		///     序列化文件并保存为json（很低效的保存方式，推荐用二进制保存）
+		/// </summary>
+		Task saveSerializableCardPoolToJson(string path, SerializableCardPoolInfo seriCardPoolInfo, SerializableCardPool seriCardPool)
+		{
+			if (!JsonHelper.isInited)
+			{
+				JsonHelper.init();
+			}
+
+			var prettyPrint = false;
+			return game.fileManager.saveFile(path,
+				JsonHelper.toJson(seriCardPoolInfo, prettyPrint),
+				JsonHelper.toJson(seriCardPool, prettyPrint)
+			);
+		}
+
+		/// <summary>
+		///     序列化文件并保存为字节码（最高效的保存方式）
+		/// </summary>
+		Task saveSerializableCardPoolToBytes(string path, SerializableCardPoolInfo seriCardPoolInfo, SerializableCardPool seriCardPool)
+		{
+			var datas = serializeCardPool(seriCardPoolInfo, seriCardPool);
+			return game.fileManager.saveFile(path, datas);
+		}
+
+		/// <summary>
+		///     解析新版卡池的json数据
+		/// </summary>
+		CardPool parseCardPool_v2(string json, long cardPoolID)
+		{
+			var cardPool = JsonHelper.fromJson<SerializableCardPool>(json);
+			fixSerializableCardPool(cardPool);
+			var tempPool = cardPool.toCardPool(cardPoolID, game, GraphTypes.getTypeByName);
+			return tempPool;
+		}
+
+		/// <summary>
+		///     解析v0.3版卡池的json数据
+		/// </summary>
+		CardPool parseCardPool_v1(string json, long cardPoolID)
+		{
+			CardPoolConvertor cardPoolConvertor = new CardPoolConvertor(cardPoolID, JsonHelper.fromJson<SerializableCardPool>(json), game, GraphTypes.getTypeByName);
+			return cardPoolConvertor.Convert();
+		}
+
+		/// <summary>
+		///     解析v0.1版卡池的json数据
+		/// </summary>
+		CardPool parseCardPool_v0_12(string json)
+		{
+			return JsonHelper.fromJson<CardPool>(json);
+		}
+
+		/// <summary>
+		///     解析v0.0版卡池的数据
+		/// </summary>
+		CardPool parseCardPool_v0_0(string[] lines)
+		{
+			CardPool cardPool = new CardPool();
+			if (lines.Length != 0 && !string.IsNullOrEmpty(lines[0]))
+			{
+				try
+				{
+					cardPool.cardDefineList.AddRange(JsonHelper.fromJson<CardDefine[]>(lines[0]));
+				}
+				catch (System.Exception e)
+				{
+					throw new FormatException($"反序列化卡池卡牌失败：{e}", e);
+				}
+			}
+
+			if (lines.Length > 1 && !string.IsNullOrEmpty(lines[1]))
+			{
+				try
+				{
+					cardPool.cardSkinList.AddRange(JsonHelper.fromJson<CardSkinData[]>(lines[1]));
+				}
+				catch (System.Exception e)
+				{
+					throw new FormatException($"反序列化卡池卡牌皮肤失败：{e}", e);
+				}
+			}
+
+			// Line index 2 is never read in the v0.0 layout. Only lines 0, 1, 3 and 4 hold data,
+			// and empty or missing lines leave the matching list empty.
+			if (lines.Length > 3 && !string.IsNullOrEmpty(lines[3]))
+			{
+				try
+				{
+					cardPool.buffDefineList.AddRange(JsonHelper.fromJson<GeneratedBuffDefine[]>(lines[3]));
+				}
+				catch (System.Exception e)
+				{
+					throw new FormatException($"反序列化卡池增益失败：{e}", e);
+				}
+			}
+
+			if (lines.Length > 4 && !string.IsNullOrEmpty((lines[4])))
+			{
+				try
+				{
+					cardPool.buffSkinList.AddRange(JsonHelper.fromJson<BuffSkin[]>(lines[4]));
+				}
+				catch (System.Exception e)
+				{
+					throw new FormatException($"反序列化卡池增益皮肤失败：{e}", e);
+				}
+			}
+
+			return cardPool;
+		}
+
+		/// <summary>
+		///     修复无效的皮肤数据
+		/// </summary>
+		void removeInvalidSkins(CardPool cardPool)
+		{
+			// Skins whose card or buff id no longer exists in the pool are dropped.
+			cardPool.cardSkinList.RemoveAll(skin => { return !cardPool.cardDefineList.Exists(c => c.id == skin.id); });
+			cardPool.buffSkinList.RemoveAll(skin => { return !cardPool.buffDefineList.Exists(b => b.id == skin.buffId); });
+		}
+
+		/// <summary>
+		///     修复序列化卡池
+		/// </summary>
+		void fixSerializableCardPool(SerializableCardPool serializablePool)
+		{
+			var seriPool = serializablePool;
+
+			var cardSkinList = seriPool.cardSkinList;
+			var buffSkinList = seriPool.buffSkinList;
+			// Skin lists may be null here, so the language list falls back to empty sequences. The
+			// grouping loops below still enumerate cardSkinList and buffSkinList directly.
+			var langs = (cardSkinList?.Select(s => s._language) ?? Enumerable.Empty<string>()).Concat(buffSkinList?.Select(s => s.language) ?? Enumerable.Empty<string>());
+
+			// This stays "zh-Hans" only when no skin carries a language. Otherwise the most common
+			// language replaces it.
+			string zh_cn = "zh-Hans";
+			if (langs.Count() > 0)
+			{
+				// 选出使用最多的语言作为主语言
+				var cardSkinsWithLang = cardSkinList.GroupBy(s => s._language).ToArray();
+				var buffSkinsWithLang = buffSkinList.GroupBy(s => s.language).ToArray();
+
+				// The main language is the one used by the most skins. On a tie, "zh-Hans" wins,
+				// because its key sorts as 0 and every other key as 1. For example, with 3 "en"
+				// skins, 3 "zh-Hans" skins and 1 "ja" skin, "zh-Hans" is chosen.
+				zh_cn = langs.GroupBy(k => k).OrderByDescending(g => g.Count()).ThenBy(g => g.Key == zh_cn ? 0 : 1).FirstOrDefault()?.Key;
+			}
+
+			// 将所有的多语言重新加到同一个对象
+			foreach (var cardSkinGroup in cardSkinList.GroupBy(s => s._id).Distinct().ToArray())
+			{
+				foreach (var skinIdGroup in cardSkinGroup.GroupBy(s => s._skinId))
+				{
+					// The skin in the main language supplies the base texts. If the group has
+					// none, the first skin supplies them, and every other language is merged into
+					// it as a translation.
+					var mainSkin = skinIdGroup.FirstOrDefault(s => s._language == zh_cn) ?? skinIdGroup.FirstOrDefault();
+					var name = mainSkin._name;
+					var subname = mainSkin._subname;
+					var desc = mainSkin._desc;
+					var socketName = mainSkin._imagePath;
+					foreach (var skin in skinIdGroup)
+					{
+						// Skins with no language, or with the main language, are kept in the list.
+						// Only translated copies are folded in and then removed.
+						if (string.IsNullOrEmpty(skin._language) || skin._language == zh_cn)
+						{
+							continue;
+						}
+
+						// 分割多语言文本
+						addLang(name, skin._language, skin._name);
+						addLang(subname, skin._language, skin._subname);
+						addLang(desc, skin._language, skin._desc);
+						addToolLang(socketName, skin._language, skin._imagePath);
+						// Removing the skin here does not disturb the grouping being iterated,
+						// because the outer grouping was copied into an array.
+						cardSkinList.Remove(skin);
+					}
+				}
+			}
+
+			// 将所有的多语言重新加到同一个对象
+			foreach (int buffId in buffSkinList.Select(s => s.buffId).Distinct().ToArray())
+			{
+				// ToArray snapshots the group, so Remove on buffSkinList below does not invalidate
+				// this enumeration.
+				var skinGroup = buffSkinList.Where(s => s.buffId == buffId).ToArray();
+				var mainSkin = skinGroup.FirstOrDefault(s => s.language == zh_cn) ?? skinGroup.FirstOrDefault();
+				var name = mainSkin.name;
+				var desc = mainSkin.desc;
+				var socketName = mainSkin.imagePath;
+				foreach (var skin in skinGroup)
+				{
+					if (string.IsNullOrEmpty(skin.language) || skin.language == zh_cn)
+					{
+						continue;
+					}
+
+					// 分割多语言文本
+					addLang(name, skin.language, skin.name);
+					addLang(desc, skin.language, skin.desc);
+					addToolLang(socketName, skin.language, skin.imagePath);
+
+					buffSkinList.Remove(skin);
+				}
+			}
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,32 @@
+using MessagePack;
+using Tags;
+using TouhouCardEngine;
+using TouhouHeartstone;
+using static Tags.ZoneTag.Deck;
+using static Tags.ZoneTag.Graveyard;
+using static Tags.ZoneTag.Library;
+using static Tags.ZoneTag.Void;
+
+namespace Game
+{
+    [System.Serializable]
+    [MessagePackObject]
+    public class SerializablePassiveEffect : SerializableEffect
+    {
+        public SerializablePassiveEffect() : base() { }
+        public SerializablePassiveEffect(GeneratedPassiveEffect effect) : base(effect) { }
+        
+        /// <summary>
+        /// The passive graph is built first, then apply copies the stored name and unproxied props
+        /// onto the new effect.
+        /// </summary>
+        public override GeneratedEffect Deserialize(INodeDefiner definer)
+        {
+            var effect = new GeneratedPassiveEffect(graph.toActionGraph(definer));
+
+            apply(effect);
+
+            return effect;
+        }
+    }
+}
