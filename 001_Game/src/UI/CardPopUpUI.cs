@@ -1,0 +1,47 @@
+using System;
+using System.Threading.Tasks;
+using UnityEngine;
+using BJSYGameCore.UI;
+using TouhouCardEngine;
+using Game;
+
+namespace UI
+{
+    /// <summary>
+    /// The popup shown beside a hovered card: the card's token and the keywords found in its
+    /// description. It follows its target through setPosition.
+    /// </summary>
+    public class CardPopUpUI : UIObject
+    {
+        [SerializeField]
+        private Card _tokenCard;
+        [SerializeField]
+        private RectTransform _keywordRoot;
+
+        /// <summary>
+        /// Shows the popup at a world position with the token card (null for none) and the
+        /// keyword explanations.
+        /// </summary>
+        public Task show(Vector3 position, CardDefine token, CardSkinData tokenSkin, CardManager cardManager, Camera camera, string[] keywords)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void setPosition(Vector3 position)
+        {
+            transform.position = position;
+        }
+
+        protected override void Awake()
+        {
+            base.Awake();
+            autoBind();
+        }
+
+        public void autoBind()
+        {
+            _tokenCard = transform.Find("TokenCard").GetComponent<Card>();
+            _keywordRoot = transform.Find("Keywords") as RectTransform;
+        }
+    }
+}
