@@ -1,0 +1,9 @@
+namespace Controllers
+{
+    /// <summary>
+    /// Preset hints of property modifiers.
+    /// </summary>
+    public static class ModifierHintPresets
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace TouhouCardEngineEditor
+{
+    /// <summary>
+    /// Helpers of the editor collecting the value types of node ports.
+    /// </summary>
+    public static class ValueTypeCollectorUtility
+    {
+    }
+}
