@@ -339,7 +339,7 @@ namespace NitoriNetwork.Common
             catch (Exception ex)
             {
                 log?.logWarn($"{name} 执行远程广播请求时出现错误：{ex}");
-                return new RPCResponseV3(ex);
+                return new RPCResponseV3(new ExceptionSerializer(ex));
             }
         }
 
@@ -359,6 +359,7 @@ namespace NitoriNetwork.Common
         {
             NetDataWriter writer = new();
             writer.Put((int)PacketType.rpcRequest);
+            writer.Put(0); // 通知不等待回复，没有对应的操作
 
             var request = new RPCRequestV3(method, args);
             request.Write(writer);
@@ -422,6 +423,7 @@ namespace NitoriNetwork.Common
             var response = new RPCResponseV3(reader);
 
             var operation = getOperation(opid);
+            if (operation == null) return; // 操作已超时或不需要回复
 
             if (operation is IRPCAllOperation opAll)
             {

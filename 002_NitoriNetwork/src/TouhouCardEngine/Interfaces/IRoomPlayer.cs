@@ -1,0 +1,14 @@
+namespace TouhouCardEngine.Interfaces
+{
+    /// <summary>
+    /// 房间中的玩家，带有可以同步的属性
+    /// </summary>
+    public interface IRoomPlayer
+    {
+        int id { get; }
+        string name { get; }
+        bool hasProp(string name);
+        T getProp<T>(string name);
+        void setProp(string name, object value);
+    }
+}
