@@ -8,7 +8,7 @@ using TouhouCardEngine;
 using TouhouCardEngine.Shared;
 using UnityEngine;
 using UnityEngine.UI;
-using Controllers.UI;
+using UI;
 using Game;
 using Game.Replays;
 

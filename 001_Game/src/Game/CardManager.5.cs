@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using Game.Controllers;
+using Controllers;
 using BJSYGameCore;
 using UnityEngine;
 using TouhouCardEngine;
@@ -11,7 +11,7 @@ using System.IO;
 using System.Text;
 using System.Threading.Tasks;
 using System.Security.Cryptography;
-using Game.UI;
+using UI;
 using MukioI18n;
 using System.Text.RegularExpressions;
 using System.Globalization;

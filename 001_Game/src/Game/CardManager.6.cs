@@ -12,7 +12,7 @@ using TouhouCardEngine;
 using TouhouCardEngine.Shared;
 using TouhouCardEngine.Interfaces;
 using MukioI18n;
-using Game.Controllers;
+using Controllers;
 using UI;
 using TouhouHeartstone;
 using SFB;

@@ -1,9 +1,9 @@
 using BJSYGameCore;
 using BJSYGameCore.UI;
 
-using Game.Controllers;
+using Controllers;
 using Game.PVE;
-using Game.UI;
+using UI;
 using MukioI18n;
 using NitoriNetwork.Common;
 using System;

@@ -6,14 +6,14 @@ using Game.BattleTable;
 using TouhouHeartstone;
 using Random = UnityEngine.Random;
 using System.Threading.Tasks;
-using Game.Controllers;
+using Controllers;
 using UberLogger;
 using UnityEngine;
 using BJSYGameCore.UI;
 using System.IO;
 using Logger = UberLogger.Logger;
 using MukioI18n;
-using Game.UI;
+using UI;
 using TouhouCardEngine;
 using TouhouCardEngine.Shared;
 

@@ -204,7 +204,7 @@ public class TableCard : MonoBehaviour, IPointerClickHandler, IEventSystemHandle
 
 	public void setSubname(string name)
 	{
-		_servantCardFace.subnameText.text = name;
+		_servantCardFace.subNameText.text = name;
 	}
 
 	public void setDesc(string desc)
