@@ -1,0 +1,9 @@
+namespace TouhouCardEngine
+{
+    /// <summary>
+    /// A buff is added to a card.
+    /// </summary>
+    public class AddBuffEventDefine : EventDefine
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace TouhouCardEngine
+{
+    /// <summary>
+    /// A property of a card changes.
+    /// </summary>
+    public class CardPropChangeEventDefine : EventDefine
+    {
+    }
+}

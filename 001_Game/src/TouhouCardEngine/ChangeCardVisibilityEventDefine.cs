@@ -1,0 +1,9 @@
+namespace TouhouCardEngine
+{
+    /// <summary>
+    /// Who can see a card changes.
+    /// </summary>
+    public class ChangeCardVisibilityEventDefine : EventDefine
+    {
+    }
+}

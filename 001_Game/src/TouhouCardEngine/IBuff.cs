@@ -1,0 +1,7 @@
+namespace TouhouCardEngine
+{
+    public interface IBuff
+    {
+        int instanceID { get; }
+    }
+}

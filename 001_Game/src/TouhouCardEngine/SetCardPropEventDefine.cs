@@ -1,0 +1,9 @@
+namespace TouhouCardEngine
+{
+    /// <summary>
+    /// A property of a card is set.
+    /// </summary>
+    public class SetCardPropEventDefine : EventDefine
+    {
+    }
+}

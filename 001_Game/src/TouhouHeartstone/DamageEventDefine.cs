@@ -1,0 +1,11 @@
+using TouhouCardEngine;
+
+namespace TouhouHeartstone
+{
+    /// <summary>
+    /// Cards take damage.
+    /// </summary>
+    public class DamageEventDefine : EventDefine
+    {
+    }
+}

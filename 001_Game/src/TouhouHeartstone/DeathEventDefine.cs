@@ -1,0 +1,11 @@
+using TouhouCardEngine;
+
+namespace TouhouHeartstone
+{
+    /// <summary>
+    /// Cards die or are destroyed.
+    /// </summary>
+    public class DeathEventDefine : EventDefine
+    {
+    }
+}

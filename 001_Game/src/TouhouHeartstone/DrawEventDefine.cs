@@ -1,0 +1,11 @@
+using TouhouCardEngine;
+
+namespace TouhouHeartstone
+{
+    /// <summary>
+    /// A player draws a card.
+    /// </summary>
+    public class DrawEventDefine : EventDefine
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using TouhouCardEngine;
+
+namespace TouhouHeartstone
+{
+    /// <summary>
+    /// A player takes fatigue damage.
+    /// </summary>
+    public class FatigueEventDefine : EventDefine
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using TouhouCardEngine;
+
+namespace TouhouHeartstone
+{
+    /// <summary>
+    /// The game ends.
+    /// </summary>
+    public class GameEndEventDefine : EventDefine
+    {
+    }
+}

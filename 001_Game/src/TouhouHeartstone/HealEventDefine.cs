@@ -1,0 +1,11 @@
+using TouhouCardEngine;
+
+namespace TouhouHeartstone
+{
+    /// <summary>
+    /// Cards are healed.
+    /// </summary>
+    public class HealEventDefine : EventDefine
+    {
+    }
+}

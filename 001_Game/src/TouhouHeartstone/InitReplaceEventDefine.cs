@@ -1,0 +1,11 @@
+using TouhouCardEngine;
+
+namespace TouhouHeartstone
+{
+    /// <summary>
+    /// Players replace cards of their starting hand.
+    /// </summary>
+    public class InitReplaceEventDefine : EventDefine
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using TouhouCardEngine;
+
+namespace TouhouHeartstone
+{
+    /// <summary>
+    /// Several cards take damage.
+    /// </summary>
+    public class MassDamageEventDefine : EventDefine
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using TouhouCardEngine;
+
+namespace TouhouHeartstone
+{
+    /// <summary>
+    /// Several cards are discarded.
+    /// </summary>
+    public class MassDiscardEventDefine : EventDefine
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using TouhouCardEngine;
+
+namespace TouhouHeartstone
+{
+    /// <summary>
+    /// Several cards enter the field.
+    /// </summary>
+    public class MassEnterFieldEventDefine : EventDefine
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using TouhouCardEngine;
+
+namespace TouhouHeartstone
+{
+    /// <summary>
+    /// Several cards move.
+    /// </summary>
+    public class MassMoveCardEventDefine : EventDefine
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using TouhouCardEngine;
+
+namespace TouhouHeartstone
+{
+    /// <summary>
+    /// Several cards are sealed (silenced).
+    /// </summary>
+    public class MassSealEventDefine : EventDefine
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using TouhouCardEngine;
+
+namespace TouhouHeartstone
+{
+    /// <summary>
+    /// Several cards are shuffled into the deck.
+    /// </summary>
+    public class MassShuffleToDeckEventDefine : EventDefine
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using TouhouCardEngine;
+
+namespace TouhouHeartstone
+{
+    /// <summary>
+    /// A mission is completed.
+    /// </summary>
+    public class MissionCompleteEventDefine : EventDefine
+    {
+    }
+}

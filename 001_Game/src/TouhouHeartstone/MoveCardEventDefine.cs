@@ -1,0 +1,11 @@
+using TouhouCardEngine;
+
+namespace TouhouHeartstone
+{
+    /// <summary>
+    /// A card moves from a pile to another.
+    /// </summary>
+    public class MoveCardEventDefine : EventDefine
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using TouhouCardEngine;
+
+namespace TouhouHeartstone
+{
+    /// <summary>
+    /// A trap triggers.
+    /// </summary>
+    public class SecretTriggerEventDefine : EventDefine
+    {
+    }
+}

@@ -1,0 +1,24 @@
+using System;
+using System.Threading.Tasks;
+using TouhouCardEngine;
+
+namespace TouhouHeartstone
+{
+    /// <summary>
+    /// The game's rules about putting cards in piles. Also callable as extension methods.
+    /// </summary>
+    public static class THHPile
+    {
+        /// <summary>
+        /// Puts the card on top of the pile.
+        /// </summary>
+        public static Task<EventArg> add(this Pile pile, CardEngine game, Card card)
+        {
+            throw new NotImplementedException();
+        }
+        public static Task<EventArg> insert(this Pile pile, CardEngine game, Card card, int position)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

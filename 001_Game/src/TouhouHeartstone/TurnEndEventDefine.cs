@@ -1,0 +1,11 @@
+using TouhouCardEngine;
+
+namespace TouhouHeartstone
+{
+    /// <summary>
+    /// A turn ends.
+    /// </summary>
+    public class TurnEndEventDefine : EventDefine
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using TouhouCardEngine;
+
+namespace TouhouHeartstone
+{
+    /// <summary>
+    /// The dead cards are checked and removed.
+    /// </summary>
+    public class UpdateDeathEventDefine : EventDefine
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using TouhouCardEngine;
+
+namespace TouhouHeartstone
+{
+    /// <summary>
+    /// A player uses a card.
+    /// </summary>
+    public class UseEventDefine : EventDefine
+    {
+    }
+}
