@@ -142,15 +142,16 @@ namespace TouhouHeartstone
 
         #region Skill of a master
         /// <summary>
-        /// The reference of the skill a master card define brings.
+        /// The reference of the skill a master card define brings. Not an extension method: the
+        /// engine's CardDefineHelper has the extension of the same name.
         /// </summary>
-        public static DefineReference getSkillRef(this CardDefine define)
+        public static DefineReference getSkillRef(CardDefine define)
         {
-            throw new NotImplementedException();
+            return CardDefineHelper.getSkillRef(define);
         }
-        public static void setSkillRef(this CardDefine define, DefineReference skillRef)
+        public static void setSkillRef(CardDefine define, DefineReference skillRef)
         {
-            throw new NotImplementedException();
+            CardDefineHelper.setSkillRef(define, skillRef);
         }
         #endregion
 
@@ -170,13 +171,6 @@ namespace TouhouHeartstone
         {
             throw new NotImplementedException();
         }
-        /// <summary>
-        /// The active effects of the define that need targets, as if the card used it.
-        /// </summary>
-        public static Effect[] getFullTargetActiveEffects(this CardDefine define, CardEngine game, Card card)
-        {
-            throw new NotImplementedException();
-        }
         public static bool hasFullTargetActiveEffect(this Card card, CardEngine game)
         {
             throw new NotImplementedException();
@@ -193,10 +187,6 @@ namespace TouhouHeartstone
             throw new NotImplementedException();
         }
         public static Card[] getAvaliableTargets(this Card card, CardEngine game, IEnumerable<BuffEffectPair> effects, Card[] selectedTargets = null)
-        {
-            throw new NotImplementedException();
-        }
-        public static Card[] getAvaliableTargets(this CardDefine define, CardEngine game, Card card, Card[] selectedTargets)
         {
             throw new NotImplementedException();
         }

@@ -1,7 +1,6 @@
 using System;
-using TouhouCardEngine;
 
-namespace TouhouHeartstone
+namespace TouhouCardEngine
 {
     /// <summary>
     /// Names of the built-in events: the class name without "Define" ("DamageEventDefine" is
