@@ -3,6 +3,9 @@ using TouhouCardEngine.Histories;
 
 namespace TouhouCardEngine
 {
+    /// <summary>
+    /// The trigger manager of a <see cref="CardEngine"/>.
+    /// </summary>
     public class TriggerManager : ITriggerManager
     {
         public event Action<IEventArg> onEventBefore;
