@@ -18,8 +18,8 @@ namespace TouhouCardEngine
         }
         public int id { get; }
         public CardDefine define { get; private set; }
-        public Player owner { get; set; }
-        public Pile pile { get; set; }
+        public Player owner { get; internal set; }
+        public Pile pile { get; internal set; }
 
         #region Properties
         /// <summary>

@@ -17,13 +17,13 @@ namespace TouhouCardEngine
             _rng = new RNG(randomSeed);
         }
 
-        public Player[] players { get; set; } = new Player[0];
+        public Player[] players { get; internal set; } = new Player[0];
         public ITriggerManager triggers { get; } = new TriggerManager();
         public AnswerManager answers { get; } = new AnswerManager();
         /// <summary>
         /// The flow of the action graph running now, or null.
         /// </summary>
-        public Flow currentFlow { get; set; }
+        public Flow currentFlow { get; internal set; }
         public ILogger logger { get; set; }
 
         #region Cards

@@ -9,9 +9,9 @@ namespace TouhouCardEngine
     /// </summary>
     public class EventArg : IEventArg
     {
-        public EventDefine define { get; set; }
-        public IEventArg parent { get; set; }
-        public EventState state { get; set; }
+        public EventDefine define { get; internal set; }
+        public IEventArg parent { get; internal set; }
+        public EventState state { get; internal set; }
         /// <summary>
         /// Events raised before this event's action ran.
         /// </summary>
@@ -23,7 +23,7 @@ namespace TouhouCardEngine
         /// <summary>
         /// Id of the graph node whose action raised this event.
         /// </summary>
-        public int flowNodeId { get; set; }
+        public int flowNodeId { get; internal set; }
         public bool isCanceled { get; set; }
         public int repeatTime { get; set; }
 

@@ -20,7 +20,7 @@ namespace TouhouCardEngine
         }
         public string name { get; }
         public int capacity { get; }
-        public Player owner { get; set; }
+        public Player owner { get; internal set; }
         public int count => _cards.Count;
         public bool isFull => capacity > 0 && _cards.Count >= capacity;
         public Card this[int index] => _cards[index];
