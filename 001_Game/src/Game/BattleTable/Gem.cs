@@ -1,0 +1,15 @@
+using System;
+
+namespace Game.BattleTable
+{
+    /// <summary>
+    /// The gem display beside a hand; it expands while the hand is zoomed in.
+    /// </summary>
+    public class Gem : GemUI
+    {
+        public void setExpand(bool expand)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Game.BattleTable
+{
+    /// <summary>
+    /// A card listed in the pile panel.
+    /// </summary>
+    public class PilePanelItem : CardUIItem
+    {
+    }
+}

@@ -1,0 +1,15 @@
+namespace Game.BattleTable
+{
+    /// <summary>
+    /// Does nothing for duration seconds.
+    /// </summary>
+    public class WaitAnim : TableAnimation
+    {
+        private float _duration;
+
+        public WaitAnim(float duration)
+        {
+            _duration = duration;
+        }
+    }
+}
