@@ -2,7 +2,7 @@ using System;
 using MessagePack;
 using TouhouCardEngine;
 
-namespace Game
+namespace TouhouCardEngine
 {
     /// <summary>
     /// Serializable lets Unity and .NET persist references to buff definitions.

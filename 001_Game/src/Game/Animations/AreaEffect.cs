@@ -1,5 +1,6 @@
 using Game.BattleTable;
 using System;
+using TouhouCardEngine;
 using UnityEngine;
 
 namespace Game.Animations

@@ -1,0 +1,30 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace TouhouCardEngine
+{
+    /// <summary>
+    /// 卡池中编辑出来的增益定义：属性修改器和效果。
+    /// </summary>
+    public class GeneratedBuffDefine : BuffDefine
+    {
+        public GeneratedBuffDefine(long cardPoolId, int id, PropModifier[] propModifiers, IEnumerable<GeneratedEffect> effects) : base(cardPoolId, id)
+        {
+            if (propModifiers != null)
+                propModifierList.AddRange(propModifiers);
+            if (effects != null)
+                effectList.AddRange(effects);
+        }
+        /// <summary>
+        /// Replaces every reference value in the modifiers and the effects' graphs that matches
+        /// with what replace returns for it.
+        /// </summary>
+        public void ReplaceReference(Func<object, bool> match, Func<object, object> replace)
+        {
+            throw new NotImplementedException();
+        }
+        public List<PropModifier> propModifierList { get; } = new List<PropModifier>();
+        public List<GeneratedEffect> effectList { get; } = new List<GeneratedEffect>();
+    }
+}

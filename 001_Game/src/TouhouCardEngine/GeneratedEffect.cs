@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace TouhouCardEngine
+{
+    /// <summary>
+    /// 卡池中编辑出来的效果：名称、属性和一张动作图。
+    /// </summary>
+    public abstract class GeneratedEffect : Effect
+    {
+        protected GeneratedEffect(ActionGraph graph)
+        {
+            this.graph = graph;
+        }
+        /// <summary>
+        /// Adds the effect's entry node to its graph.
+        /// </summary>
+        public virtual void Init()
+        {
+            throw new NotImplementedException();
+        }
+
+        #region 属性
+        public object getProp(string name)
+        {
+            return propDict != null && propDict.TryGetValue(name, out var value) ? value : null;
+        }
+        public T getProp<T>(string name)
+        {
+            return getProp(name) is T t ? t : default;
+        }
+        public void setProp(string name, object value)
+        {
+            propDict ??= new Dictionary<string, object>();
+            propDict[name] = value;
+        }
+        public bool hasProp(string name)
+        {
+            return propDict != null && propDict.ContainsKey(name);
+        }
+        public bool removeProp(string name)
+        {
+            return propDict != null && propDict.Remove(name);
+        }
+        public string[] getPropNames()
+        {
+            return propDict?.Keys.ToArray() ?? Array.Empty<string>();
+        }
+        public Dictionary<string, object> propDict { get; set; } = new Dictionary<string, object>();
+        #endregion
+
+        #region 标签
+        public virtual string[] getTags()
+        {
+            return Array.Empty<string>();
+        }
+        public bool hasTag(string tag)
+        {
+            return getTags().Contains(tag);
+        }
+        #endregion
+
+        public override string ToString() => $"{GetType().Name}({name})";
+        public ActionGraph graph { get; }
+        public string name { get; set; }
+    }
+    /// <summary>
+    /// 主动效果（使用卡牌时发动，可以选择目标）。
+    /// </summary>
+    public class GeneratedActiveEffect : GeneratedEffect, IEntryNodeEffect
+    {
+        public GeneratedActiveEffect(ActionGraph graph) : base(graph)
+        {
+        }
+        public override string[] getTags()
+        {
+            return entryNode?.getTags() ?? Array.Empty<string>();
+        }
+        public void setTags(params string[] tags)
+        {
+            entryNode.setTags(tags);
+        }
+        public ActiveEntryNode entryNode => graph?.nodes.OfType<ActiveEntryNode>().FirstOrDefault();
+        Node IEntryNodeEffect.entryNode => entryNode;
+        /// <summary>
+        /// The entry node's target checkers; null when there is no entry node.
+        /// </summary>
+        public List<TargetChecker> targetCheckers => entryNode?.targetCheckerList;
+    }
+    /// <summary>
+    /// 被动效果（在牌堆中时生效，生效和失效时执行动作）。
+    /// </summary>
+    public class GeneratedPassiveEffect : GeneratedEffect, IEntryNodeEffect
+    {
+        public GeneratedPassiveEffect(ActionGraph graph) : base(graph)
+        {
+        }
+        public override string[] getTags()
+        {
+            return entryNode?.getTags() ?? Array.Empty<string>();
+        }
+        public void setTags(params string[] tags)
+        {
+            entryNode.setTags(tags);
+        }
+        public void setPiles(string[] piles)
+        {
+            entryNode.setPiles(piles);
+        }
+        public PassiveEntryNode entryNode => graph?.nodes.OfType<PassiveEntryNode>().FirstOrDefault();
+        Node IEntryNodeEffect.entryNode => entryNode;
+        public ControlOutput onEnableAction => entryNode?.getOutputPort<ControlOutput>(nameof(onEnableAction));
+        public ControlOutput onDisableAction => entryNode?.getOutputPort<ControlOutput>(nameof(onDisableAction));
+    }
+    /// <summary>
+    /// 事件效果（在某个事件发生前或发生后触发）。
+    /// </summary>
+    public class GeneratedEventEffect : GeneratedPassiveEffect
+    {
+        public GeneratedEventEffect(ActionGraph graph) : base(graph)
+        {
+        }
+        public EventEntryNode eventEntry => graph?.nodes.OfType<EventEntryNode>().FirstOrDefault();
+    }
+    /// <summary>
+    /// 光环效果（给满足条件的卡牌添加增益并随时更新）。
+    /// </summary>
+    public class GeneratedAura : GeneratedEffect, IEntryNodeEffect
+    {
+        public GeneratedAura(ActionGraph graph) : base(graph)
+        {
+        }
+        public AuraEntryNode auraEntry => graph?.nodes.OfType<AuraEntryNode>().FirstOrDefault();
+        public AuraEntryNode entryNode => auraEntry;
+        Node IEntryNodeEffect.entryNode => entryNode;
+        public ValueInput affectCondition => auraEntry?.getInputPort<ValueInput>(nameof(affectCondition));
+        public ValueInput getAuraBuffDefine => auraEntry?.getInputPort<ValueInput>(nameof(getAuraBuffDefine));
+        public ControlOutput updateAction => auraEntry?.getOutputPort<ControlOutput>(nameof(updateAction));
+    }
+}

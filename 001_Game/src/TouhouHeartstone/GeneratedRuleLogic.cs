@@ -1,0 +1,63 @@
+using System;
+using TouhouCardEngine;
+
+namespace TouhouHeartstone
+{
+    /// <summary>
+    /// 卡池中编辑出来的规则逻辑：一张动作图。
+    /// </summary>
+    public abstract class GeneratedRuleLogic
+    {
+        protected GeneratedRuleLogic(ActionGraph graph)
+        {
+            this.graph = graph;
+        }
+        /// <summary>
+        /// A copy with its own graph.
+        /// </summary>
+        public GeneratedRuleLogic Clone()
+        {
+            throw new NotImplementedException();
+        }
+        /// <summary>
+        /// A copy with its own graph, as kept in a cloned card pool.
+        /// </summary>
+        public GeneratedRuleLogic cloneValue()
+        {
+            throw new NotImplementedException();
+        }
+        /// <summary>
+        /// Replaces every reference value in the graph that matches with what replace returns for it.
+        /// </summary>
+        public void ReplaceReference(Func<object, bool> match, Func<object, object> replace)
+        {
+            throw new NotImplementedException();
+        }
+        public override string ToString() => $"{GetType().Name}({id},{name})";
+        public int id { get; set; }
+        public string name { get; set; }
+        public ActionGraph graph { get; }
+    }
+    /// <summary>
+    /// 在游戏的某个阶段执行的规则逻辑。
+    /// </summary>
+    public class GeneratedRuleGameLogic : GeneratedRuleLogic
+    {
+        public GeneratedRuleGameLogic(GameRuleLogicType logicType) : base(new ActionGraph())
+        {
+            this.logicType = logicType;
+        }
+        public GameRuleLogicType logicType { get; }
+    }
+    /// <summary>
+    /// 在某个事件发生前或发生后执行的规则逻辑。
+    /// </summary>
+    public class GeneratedRuleEventLogic : GeneratedRuleLogic
+    {
+        public GeneratedRuleEventLogic(EventTriggerTime triggerTime) : base(new ActionGraph())
+        {
+            this.triggerTime = triggerTime;
+        }
+        public EventTriggerTime triggerTime { get; }
+    }
+}
