@@ -1,0 +1,2 @@
+// Stand-in for UnityEngine.Serialization (named in usings only).
+namespace UnityEngine.Serialization { }
