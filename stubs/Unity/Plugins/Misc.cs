@@ -59,8 +59,10 @@ namespace HSVPicker
     }
 }
 
-namespace DG.Tweening { }
-namespace UnityUIExtensions { }
-namespace UnityEngine.UI.Extensions { }
-namespace Mono.Data.Sqlite { }
-namespace Cysharp.Threading.Tasks { }
+// Namespaces named in usings only. A compiled namespace exists only through a type in it, hence one
+// internal placeholder each.
+namespace DG.Tweening { internal static class NamespacePlaceholder { } }
+namespace UnityUIExtensions { internal static class NamespacePlaceholder { } }
+namespace UnityEngine.UI.Extensions { internal static class NamespacePlaceholder { } }
+namespace Mono.Data.Sqlite { internal static class NamespacePlaceholder { } }
+namespace Cysharp.Threading.Tasks { internal static class NamespacePlaceholder { } }

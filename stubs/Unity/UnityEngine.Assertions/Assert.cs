@@ -1,2 +1,2 @@
-// Stand-in for UnityEngine.Assertions (named in a using only).
-namespace UnityEngine.Assertions { }
+// Stand-in for UnityEngine.Assertions (named in a using only; a compiled namespace exists only through a type in it).
+namespace UnityEngine.Assertions { internal static class NamespacePlaceholder { } }

@@ -1,2 +1,2 @@
-// Stand-in for UnityEngine.Serialization (named in usings only).
-namespace UnityEngine.Serialization { }
+// Stand-in for UnityEngine.Serialization (named in usings only; a compiled namespace exists only through a type in it).
+namespace UnityEngine.Serialization { internal static class NamespacePlaceholder { } }
