@@ -7,8 +7,16 @@
 //                                  Time.time advances by HostLoop.frameTime (default 1/60 s) at the
 //                                  start of each frame; Time.frameCount counts the frames run.
 //   HostLoop.runFrames(n)          runs n frames.
-//   HostLoop.runUntil(cond, max)   runs frames until cond() is true (checked before each frame);
-//                                  returns false if max frames ran first.
+//   HostLoop.runUntil(cond, timeoutSeconds = 60)
+//                                  runs frames until cond() is true (checked before each frame),
+//                                  resting 1 ms of real time between frames so other threads' work
+//                                  (I/O, timers) goes on; returns false if the real-time timeout
+//                                  passed first.
+//   HostLoop.install()             makes the loop's SynchronizationContext current on the calling
+//                                  thread (as Unity's main thread has it), so async continuations of
+//                                  code called from there also come back in a later frame; the start
+//                                  program calls it once. Script messages, coroutines and UnityEvent
+//                                  listeners always run with it.
 //   HostLoop.paced                 when true, each frame waits for real time to catch up with the clock.
 //   HostLoop.quitRequested         set by Application.Quit().
 // An exception thrown by one script's message is logged through Debug.LogException and the loop goes
@@ -45,14 +53,23 @@ namespace UnityEngine
         static int _mainThreadId = -1;
         static bool _inFrame;
 
+        public static void install()
+        {
+            _mainThreadId = Thread.CurrentThread.ManagedThreadId;
+            SynchronizationContext.SetSynchronizationContext(_context);
+        }
+
         public static void runFrames(int n) { for (int i = 0; i < n; i++) runFrame(); }
 
-        public static bool runUntil(Func<bool> condition, int maxFrames = 100000)
+        public static bool runUntil(Func<bool> condition, float timeoutSeconds = 60f)
         {
-            for (int i = 0; i < maxFrames; i++)
+            var watch = Stopwatch.StartNew();
+            while (watch.Elapsed.TotalSeconds < timeoutSeconds)
             {
                 if (condition()) return true;
                 runFrame();
+                // Lets work on other threads (I/O, timers) go on between frames.
+                if (!paced) Thread.Sleep(1);
             }
             return condition();
         }

@@ -66,6 +66,8 @@ namespace UnityEngine
 
         internal static void componentAdded(Component c)
         {
+            // A UI component makes its object a UI object (RectTransform), as Unity's UI menu does.
+            if (c is EventSystems.UIBehaviour && !(c is EventSystems.EventSystem)) ensureRectTransform(c.gameObject);
             if (suspended > 0) return;
             if (c is Behaviour b) refreshComponent(b);
         }
