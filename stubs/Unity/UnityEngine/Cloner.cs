@@ -164,10 +164,12 @@ namespace UnityEngine
                 copyFields(boxed, copy, map, false);
                 return copy;
             }
-            if (t.IsDefined(typeof(SerializableAttribute), false) && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-                && !(t.Namespace ?? "").StartsWith("System"))
+            if (t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract && !(t.Namespace ?? "").StartsWith("System"))
             {
-                object copy = Activator.CreateInstance(t, true);
+                // Unity builds serialized objects without running a constructor when there is none to run.
+                object copy = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                    ? Activator.CreateInstance(t, true)
+                    : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
                 map[value] = copy;
                 copyFields(value, copy, map, isStandIn(t));
                 return copy;

@@ -122,6 +122,14 @@ namespace UnityEngine
                     call(mb, "OnTransformParentChanged");
         }
 
+        internal static void sendToTree(GameObject go, string message)
+        {
+            if (suspended > 0 || !go.activeInHierarchy) return;
+            foreach (Component c in go.componentsSnapshot())
+                if (c is MonoBehaviour mb && mb._awoken && !mb._destroyed && mb.isActiveAndEnabled) call(mb, message);
+            foreach (Transform child in go.transform._children.ToList()) sendToTree(child.gameObject, message);
+        }
+
         internal static RectTransform ensureRectTransform(GameObject go)
         {
             if (go._transform is RectTransform r) return r;

@@ -7,8 +7,6 @@ namespace UnityEngine
     {
         public enum Axis { Horizontal = 0, Vertical = 1 }
         public enum Edge { Left = 0, Right = 1, Top = 2, Bottom = 3 }
-        public delegate void ReapplyDrivenProperties(RectTransform driven);
-        public static event ReapplyDrivenProperties reapplyDrivenProperties;
 
         [SerializeField] Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
         [SerializeField] Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
@@ -36,10 +34,10 @@ namespace UnityEngine
             }
         }
 
-        public Vector2 anchorMin { get { return m_AnchorMin; } set { m_AnchorMin = value; changed(); } }
-        public Vector2 anchorMax { get { return m_AnchorMax; } set { m_AnchorMax = value; changed(); } }
-        public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; changed(); } }
-        public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; changed(); } }
+        public Vector2 anchorMin { get { return m_AnchorMin; } set { if (m_AnchorMin == value) return; m_AnchorMin = value; changed(); dimensionsChanged(); } }
+        public Vector2 anchorMax { get { return m_AnchorMax; } set { if (m_AnchorMax == value) return; m_AnchorMax = value; changed(); dimensionsChanged(); } }
+        public Vector2 pivot { get { return m_Pivot; } set { if (m_Pivot == value) return; m_Pivot = value; changed(); dimensionsChanged(); } }
+        public Vector2 sizeDelta { get { return m_SizeDelta; } set { if (m_SizeDelta == value) return; m_SizeDelta = value; changed(); dimensionsChanged(); } }
         public Vector2 anchoredPosition
         {
             get { Vector3 lp = localPosition; return new Vector2(lp.x, lp.y) - anchorReference; }
@@ -121,6 +119,11 @@ namespace UnityEngine
                 m_AnchorMin = r.m_AnchorMin; m_AnchorMax = r.m_AnchorMax; m_Pivot = r.m_Pivot; m_SizeDelta = r.m_SizeDelta;
             }
         }
-        internal static void raiseReapply(RectTransform t) { reapplyDrivenProperties?.Invoke(t); }
+        /// <summary>Unity's OnRectTransformDimensionsChange message, to this object and the objects under it.</summary>
+        void dimensionsChanged()
+        {
+            if (ReferenceEquals(gameObject, null)) return;
+            Lifecycle.sendToTree(gameObject, "OnRectTransformDimensionsChange");
+        }
     }
 }
