@@ -18,14 +18,8 @@ namespace Steamworks
         public static readonly HAuthTicket Invalid = new HAuthTicket { m_HAuthTicket = 0 };
     }
 
-    public enum EResult { k_EResultNone = 0, k_EResultOK = 1, k_EResultFail = 2 }
-
     public struct GetTicketForWebApiResponse_t
     {
-        public const int k_iCallback = 168;
-        public HAuthTicket m_hAuthTicket;
-        public EResult m_eResult;
-        public int m_cubTicket;
         public byte[] m_rgubTicket;
     }
 
