@@ -125,7 +125,7 @@ namespace Game
             if (Path.GetFileNameWithoutExtension(imagePath).Length == 64)
             {
                 var md5 = imagePath.Substring(0, 32);
-                return md5.All(char.IsHexDigit);
+                return md5.All(Uri.IsHexDigit);
             }
 
             return false;

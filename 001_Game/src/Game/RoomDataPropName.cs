@@ -1,5 +1,6 @@
 using System.Linq;
 using TouhouCardEngine;
+using TouhouHeartstone;
 using MessagePack;
 using System;
 

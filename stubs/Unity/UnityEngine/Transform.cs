@@ -136,7 +136,7 @@ namespace UnityEngine
         }
         public Vector3 right { get { return rotation * Vector3.right; } }
         public Vector3 up { get { return rotation * Vector3.up; } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
+        public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
         public bool hasChanged { get; set; }
         internal virtual void changed() { hasChanged = true; }
 
