@@ -1,3 +1,6 @@
+using System;
+using UI;
+
 namespace TouhouCardEngineEditor
 {
     /// <summary>
@@ -5,5 +8,12 @@ namespace TouhouCardEngineEditor
     /// </summary>
     public static class ValueTypeCollectorUtility
     {
+        /// <summary>
+        /// The node value type of values of a CLR type (see NodeValueTypeHelper.getNodeValueType).
+        /// </summary>
+        public static NodeValueType getNodeValueType(this Type type)
+        {
+            return NodeValueTypeHelper.getNodeValueType(type);
+        }
     }
 }

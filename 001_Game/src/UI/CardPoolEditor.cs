@@ -78,6 +78,14 @@ namespace UI
         }
 
         /// <summary>
+        /// The name a new effect gets: from its kind and its 1-based position among the effects.
+        /// </summary>
+        protected string getEffectDefaultName(GeneratedEffect effect, int number)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
         /// Shows the effect names, activeIndex being the open one (-1 for none).
         /// </summary>
         protected abstract void setUIEffects(string[] names, int activeIndex);

@@ -19,6 +19,19 @@ namespace UI
         private RectTransform _keywordRoot;
 
         /// <summary>
+        /// The battle table the popup is shown over; null outside a battle.
+        /// </summary>
+        private Game.BattleTable.BattleTableManager _table;
+
+        /// <summary>
+        /// Makes the popup show over a battle table.
+        /// </summary>
+        public void initTable(Game.BattleTable.BattleTableManager table)
+        {
+            _table = table;
+        }
+
+        /// <summary>
         /// Shows the popup at a world position with the token card (null for none) and the
         /// keyword explanations.
         /// </summary>

@@ -52,7 +52,7 @@ namespace UI
             _isParamsToggle.SetIsOnWithoutNotify(false);
             _isParamsToggle.gameObject.SetActive(canBeParams);
             _errorTipText.gameObject.SetActive(false);
-            display();
+            base.display();
         }
 
         protected override void Awake()
