@@ -1,0 +1,12 @@
+using MongoDB.Bson.Serialization.Attributes;
+
+namespace NitoriNetwork.Common
+{
+    /// <summary>
+    /// 创意工坊中的卡牌评论
+    /// </summary>
+    [BsonIgnoreExtraElements]
+    public class WorkshopCardComment
+    {
+    }
+}
