@@ -484,7 +484,7 @@ namespace Game
 
     //用于包含所有插件资源的数据结构
     [Serializable]
-    public class CardPool : ICloneable
+    public partial class CardPool : ICloneable
     {
         public List<CardDefine> cardDefineList = new List<CardDefine>();
 

@@ -9,7 +9,7 @@ namespace Game
     /// 用于取值的Room.Prop变量有统一的管理方式，使代码更易读，易维护
     /// GetXXX(),SetXXX(),XXX的大致意思都是获得卡池加载完成的自定义卡，也就是实际游戏了中的用到的自定义卡。
     /// </summary>
-    public static class RoomDataPropName
+    public static partial class RoomDataPropName
     {
         /// <summary>
         /// 弃用原因,每个常量代表不同的变量,如果序列化时一起序列化,反序列化后option的(非基类)值是个Default,且无法替代(因为Int下限为0),很是扯淡

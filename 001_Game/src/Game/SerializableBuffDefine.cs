@@ -1,0 +1,48 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using MessagePack;
+using TouhouCardEngine;
+
+namespace Game
+{
+    /// <summary>
+    /// 可序列化增益定义。effectList is the older (v0.3) layout, read only from old json files and
+    /// converted by CardPoolConvertor; effects is the current one.
+    /// </summary>
+    [Serializable]
+    [MessagePackObject]
+    public class SerializableBuffDefine
+    {
+        [Key(0)]
+        public int id;
+        [Key(1)]
+        public List<SerializablePropModifier> propModifierList = new List<SerializablePropModifier>();
+        [Key(2)]
+        public List<SerializableEffect> effects = new List<SerializableEffect>();
+        [IgnoreMember, Obsolete]
+        public List<SerializableGeneratedEffect> effectList = new List<SerializableGeneratedEffect>();
+
+        public SerializableBuffDefine()
+        {
+        }
+
+        public SerializableBuffDefine(GeneratedBuffDefine define)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// The card pool id is not stored; the caller sets it.
+        /// </summary>
+        public GeneratedBuffDefine toGeneratedBuffDefine(INodeDefiner definer)
+        {
+            return new GeneratedBuffDefine(
+                0,
+                id,
+                propModifierList?.Select(p => p.deserialize()).ToArray() ?? new PropModifier[0],
+                effects?.Select(e => e.Deserialize(definer)).ToList() ?? new List<GeneratedEffect>()
+            );
+        }
+    }
+}
