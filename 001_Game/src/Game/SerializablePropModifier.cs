@@ -54,7 +54,7 @@ namespace Game
     /// </summary>
     [Serializable]
     [MessagePackObject]
-    public abstract class SerializablePropModifier<T> : SerializablePropModifier
+    public abstract partial class SerializablePropModifier<T> : SerializablePropModifier
     {
         /// <summary>
         /// Key(2) holds the change amount. Subclasses put their own field at Key(3).
