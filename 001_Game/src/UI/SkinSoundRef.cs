@@ -5,7 +5,7 @@ namespace UI
 	/// <summary>
 	/// Skin sound entry holding a name and a path; both copies share the same two strings.
 	/// </summary>
-	public class SkinSoundRef : ICloneable
+	public partial class SkinSoundRef : ICloneable
 	{
 		public string name;
 		public string path;
