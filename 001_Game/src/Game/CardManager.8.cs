@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using EVTEDEXGameCore;
+using BJSYGameCore;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;

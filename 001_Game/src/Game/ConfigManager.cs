@@ -1,4 +1,4 @@
-using EVTEDEXGameCore;
+using BJSYGameCore;
 using NGettext;
 using System;
 using UnityEngine;

@@ -4,7 +4,7 @@ using Mono.Data.Sqlite;
 using UnityEngine;
 
 namespace Game{
-	public class DatabaseManager : EVTEDEXGameCore.Manager {
+	public class DatabaseManager : BJSYGameCore.Manager {
 		/// <summary>
 		/// 提供SQL操作
 		/// </summary>

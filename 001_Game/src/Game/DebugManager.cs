@@ -1,4 +1,4 @@
-using EVTEDEXGameCore;
+using BJSYGameCore;
 using TouhouCardEngine;
 using TouhouCardEngine.Shared;
 using UnityEngine;
