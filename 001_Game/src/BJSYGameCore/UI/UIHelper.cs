@@ -64,5 +64,13 @@ namespace BJSYGameCore.UI
             if (rebuild)
                 LayoutRebuilder.ForceRebuildLayoutImmediate(root);
         }
+
+        /// <summary>
+        /// Lets the widget be used or not.
+        /// </summary>
+        public static void setSelectable(this Selectable selectable, bool value)
+        {
+            selectable.interactable = value;
+        }
     }
 }
