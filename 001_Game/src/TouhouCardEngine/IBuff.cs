@@ -1,0 +1,10 @@
+namespace TouhouCardEngine
+{
+    /// <summary>
+    /// A buff on a card.
+    /// </summary>
+    public interface IBuff
+    {
+        int instanceID { get; }
+    }
+}
