@@ -49,9 +49,9 @@ namespace Controllers
             }
             else
             {
-                var fakeOutputPort = new PortItemInfo(string.Empty, game.editor.getColorByType(typeof(ActionNode)), hiden: true);
+                var fakeOutputPort = new PortItemInfo(string.Empty, game.editor.getColorByType(typeof(ActionNode)), isControl: true);
                 InputPortInfo[] fakeInputPortsInfo = {
-                    new InputPortInfo(fakeOutputPort, default(ActionNodeValueInfo), hiden:true, false)
+                    new InputPortInfo(fakeOutputPort, default(ActionNodeValueInfo), showPort: false, false)
                 };
                 PortItemInfo[] fakeOutputPortsInfo = { fakeOutputPort };
                 actionNodeItem = _ui.createActionNode(actionNode.posX, actionNode.posY, game.langManager.getString("未知节点"), fakeInputPortsInfo, fakeOutputPortsInfo, null);

@@ -97,7 +97,7 @@ namespace Controllers
         /// </summary>
         /// <param name="portDefine">端点定义</param>
         /// <param name="value">已经存在的值，如果值合法则不会修改该值</param>
-        private ActionNodeValueInfo getValueInfoFromPortDefine(PortDefine portDefine, object value)
+        private ActionNodeValueInfo getValueInfoFromPortDefine(PortDefine portDefine, object value = null)
         {
             var name = translatePortName(portDefine);
             var type = portDefine.type;
@@ -522,7 +522,7 @@ namespace Controllers
                 {
                     if (ActionReferenceHelper.isBuiltinReference(actionNode.defineRef, (int)CardScriptActionType.GetAfterEvents))
                     {
-                        return actionNode.getInputDefaultValue<EventReference>(nameof(GetAfterEventsAction.eventReference));
+                        return actionNode.getInputDefaultValue<EventReference>("eventReference");
                     }
                     else if (ActionReferenceHelper.isBuiltinReference(actionNode.defineRef, (int)CardScriptActionType.GetEventArg))
                     {

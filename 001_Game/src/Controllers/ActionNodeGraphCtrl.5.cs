@@ -240,7 +240,7 @@ namespace Controllers {
                 return;
 
             var value = node.getInputDefaultValue(inputPort.name, inputPort.paramIndex);
-            if (ListValueHelper.tryGetListElementByIndexes(value, itemIndexes, out var value2)
+            if (ListValueHelper.tryGetListElementByIndexes(value, itemIndexes, out object value2)
                 && tryGetBuffDefine(value2, out var buffDefine)) {
                 await scene.editor.openBuffEditor(buffDefine);
             }
@@ -392,7 +392,7 @@ namespace Controllers {
         private async void onClickEffectPropertyBuffEditButtonCallback(string name, int[] itemIndexs) {
             var value = _effect.getProp(name);
 
-            if (ListValueHelper.tryGetListElementByIndexes(value, itemIndexs, out var value2)
+            if (ListValueHelper.tryGetListElementByIndexes(value, itemIndexs, out object value2)
                 && tryGetBuffDefine(value2, out var buffDefine)) {
                 await scene.editor.openBuffEditor(buffDefine);
             }

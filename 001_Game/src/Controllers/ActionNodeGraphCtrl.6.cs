@@ -255,9 +255,9 @@ namespace Controllers
                             return new NodeSnapConnection(
                                 TouhouCardEngine.Interfaces.XPort.GetPortIndex(target), 
                                 index, 
-                                isOutput: toOutput, 
+                                toOutput: toOutput, 
                                 isControl: target.GetPortType() == PortType.Control,
-                                isSubType: needCheckSubType
+                                needConversion: needCheckSubType
                             );
                         }
                     }

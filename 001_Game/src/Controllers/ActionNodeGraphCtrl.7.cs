@@ -10,6 +10,7 @@ using UberLogger;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using System.Linq;
 
 namespace Controllers
 {
@@ -17,6 +18,11 @@ namespace Controllers
 	{
 		partial class ConnectOperation : GraphOperation
 		{
+			public ConnectOperation(ActionNodeGraphCtrl graphCtrl, IPort srcPort, IPort destPort)
+				: this(graphCtrl, srcPort.node, srcPort.name, destPort.node, destPort.name, destPort is ValueInput valueInput ? valueInput.paramIndex : -1)
+			{
+			}
+
 			/// <summary>
 			/// Nodes are looked up by id on every call rather than held by reference, so the
 			/// operation keeps working after nodes are rebuilt between undo and redo.
@@ -233,6 +239,10 @@ namespace Controllers
 			this.connection = connection;
 			this.connectToRight = connectToRight;
 		}
+
+		public NodeSnapNode[] children => target.children;
+		public int connectionCount => connection.targetIndex >= 0 && connection.sourceIndex >= 0 ? 1 : 0;
+		public int childConnectionCount => children.Sum(c => c.children?.Length ?? 0);
 
 		public NodeSnapConnection getConnection()
 		{

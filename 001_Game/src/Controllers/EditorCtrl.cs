@@ -471,21 +471,11 @@ namespace Controllers
 
         private System.Collections.IEnumerator pasteCardCoroutine(CardDefine originCardDefine)
         {
-            createCard(out var newCardDefine, out var skin);
-            // Yielding any non-instruction object waits one frame before the copied fields are
-            // filled in.
+            var cardPoolId = getCurrentCardPoolRef().CardPoolID;
+            markCardPoolUnsaved(cardPoolId);
+            var newCardDefine = game.card.pasteCardDefine(cardPoolId, originCardDefine);
+            // Yielding any non-instruction object waits one frame before the editor opens.
             yield return newCardDefine;
-            newCardDefine.name = originCardDefine.name;
-            newCardDefine.averageCost = originCardDefine.averageCost;
-            newCardDefine.cardActions = originCardDefine.cardActions;
-            newCardDefine.isValidBasicActions = originCardDefine.isValidBasicActions;
-            newCardDefine.originalActions = originCardDefine.originalActions;
-            newCardDefine.baseType = originCardDefine.baseType;
-            newCardDefine.cardType = originCardDefine.cardType;
-            newCardDefine.descriptions = originCardDefine.descriptions;
-            newCardDefine.health = originCardDefine.health;
-            newCardDefine.spellPower = originCardDefine.spellPower;
-            yield return TaskUtility.Yield();
             openCardEditor(newCardDefine);
         }
 

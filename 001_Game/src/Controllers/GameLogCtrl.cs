@@ -13,6 +13,7 @@ using TouhouCardEngine.Interfaces;
 using TouhouHeartstone;
 using BJSYGameCore.UI;
 using UnityEngine.UI;
+using UIHelper = Game.UIHelper;
 
 namespace Controllers
 {

@@ -1550,7 +1550,7 @@ namespace Controllers
             var replaceTime = RoomDataPropName.getTimeoutForInitReplace(data).ToString();
             var turnTime = RoomDataPropName.getTimeoutForTurn(data).ToString();
             var disableRandomPlayerOrder = RoomDataPropName.getSortedPlayers(data) != null;
-            var homebrew = RoomDataPropName.getGameRuleMode(data) == TouhouCardEngine.RoomDataPropName.GameRuleMode.HOMEBREW;
+            var homebrew = RoomDataPropName.getGameRuleMode(data) == RoomDataPropName.GameRuleMode.HOMEBREW;
             var option = new RoomOptionsViewData()
             {
                 roomName = roomName,
@@ -1587,7 +1587,7 @@ namespace Controllers
                     var poolRef = pool.GetReference();
                     await game.card.getOrLoadCardPool(poolRef);
                 }
-                bool homebrew = RoomDataPropName.getGameRuleMode(_currentRoomData) == TouhouCardEngine.RoomDataPropName.GameRuleMode.HOMEBREW;
+                bool homebrew = RoomDataPropName.getGameRuleMode(_currentRoomData) == RoomDataPropName.GameRuleMode.HOMEBREW;
                 List<long> homebrewUploadedCardPools = new List<long>();
                 if (homebrew)
                 {
@@ -1805,7 +1805,7 @@ namespace Controllers
             {
                 return false;
             }
-            if (RoomDataPropName.getGameRuleMode(_currentRoomData) == TouhouCardEngine.RoomDataPropName.GameRuleMode.HOMEBREW)
+            if (RoomDataPropName.getGameRuleMode(_currentRoomData) == RoomDataPropName.GameRuleMode.HOMEBREW)
             {
                 // In homebrew mode a deck may contain at most 5 custom cards. A deck with 6 is
                 // rejected.

@@ -217,11 +217,11 @@ namespace Game
             }
 
             hideFlags = VFXDialogHideFlags.None;
-            hideFlags |= (localEvtRefs == null ? VFXDialogHideFlags.EventIndex : 0);
+            hideFlags |= (localEvtRefs == null ? VFXDialogHideFlags.Event : 0);
             // Source and target node fields are shown only for positions 4 and 5. The same rule
             // applies to the target on the next line.
-            hideFlags |= (sourcePosition is 4 or 5 ? 0 : VFXDialogHideFlags.SourceNode);
-            hideFlags |= (targetPosition is 4 or 5 ? 0 : VFXDialogHideFlags.TargetNode);
+            hideFlags |= (sourcePosition is 4 or 5 ? 0 : VFXDialogHideFlags.SourcePositionVarName);
+            hideFlags |= (targetPosition is 4 or 5 ? 0 : VFXDialogHideFlags.TargetPositionVarName);
             
             return new UI.VisualEffectDialogViewData()
             {

@@ -33,7 +33,7 @@ namespace Game
             // fails, the original key is kept, so a failed compression never leaves a skin
             // pointing at a missing file.
             async Task<string> getCompressedImagePath(
-                List<BJSYGameCore.Net.DataStructures.LocalizedResource> localizedResources, string imagePathKey)
+                List<LocalizedResource> localizedResources, string imagePathKey)
             {
                 var path = CardPool.compressGeneratedImagePath(cardPoolId, localizedResources, imagePathKey);
                 if (!await saveImageFromPath(cardPoolId, path, true))

@@ -748,7 +748,7 @@ namespace Game
 
             // Draws a 1024 by 256 waveform with a line thickness of 24, and the sprite is pivoted
             // at its centre.
-            var tx = SEManager.GenerateWaveTexture(clip, 1024, 256, thickness:24);
+            var tx = SEManager.GenerateWaveTexture(clip, 1024, 256, lineWeight:24);
             waveSprite = Sprite.Create(tx, new Rect(0, 0, tx.width, tx.height), new Vector2(0.5f, 0.5f));
             waveSprite.name = clip.name;
             _soundSpriteDict.Add(path, waveSprite);

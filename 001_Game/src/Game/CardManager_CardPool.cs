@@ -88,95 +88,58 @@ namespace Game
 		public ObsoleteNodeHintInfo[] getObsoleteNodeGraphs(CardPool cardPool)
 		{
 			HashSet<ObsoleteNodeHintInfo> list = new HashSet<ObsoleteNodeHintInfo>();
-			Action<CardDefine, GeneratedEffect> onCardEffectAction = (def, effect) =>
-			{
-				foreach (EffectScriptData script in effect.scriptList)
-				{
-					if (ObsoleteNodes.cardActionNodes.Contains(script.key))
-					{
-						var info = new ObsoleteNodeHintInfo(def.name, effect.name, script.key);
-						list.Add(info);
-					}
-
-					if (script.key == ViewActions.playAnimClip)
-					{
-						if (script.args[2].value is string elementName)
-						{
-							if (ObsoleteNodes.animationElementChecks.TryGetValue(elementName, out AnimClipGraph[] validClips))
-							{
-								var animClip = script.args[4].value as AnimationClip;
-								if (!validClips.Any(c => c.animationClip == animClip))
-								{
-									var info = new ObsoleteNodeHintInfo(def.name, effect.name, "playAnimClip".translate() + $"({elementName})");
-									list.Add(info);
-								}
-							}
-						}
-					}
-				}
-			};
-			Action<BuffDefine, GeneratedEffect> onBuffEffectAction = (def, effect) =>
-			{
-				foreach (EffectScriptData script in effect.scriptList)
-				{
-					if (ObsoleteNodes.buffActionNodes.Contains(script.key))
-					{
-						var info = new ObsoleteNodeHintInfo(def.name, effect.name, script.key);
-						list.Add(info);
-					}
-				}
-			};
-			Action<GeneratedActionDefine> onCardActionDefAction = (def) =>
-			{
-				List<TaskScriptData> tasks = def.taskList;
-				for (int i = 0; i < tasks.Count; i++)
-				{
-					TaskScriptData script = tasks[i];
-					if (TouhouCardEngineAux.isMassBuiltinAction(def))
-					{
-						if (ObsoleteNodes.massActionNodes.Contains(script.actionKey))
-						{
-							var info = new ObsoleteNodeHintInfo(def.name, null, script.actionKey);
-							list.Add(info);
-						}
-					}
-					else
-					{
-						if (ObsoleteNodes.cardActionNodes.Contains(script.actionKey))
-						{
-							var info = new ObsoleteNodeHintInfo(def.name, null, script.actionKey);
-							list.Add(info);
-						}
-					}
-
-					if (script.actionKey == ViewActions.playAnimClip)
-					{
-						if (script.args[2].value is string elementName)
-						{
-							if (ObsoleteNodes.animationElementChecks.TryGetValue(elementName, out AnimClipGraph[] validClips))
-							{
-								var animClip = script.args[4].value as AnimationClip;
-								if (!validClips.Any(c => c.animationClip == animClip))
-								{
-									var info = new ObsoleteNodeHintInfo(def.name, null, "playAnimClip".translate() + $"({elementName})");
-									list.Add(info);
-								}
-							}
-						}
-					}
-				}
-			};
-			Action<GeneratedRuleLogic> onRuleLogicAction = (def) =>
-			{
-				if (ObsoleteNodes.ruleLogicNodes.Contains(def.eventEntry))
-				{
-					var info = new ObsoleteNodeHintInfo(def.name, null, def.eventEntry);
-					list.Add(info);
-				}
-			};
-			iterateActionGraphs(cardPool, onCardEffectAction, onBuffEffectAction, onCardActionDefAction, onRuleLogicAction);
+			iterateActionGraphs(cardPool, checkCardEffect, checkBuffEffect, checkActionDefine, checkRuleLogic);
 			var res = list.ToArray();
 			return res;
+
+			/// <summary>
+			/// A node is reported when its define is missing or marks itself obsolete; nodes that are
+			/// not action nodes are never reported.
+			/// </summary>
+			void checkObsoleteNode(Node node, ObsoleteNodeHintInfo hintInfo)
+			{
+				if (!(node is ActionNode actionNode))
+				{
+					return;
+				}
+				var define = getLocalActionDefine(actionNode.defineRef);
+				if (define == null || define.obsoleteMsg != null)
+				{
+					list.Add(hintInfo);
+				}
+			}
+
+			void checkCardEffect(CardDefine card, GeneratedEffect effect)
+			{
+				foreach (var node in effect.graph.nodes)
+				{
+					checkObsoleteNode(node, ObsoleteNodeHintInfo.card(card.id));
+				}
+			}
+
+			void checkBuffEffect(BuffDefine buff, GeneratedEffect effect)
+			{
+				foreach (var node in effect.graph.nodes)
+				{
+					checkObsoleteNode(node, ObsoleteNodeHintInfo.buff(buff.id));
+				}
+			}
+
+			void checkActionDefine(GeneratedActionDefine define)
+			{
+				foreach (var node in define.graph.nodes)
+				{
+					checkObsoleteNode(node, ObsoleteNodeHintInfo.action(define.defineId));
+				}
+			}
+
+			void checkRuleLogic(GeneratedRuleLogic logic)
+			{
+				foreach (var node in logic.graph.nodes)
+				{
+					checkObsoleteNode(node, ObsoleteNodeHintInfo.rule(logic.id));
+				}
+			}
 		}
 
 		/// <summary>
@@ -671,8 +634,7 @@ namespace Game
 
 		public async Task fixCardPool(CardPoolInfo cardPoolInfo, CardPool cardPool)
 		{
-			// Old event node keys are mapped to their replacement keys. The same map is used for
-			// effect scripts and for camp-builder graph inputs.
+			// Old mass event action ids are mapped to the ids that replace them.
 			Dictionary<int, int> massEventNodeMap = new Dictionary<int, int>
 			{
 				{202002, 202038},
@@ -687,163 +649,229 @@ namespace Game
 			List<ActionGraph> collectedGraphs = new List<ActionGraph>();
 			// Graphs are first collected by the local callbacks, then fixed one by one with
 			// awaits. The callbacks therefore only gather graphs and never mutate them.
-			iterateActionGraphs(cardPool, onCardEffectAction, onBuffEffectAction, onCardActionDefAction, onRuleLogicAction);
+			iterateActionGraphs(cardPool, collectCardEffectGraph, collectBuffEffectGraph, collectActionDefineGraph, collectRuleGraph);
 			foreach (ActionGraph graph in collectedGraphs)
 			{
-				await collectNodeGraph(graph);
+				await MigrateActionGraph(graph);
 			}
 
-			// 修复卡牌效果
-			foreach (var def in cardPool.cardDefineList)
+			void collectCardEffectGraph(CardDefine card, GeneratedEffect effect)
 			{
-				fixCardActions(def);
+				collectEffectGraph(effect);
 			}
 
-			// 修复增益效果
-			foreach (var def in cardPool.buffDefineList)
+			void collectBuffEffectGraph(BuffDefine buff, GeneratedEffect effect)
 			{
-				fixBuffActions(def);
+				collectEffectGraph(effect);
 			}
 
-			onCardPoolFixed();
-
-			void onCardEffectAction(CardDefine def, GeneratedEffect effect)
+			void collectRuleGraph(GeneratedRuleLogic logic)
 			{
-				collectedGraphs.AddRange(effect.actionGraphs);
+				collectGraph(logic.graph);
 			}
 
-			void onBuffEffectAction(BuffDefine def, GeneratedEffect effect)
+			void collectEffectGraph(GeneratedEffect effect)
 			{
-				collectedGraphs.AddRange(effect.actionGraphs);
-			}
-
-			void onCardActionDefAction(GeneratedActionDefine def)
-			{
-				collectedGraphs.AddRange(def.actionGraphs);
-			}
-
-			void onRuleLogicAction(GeneratedRuleLogic def)
-			{
-				collectedGraphs.AddRange(def.actionGraphs);
-			}
-
-			void fixCardActions(CardDefine cardDef)
-			{
-				List<EffectData> effectList = cardDef.effectList;
-				for (int i = 0; i < effectList.Count; i++)
+				if (effect is GeneratedActiveEffect activeEffect)
 				{
-					EffectData effect = effectList[i];
-					fixEffectActions(effect);
+					migrateEntryNode(activeEffect.entryNode);
+				}
+				collectGraph(effect.graph);
+			}
+
+			void collectActionDefineGraph(GeneratedActionDefine define)
+			{
+				collectGraph(define.graph);
+			}
+
+			void collectGraph(ActionGraph graph)
+			{
+				collectedGraphs.Add(graph);
+			}
+
+			/// <summary>
+			/// Nodes are snapshotted with ToArray because migration can add nodes to the graph
+			/// (resource nodes before a replaced timer node); iterating the live collection while it
+			/// grows would throw.
+			/// </summary>
+			async Task MigrateActionGraph(ActionGraph graph)
+			{
+				foreach (var node in graph.nodes.ToArray())
+				{
+					await MigrateNode(node);
+				}
+				// Invalid connections are dropped only after every node is migrated, so rewiring steps
+				// can still read an invalid connection's destNodeId to find the node it pointed at.
+				foreach (var invalidConnection in graph.connections.OfType<InvalidNodeConnection>().ToArray())
+				{
+					graph.disconnect(invalidConnection);
 				}
 			}
 
-			void fixBuffActions(BuffDefine buffDef)
+			async Task MigrateNode(Node node)
 			{
-				List<EffectData> effectList = buffDef.effectList;
-				for (int i = 0; i < effectList.Count; i++)
+				if (node is ActionNode actionNode)
 				{
-					EffectData effect = effectList[i];
-					fixEffectActions(effect);
+					await RecartActionNode(actionNode);
 				}
 			}
 
-			void fixEffectActions(EffectData effect)
+			/// <summary>
+			/// Order matters: the node is first renamed to a current define, so every later step tests
+			/// the resolved defineRef; each replacement step then matches only its own old builtin id.
+			/// </summary>
+			async Task RecartActionNode(ActionNode actionNode)
 			{
-				for (var j = 0; j < effect.scriptList.Count; j++)
+				await RedefineActionNode(actionNode);
+				MigrateActionNode_SelectCardInMassEvent(actionNode);
+				MigrateActionNode_StdOptionalCard(actionNode);
+				MigrateActionNode_SelectCardByRule(actionNode);
+				ReplaceActionNodeCardRef(actionNode);
+				ReplaceActionNode_MakeControlChoice(actionNode);
+				MigrateActionNode_Builtin(actionNode);
+				ReplaceActionNode_PauseTimer(actionNode);
+				ReplaceActionNode_CardArrangement(actionNode);
+			}
+
+			/// <summary>
+			/// A node is redirected only when its stored defineRef no longer resolves. Builtin actions
+			/// are searched for the old name before the current pool, so a builtin match wins. An
+			/// unknown name is logged and the node is left unchanged.
+			/// </summary>
+			async Task RedefineActionNode(ActionNode actionNode)
+			{
+				// 处理名称变更的动作
+				if (!string.IsNullOrEmpty(actionNode.defineName))
 				{
-					var script = effect.scriptList[j];
-					if (massEventNodeMap.TryGetValue(script.key, out var targetKey))
+					var defineRef = actionNode.defineRef;
+					var existCurrentActionDefine = false;
+					if (defineRef != null)
 					{
-						script.key = targetKey;
-					}
-				}
-			}
-
-			async Task collectNodeGraph(ActionGraph nodeGraph)
-			{
-				// Content 0 is taken as the graph's action node. Every branch below edits only
-				// that node.
-				var actionNode = nodeGraph.getContent(0);
-				switch (nodeGraph.title)
-				{
-					case TouhouCardEngineAux.playerCampBuilderActionKey:
-					case TouhouCardEngineAux.enemyCampBuilderActionKey:
-					case TouhouCardEngineAux.battlerCampBuilderActionKey:
-					{
-						for (var j = 0; j < actionNode.multiInputConnections.Length; j++)
+						IEnumerable<ActionDefine> actionDefines = null;
+						// Pool id 0 marks builtin actions; any other id has to be resolved and
+						// possibly loaded from the environment's pool references.
+						if (defineRef.cardPoolId == 0)
 						{
-							var entry = actionNode.multiInputConnections[j];
-							if (massEventNodeMap.TryGetValue(entry.execNodeKey, out var targetKey))
+							actionDefines = builtinActions;
+						}
+						else
+						{
+							var cardPoolRef = getCardPoolReferenceInEnv(defineRef.cardPoolId, getAllCardPoolReferences());
+							(_, var refCardPool) = await getOrLoadCardPool(cardPoolRef, true);
+							if (refCardPool != null)
 							{
-								entry.execNodeKey = targetKey;
+								actionDefines = refCardPool.actionDefineList;
 							}
 						}
-
-						break;
-					}
-					default:
-					{
-						if (nodeGraph.title == ViewActions.playAnimClip)
+						if (actionDefines != null)
 						{
-							// These argument indexes follow the playAnimClip layout: 2 is the
-							// element name, 3 the clip name, 4 the clip object and 13 the sound.
-							string elementName = (string) actionNode.getArg(2).value;
-							string clipName = (string) actionNode.getArg(3).value;
-
-							AnimClipGraph[] animElement;
-							if (ObsoleteNodes.animationElementChecks.TryGetValue(elementName, out animElement))
+							existCurrentActionDefine = actionDefines.Any(a => a.defineId == defineRef.defineId);
+						}
+					}
+					if (!existCurrentActionDefine)
+					{
+						ActionReference replaceRef = null;
+						// 在内置动作中搜索过期命名
+						foreach(var actionDefine in builtinActions)
+						{
+							if (actionDefine.obsoleteNames?.Contains(actionNode.defineName) == true)
 							{
-								var found = animElement.FirstOrDefault(e => e.animationClipName == clipName);
-								if (found != null)
+								replaceRef = new ActionReference(0, actionDefine.defineId);
+								break;
+							}
+						}
+						// 在当前脚本文件里搜索过期命名
+						if (replaceRef == null)
+						{
+							foreach(var actionDefine in cardPool.actionDefineList)
+							{
+								if (actionDefine.obsoleteNames?.Contains(actionNode.defineName) == true)
 								{
-									// The clip object is re-resolved by name, because the stored
-									// reference may point at an obsolete clip.
-									actionNode.setArg(4, new GraphArgument {type = DataType.unityObject.fullName, value = found.animationClip});
+									replaceRef = new ActionReference(actionDefine.cardPoolId, actionDefine.defineId);
+									break;
 								}
 							}
-							else
-							{
-								Debug.LogError("无效动画" + Path.Combine(elementName, clipName));
-							}
-
-							string playEffectSound = (string) actionNode.getArg(13).value;
-							if (!ObsoleteNodes.animationSoundChecks.Contains(playEffectSound))
-							{
-								// An unknown sound is reset to "无音效" so that the node stays valid.
-								actionNode.setArg(13, new GraphArgument {type = DataType.varName.name, value = "无音效"});
-							}
 						}
-
-						if (!ObsoleteNodes.cardActionNodes.Contains(nodeGraph.title) && !ObsoleteNodes.buffActionNodes.Contains(nodeGraph.title))
+						// 名称失效，很可能是该动作在新版本里已被移除
+						if (replaceRef == null)
 						{
-							if (!nodeGraph.isFuncDef)
-							{
-								var index = TouhouCardEngineAux.builtinActionDefines.FindIndex(d => d.name == nodeGraph.title);
-								var newNodeTitle = TouhouCardEngineAux.builtinActionDefines[index].name;
-								// This waits until game is set, because findColor and
-								// findEvaluation below are reached through it.
-								await TouhouCardEngine.Utils.AsyncUtil.WaitUntil(() => game != null);
-								actionNode.elements["BackgroundColor"].SetValue(game.card.findColor(graph =>
-								{
-									graph.titleFormator = newNodeTitle;
-									graph.tipTextFormator = TouhouCardEngineAux.builtinActionDefines[index].desc;
-									graph.exampleParameter = TouhouCardEngineAux.builtinActionDefines[index].returnValue;
-								}).var);
-
-								actionNode.elements["NodeEval"].SetValue(game.card.findEvaluation(graph =>
-								{
-									graph.titleFormator = newNodeTitle;
-									graph.tipTextFormator = TouhouCardEngineAux.builtinActionDefines[index].name;
-									graph.exampleParameter = TouhouCardEngineAux.builtinActionDefines[index].returnValue;
-								}).var);
-
-								actionNode.elements["Title"].SetValue(newNodeTitle);
-							}
+							Debug.LogError($"动作节点{actionNode.id}的名称未知：{actionNode.defineName}");
+							return;
 						}
-
-						break;
+						Debug.LogWarning($"将动作节点{actionNode.id}过期的动作名称{actionNode.defineName}替换为{replaceRef}");
+						actionNode.defineRef = replaceRef;
 					}
 				}
+			}
+
+			/// <summary>
+			/// Applies only when some IEventArg[] output of the node is actually connected; a mapped
+			/// node with no such live connection keeps its define.
+			/// </summary>
+			void MigrateActionNode_SelectCardInMassEvent(ActionNode actionNode)
+			{
+				if (actionNode.defineRef == null) { return; }
+				foreach (var kvp in massEventNodeMap)
+				{
+					var localDefineId = kvp.Key;
+					var targetDefineId = kvp.Value;
+					if (actionNode.defineRef.isBuiltinReference(localDefineId))
+					{
+						var hasInput =
+								 actionNode.getOutputPorts<ValueOutput>()
+								   .Any(o => o?.define?.type != null 
+										  && typeof(IEventArg[]).IsAssignableFrom(o?.define?.type)
+										  && o.connections.Count() > 0);
+						if (hasInput)
+						{
+							actionNode.defineRef = new ActionReference(0, targetDefineId);
+						}
+					}
+				}
+			}
+
+			/// <summary>
+			/// Rewrites every CardReference default into a DefineReference carrying the same pool and
+			/// card ids; other default values are untouched.
+			/// </summary>
+			void MigrateActionNode_StdOptionalCard(ActionNode actionNode)
+			{
+				foreach (var idl in actionNode.inputDefaultValues)
+				{
+					if (idl.value is CardReference defaultRef)
+					{
+						actionNode.setInputDefaultValue(idl.name, idl.paramIndex, new DefineReference(defaultRef.cardPoolId, defaultRef.cardId));
+					}
+				}
+			}
+
+			/// <summary>
+			/// Here defineRef is dereferenced without a null check, so this step relies on the node
+			/// still having a reference at this point.
+			/// </summary>
+			void MigrateActionNode_SelectCardByRule(ActionNode actionNode)
+			{
+				if (actionNode.defineRef.isBuiltinReference(106002))
+				{
+					var defineParam = actionNode.getInputDefaultValue("buffDefine");
+					// Only a bare int is treated as the old format; it is scoped to the current pool,
+					// e.g. 5 becomes (current pool id, 5).
+					if (defineParam is int defineId)
+					{
+						actionNode.setInputDefaultValue("buffDefine", new DefineReference(cardPoolInfo.cardPoolId, defineId));
+					}
+				}
+			}
+
+			// The code holds no record of what these steps change, so they wait for it.
+			void migrateEntryNode(ActiveEntryNode entryNode)
+			{
+				throw new NotImplementedException();
+			}
+
+			void MigrateActionNode_Builtin(ActionNode actionNode)
+			{
+				throw new NotImplementedException();
 			}
 		}
 
@@ -1057,6 +1085,8 @@ namespace Game
 				zh_cn = langs.GroupBy(k => k).OrderByDescending(g => g.Count()).ThenBy(g => g.Key == zh_cn ? 0 : 1).FirstOrDefault()?.Key;
 			}
 
+			var mainLang = zh_cn;
+
 			// 将所有的多语言重新加到同一个对象
 			foreach (var cardSkinGroup in cardSkinList.GroupBy(s => s._id).Distinct().ToArray())
 			{
@@ -1080,10 +1110,10 @@ namespace Game
 						}
 
 						// 分割多语言文本
-						addLang(name, skin._language, skin._name);
-						addLang(subname, skin._language, skin._subname);
-						addLang(desc, skin._language, skin._desc);
-						addToolLang(socketName, skin._language, skin._imagePath);
+						setGlobalLocKeyValue(name, skin._language, skin._name);
+						setGlobalLocKeyValue(subname, skin._language, skin._subname);
+						setGlobalLocKeyValue(desc, skin._language, skin._desc);
+						setGlobalLocKeyValue(socketName, skin._language, skin._imagePath);
 						// Removing the skin here does not disturb the grouping being iterated,
 						// because the outer grouping was copied into an array.
 						cardSkinList.Remove(skin);
@@ -1109,12 +1139,47 @@ namespace Game
 					}
 
 					// 分割多语言文本
-					addLang(name, skin.language, skin.name);
-					addLang(desc, skin.language, skin.desc);
-					addToolLang(socketName, skin.language, skin.imagePath);
+					setGlobalLocKeyValue(name, skin.language, skin.name);
+					setGlobalLocKeyValue(desc, skin.language, skin.desc);
+					setGlobalLocKeyValue(socketName, skin.language, skin.imagePath);
 
 					buffSkinList.Remove(skin);
 				}
+			}
+
+			bool isMainLangCardSkin(SerializableCardSkinData skin)
+			{
+				return skin._language == mainLang;
+			}
+
+			bool isMainLangBuffSkin(SerializableBuffSkin skin)
+			{
+				return skin.language == mainLang;
+			}
+
+			/// <summary>
+			/// An empty key is ignored. An entry is found by its key, stored in the value field, or
+			/// created; the translation for the given language is then overwritten.
+			/// </summary>
+			void setGlobalLocKeyValue(string key, string language, string value)
+			{
+				if (string.IsNullOrEmpty(key))
+				{
+					return;
+				}
+				if (serializablePool.localizedStringList == null)
+				{
+					serializablePool.localizedStringList = new List<SerializableLocalizedString>();
+				}
+				var item = serializablePool.localizedStringList.FirstOrDefault(s => s.value == key);
+				if (item == null)
+				{
+					item = new SerializableLocalizedString() { value = key };
+					serializablePool.localizedStringList.Add(item);
+				}
+				// Entries loaded without a dictionary get one here before writing.
+				item.dictionary = item.dictionary ?? new Dictionary<string, string>();
+				item.dictionary[language] = value;
 			}
 		}
 

@@ -154,7 +154,8 @@ namespace Game.Animations
         Card,
         Vector,
         Projectile,
-        Laser
+        Laser,
+        World
     }
 
     /// <summary>

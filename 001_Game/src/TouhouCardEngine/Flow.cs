@@ -32,6 +32,15 @@ namespace TouhouCardEngine
                 throw new ArgumentNullException(nameof(conversion));
             _conversions.Add(conversion);
         }
+        /// <summary>
+        /// Converts a value with the first added conversion that can turn its type into the given one.
+        /// </summary>
+        public bool tryConvert(object value, Type to, out object result)
+        {
+            var conversion = value == null ? null : _conversions.Find(c => c.canConvert(value.GetType(), to));
+            result = conversion?.convert(this, value, to);
+            return conversion != null;
+        }
         #endregion
 
         #region Scopes

@@ -139,6 +139,10 @@ namespace TouhouCardEngine
         {
             _props[name] = value;
         }
+        public string[] getPropNames()
+        {
+            return _props.Keys.ToArray();
+        }
         private Dictionary<string, object> _props = new Dictionary<string, object>();
         #endregion
 

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using BJSYGameCore.UI;
 using TMPro;
 using TouhouCardEngine;
-using UI.Animation;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

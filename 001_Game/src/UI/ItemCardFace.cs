@@ -109,6 +109,16 @@ namespace UI
             }
         }
 
+		public void setImage(Sprite sprite)
+		{
+			image.sprite = sprite;
+		}
+
+		public void setVisible(bool visible)
+		{
+			gameObject.SetActive(visible);
+		}
+
 		/// <summary>
 		/// Unity calls Awake once, when the object first becomes active, even if this component is
 		/// disabled, so the fields are bound before other scripts' Start.

@@ -28,7 +28,7 @@ namespace UI
         /// <summary>
         /// The value a new value of the type starts with (an empty array for array types).
         /// </summary>
-        public static object getDefaultValue(NodeValueType type)
+        public static object getDefaultValue(this NodeValueType type)
         {
             throw new NotImplementedException();
         }

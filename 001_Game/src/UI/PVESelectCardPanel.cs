@@ -7,6 +7,7 @@ namespace UI
     using BJSYGameCore.UI;
     using TouhouCardEngine;
     using Game;
+using UIHelper = BJSYGameCore.UI.UIHelper;
 
     /// <summary>
     /// Card choice panel for single-player mode; raises index-based events so listeners never touch

@@ -161,6 +161,21 @@ namespace UI
 			}
 		}
 
+		public void setImage(Sprite sprite)
+		{
+			image.sprite = sprite;
+		}
+
+		public void setVisible(bool visible)
+		{
+			gameObject.SetActive(visible);
+		}
+
+		public void setTag(string name)
+		{
+			raceNameText.text = name;
+		}
+
 		#region Unity回调
 
 		/// <summary>

@@ -34,10 +34,7 @@ namespace TouhouCardEngine
         int ICardPoolReference.CardPoolVersion => version;
 
         public CardPoolReference GetReference() => new CardPoolReference(cardPoolId, version);
-        /// <summary>
-        /// 卡池作为资源传输时的ID，格式为“卡池ID_版本”
-        /// </summary>
-        public string GetResourceID() => $"{cardPoolId}_{version}";
+        public string GetResourceID() => CardPoolReference.GetResourceID(cardPoolId, version);
 
         public bool Equals(CardPoolInfoPack other)
         {

@@ -24,6 +24,11 @@ namespace TouhouCardEngine
         {
         }
 
+        /// <summary>
+        /// 卡池作为资源传输或缓存时的ID，格式为“卡池ID_版本”
+        /// </summary>
+        public static string GetResourceID(long cardPoolId, int version) => $"{cardPoolId}_{version}";
+
         [MessagePack.IgnoreMember]
         long ICardPoolReference.CardPoolID => cardPoolId;
         [MessagePack.IgnoreMember]

@@ -27,6 +27,14 @@ namespace UnityEngine
         public void Update(float deltaTime) { }
     }
 
+    public sealed class AnimationState
+    {
+        public string name { get; set; }
+        public float time { get; set; }
+        public float length { get; internal set; }
+        public float speed { get; set; } = 1f;
+    }
+
     public sealed class AnimationClip : Object
     {
         public float length { get; set; }
@@ -52,6 +60,18 @@ namespace UnityEngine
         }
         public void Stop() { _endsAt = -1f; }
         public void AddClip(AnimationClip clip, string newName) { _clips[newName] = clip; }
+        readonly Dictionary<string, AnimationState> _states = new Dictionary<string, AnimationState>();
+        /// <summary>The state of a clip added under that name, else null.</summary>
+        public AnimationState this[string name]
+        {
+            get
+            {
+                if (!_clips.TryGetValue(name, out AnimationClip c)) return null;
+                if (!_states.TryGetValue(name, out AnimationState state))
+                    _states[name] = state = new AnimationState { name = name, length = c.length };
+                return state;
+            }
+        }
         public int GetClipCount() { return _clips.Count; }
     }
 

@@ -5,6 +5,7 @@ using System.Linq;
 using Game.BattleTable;
 using TouhouHeartstone;
 using TouhouCardEngine;
+using Card = TouhouCardEngine.Card;
 using TouhouCardEngine.Interfaces;
 using UI;
 using System;

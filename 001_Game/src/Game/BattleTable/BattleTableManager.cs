@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Game.Animations;
 using Game.BattleTable.UI;
 using TouhouCardEngine;
+using Card = TouhouCardEngine.Card;
 using TouhouCardEngine.Interfaces;
 using TouhouCardEngine.Shared;
 using TouhouHeartstone;

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using Game.Animations;
 using TouhouCardEngine;
+using Card = TouhouCardEngine.Card;
 using TouhouCardEngine.Histories;
 using TouhouCardEngine.Interfaces;
 using TouhouHeartstone;
@@ -524,7 +525,7 @@ namespace Game.BattleTable
         /// <summary>
         /// Always returns the whole field, whatever the arguments.
         /// </summary>
-        public TableArea getEventSkinAnimArea(EventArg effectArg, IEventArg arg, int area)
+        public TableArea getEventSkinAnimArea(EventArg effectArg, IEventArg arg, int area = 0)
         {
             return Game.Animations.TableArea.AllField;
         }

@@ -7,6 +7,7 @@ using Game.BattleTable.UI;
 using MukioI18n;
 using UI;
 using TouhouCardEngine;
+using Card = TouhouCardEngine.Card;
 using TouhouCardEngine.Interfaces;
 using TouhouHeartstone;
 using UnityEngine;

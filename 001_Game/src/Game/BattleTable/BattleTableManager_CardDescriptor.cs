@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using TouhouCardEngine;
+using Card = TouhouCardEngine.Card;
 using TouhouCardEngine.Interfaces;
 using UI;
 

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using UI;
 using TouhouCardEngine;
+using Card = TouhouCardEngine.Card;
 using TouhouCardEngine.Interfaces;
 using TouhouHeartstone;
 using UnityEngine;

@@ -6,6 +6,7 @@ using Game.Animations;
 using Game.BattleTable.UI;
 using MukioI18n;
 using TouhouCardEngine;
+using Card = TouhouCardEngine.Card;
 using TouhouCardEngine.Interfaces;
 using TouhouCardEngine.Shared;
 using TouhouHeartstone;

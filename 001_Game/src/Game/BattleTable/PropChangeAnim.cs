@@ -75,9 +75,9 @@ namespace Game.BattleTable
             object varValue = eventArg.getVar<object>("值");
             animator = null;
             simpleAnim = null;
-            if (varName == nameof(ServantCardDefine.attack))
+            if (varName == "attack")
                 servant.attackNumber.setTextColor(getAttackColor(table, card));
-            else if (varName == nameof(ServantCardDefine.currentLife) || varName == nameof(ServantCardDefine.life))
+            else if (varName == "currentLife" || varName == "life")
                 servant.lifeNumber.setTextColor(getLifeColor(table, card));
             else if (varName == "silence")
             {
@@ -95,9 +95,9 @@ namespace Game.BattleTable
             string varName = eventArg.getVar<string>("属性名称");
             animator = null;
             simpleAnim = null;
-            if (varName == nameof(MasterCardDefine.life) || varName == nameof(MasterCardDefine.currentLife))
+            if (varName == "life" || varName == "currentLife")
                 master.lifeNumber.setTextColor(getLifeColor(table, card));
-            else if (varName == nameof(MasterCardDefine.attack))
+            else if (varName == "attack")
                 master.attackNumber.setTextColor(getMasterAttackColor(table, card));
         }
 
@@ -107,9 +107,9 @@ namespace Game.BattleTable
             string varName = eventArg.getVar<string>("属性名称");
             animator = null;
             simpleAnim = null;
-            if (varName == nameof(ItemCardDefine.attack))
+            if (varName == "attack")
                 item.attackNumber.setTextColor(getAttackColor(table, card));
-            else if (varName == nameof(ItemCardDefine.currentLife) || varName == nameof(ItemCardDefine.life))
+            else if (varName == "currentLife" || varName == "life")
                 item.durabilityNumber.setTextColor(getLifeColor(table, card));
         }
 
@@ -120,7 +120,7 @@ namespace Game.BattleTable
             string varName = eventArg.getVar<string>("属性名称");
             animator = null;
             simpleAnim = null;
-            if (varName == nameof(SkillCardDefine.cost))
+            if (varName == "cost")
                 skill.costNumber.setTextColor(getCostColor(table, card));
         }
 
@@ -134,21 +134,21 @@ namespace Game.BattleTable
             string type = card.define.type;
             animator = null;
             simpleAnim = null;
-            if (varName == nameof(ServantCardDefine.attack))
+            if (varName == "attack")
             {
                 var num = hand.card.getAttackPropNum(type);
                 if (!num)
                     return;
                 num.setTextColor(getAttackColor(table, card));
             }
-            else if (varName == nameof(ServantCardDefine.currentLife) || varName == nameof(ServantCardDefine.life))
+            else if (varName == "currentLife" || varName == "life")
             {
                 var num = hand.card.getLifePropNum(type);
                 if (!num)
                     return;
                 num.setTextColor(getLifeColor(table, card));
             }
-            else if (varName == nameof(CardDefine.cost))
+            else if (varName == "cost")
             {
                 var num = hand.card.getCostPropNum(type);
                 if (!num)
@@ -194,9 +194,9 @@ namespace Game.BattleTable
             object varValue = eventArg.getVar<object>("值");
             // The event value replaces only the property actually named, and the other value is
             // read from the game.
-            var life = varValue is int tv1 && varName == nameof(ServantCardDefine.life) ? tv1 :
+            var life = varValue is int tv1 && varName == "life" ? tv1 :
                 THHCard.getLife(card, table.game);
-            var currentLife = varValue is int tv2 && varName == nameof(ServantCardDefine.currentLife) ? tv2 :
+            var currentLife = varValue is int tv2 && varName == "currentLife" ? tv2 :
                        THHCard.getCurrentLife(card, table.game);
 
             var color = PropertyNumberColor.White;

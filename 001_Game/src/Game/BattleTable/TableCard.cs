@@ -149,7 +149,7 @@ public class TableCard : MonoBehaviour, IPointerClickHandler, IEventSystemHandle
 	/// Spells and skills have no attack number, so this returns null for them and for unknown
 	/// types.
 	/// </summary>
-	public PropertyNumber getAttackPropNum(string cardType)
+	public PropNumber getAttackPropNum(string cardType)
 	{
 		return cardType switch
 		{
@@ -160,7 +160,7 @@ public class TableCard : MonoBehaviour, IPointerClickHandler, IEventSystemHandle
 		};
 	}
 
-	public PropertyNumber getLifePropNum(string cardType)
+	public PropNumber getLifePropNum(string cardType)
 	{
 		return cardType switch
 		{
@@ -171,7 +171,7 @@ public class TableCard : MonoBehaviour, IPointerClickHandler, IEventSystemHandle
 		};
 	}
 
-	public PropertyNumber getCostPropNum(string cardType)
+	public PropNumber getCostPropNum(string cardType)
 	{
 		return cardType switch
 		{
@@ -223,23 +223,23 @@ public class TableCard : MonoBehaviour, IPointerClickHandler, IEventSystemHandle
 
 	public void setCost(int value)
 	{
-		_servantCardFace.costPropNumber.text = value + string.Empty;
-		_spellCardFace.costPropNumber.text = value + string.Empty;
-		_itemCardFace.costPropNumber.text = value + string.Empty;
+		_servantCardFace.costPropNumber.text.text = value + string.Empty;
+		_spellCardFace.costPropNumber.text.text = value + string.Empty;
+		_itemCardFace.costPropNumber.text.text = value + string.Empty;
 	}
 
 	public void setAttack(int value)
 	{
 		// Negative attack is shown as 0. Life and cost are shown as given, including negatives.
 		value = Math.Max(0, value);
-		_servantCardFace.attackPropNumber.text = value + string.Empty;
-		_itemCardFace.attackPropNumber.text = value + string.Empty;
+		_servantCardFace.attackPropNumber.text.text = value + string.Empty;
+		_itemCardFace.attackPropNumber.text.text = value + string.Empty;
 	}
 
 	public void setLife(int value)
 	{
-		_servantCardFace.lifePropNumber.text = value + string.Empty;
-		_itemCardFace.lifePropNumber.text = value + string.Empty;
+		_servantCardFace.lifePropNumber.text.text = value + string.Empty;
+		_itemCardFace.lifePropNumber.text.text = value + string.Empty;
 	}
 
 	public void setCostColor(PropertyNumberColor color)
