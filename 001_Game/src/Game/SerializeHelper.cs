@@ -32,7 +32,7 @@ namespace Game
         /// The first matching arm wins. A type listed after one it derives from would be caught by
         /// that earlier arm, so keep derived types above their bases when adding arms.
         /// </summary>
-        public static SerializableNode ToSerializable(Node node) => node switch
+        public static SerializableNode ToSerializable(this Node node) => node switch
         {
             GeneratedActionEntryNode a => new SerializableGeneratedEntryNode(a),
             ActionNode a => new SerializableActionNode(a),

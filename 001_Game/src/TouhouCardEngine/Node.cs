@@ -23,10 +23,6 @@ namespace TouhouCardEngine
         /// Rebuilds the ports from the node's define.
         /// </summary>
         public abstract void Define();
-        public Game.SerializableNode ToSerializable()
-        {
-            return Game.SerializeHelper.ToSerializable(this);
-        }
         #endregion
 
         #region 端口
