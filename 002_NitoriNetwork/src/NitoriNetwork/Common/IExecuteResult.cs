@@ -5,8 +5,6 @@ namespace NitoriNetwork.Common
     /// </summary>
     public interface IExecuteResult
     {
-        ResultCode code { get; set; }
-        string message { get; set; }
     }
     public enum ResultCode
     {

@@ -1,5 +1,3 @@
-using System;
-
 namespace NitoriNetwork.Common
 {
     /// <summary>
@@ -7,10 +5,5 @@ namespace NitoriNetwork.Common
     /// </summary>
     public interface IOperation
     {
-        int id { get; }
-        string name { get; }
-        void setResult(object obj);
-        void setException(Exception e);
-        void setCancel();
     }
 }

@@ -5,8 +5,6 @@ namespace TouhouCardEngine.Interfaces
     /// </summary>
     public interface IRoomPlayer
     {
-        int id { get; }
-        string name { get; }
         bool hasProp(string name);
         T getProp<T>(string name);
         void setProp(string name, object value);
