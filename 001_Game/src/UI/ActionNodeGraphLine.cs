@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 namespace UI
@@ -17,6 +16,11 @@ namespace UI
         private Color _color = Color.white;
         [SerializeField]
         private Color _targetColor = Color.white;
+        /// <summary>
+        /// The line's two ends in its own space, from the output to the input.
+        /// </summary>
+        [SerializeField]
+        private Vector3[] _points = new Vector3[2];
 
         public void setPosition(GameObject from, GameObject to)
         {
@@ -37,7 +41,10 @@ namespace UI
         /// </summary>
         public void UpdatePoints()
         {
-            throw new NotImplementedException();
+            if (_from == null || _to == null)
+                return;
+            _points[0] = transform.InverseTransformPoint(_from.position);
+            _points[1] = transform.InverseTransformPoint(_to.position);
         }
     }
 }

@@ -82,7 +82,7 @@ namespace UI
         /// </summary>
         protected string getEffectDefaultName(GeneratedEffect effect, int number)
         {
-            throw new NotImplementedException();
+            return game.card.getEffectNames()[game.card.getEffectTypeIndex(effect)] + number;
         }
 
         /// <summary>

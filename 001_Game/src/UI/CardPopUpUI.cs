@@ -1,4 +1,3 @@
-using System;
 using System.Threading.Tasks;
 using UnityEngine;
 using BJSYGameCore.UI;
@@ -17,6 +16,7 @@ namespace UI
         private Card _tokenCard;
         [SerializeField]
         private RectTransform _keywordRoot;
+        private System.Collections.Generic.List<RectTransform> _keywordItems = new System.Collections.Generic.List<RectTransform>();
 
         /// <summary>
         /// The battle table the popup is shown over; null outside a battle.
@@ -35,9 +35,26 @@ namespace UI
         /// Shows the popup at a world position with the token card (null for none) and the
         /// keyword explanations.
         /// </summary>
-        public Task show(Vector3 position, CardDefine token, CardSkinData tokenSkin, CardManager cardManager, Camera camera, string[] keywords)
+        public async Task show(Vector3 position, CardDefine token, CardSkinData tokenSkin, CardManager cardManager, Camera camera, string[] keywords)
         {
-            throw new NotImplementedException();
+            setPosition(position);
+            display();
+            _tokenCard.gameObject.SetActive(token != null);
+            // The keyword items are copies of the first child of the keyword root, each with a
+            // "Name" and a "Desc" text.
+            var template = _keywordRoot.GetChild(0) as RectTransform;
+            template.gameObject.SetActive(false);
+            BJSYGameCore.UI.UIHelper.updateList(_keywordRoot, template, _keywordItems, keywords.Length, (i, item) =>
+            {
+                item.Find("Name").GetComponent<TMPro.TMP_Text>().text = cardManager.getKeywordName(keywords[i]);
+                item.Find("Desc").GetComponent<TMPro.TMP_Text>().text = cardManager.getKeywordDesc(keywords[i]);
+            });
+            if (token == null)
+                return;
+            if (_table != null)
+                await Game.UIHelper.setCardDefine(_tokenCard, token, _table);
+            else
+                await Game.UIHelper.setCardDefine(_tokenCard, token, cardManager);
         }
 
         public void setPosition(Vector3 position)

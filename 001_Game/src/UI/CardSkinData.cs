@@ -54,7 +54,18 @@ namespace UI
         /// </summary>
         public static string[] getSoundNamesByType(string cardType)
         {
-            throw new NotImplementedException();
+            switch (cardType)
+            {
+                case "Servant":
+                    return servantCardSkinSoundNames;
+                case "Spell":
+                case "Skill":
+                    return new[] { "OnUse" };
+                case "Item":
+                    return new[] { "OnEquip" };
+                default:
+                    return Array.Empty<string>();
+            }
         }
 
         public SkinSoundRef[] getAllSoundRefs()

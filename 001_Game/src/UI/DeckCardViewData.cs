@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using UnityEngine;
 using Game;
+using TouhouCardEngine;
 using TouhouCardEngine.Shared;
 
 namespace UI
@@ -22,9 +23,28 @@ namespace UI
         /// cards from the given card-pool set (the local card pools when null). A null deck gives
         /// no rows.
         /// </summary>
-        public static Task<DeckCardViewData[]> fromDeck(Deck deck, MainManager game, IEnumerable<ICardPoolReference> poolSet = null)
+        public static async Task<DeckCardViewData[]> fromDeck(Deck deck, MainManager game, IEnumerable<ICardPoolReference> poolSet = null)
         {
-            throw new NotImplementedException();
+            if (deck == null)
+                return Array.Empty<DeckCardViewData>();
+            var items = poolSet == null ? await game.card.orderDeckItemsByLocalPools(deck.cardList) :
+                await game.card.orderDeckItemsByPoolsInEnv(deck.cardList, poolSet);
+            var rows = new DeckCardViewData[items.Length];
+            for (int i = 0; i < items.Length; i++)
+            {
+                var cardRef = items[i].cardRef;
+                var poolRef = poolSet == null ? game.card.getLocalCardPoolReference(cardRef.cardPoolId) :
+                    game.card.getCardPoolReferenceInEnv(cardRef.cardPoolId, poolSet);
+                var card = game.card.getCardDefine(poolRef, cardRef.defineId);
+                rows[i] = new DeckCardViewData
+                {
+                    name = game.card.getCardName(poolRef, cardRef.defineId),
+                    cost = card != null ? card.getCost().ToString() : "?",
+                    count = items[i].count,
+                    image = await game.card.loadCardImage(poolRef, cardRef.defineId),
+                };
+            }
+            return rows;
         }
     }
 }

@@ -1,4 +1,9 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using Game;
+using TouhouCardEngine;
 
 namespace UI
 {
@@ -8,13 +13,63 @@ namespace UI
     /// </summary>
     public static class NodeValueTypeHelper
     {
+        private static readonly Dictionary<Type, ActionNodeValueType> valueTypes = new Dictionary<Type, ActionNodeValueType>
+        {
+            { typeof(object), ActionNodeValueType.any },
+            { typeof(int), ActionNodeValueType.integer },
+            { typeof(float), ActionNodeValueType.real },
+            { typeof(bool), ActionNodeValueType.boolean },
+            { typeof(string), ActionNodeValueType.text },
+            { typeof(PileNameCollection), ActionNodeValueType.pileNameCollection },
+            { typeof(PileNameRange), ActionNodeValueType.pileNameRange },
+            { typeof(EffectTagCollection), ActionNodeValueType.effectTagCollection },
+            { typeof(ActionNode), ActionNodeValueType.actionNode },
+            { typeof(DefineReference), ActionNodeValueType.cardReference },
+            { typeof(CardPoolIDProxy), ActionNodeValueType.cardPoolReference },
+            { typeof(KeywordName), ActionNodeValueType.keyword },
+            { typeof(CardTagName), ActionNodeValueType.cardTag },
+            { typeof(KeywordCollection), ActionNodeValueType.keywordCollection },
+            { typeof(TouhouHeartstone.CardTagCollection), ActionNodeValueType.cardTagCollection },
+            { typeof(EffectTag), ActionNodeValueType.effectTag },
+            { typeof(EventReference), ActionNodeValueType.eventReference },
+            { typeof(EventTriggerTime), ActionNodeValueType.eventTriggerTime },
+            { typeof(CardPropertySetterName), ActionNodeValueType.cardPropertyNameSet },
+            { typeof(CardPropertyGetterName), ActionNodeValueType.cardPropertyNameGet },
+            { typeof(CardDefinePropertySetterName), ActionNodeValueType.cardDefinePropertyNameSet },
+            { typeof(CardDefinePropertyGetterName), ActionNodeValueType.cardDefinePropertyNameGet },
+            { typeof(PileName), ActionNodeValueType.pileName },
+            { typeof(EventVarName), ActionNodeValueType.eventVarName },
+            { typeof(BuffReference), ActionNodeValueType.buffReference },
+            { typeof(TypeName), ActionNodeValueType.type },
+            { typeof(CardType), ActionNodeValueType.cardType },
+            { typeof(Pair), ActionNodeValueType.pair },
+        };
+        /// <summary>
+        /// What a value of the "any" type may be set to, in the order the type choice lists them.
+        /// </summary>
+        private static readonly ActionNodeValueType[] anyAssignableTypes =
+        {
+            ActionNodeValueType.any, ActionNodeValueType.pair, ActionNodeValueType.boolean, ActionNodeValueType.integer,
+            ActionNodeValueType.text, ActionNodeValueType.keyword, ActionNodeValueType.cardTag,
+            ActionNodeValueType.cardReference, ActionNodeValueType.cardPoolReference, ActionNodeValueType.buffReference,
+            ActionNodeValueType.pileNameCollection, ActionNodeValueType.keywordCollection, ActionNodeValueType.cardTagCollection,
+        };
+
+        private static Type getClrType(NodeValueType type)
+        {
+            var elementType = valueTypes.FirstOrDefault(p => p.Value == type.type).Key ?? typeof(object);
+            for (int i = 0; i < type.arrayLevel; i++)
+                elementType = elementType.MakeArrayType();
+            return elementType;
+        }
         /// <summary>
         /// The node value type of values of a CLR type; an array type gives one array level more
         /// than its element type.
         /// </summary>
         public static NodeValueType getNodeValueType(Type type)
         {
-            throw new NotImplementedException();
+            tryGetValueTypeByType(type, out var valueType);
+            return valueType;
         }
 
         /// <summary>
@@ -22,7 +77,24 @@ namespace UI
         /// </summary>
         public static bool tryGetValueTypeByType(Type type, out NodeValueType valueType)
         {
-            throw new NotImplementedException();
+            if (type == typeof(Array))
+            {
+                valueType = new NodeValueType(ActionNodeValueType.any, 1);
+                return true;
+            }
+            if (type.IsArray && tryGetValueTypeByType(type.GetElementType(), out var elementType))
+            {
+                valueType = new NodeValueType(elementType.type, elementType.arrayLevel + 1);
+                return true;
+            }
+            if (type.IsEnum)
+            {
+                valueType = new NodeValueType(ActionNodeValueType.enumValue);
+                return true;
+            }
+            var found = valueTypes.TryGetValue(type, out var t);
+            valueType = new NodeValueType(t);
+            return found;
         }
 
         /// <summary>
@@ -30,7 +102,27 @@ namespace UI
         /// </summary>
         public static object getDefaultValue(this NodeValueType type)
         {
-            throw new NotImplementedException();
+            if (type.isArray())
+                return Array.CreateInstance(getClrType(getElementType(type)), 0);
+            switch (type.type)
+            {
+                case ActionNodeValueType.text:
+                    return string.Empty;
+                case ActionNodeValueType.cardReference:
+                    return new DefineReference(0, 0);
+                case ActionNodeValueType.buffReference:
+                    return new BuffReference(0, 0);
+                case ActionNodeValueType.cardPoolReference:
+                    return new CardPoolIDProxy(0);
+            }
+            var clrType = getClrType(type);
+            if (clrType.IsValueType)
+                return Activator.CreateInstance(clrType);
+            if (typeof(NodeConstProxyString).IsAssignableFrom(clrType))
+                return Activator.CreateInstance(clrType, string.Empty);
+            if (typeof(IList).IsAssignableFrom(clrType))
+                return Activator.CreateInstance(clrType);
+            return null;
         }
 
         /// <summary>
@@ -47,7 +139,11 @@ namespace UI
         /// </summary>
         public static NodeValueType getAssignableValueTypeByValue(NodeValueType type, object value)
         {
-            throw new NotImplementedException();
+            var types = getAssignableValueTypes(type);
+            if (value == null || types == null)
+                return type;
+            var valueType = getNodeValueType(value.GetType());
+            return types.Contains(valueType) ? valueType : type;
         }
 
         /// <summary>
@@ -56,7 +152,9 @@ namespace UI
         /// </summary>
         public static NodeValueType[] getAssignableValueTypes(NodeValueType type)
         {
-            throw new NotImplementedException();
+            if (type.isArray() || type.type != ActionNodeValueType.any)
+                return null;
+            return anyAssignableTypes.Select(t => new NodeValueType(t)).ToArray();
         }
     }
 }
