@@ -1,4 +1,3 @@
-using System;
 using System.Threading.Tasks;
 using UnityEngine;
 using UI;
@@ -18,7 +17,8 @@ namespace Controllers
         /// </summary>
         public Task hide()
         {
-            throw new NotImplementedException();
+            gameObject.SetActive(false);
+            return Task.CompletedTask;
         }
     }
 }
