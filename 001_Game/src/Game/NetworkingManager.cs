@@ -50,11 +50,12 @@ namespace Game
 
         /// <summary>
         /// Only this address feeds serverBaseUri; the snapshot and test addresses are not read
-        /// anywhere in this class.
+        /// anywhere in this class. The environment variable GAME_SERVER_URI, when set, replaces the
+        /// default (e.g. http://127.0.0.1:5000 for the stand-in server).
         /// </summary>
         [Tooltip("正式服务器地址")]
         [SerializeField]
-        private string _accountServerBaseUri = "https://serv.cardgame.example";
+        private string _accountServerBaseUri = Environment.GetEnvironmentVariable("GAME_SERVER_URI") ?? "https://serv.cardgame.example";
 
         [Tooltip("快照服务器地址")]
         [SerializeField]

@@ -18,7 +18,10 @@ namespace BelvoTro.Utilities
     {
         private string UserID { get; }
         private string APIKey { get; }
-        private string BaseURL => "https://afdian.net/api";
+        /// <summary>
+        /// The environment variable SPONSOR_API_URL, when set, replaces the default address.
+        /// </summary>
+        private string BaseURL => Environment.GetEnvironmentVariable("SPONSOR_API_URL") ?? "https://afdian.net/api";
         private string OrderURL => BaseURL + "/open/query-order";
         private string SponsorURL => BaseURL + "/open/query-sponsor";
         private RestClient client { get; } = new RestClient();

@@ -8,6 +8,7 @@ namespace NitoriNetwork.Common
     }
     public enum ResultCode
     {
-        Success
+        Success,
+        Failed
     }
 }

@@ -8,5 +8,16 @@ namespace NitoriNetwork.Common
     [BsonIgnoreExtraElements]
     public class WorkshopCardPoolComment
     {
+        public int UID;
+        public string UserName;
+        public string Comment;
+        /// <summary>
+        /// 评论时间，Unix时间（毫秒）
+        /// </summary>
+        public long Time;
+        /// <summary>
+        /// 评论者对卡池中卡牌的评价之和的符号：1好评，-1差评，0未评价
+        /// </summary>
+        public int Rating;
     }
 }
