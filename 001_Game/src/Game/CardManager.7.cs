@@ -222,10 +222,81 @@ namespace Game
             }
         }
 
-        // The code holds no record of how the replaced arrangement actions' ports were renamed.
+        /// <summary>
+        /// The old arrangement actions took a CardDefineSelect constant "select" where their
+        /// replacements take a card type "type": the constant becomes the type, then the other
+        /// connections and default values move to the new ports of the same name.
+        /// </summary>
         void migrateCardArrangementPorts(ActionNode actionNode)
         {
-            throw new NotImplementedException();
+            // Integers read back from a binary pool are of the smallest size that holds them.
+            if (actionNode.getInputDefaultValue("select") is IConvertible select && !(select is int))
+                actionNode.setInputDefaultValue("select", Convert.ToInt32(select));
+            if (actionNode.hasInputDefaultValue("select"))
+            {
+                var context = new UpgradeContext { actionNode = actionNode };
+                upgradeCardDefineSelect(ref context);
+            }
+            migrateNodePorts(actionNode);
+        }
+
+        /// <summary>
+        /// After a node's ports were rebuilt for another define, moves its connections to the new
+        /// ports of the same name and type and drops, with a warning, those and the default values
+        /// that have no such port. An invalid connection to the node that now resolves by its ids
+        /// and names is connected; the others stay for the caller to drop.
+        /// </summary>
+        void migrateNodePorts(Node node)
+        {
+            var graph = node.graph;
+            foreach (var connection in graph.connections.ToArray())
+            {
+                IPort source, destination;
+                if (connection is InvalidNodeConnection invalid)
+                {
+                    if (invalid.srcNodeId != node.id && invalid.destNodeId != node.id)
+                        continue;
+                    source = graph.findNodeById(invalid.srcNodeId)?.getOutputPort(invalid.srcPortName);
+                    destination = findInputPort(graph.findNodeById(invalid.destNodeId), invalid.destPortName, invalid.destParamIndex);
+                    if (source == null || destination == null)
+                        continue;
+                }
+                else
+                {
+                    var staleSource = isStalePort(node, connection.source);
+                    var staleDestination = isStalePort(node, connection.destination);
+                    if (!staleSource && !staleDestination)
+                        continue;
+                    source = staleSource ? matchPort(node.getOutputPort(connection.source.name), connection.source) : connection.source;
+                    destination = staleDestination ? matchPort(findInputPort(node, connection.destination.name, (connection.destination as ValueInput)?.paramIndex ?? -1), connection.destination) : connection.destination;
+                }
+                graph.disconnect(connection);
+                if (source != null && destination != null)
+                    graph.connect(source, destination);
+                else
+                    Debug.LogWarning($"节点{node}的新定义中没有同名同类型的端口，移除连线{connection}");
+            }
+            foreach (var value in node.inputDefaultValues.ToArray())
+            {
+                if (!node.inputPorts.Any(p => p.name == value.name))
+                {
+                    node.removeInputDefaultValue(value.name, value.paramIndex);
+                    Debug.LogWarning($"节点{node}的新定义中没有端口{value.name}，移除默认值{value}");
+                }
+            }
+
+            static bool isStalePort(Node node, IPort port)
+            {
+                return port != null && port.node == node && !node.inputPorts.Contains(port) && !node.outputPorts.Contains(port);
+            }
+            static IPort matchPort(IPort port, IPort old)
+            {
+                return port != null && port.define?.GetPortType() == old.define?.GetPortType() && port.define?.type == old.define?.type ? port : null;
+            }
+            static IPort findInputPort(Node node, string name, int paramIndex)
+            {
+                return paramIndex < 0 ? node?.getInputPort(name) : node?.getParamInputPort(name, paramIndex);
+            }
         }
 
 

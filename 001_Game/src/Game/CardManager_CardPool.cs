@@ -863,15 +863,43 @@ namespace Game
 				}
 			}
 
-			// The code holds no record of what these steps change, so they wait for it.
+			/// <summary>
+			/// Older checkers have no target type, and older files link the entry's target output
+			/// under its old name: those links move to the first target port.
+			/// </summary>
 			void migrateEntryNode(ActiveEntryNode entryNode)
 			{
-				throw new NotImplementedException();
+				if (entryNode != null)
+				{
+					upgradeActiveEntryTargets(entryNode);
+				}
 			}
 
+			/// <summary>
+			/// A builtin node whose define does not match its reference (the steps above change only
+			/// the reference) gets its define from the builtin pool, and its links and defaults move
+			/// to the new ports.
+			/// </summary>
 			void MigrateActionNode_Builtin(ActionNode actionNode)
 			{
-				throw new NotImplementedException();
+				var defineRef = actionNode.defineRef;
+				if (defineRef == null || !isBuiltinCardPool(defineRef.cardPoolId))
+				{
+					return;
+				}
+				if (actionNode.define != null && isBuiltinCardPool(actionNode.define.cardPoolId) && actionNode.define.defineId == defineRef.defineId)
+				{
+					return;
+				}
+				var define = builtinActions.FirstOrDefault(a => a.defineId == defineRef.defineId);
+				if (define == null)
+				{
+					Debug.LogError($"动作节点{actionNode.id}引用的内置动作{defineRef}不存在");
+					return;
+				}
+				actionNode.define = define;
+				actionNode.Define();
+				migrateNodePorts(actionNode);
 			}
 		}
 

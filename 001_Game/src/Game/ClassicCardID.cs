@@ -1,4 +1,4 @@
-using System;
+using System.Collections.Generic;
 
 namespace Game
 {
@@ -8,12 +8,18 @@ namespace Game
     public static class ClassicCardID
     {
         /// <summary>
+        /// Builtin card id to classic card id. Only pairs whose classic card the shipped pool 1 holds
+        /// belong here; the shipped pool replaces no builtin card.
+        /// </summary>
+        private static readonly Dictionary<int, int> _classicAlternatesOfBuiltin = new Dictionary<int, int>();
+
+        /// <summary>
         /// The id of the classic card replacing a builtin card; false when the builtin card has no
         /// classic alternative.
         /// </summary>
         public static bool tryGetClassicAlternateOfBuiltin(int builtinId, out int classicId)
         {
-            throw new NotImplementedException();
+            return _classicAlternatesOfBuiltin.TryGetValue(builtinId, out classicId);
         }
     }
 }

@@ -29,7 +29,9 @@ namespace Game
 
         public SerializableBuffDefine(GeneratedBuffDefine define)
         {
-            throw new NotImplementedException();
+            id = define.id;
+            propModifierList = define.propModifierList.Select(p => SerializeHelper.ToSerializable(p)).ToList();
+            effects = define.effectList.Select(e => SerializeHelper.ToSerializable(e)).ToList();
         }
 
         /// <summary>

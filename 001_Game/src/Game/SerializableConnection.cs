@@ -1,6 +1,7 @@
 using System;
 using MessagePack;
 using TouhouCardEngine;
+using TouhouCardEngine.Interfaces;
 
 namespace Game
 {
@@ -36,11 +37,30 @@ namespace Game
         }
 
         /// <summary>
-        /// 在图中找到两端的端口并连接；找不到时返回null
+        /// 在图中找到两端的端口并连接；找不到节点时返回null。A missing port gives an
+        /// InvalidNodeConnection that keeps both ends' ids and names, so migration steps can still
+        /// rewire it. A params input is extended up to the stored index.
         /// </summary>
         public NodeConnection ToNodeConnection(ActionGraph graph)
         {
-            throw new NotImplementedException();
+            var sourceNode = graph.findNodeById(sourceNodeId);
+            var destNode = graph.findNodeById(destNodeId);
+            if (sourceNode == null || destNode == null)
+                return null;
+            IPort source = sourceNode.getOutputPort(sourcePortName);
+            IPort destination;
+            if (destParamIndex < 0)
+            {
+                destination = destNode.getInputPort(destPortName);
+            }
+            else
+            {
+                while (destNode.getParamInputPort(destPortName, destParamIndex) == null && destNode.extendParamsPort(destPortName) != null) { }
+                destination = destNode.getParamInputPort(destPortName, destParamIndex);
+            }
+            if (source == null || destination == null)
+                return new InvalidNodeConnection(source, sourcePortName, sourceNodeId, destination, destPortName, destNodeId, destParamIndex);
+            return new NodeConnection(source, destination);
         }
     }
 }

@@ -26,7 +26,7 @@ namespace Game
 
         public override GeneratedRuleLogic Deserialize(INodeDefiner definer)
         {
-            throw new NotImplementedException();
+            return fill(new GeneratedRuleGameLogic(logicType), definer);
         }
     }
 }

@@ -33,5 +33,21 @@ namespace Game
         }
 
         public abstract GeneratedRuleLogic Deserialize(INodeDefiner definer);
+
+        /// <summary>
+        /// Gives the new logic its id, name and the stored graph (nodes defined before connecting).
+        /// </summary>
+        protected GeneratedRuleLogic fill(GeneratedRuleLogic logic, INodeDefiner definer)
+        {
+            logic.id = id;
+            logic.name = name;
+            if (graph != null)
+            {
+                logic.graph.AddNodes(graph.GetNodes(logic.graph));
+                logic.graph.DefineNodes(definer);
+                logic.graph.AddConnections(graph.GetConnections(logic.graph));
+            }
+            return logic;
+        }
     }
 }

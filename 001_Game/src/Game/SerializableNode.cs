@@ -55,7 +55,21 @@ namespace Game
         /// </summary>
         protected void InitNode(Node node, ActionGraph graph, IEnumerable<InputDefaultValue> inputValues)
         {
-            throw new NotImplementedException();
+            node.graph = graph;
+            if (inputValues != null)
+            {
+                foreach (var value in inputValues)
+                {
+                    node.setInputDefaultValue(value.name, value.paramIndex, value.value);
+                }
+            }
+            if (propDict != null)
+            {
+                foreach (var pair in propDict)
+                {
+                    node.setProp(pair.Key, ObjectProxy.TryConvertBack(pair.Value));
+                }
+            }
         }
 
         public abstract Node ToNode(ActionGraph graph);
