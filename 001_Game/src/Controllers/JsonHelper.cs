@@ -28,6 +28,10 @@ namespace Controllers
 
 		public static void init()
 		{
+			conventions = new ConventionPack { new CustomClassMapConvention() };
+			readFriendlyWriterSettings = new JsonWriterSettings { Indent = true };
+			// Values held as object (props, default values, the written object itself) may be of any type.
+			BsonSerializer.TryRegisterSerializer(new ObjectSerializer(ObjectSerializer.AllAllowedTypes));
 			registerClass<ExecuteResult<string>>();
 			registerClass<ExecuteResult<LobbyRoomData>>();
 			registerClass<ExecuteResult<LobbyRoomData[]>>();

@@ -35,6 +35,9 @@ namespace Game
             async Task<string> getCompressedImagePath(
                 List<LocalizedResource> localizedResources, string imagePathKey)
             {
+                // A skin or pool with no image has nothing to compress.
+                if (string.IsNullOrEmpty(imagePathKey))
+                    return imagePathKey;
                 var path = CardPool.compressGeneratedImagePath(cardPoolId, localizedResources, imagePathKey);
                 if (!await saveImageFromPath(cardPoolId, path, true))
                 {
