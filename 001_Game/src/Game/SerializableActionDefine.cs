@@ -52,8 +52,9 @@ namespace Game
             type = define.type;
             category = define.category;
             name = define.editorName;
-            inputDefines = define.inputDefines.Select(p => new SerializablePortDefine(p)).ToArray();
-            outputDefines = define.outputDefines.Select(p => new SerializablePortDefine(p)).ToArray();
+            // The enter and exit ports come from the define's type, not from the saved lists.
+            inputDefines = define.inputDefines.Where(p => p.GetPortType() == PortType.Value).Select(p => new SerializablePortDefine(p)).ToArray();
+            outputDefines = define.outputDefines.Where(p => p.GetPortType() == PortType.Value).Select(p => new SerializablePortDefine(p)).ToArray();
             graph = new SerializableActionNodeGraph(define.graph);
         }
 

@@ -1,5 +1,5 @@
-using System;
 using TouhouCardEngine;
+using TouhouHeartstone;
 
 namespace Game
 {
@@ -17,9 +17,34 @@ namespace Game
             _eventDefineFinder = eventDefineFinder;
         }
 
+        /// <summary>
+        /// Finds the define of an action node (by reference, or by name for old data) and the
+        /// event of an event entry, then builds the node's ports.
+        /// </summary>
         public void Define(Node node)
         {
-            throw new NotImplementedException();
+            switch (node)
+            {
+                case ActionNode actionNode:
+                    var define = _actionDefineFinder?.Invoke(actionNode.defineRef, actionNode.defineName);
+                    if (define != null)
+                    {
+                        actionNode.define = define;
+                        actionNode.defineRef ??= define.getReference();
+                    }
+                    break;
+                case EventEntryNode eventEntry when eventEntry.triggerTime != null:
+                    var eventDefine = _eventDefineFinder?.Invoke(eventEntry.triggerTime.defineRef);
+                    if (eventDefine != null)
+                        eventEntry.setEventDefine(eventDefine, eventEntry.triggerTime.type);
+                    break;
+                case EventRuleEntryNode eventRuleEntry when eventRuleEntry.triggerTime != null:
+                    var ruleEventDefine = _eventDefineFinder?.Invoke(eventRuleEntry.triggerTime.defineRef);
+                    if (ruleEventDefine != null)
+                        eventRuleEntry.setEventDefine(ruleEventDefine, eventRuleEntry.triggerTime.type);
+                    break;
+            }
+            node.Define();
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 
@@ -33,8 +34,28 @@ namespace TouhouCardEngine
         /// </summary>
         public static List<ActionDefine> loadDefinesFromAssemblies(Assembly[] assemblies)
         {
-            throw new NotImplementedException();
+            var defines = new List<ActionDefine>();
+            foreach (var assembly in assemblies.Distinct())
+            {
+                foreach (var type in assembly.GetTypes())
+                {
+                    foreach (var method in type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        var attribute = method.GetCustomAttribute<ActionNodeMethodAttribute>();
+                        if (attribute != null)
+                            defines.Add(new MethodActionDefine(method, attribute));
+                    }
+                    if (!type.IsAbstract && typeof(ActionDefine).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null)
+                        defines.Add((ActionDefine)Activator.CreateInstance(type));
+                }
+            }
+            return defines;
         }
+        /// <summary>
+        /// The enter and exit ports of an action that the control flow runs.
+        /// </summary>
+        internal static readonly PortDefine enterPortDefine = PortDefine.Value(typeof(ControlInput), "enter");
+        internal static readonly PortDefine exitPortDefine = PortDefine.Value(typeof(ControlOutput), "exit");
         public override string ToString() => $"{editorName}{{{cardPoolId},{defineId}}}";
         public abstract IEnumerable<PortDefine> inputDefines { get; }
         public abstract IEnumerable<PortDefine> outputDefines { get; }

@@ -78,8 +78,17 @@ namespace TouhouCardEngine
         /// </summary>
         public void DefineGeneratedActionDefine(GeneratedActionDefine define)
         {
-            throw new NotImplementedException();
+            generatedActionDefine = define;
+            foreach (var node in _nodes)
+            {
+                if (node is GeneratedActionEntryNode || node is GeneratedActionReturnNode)
+                    node.Define();
+            }
         }
+        /// <summary>
+        /// The generated action whose graph this is, or null.
+        /// </summary>
+        internal GeneratedActionDefine generatedActionDefine { get; set; }
         public IEnumerable<Node> nodes => _nodes;
         private List<Node> _nodes = new List<Node>();
         #endregion
@@ -136,6 +145,60 @@ namespace TouhouCardEngine
         }
         public IEnumerable<NodeConnection> connections => _connections;
         private List<NodeConnection> _connections = new List<NodeConnection>();
+        #endregion
+
+        #region 复制和引用
+        /// <summary>
+        /// A copy with copies of the nodes (their ports, default values and properties) and of the
+        /// connections between them.
+        /// </summary>
+        internal ActionGraph clone()
+        {
+            var graph = new ActionGraph();
+            var ports = new Dictionary<IPort, IPort>();
+            foreach (var node in _nodes)
+            {
+                var copy = node.clone(graph);
+                graph._nodes.Add(copy);
+                foreach (var (port, portCopy) in node.inputPorts.Zip(copy.inputPorts).Concat(node.outputPorts.Zip(copy.outputPorts)))
+                    ports[port] = portCopy;
+            }
+            IPort map(IPort port) => port != null && ports.TryGetValue(port, out var copy) ? copy : null;
+            foreach (var c in _connections)
+            {
+                graph._connections.Add(c is InvalidNodeConnection i ?
+                    new InvalidNodeConnection(map(i.source), i.srcPortName, i.srcNodeId, map(i.destination), i.destPortName, i.destNodeId, i.destParamIndex) :
+                    new NodeConnection(map(c.source), map(c.destination)));
+            }
+            return graph;
+        }
+        /// <summary>
+        /// Replaces the references that match (the actions of the nodes, the events of the entry
+        /// nodes, and the input default values, also inside lists) with what replace returns.
+        /// </summary>
+        internal void replaceReference(Func<object, bool> match, Func<object, object> replace)
+        {
+            object replaced(object value)
+            {
+                if (value != null && match(value))
+                    return replace(value);
+                if (value is System.Collections.IList list && !list.IsReadOnly)
+                {
+                    for (int i = 0; i < list.Count; i++)
+                        list[i] = replaced(list[i]);
+                }
+                return value;
+            }
+            foreach (var node in _nodes)
+            {
+                if (node is ActionNode actionNode && actionNode.defineRef != null)
+                    actionNode.defineRef = replaced(actionNode.defineRef) as ActionReference;
+                else if (node is EventEntryNode eventEntry && eventEntry.triggerTime?.defineRef != null)
+                    eventEntry.triggerTime.defineRef = replaced(eventEntry.triggerTime.defineRef) as EventReference;
+                foreach (var value in node.inputDefaultValues)
+                    value.value = replaced(value.value);
+            }
+        }
         #endregion
 
         /// <summary>

@@ -1,5 +1,3 @@
-using System;
-
 namespace TouhouCardEngine
 {
     /// <summary>
@@ -20,7 +18,8 @@ namespace TouhouCardEngine
         /// </summary>
         public override void Define()
         {
-            throw new NotImplementedException();
+            if (define != null)
+                definePorts(define.inputDefines, define.outputDefines);
         }
         public ControlInput getEnterPort()
         {

@@ -106,18 +106,43 @@ namespace TouhouCardEngine
 
         #region Actions
         /// <summary>
-        /// Runs the actions connected to the input.
+        /// Runs the actions connected to the input: the input's node, then the node its control
+        /// output leads to, and so on, until a node gives no output or the flow's scope is
+        /// terminated.
         /// </summary>
-        public Task runActions(Flow flow, ControlInput input)
+        public async Task runActions(Flow flow, ControlInput input)
         {
-            throw new NotImplementedException();
+            var lastFlow = currentFlow;
+            currentFlow = flow;
+            try
+            {
+                while (input != null && !flow.isTerminated)
+                {
+                    var output = await runNode(flow, input.node);
+                    input = output?.getConnectedInputPort();
+                }
+            }
+            finally
+            {
+                currentFlow = lastFlow;
+            }
         }
         /// <summary>
-        /// Evaluates the node of the output port and returns the port's value.
+        /// Evaluates the node of the output port and returns the port's value. A value already
+        /// set in the flow's scopes is used as it is; a node that is not run by the control flow
+        /// (it has no enter port) is run to compute it.
         /// </summary>
-        public Task<T> getValue<T>(Flow flow, ValueOutput output)
+        public async Task<T> getValue<T>(Flow flow, ValueOutput output)
         {
-            throw new NotImplementedException();
+            if (output == null)
+                return (T)flow.convertTo(null, typeof(T));
+            if (!flow.scope.tryGetValue(output, out var value) &&
+                output.node is ActionNode node && node.getEnterPort() == null)
+            {
+                await runNode(flow, node);
+                flow.scope.tryGetValue(output, out value);
+            }
+            return (T)flow.convertTo(value, typeof(T));
         }
         /// <summary>
         /// Runs what is connected to the port in the given scope and returns the flow holding the
@@ -125,7 +150,38 @@ namespace TouhouCardEngine
         /// </summary>
         public Flow checkControlInput(Flow flow, FlowScope scope, IPort port)
         {
-            throw new NotImplementedException();
+            var result = new Flow(flow, flow.env, scope);
+            Task task = port switch
+            {
+                ControlInput input => runActions(result, input),
+                ControlOutput output => runActions(result, output.getConnectedInputPort()),
+                ValueOutput output => getValue<object>(result, output),
+                ValueInput input => result.getValue<object>(input),
+                _ => Task.CompletedTask,
+            };
+            task.GetAwaiter().GetResult();
+            return result;
+        }
+        /// <summary>
+        /// Runs the define of an action node and returns the control output the flow goes on from.
+        /// A node whose define is unknown does nothing and lets the flow go on.
+        /// </summary>
+        private async Task<ControlOutput> runNode(Flow flow, Node node)
+        {
+            if (!(node is ActionNode actionNode))
+                return null;
+            if (actionNode.define == null)
+                return actionNode.getExitPort();
+            var lastNode = flow.currentNode;
+            flow.currentNode = actionNode;
+            try
+            {
+                return await actionNode.define.run(flow, actionNode);
+            }
+            finally
+            {
+                flow.currentNode = lastNode;
+            }
         }
         #endregion
 

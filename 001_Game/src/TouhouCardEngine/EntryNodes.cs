@@ -13,12 +13,18 @@ namespace TouhouCardEngine
         {
         }
         /// <summary>
-        /// Builds the condition input, the action output, and the target output and target
-        /// condition input of every target checker.
+        /// Builds the condition and tags inputs, the action output, and the target output and
+        /// target condition input of every target checker.
         /// </summary>
         public override void Define()
         {
-            throw new NotImplementedException();
+            var outputs = new List<PortDefine> { PassiveEntryNode.actionPortDefine };
+            for (int i = 0; i < targetCheckerList.Count; i++)
+            {
+                outputs.Add(new PortDefine(typeof(Card), getTargetPortName(i), "目标{0}", false, false, new[] { (i + 1).ToString() }));
+            }
+            definePorts(new[] { PassiveEntryNode.conditionPortDefine, EntryNodePorts.tagsPortDefine, targetConditionPortDefine },
+                outputs, d => targetCheckerList.Count);
         }
 
         #region 目标
@@ -38,17 +44,15 @@ namespace TouhouCardEngine
         {
             return "target" + index;
         }
-        private static string getTargetConditionPortName(int index)
-        {
-            return "targetCondition" + index;
-        }
         /// <summary>
-        /// The target condition input of checker index, or null when the node has no such port.
+        /// The target condition input of checker index (a params port, one per checker), or null
+        /// when the node has no such port.
         /// </summary>
         public ValueInput getTargetConditionPort(int index)
         {
-            return getInputPort<ValueInput>(getTargetConditionPortName(index));
+            return getParamInputPort(targetConditionPortDefine.name, index);
         }
+        private static readonly PortDefine targetConditionPortDefine = PortDefine.Value(typeof(bool), "targetCondition", "目标{0}的条件", true);
         /// <summary>
         /// One entry per target checker, in order; null where the port does not exist (yet).
         /// </summary>
@@ -56,7 +60,13 @@ namespace TouhouCardEngine
         {
             return Enumerable.Range(0, targetCheckerList.Count).Select(i => getTargetConditionPort(i)).ToArray();
         }
-        public List<TargetChecker> targetCheckerList { get; } = new List<TargetChecker>();
+        public List<TargetChecker> targetCheckerList { get; private set; } = new List<TargetChecker>();
+        internal override Node clone(ActionGraph graph)
+        {
+            var copy = (ActiveEntryNode)base.clone(graph);
+            copy.targetCheckerList = targetCheckerList.Select(c => new TargetChecker(c.targetType, c.errorTip)).ToList();
+            return copy;
+        }
         #endregion
 
         public ValueInput getTriggerCondtionValuePort()
@@ -69,7 +79,7 @@ namespace TouhouCardEngine
         }
         public string[] getTags()
         {
-            return getInputDefaultValue<string[]>(EntryNodePorts.tags) ?? Array.Empty<string>();
+            return EntryNodePorts.getTags(this);
         }
         public void setTags(params string[] tags)
         {
@@ -82,12 +92,15 @@ namespace TouhouCardEngine
     public class PassiveEntryNode : Node
     {
         /// <summary>
-        /// Builds the condition input and the action output.
+        /// Builds the condition, tags and piles inputs, and the action, enable and disable outputs.
         /// </summary>
         public override void Define()
         {
-            throw new NotImplementedException();
+            definePorts(inputDefines, new[] { actionPortDefine, onEnablePortDefine, onDisablePortDefine });
         }
+        protected static PortDefine[] inputDefines { get; } = new[] { conditionPortDefine, EntryNodePorts.tagsPortDefine, EntryNodePorts.pilesPortDefine };
+        protected static PortDefine onEnablePortDefine { get; } = PortDefine.Value(typeof(ControlOutput), "onEnableAction", "生效时");
+        protected static PortDefine onDisablePortDefine { get; } = PortDefine.Value(typeof(ControlOutput), "onDisableAction", "失效时");
         public ValueInput getTriggerCondtionValuePort()
         {
             return getInputPort<ValueInput>(EntryNodePorts.condition);
@@ -98,7 +111,7 @@ namespace TouhouCardEngine
         }
         public string[] getTags()
         {
-            return getInputDefaultValue<string[]>(EntryNodePorts.tags) ?? Array.Empty<string>();
+            return EntryNodePorts.getTags(this);
         }
         public void setTags(params string[] tags)
         {
@@ -133,11 +146,20 @@ namespace TouhouCardEngine
             triggerTime = new EventTriggerTime(define, type);
         }
         /// <summary>
-        /// Builds the condition input, the action output and one output per event variable.
+        /// Builds the passive entry's ports, with one output per event variable after the action.
         /// </summary>
         public override void Define()
         {
-            throw new NotImplementedException();
+            var outputs = EntryNodePorts.getEventVariableDefines(eventDefine, triggerTime?.type ?? EventTriggerTimeType.after)
+                .Prepend(actionPortDefine).Append(onEnablePortDefine).Append(onDisablePortDefine);
+            definePorts(inputDefines, outputs);
+        }
+        internal override Node clone(ActionGraph graph)
+        {
+            var copy = (EventEntryNode)base.clone(graph);
+            if (triggerTime != null)
+                copy.triggerTime = new EventTriggerTime(triggerTime.defineRef, triggerTime.type);
+            return copy;
         }
         public EventTriggerTime triggerTime { get; private set; }
         private EventDefine eventDefine;
@@ -148,11 +170,22 @@ namespace TouhouCardEngine
     public class AuraEntryNode : Node
     {
         /// <summary>
-        /// Builds the aura's ports: the update action, the affected card condition and the buff.
+        /// Builds the aura's ports: the affected card condition, the buff and the piles and ranges
+        /// inputs; the update action output, then the card being checked.
         /// </summary>
         public override void Define()
         {
-            throw new NotImplementedException();
+            definePorts(new[]
+            {
+                PortDefine.Value(typeof(bool), "affectCondition", "影响条件"),
+                PortDefine.Value(typeof(BuffDefine), "getAuraBuffDefine", "光环增益"),
+                EntryNodePorts.pilesPortDefine,
+                new PortDefine(typeof(PileNameCollection), EntryNodePorts.ranges, "影响范围", false, true),
+            }, new[]
+            {
+                PortDefine.Value(typeof(ControlOutput), "updateAction", "更新时"),
+                PortDefine.Value(typeof(Card), "card", "卡牌"),
+            });
         }
         public void setPiles(string[] piles)
         {
@@ -170,5 +203,22 @@ namespace TouhouCardEngine
         public const string tags = "tags";
         public const string piles = "piles";
         public const string ranges = "ranges";
+        public static readonly PortDefine tagsPortDefine = new PortDefine(typeof(EffectTagCollection), tags, "标签列表", false, true);
+        public static readonly PortDefine pilesPortDefine = new PortDefine(typeof(PileNameCollection), piles, "生效区域", false, true);
+        /// <summary>
+        /// The stored tags, an array or a tag collection.
+        /// </summary>
+        public static string[] getTags(Node node)
+        {
+            return (node.getInputDefaultValue(tags) as IEnumerable<string>)?.ToArray() ?? Array.Empty<string>();
+        }
+        /// <summary>
+        /// One output per variable of the event at the time; none for an unknown event.
+        /// </summary>
+        public static IEnumerable<PortDefine> getEventVariableDefines(EventDefine define, EventTriggerTimeType type)
+        {
+            return (define?.getVariableInfos(type) ?? Array.Empty<EventVariableInfo>())
+                .Where(v => v != null).Select(v => PortDefine.Value(v.type, v.name));
+        }
     }
 }

@@ -20,6 +20,8 @@ namespace TouhouCardEngine
                 _inputs.AddRange(inputs);
             if (outputs != null)
                 _outputs.AddRange(outputs);
+            if (graph != null)
+                graph.generatedActionDefine = this;
         }
 
         #region 节点
@@ -41,9 +43,40 @@ namespace TouhouCardEngine
         {
             return graph?.nodes.OfType<GeneratedActionReturnNode>().FirstOrDefault();
         }
-        public override Task<ControlOutput> run(Flow flow, Node node)
+        /// <summary>
+        /// Runs the action's graph in a flow of its own: the entry node gives the node's inputs,
+        /// the actions after it run, and the return node's inputs become the node's outputs.
+        /// </summary>
+        public override async Task<ControlOutput> run(Flow flow, Node node)
         {
-            throw new NotImplementedException();
+            var actionFlow = new Flow(flow.env);
+            var entryNode = getEntryNode();
+            foreach (var input in getValueDefines(_inputs))
+            {
+                object value;
+                if (input.isParams)
+                {
+                    var ports = node.getParamInputPorts(input.name).Where(p => p.hasValue()).ToArray();
+                    var array = Array.CreateInstance(input.type ?? typeof(object), ports.Length);
+                    for (int i = 0; i < ports.Length; i++)
+                        array.SetValue(await flow.getValue(ports[i], array.GetType().GetElementType()), i);
+                    value = array;
+                }
+                else
+                {
+                    value = await flow.getValue(node.getInputPort<ValueInput>(input.name), input.type);
+                }
+                actionFlow.setValue(entryNode?.getOutputPort<ValueOutput>(input.name), value);
+            }
+            var game = flow.env.game;
+            await game.runActions(actionFlow, entryNode?.getExitPort()?.getConnectedInputPort());
+            var returnNode = getReturnNode();
+            foreach (var output in getValueDefines(_outputs))
+            {
+                var value = await actionFlow.getValue(returnNode?.getInputPort<ValueInput>(output.name), output.type);
+                flow.setValue(node.getOutputPort<ValueOutput>(output.name), value);
+            }
+            return node.getOutputPort<ControlOutput>(exitPortDefine.name);
         }
         public ActionGraph graph { get; }
         #endregion
@@ -55,8 +88,18 @@ namespace TouhouCardEngine
         public void addOutput(PortDefine define) => _outputs.Add(define);
         public bool removeOutput(PortDefine define) => _outputs.Remove(define);
         public PortDefine getOutputDefine(string name) => _outputs.FirstOrDefault(d => d.name == name);
-        public override IEnumerable<PortDefine> inputDefines => _inputs;
-        public override IEnumerable<PortDefine> outputDefines => _outputs;
+        /// <summary>
+        /// The action's inputs, after the enter port of an action the control flow runs.
+        /// </summary>
+        public override IEnumerable<PortDefine> inputDefines => type == NodeDefineType.Function ? _inputs : _inputs.Prepend(enterPortDefine);
+        /// <summary>
+        /// The action's outputs, after the exit port of an action the control flow runs.
+        /// </summary>
+        public override IEnumerable<PortDefine> outputDefines => type == NodeDefineType.Function ? _outputs : _outputs.Prepend(exitPortDefine);
+        private static IEnumerable<PortDefine> getValueDefines(IEnumerable<PortDefine> defines)
+        {
+            return defines.Where(d => d.GetPortType() == PortType.Value);
+        }
         private List<PortDefine> _inputs = new List<PortDefine>();
         private List<PortDefine> _outputs = new List<PortDefine>();
         #endregion
@@ -67,7 +110,7 @@ namespace TouhouCardEngine
         /// </summary>
         public static string getEventName(ActionReference actionRef)
         {
-            throw new NotImplementedException();
+            return $"GeneratedActionEvent_{actionRef.cardPoolId}_{actionRef.defineId}";
         }
         public string getEventName()
         {
@@ -78,14 +121,14 @@ namespace TouhouCardEngine
         /// </summary>
         public EventVariableInfo[] getBeforeEventArgVarInfos()
         {
-            throw new NotImplementedException();
+            return getValueDefines(_inputs).Select(d => new EventVariableInfo(d.name, d.isParams ? d.type?.MakeArrayType() : d.type)).ToArray();
         }
         /// <summary>
         /// The event variables after the action has run: its inputs and outputs.
         /// </summary>
         public EventVariableInfo[] getAfterEventArgVarInfos()
         {
-            throw new NotImplementedException();
+            return getBeforeEventArgVarInfos().Concat(getValueDefines(_outputs).Select(d => new EventVariableInfo(d.name, d.type))).ToArray();
         }
         #endregion
 
@@ -98,14 +141,19 @@ namespace TouhouCardEngine
         /// </summary>
         public GeneratedActionDefine Clone()
         {
-            throw new NotImplementedException();
+            return new GeneratedActionDefine(graph?.clone(), defineId, type, category, editorName, _inputs.ToArray(), _outputs.ToArray())
+            {
+                cardPoolId = cardPoolId,
+                obsoleteMsg = obsoleteMsg,
+                obsoleteNames = obsoleteNames,
+            };
         }
         /// <summary>
         /// Replaces every reference value in the graph that matches with what replace returns for it.
         /// </summary>
         public void ReplaceReference(Func<object, bool> match, Func<object, object> replace)
         {
-            throw new NotImplementedException();
+            graph?.replaceReference(match, replace);
         }
         public int id => defineId;
     }

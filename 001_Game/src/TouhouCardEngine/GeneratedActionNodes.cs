@@ -1,4 +1,4 @@
-using System;
+using System.Linq;
 
 namespace TouhouCardEngine
 {
@@ -8,11 +8,14 @@ namespace TouhouCardEngine
     public class GeneratedActionEntryNode : Node
     {
         /// <summary>
-        /// Builds the exit control port and one value output per input of the action.
+        /// Builds the exit control port and one value output per input of the action its graph
+        /// belongs to.
         /// </summary>
         public override void Define()
         {
-            throw new NotImplementedException();
+            var inputs = graph?.generatedActionDefine?.inputDefines.Where(d => d.GetPortType() == PortType.Value) ?? Enumerable.Empty<PortDefine>();
+            definePorts(null, inputs.Select(d => new PortDefine(d.isParams ? d.type?.MakeArrayType() : d.type, d.name, d.displayName, false, false))
+                .Prepend(ActionDefine.exitPortDefine));
         }
         public ControlOutput getExitPort()
         {
@@ -25,11 +28,11 @@ namespace TouhouCardEngine
     public class GeneratedActionReturnNode : Node
     {
         /// <summary>
-        /// Builds one value input per output of the action.
+        /// Builds one value input per output of the action its graph belongs to.
         /// </summary>
         public override void Define()
         {
-            throw new NotImplementedException();
+            definePorts(graph?.generatedActionDefine?.outputDefines.Where(d => d.GetPortType() == PortType.Value), null);
         }
     }
 }

@@ -80,6 +80,67 @@ namespace TouhouCardEngine
             inputList.Insert(inputList.IndexOf(last) + 1, port);
             return port;
         }
+        /// <summary>
+        /// Builds the node's ports from the port defines, in their order: control defines give
+        /// control ports, the others value ports, and a params input as many ports as paramsCount
+        /// says (by default as many as it had, at least one). A port the node already has under
+        /// the same name, kind and param index is kept, so the graph's connections to it stay.
+        /// </summary>
+        protected void definePorts(IEnumerable<PortDefine> inputs, IEnumerable<PortDefine> outputs, Func<PortDefine, int> paramsCount = null)
+        {
+            var oldInputs = inputList;
+            inputList = new List<IPort>();
+            foreach (var define in inputs ?? Enumerable.Empty<PortDefine>())
+            {
+                if (define == null)
+                    continue;
+                if (define.GetPortType() == PortType.Control)
+                {
+                    inputList.Add(findPort(oldInputs, define, -1) ?? new ControlInput(this, define));
+                }
+                else if (define.isParams)
+                {
+                    int count = paramsCount?.Invoke(define) ??
+                        Math.Max(1, oldInputs.OfType<ValueInput>().Count(p => p.name == define.name && p.paramIndex >= 0));
+                    for (int i = 0; i < count; i++)
+                        inputList.Add(findPort(oldInputs, define, i) ?? new ValueInput(this, define, i));
+                }
+                else
+                {
+                    inputList.Add(findPort(oldInputs, define, -1) ?? new ValueInput(this, define));
+                }
+            }
+            var oldOutputs = outputList;
+            outputList = new List<IPort>();
+            foreach (var define in outputs ?? Enumerable.Empty<PortDefine>())
+            {
+                if (define == null)
+                    continue;
+                outputList.Add(findPort(oldOutputs, define, -1) ??
+                    (define.GetPortType() == PortType.Control ? new ControlOutput(this, define) : new ValueOutput(this, define)));
+            }
+        }
+        private static IPort findPort(List<IPort> ports, PortDefine define, int paramIndex)
+        {
+            var port = ports.FirstOrDefault(p => p.name == define.name && p.GetPortType() == define.GetPortType() &&
+                ((p as ValueInput)?.paramIndex ?? -1) == paramIndex);
+            switch (port)
+            {
+                case ValueInput valueInput:
+                    valueInput.define = define;
+                    break;
+                case ValueOutput valueOutput:
+                    valueOutput.define = define;
+                    break;
+                case ControlInput controlInput:
+                    controlInput.define = define;
+                    break;
+                case ControlOutput controlOutput:
+                    controlOutput.define = define;
+                    break;
+            }
+            return port;
+        }
         public IEnumerable<IPort> inputPorts => inputList;
         public IEnumerable<IPort> outputPorts => outputList;
         protected List<IPort> inputList = new List<IPort>();
@@ -142,6 +203,27 @@ namespace TouhouCardEngine
         private Dictionary<string, object> _props = new Dictionary<string, object>();
         #endregion
 
+        /// <summary>
+        /// A copy in the graph: the same define and data, its own ports, default values and
+        /// properties.
+        /// </summary>
+        internal virtual Node clone(ActionGraph graph)
+        {
+            var copy = (Node)MemberwiseClone();
+            copy.graph = graph;
+            copy.inputList = inputList.Select(p => copyPort(copy, p)).ToList();
+            copy.outputList = outputList.Select(p => copyPort(copy, p)).ToList();
+            copy._inputDefaultValues = _inputDefaultValues.Select(v => new InputDefaultValue(v.name, v.paramIndex, v.value)).ToList();
+            copy._props = new Dictionary<string, object>(_props);
+            return copy;
+        }
+        private static IPort copyPort(Node node, IPort port) => port switch
+        {
+            ValueInput p => new ValueInput(node, p.define, p.paramIndex),
+            ValueOutput p => new ValueOutput(node, p.define),
+            ControlInput p => new ControlInput(node, p.define),
+            _ => new ControlOutput(node, port.define),
+        };
         public override string ToString() => $"{GetType().Name}({id})";
         public int id { get; set; }
         public float posX { get; set; }

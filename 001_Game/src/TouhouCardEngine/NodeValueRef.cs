@@ -16,7 +16,19 @@ namespace TouhouCardEngine
         {
             return new NodeValueRef<T>(outputPort);
         }
+        /// <summary>
+        /// T for a NodeValueRef&lt;T&gt; type, else null.
+        /// </summary>
+        internal static Type getValueType(Type type)
+        {
+            return type != null && type.IsGenericType && type.GetGenericTypeDefinition() == typeof(NodeValueRef<>) ?
+                type.GetGenericArguments()[0] : null;
+        }
         public ValueOutput outputPort { get; }
+        /// <summary>
+        /// The flow the reference was given to a node in; value evaluates in it.
+        /// </summary>
+        internal Flow flow { get; set; }
     }
     public class NodeValueRef<T> : NodeValueRef
     {
@@ -24,15 +36,32 @@ namespace TouhouCardEngine
         {
         }
         /// <summary>
-        /// Evaluates the referenced output in the flow.
+        /// Evaluates the referenced output in the flow; default(T) when nothing is referenced.
         /// </summary>
-        public Task<T> getValue(Flow flow)
+        public async Task<T> getValue(Flow flow)
         {
-            throw new NotImplementedException();
+            if (outputPort == null)
+                return default;
+            return (T)flow.convertTo(await flow.env.game.getValue<object>(flow, outputPort), typeof(T));
         }
         /// <summary>
-        /// Evaluates the referenced output again in the flow it was made in.
+        /// Evaluates the referenced output again in the flow it was made in: in a new scope, so
+        /// no value computed before in that scope is reused.
         /// </summary>
-        public T value => throw new NotImplementedException();
+        public T value
+        {
+            get
+            {
+                flow.EnterScope();
+                try
+                {
+                    return getValue(flow).GetAwaiter().GetResult();
+                }
+                finally
+                {
+                    flow.ExitScope();
+                }
+            }
+        }
     }
 }

@@ -35,7 +35,23 @@ namespace TouhouCardEngine
         /// </summary>
         public static bool CanTypeConvert(Type from, Type to)
         {
-            throw new NotImplementedException();
+            if (from == null || to == null)
+                return false;
+            // A port that takes a value reference connects to outputs of the referenced type.
+            from = NodeValueRef.getValueType(from) ?? from;
+            to = NodeValueRef.getValueType(to) ?? to;
+            // An object or a base type may hold a value of the other type when the graph runs.
+            if (to.IsAssignableFrom(from) || from.IsAssignableFrom(to))
+                return true;
+            if (to.IsArray && (from.IsArray || from == typeof(Array)))
+                return from == typeof(Array) || CanTypeConvert(from.GetElementType(), to.GetElementType());
+            if (isNumber(from) && isNumber(to))
+                return true;
+            return Flow.canConvert(from, to);
+        }
+        private static bool isNumber(Type type)
+        {
+            return type.IsEnum || (type.IsPrimitive && type != typeof(bool) && type != typeof(char));
         }
         /// <summary>
         /// The arguments that fill the display name's format; never null.

@@ -33,7 +33,7 @@ namespace TouhouCardEngine
         public override string ToString() => PortConnections.toString(this);
         public string name => define?.name;
         public Node node { get; }
-        public PortDefine define { get; }
+        public PortDefine define { get; internal set; }
         public int paramIndex { get; }
         public bool isOutput => false;
         public IEnumerable<NodeConnection> connections => PortConnections.of(this);
@@ -53,7 +53,7 @@ namespace TouhouCardEngine
         public override string ToString() => PortConnections.toString(this);
         public string name => define?.name;
         public Node node { get; }
-        public PortDefine define { get; }
+        public PortDefine define { get; internal set; }
         public bool isOutput => true;
         public IEnumerable<NodeConnection> connections => PortConnections.of(this);
     }
@@ -73,10 +73,10 @@ namespace TouhouCardEngine
         /// <summary>
         /// The value output that carries the result of the actions entered through this port.
         /// </summary>
-        public ValueOutput output => throw new NotImplementedException();
+        public ValueOutput output => node?.getOutputPorts<ValueOutput>().FirstOrDefault();
         public string name => define?.name;
         public Node node { get; }
-        public PortDefine define { get; }
+        public PortDefine define { get; internal set; }
         public bool isOutput => false;
         public IEnumerable<NodeConnection> connections => PortConnections.of(this);
     }
@@ -99,7 +99,7 @@ namespace TouhouCardEngine
         public override string ToString() => PortConnections.toString(this);
         public string name => define?.name;
         public Node node { get; }
-        public PortDefine define { get; }
+        public PortDefine define { get; internal set; }
         public bool isOutput => true;
         public IEnumerable<NodeConnection> connections => PortConnections.of(this);
     }

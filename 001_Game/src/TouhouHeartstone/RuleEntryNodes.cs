@@ -1,4 +1,5 @@
-using System;
+using System.Collections.Generic;
+using System.Linq;
 using TouhouCardEngine;
 
 namespace TouhouHeartstone
@@ -22,7 +23,8 @@ namespace TouhouHeartstone
         /// </summary>
         public override void Define()
         {
-            throw new NotImplementedException();
+            definePorts(null, EntryNodePorts.getEventVariableDefines(eventDefine, triggerTime?.type ?? EventTriggerTimeType.after)
+                .Prepend(PassiveEntryNode.actionPortDefine));
         }
         public EventTriggerTime triggerTime { get; private set; }
         private EventDefine eventDefine;
@@ -37,11 +39,15 @@ namespace TouhouHeartstone
             this.logicType = logicType;
         }
         /// <summary>
-        /// Builds the ports of the logic type.
+        /// Builds the ports of the logic type: the action output, and the player of the logics
+        /// that run for a player entering or leaving.
         /// </summary>
         public override void Define()
         {
-            throw new NotImplementedException();
+            var outputs = new List<PortDefine> { PassiveEntryNode.actionPortDefine };
+            if (logicType == GameRuleLogicType.PlayerEnter || logicType == GameRuleLogicType.PlayerExit)
+                outputs.Add(PortDefine.Value(typeof(Player), "player", "玩家"));
+            definePorts(null, outputs);
         }
         public GameRuleLogicType logicType { get; }
     }

@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using TouhouCardEngine;
 using UnityEngine;
@@ -30,19 +29,38 @@ namespace TouhouHeartstone
         /// </summary>
         public static EventEntryNode findEventEntryNode(ActionGraph graph, string eventName)
         {
-            throw new NotImplementedException();
+            if (eventName == null)
+                return null;
+            // The name may be the event's own, or the name of the time before or after it.
+            return graph?.nodes?.OfType<EventEntryNode>().FirstOrDefault(n =>
+                n.triggerTime?.defineRef?.eventName == eventName || n.triggerTime?.getTimeName() == eventName);
         }
         public static ActiveEntryNode createActiveEntryNode(ActionGraph graph, float posX, float posY)
         {
-            throw new NotImplementedException();
+            return addEntryNode(graph, new ActiveEntryNode(graph.getUniqueNodeId()), posX, posY);
         }
         public static PassiveEntryNode createPassiveEntryNode(ActionGraph graph, float posX, float posY)
         {
-            throw new NotImplementedException();
+            return addEntryNode(graph, new PassiveEntryNode() { id = graph.getUniqueNodeId() }, posX, posY);
         }
         public static EventEntryNode createEventEntryNode(ActionGraph graph, EventDefine eventDefine, EventTriggerTimeType triggerType, float posX, float posY)
         {
-            throw new NotImplementedException();
+            var node = new EventEntryNode(new EventTriggerTime(eventDefine, triggerType)) { id = graph.getUniqueNodeId() };
+            node.setEventDefine(eventDefine, triggerType);
+            return addEntryNode(graph, node, posX, posY);
+        }
+        /// <summary>
+        /// Adds the entry node at the position with its ports, and a condition that holds until
+        /// something is connected to it, as the loaded entry nodes have.
+        /// </summary>
+        private static T addEntryNode<T>(ActionGraph graph, T node, float posX, float posY) where T : Node
+        {
+            node.posX = posX;
+            node.posY = posY;
+            graph.addNode(node);
+            node.Define();
+            node.setInputDefaultValue("condition", true);
+            return node;
         }
         /// <summary>
         /// The smallest rectangle holding the positions of the graph's nodes; an empty rectangle
