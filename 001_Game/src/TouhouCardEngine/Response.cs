@@ -1,4 +1,5 @@
 using System;
+using MessagePack;
 
 namespace TouhouCardEngine
 {
@@ -6,6 +7,7 @@ namespace TouhouCardEngine
     /// Base of the players' responses.
     /// </summary>
     [Serializable]
+    [MessagePackObject]
     public class Response : IResponse
     {
     }

@@ -1,4 +1,5 @@
 using System;
+using MessagePack;
 using TouhouCardEngine;
 
 namespace TouhouHeartstone
@@ -7,15 +8,24 @@ namespace TouhouHeartstone
     /// The stored form of a <see cref="HearthstoneOption"/>.
     /// </summary>
     [Serializable]
+    [MessagePackObject]
     public class SerializableHearthstoneOption
     {
+        [Key(0)]
         public int randomSeed;
+        [Key(1)]
         public int[] sortedPlayers;
+        [Key(2)]
         public bool shuffle;
+        [Key(3)]
         public float timeoutForInitReplace;
+        [Key(4)]
         public float timeoutForTurn;
+        [Key(5)]
         public int startGem;
+        [Key(6)]
         public int gameRuleMode;
+        [Key(7)]
         public CardPoolInfoPack[] cardPools;
 
         public SerializableHearthstoneOption()
