@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's animation and particle objects (Animator, Animation, AnimationClip, AnimationCurve with linear evaluation, Keyframe, Gradient, ParticleSystem and its modules): declarations that store their values; nothing animates.
+// Stand-in for UnityEngine's animation and particle objects (Animator with its controller's clips as states, Animation, AnimationClip, AnimationCurve with linear evaluation, Keyframe, Gradient, ParticleSystem and its modules): declarations that store their values; nothing animates.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,9 +22,52 @@ namespace UnityEngine
         public void ResetTrigger(string name) { _params[name] = false; }
         public void Play(string stateName) { Play(stateName, -1, float.NegativeInfinity); }
         public void Play(string stateName, int layer) { Play(stateName, layer, float.NegativeInfinity); }
-        public void Play(string stateName, int layer, float normalizedTime) { currentStateName = stateName; }
+        public void Play(string stateName, int layer, float normalizedTime)
+        {
+            currentStateName = stateName;
+            AnimationClip clip = findClip(StringToHash(stateName));
+            _stateLength = clip == null ? 0f : clip.length;
+            _stateStartedAt = Time.time - (float.IsInfinity(normalizedTime) ? 0f : normalizedTime * _stateLength);
+        }
         public void Rebind() { _params.Clear(); }
         public void Update(float deltaTime) { }
+        /// <summary>The states are the controller's clips, on one layer.</summary>
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+        public int layerCount { get { return runtimeAnimatorController == null ? 0 : 1; } }
+        public bool HasState(int layerIndex, int stateID) { return layerIndex < layerCount && findClip(stateID) != null; }
+        /// <summary>The state last played, timed on the loop's clock by its clip's length.</summary>
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            float time = _stateLength > 0f ? (Time.time - _stateStartedAt) / _stateLength : 1f;
+            return new AnimatorStateInfo(StringToHash(currentStateName), _stateLength, time);
+        }
+        public static int StringToHash(string name)
+        {
+            int hash = 17;
+            foreach (char c in name ?? string.Empty) hash = hash * 31 + c;
+            return hash;
+        }
+        float _stateStartedAt;
+        float _stateLength;
+        AnimationClip findClip(int hash)
+        {
+            AnimationClip[] clips = runtimeAnimatorController == null ? null : runtimeAnimatorController.animationClips;
+            return clips == null ? null : clips.FirstOrDefault(c => c != null && StringToHash(c.name) == hash);
+        }
+    }
+
+    public class RuntimeAnimatorController : Object
+    {
+        public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
+    }
+
+    public struct AnimatorStateInfo
+    {
+        readonly int _nameHash;
+        internal AnimatorStateInfo(int nameHash, float length, float normalizedTime) { _nameHash = nameHash; this.length = length; this.normalizedTime = normalizedTime; }
+        public float length { get; }
+        public float normalizedTime { get; }
+        public bool IsName(string name) { return Animator.StringToHash(name) == _nameHash; }
     }
 
     public sealed class AnimationState

@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 using Game.BattleTable;
 
@@ -6,7 +5,8 @@ namespace Game.Animations
 {
     /// <summary>
     /// Table animation that plays a TableEffect of define, from the card sourceCardId to the card
-    /// targetCardId (-1 for none), or over area.
+    /// targetCardId (-1 for none), or over area, until the effect has finished or, when persistent,
+    /// has played its duration.
     /// </summary>
     public class TableEffectAnim : TableAnimation
     {
@@ -25,9 +25,35 @@ namespace Game.Animations
 
         public TableArea area { get; protected set; }
 
+        protected override IEnumerator play(BattleTableManager table)
+        {
+            return update(table);
+        }
+
         public virtual IEnumerator update(BattleTableManager table)
         {
-            throw new NotImplementedException();
+            var info = new VisualEffectInfo();
+            if (define.type == AnimationType.Area)
+            {
+                info.srcTransform = table.getAreaTransform(area);
+            }
+            else
+            {
+                if (sourceCardId >= 0)
+                    info.srcTransform = table.getCardTransform(sourceCardId);
+                if (targetCardId >= 0)
+                    info.destTransform = table.getCardTransform(targetCardId);
+            }
+            TableEffect effect = table.createEffect(define, info);
+            if (!effect)
+                yield break;
+            onEffectCreated(effect);
+            while (effect && !effect.isFinished() && effect.state != EffectState.Dormant)
+            {
+                effect.update(_deltaTime);
+                yield return null;
+            }
+            table.removeEffect(effect);
         }
 
         /// <summary>

@@ -1,9 +1,11 @@
+using System.Collections;
 using UnityEngine;
 
 namespace Game.BattleTable
 {
     /// <summary>
-    /// Plays the animator state animName and finishes when the state has played to its end.
+    /// Plays the animator state animName and finishes when the state has played to its end, or at
+    /// once when the animator has no such state.
     /// </summary>
     public class AnimAnim : TableAnimation
     {
@@ -14,6 +16,19 @@ namespace Game.BattleTable
         {
             _animator = animator;
             _animName = animName;
+        }
+
+        protected override IEnumerator play(BattleTableManager table)
+        {
+            if (!AnimHelper.hasAnim(_animator, _animName, out int layer))
+                yield break;
+            _animator.Play(_animName, layer, 0);
+            do
+            {
+                yield return null;
+            }
+            while (_animator && _animator.isActiveAndEnabled && _animator.GetCurrentAnimatorStateInfo(layer).IsName(_animName)
+                && _animator.GetCurrentAnimatorStateInfo(layer).normalizedTime < 1);
         }
     }
 }

@@ -1,5 +1,5 @@
-using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Game.BattleTable
 {
@@ -16,19 +16,33 @@ namespace Game.BattleTable
         }
 
         /// <summary>
-        /// True when nextGroup may start while this group is still playing.
+        /// True when nextGroup may start while this group is still playing: every animation of the
+        /// group lets it.
         /// </summary>
         public bool continueNextGroup(AnimationGroup nextGroup)
         {
-            throw new NotImplementedException();
+            return this.All(anim => anim.continueNextGroup(nextGroup));
         }
 
         /// <summary>
-        /// Advances the animations of the group and removes the finished ones.
+        /// Advances the animations of the group, each unless an earlier one of the group blocks it,
+        /// and removes the finished ones.
         /// </summary>
         public void update(BattleTableManager table, float deltaTime)
         {
-            throw new NotImplementedException();
+            foreach (TableAnimation anim in ToArray())
+            {
+                int index = IndexOf(anim);
+                if (index < 0)
+                    continue;
+                bool blocked = false;
+                for (int i = 0; i < index && !blocked; i++)
+                    blocked = this[i].blockAnimInGroup(anim);
+                if (blocked)
+                    continue;
+                if (anim.update(table, deltaTime))
+                    Remove(anim);
+            }
         }
     }
 }

@@ -1,10 +1,10 @@
-using System;
 using UnityEngine;
 
 namespace Game.BattleTable
 {
     /// <summary>
-    /// The arrow drawn while a target is chosen.
+    /// The arrow drawn while a target is chosen: it stands at its start, faces its end, and its
+    /// length on z is the distance between them.
     /// </summary>
     public class AttackArrow : MonoBehaviour
     {
@@ -18,7 +18,14 @@ namespace Game.BattleTable
         /// </summary>
         public void connect(BattleTableManager table, Vector3 from, Vector3 to)
         {
-            throw new NotImplementedException();
+            Vector3 start = table.TableToWorldPosition(from);
+            Vector3 end = table.TableToWorldPosition(to);
+            transform.position = start;
+            if (end != start)
+                transform.forward = end - start;
+            Vector3 scale = transform.localScale;
+            scale.z = Vector3.Distance(start, end);
+            transform.localScale = scale;
         }
     }
 }

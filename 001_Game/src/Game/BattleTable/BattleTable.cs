@@ -7,8 +7,8 @@ namespace Game.BattleTable
     /// <summary>
     /// The battle table scene object. Each part is a child named like its property (less a
     /// "Transform" suffix), bound on first use, so the manager can read them in its own Awake. Table
-    /// space is the space the manager places cards in. Raises onClickNoWhere when the pointer goes
-    /// down on the table's background child.
+    /// space is the space the manager places cards in: the local space of the table object. Raises
+    /// onClickNoWhere when the pointer goes down on the table's background child.
     /// </summary>
     public class BattleTable : MonoBehaviour
     {
@@ -466,41 +466,48 @@ namespace Game.BattleTable
         }
 
         /// <summary>
-        /// Advances the table's own views by deltaTime.
+        /// Advances the table's own views by deltaTime: the hands, fields and head slots put their
+        /// cards in place.
         /// </summary>
         public void update(float deltaTime)
         {
-            throw new NotImplementedException();
+            SelfHandList.align();
+            EnemyHandList.align();
+            SelfField.align();
+            EnemyField.align();
+            SelfMaster.HeadSlots.align();
+            EnemyMaster.HeadSlots.align();
         }
 
         public Vector3 WorldToTablePosition(Vector3 worldPos)
         {
-            throw new NotImplementedException();
+            return transform.InverseTransformPoint(worldPos);
         }
 
         public Vector3 WorldToTableScale(Vector3 worldScale)
         {
-            throw new NotImplementedException();
+            Vector3 scale = transform.lossyScale;
+            return new Vector3(worldScale.x / scale.x, worldScale.y / scale.y, worldScale.z / scale.z);
         }
 
         public float WorldToTableDistance(float worldDis)
         {
-            throw new NotImplementedException();
+            return worldDis / transform.lossyScale.x;
         }
 
         public Vector3 TableToWorldPosition(Vector3 tablePos)
         {
-            throw new NotImplementedException();
+            return transform.TransformPoint(tablePos);
         }
 
         public Vector3 TableToWorldScale(Vector3 tableScale)
         {
-            throw new NotImplementedException();
+            return Vector3.Scale(tableScale, transform.lossyScale);
         }
 
         public float TableToWorldDistance(float tableDis)
         {
-            throw new NotImplementedException();
+            return tableDis * transform.lossyScale.x;
         }
 
         private void onBackgroundPointerDownCallback(PointerEventData eventData)

@@ -1,7 +1,7 @@
-using System;
 using System.Collections.Generic;
 using TouhouCardEngine;
 using TouhouCardEngine.Interfaces;
+using TouhouHeartstone;
 
 namespace Game.BattleTable
 {
@@ -36,72 +36,86 @@ namespace Game.BattleTable
 
         public Player getOwner()
         {
-            throw new NotImplementedException();
+            return card.owner;
         }
 
+        /// <summary>
+        /// Visibility is the card's own, for a snapshot that of the card it was taken from.
+        /// </summary>
         public bool isVisibleTo(Player player)
         {
-            throw new NotImplementedException();
+            Card live = card as Card ?? (card as CardSnapshot)?.card;
+            return live != null && live.isCardVisibleTo(player);
         }
 
         public bool isSkill()
         {
-            throw new NotImplementedException();
+            return card.isSkill();
         }
 
         public int getCost()
         {
-            throw new NotImplementedException();
+            return card.getCost(_game);
         }
 
         public int getAttack()
         {
-            throw new NotImplementedException();
+            return card.getAttack(_game);
         }
 
         public int getLife()
         {
-            throw new NotImplementedException();
+            return card.getLife(_game);
         }
 
         public int getCurrentLife()
         {
-            throw new NotImplementedException();
+            return card.getCurrentLife(_game);
         }
 
         public int getArmor()
         {
-            throw new NotImplementedException();
+            return card.getArmor(_game);
         }
 
         public string[] getTags()
         {
-            throw new NotImplementedException();
+            return card.getTags(_game);
         }
 
+        /// <summary>
+        /// The buffs of the card, for a snapshot those of the card it was taken from.
+        /// </summary>
         public IEnumerable<Buff> getBuffs()
         {
-            throw new NotImplementedException();
+            Card live = card as Card ?? (card as CardSnapshot)?.card;
+            return live != null ? live.getBuffs() : new Buff[0];
         }
 
-        public bool isUsed => throw new NotImplementedException();
+        /// <summary>
+        /// Used this turn (a skill).
+        /// </summary>
+        public bool isUsed => card.getProp<bool>(_game, "isUsed");
 
-        public bool isModifiedUnplayable => throw new NotImplementedException();
+        /// <summary>
+        /// Made unplayable by a change of its keywords; an unplayable define shows no cost instead.
+        /// </summary>
+        public bool isModifiedUnplayable => card.hasKeyword(_game, "unplayable");
 
-        public bool hasShield => throw new NotImplementedException();
+        public bool hasShield => card.getProp<bool>(_game, "hasShield");
 
-        public bool isStealth => throw new NotImplementedException();
+        public bool isStealth => card.getProp<bool>(_game, "hasStealth");
 
-        public bool isFrozen => throw new NotImplementedException();
+        public bool isFrozen => card.getProp<bool>(_game, "isFrozen");
 
-        public bool isTaunt => throw new NotImplementedException();
+        public bool isTaunt => card.hasKeyword(_game, "taunt");
 
-        public bool hasDeathRattle => throw new NotImplementedException();
+        public bool hasDeathRattle => card.hasDeathRattle(_game);
 
-        public bool isLethal => throw new NotImplementedException();
+        public bool isLethal => card.hasKeyword(_game, "poisonous");
 
-        public bool isDrain => throw new NotImplementedException();
+        public bool isDrain => card.hasKeyword(_game, "drain");
 
-        public bool isSilenced => throw new NotImplementedException();
+        public bool isSilenced => card.isSilenced(_game);
     }
 }

@@ -38,6 +38,11 @@ namespace Game.BattleTable
             return add();
         }
 
+        protected override void onItemAdded(RatingCardItem item)
+        {
+            item.onVoteClick += (i, vote) => onItemVoteClick?.Invoke(indexOf(i), vote);
+        }
+
         private void onAcceptButtonClickCallback()
         {
             onAccept?.Invoke();

@@ -1,3 +1,5 @@
+using System.Collections;
+
 namespace Game.BattleTable
 {
     /// <summary>
@@ -5,5 +7,10 @@ namespace Game.BattleTable
     /// </summary>
     public class ClearDeadAnchorAnimation : TableAnimation
     {
+        protected override IEnumerator play(BattleTableManager table)
+        {
+            table.clearDeadCardAnchors();
+            yield break;
+        }
     }
 }

@@ -13,6 +13,9 @@ namespace Game.BattleTable
         [SerializeField]
         private Transform _hoverTransform;
 
+        [SerializeField]
+        private float _cardHeight = 3;
+
         /// <summary>
         /// The point above the pile where cards leave and enter it.
         /// </summary>
@@ -37,7 +40,7 @@ namespace Game.BattleTable
         /// </summary>
         public float getCardHeight()
         {
-            throw new NotImplementedException();
+            return _cardHeight;
         }
 
         void IPointerClickHandler.OnPointerClick(PointerEventData eventData)

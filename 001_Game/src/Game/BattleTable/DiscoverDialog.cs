@@ -43,7 +43,12 @@ namespace Game.BattleTable
         public bool isShowing
         {
             get { return _isShowing; }
-            set { throw new NotImplementedException(); }
+            set
+            {
+                _isShowing = value;
+                foreach (DiscoverItem item in _items)
+                    item.gameObject.SetActive(value);
+            }
         }
 
         public void setActive(bool value)

@@ -7,10 +7,13 @@ namespace Game.BattleTable
 {
     /// <summary>
     /// Animation of one engine event. startUpdate plays as soon as the animation starts;
-    /// logicUpdate plays after the event has run, canceledUpdate instead when it was canceled.
+    /// logicUpdate plays after the event has run, canceledUpdate instead when it was canceled. The
+    /// animations of the event's children, nested in insertedAnims, play after it, group by group.
     /// </summary>
     public abstract class EventAnimation : TableAnimation
     {
+        private bool _varChanged;
+
         public IEventArg eventArg { get; set; }
 
         /// <summary>
@@ -23,7 +26,6 @@ namespace Game.BattleTable
         /// </summary>
         public virtual void init(BattleTableManager table)
         {
-            throw new NotImplementedException();
         }
 
         /// <summary>
@@ -31,7 +33,6 @@ namespace Game.BattleTable
         /// </summary>
         public virtual void postEvent(BattleTableManager table)
         {
-            throw new NotImplementedException();
         }
 
         public virtual IEnumerator startUpdate(BattleTableManager table)
@@ -49,20 +50,68 @@ namespace Game.BattleTable
             yield break;
         }
 
+        protected override IEnumerator play(BattleTableManager table)
+        {
+            yield return startUpdate(table);
+            yield return pauseWhileNotCompleted();
+            if (eventArg.isCanceled)
+            {
+                yield return canceledUpdate(table);
+            }
+            else
+            {
+                IEnumerator logic = logicUpdate(table);
+                // stopWhenCanceled ends the logic by throwing, as a return from the coroutine would.
+                while (true)
+                {
+                    try
+                    {
+                        if (!logic.MoveNext())
+                            break;
+                    }
+                    catch (AnimationStoppedException)
+                    {
+                        break;
+                    }
+                    yield return logic.Current;
+                }
+            }
+            // Groups added while one plays are played too, in the order they came.
+            for (int i = 0; i < insertedAnims.Count; i++)
+            {
+                AnimationGroup group = insertedAnims[i];
+                group.update(table, _deltaTime);
+                while (group.Count > 0)
+                {
+                    yield return null;
+                    group.update(table, _deltaTime);
+                }
+            }
+        }
+
+        public override bool update(BattleTableManager table, float deltaTime)
+        {
+            bool finished = base.update(table, deltaTime);
+            _varChanged = false;
+            return finished;
+        }
+
         /// <summary>
         /// True while a variable changed by setVar has not been taken up by the animation yet.
         /// </summary>
         public bool isVarChanged()
         {
-            throw new NotImplementedException();
+            return _varChanged;
         }
 
         /// <summary>
-        /// Hands a new value of an event variable to the playing animation.
+        /// Hands a new value of an event variable to the playing animation; its next update takes it
+        /// up through startData.
         /// </summary>
         public void setVar(string varName, object value)
         {
-            throw new NotImplementedException();
+            startData.setVar(varName, value);
+            _varChanged = true;
         }
 
         /// <summary>
@@ -70,7 +119,8 @@ namespace Game.BattleTable
         /// </summary>
         protected void stopWhenCanceled(BattleTableManager table)
         {
-            throw new NotImplementedException();
+            if (eventArg.isCanceled)
+                throw new AnimationStoppedException();
         }
 
         /// <summary>
@@ -78,7 +128,12 @@ namespace Game.BattleTable
         /// </summary>
         protected IEnumerator pauseWhileNotCompleted()
         {
-            throw new NotImplementedException();
+            while (eventArg.state != EventState.End)
+                yield return null;
+        }
+
+        private sealed class AnimationStoppedException : Exception
+        {
         }
     }
 

@@ -1,4 +1,5 @@
-using System;
+using MukioI18n;
+using TMPro;
 using UI;
 using UnityEngine;
 
@@ -17,6 +18,12 @@ namespace Game.BattleTable
         [SerializeField]
         private PositionLerp _positionLerp;
 
+        [SerializeField]
+        private TextMeshPro _damageText;
+
+        [TranslateMsg("疲劳时显示的伤害（{0}：伤害值）")]
+        public const string FATIGUE_DAMAGE = "疲劳！受到{0}点伤害";
+
         public Animator animator => _animator;
 
         public PositionLerp positionLerp => _positionLerp;
@@ -30,6 +37,7 @@ namespace Game.BattleTable
         {
             _animator = GetComponent<Animator>();
             _positionLerp = transform.Find("PositionLerp").GetComponent<PositionLerp>();
+            _damageText = transform.Find("PositionLerp/DamageText").GetComponent<TextMeshPro>();
         }
 
         public void setActive(bool value)
@@ -42,7 +50,7 @@ namespace Game.BattleTable
         /// </summary>
         public void setDamage(int damage, LangManager lang)
         {
-            throw new NotImplementedException();
+            _damageText.text = lang._(FATIGUE_DAMAGE, damage);
         }
     }
 }

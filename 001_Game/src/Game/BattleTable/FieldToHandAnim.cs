@@ -1,9 +1,12 @@
+using System.Collections;
 using TouhouCardEngine;
+using UnityEngine;
 
 namespace Game.BattleTable
 {
     /// <summary>
-    /// Takes a previewed servant back from the field to its place in the hand.
+    /// Takes a previewed servant back from the field to its place in the hand; the hand card glides
+    /// back from where the servant stood.
     /// </summary>
     public class FieldToHandAnim : TableAnimation
     {
@@ -18,6 +21,16 @@ namespace Game.BattleTable
             _from = from;
             _to = to;
             _position = position;
+        }
+
+        protected override IEnumerator play(BattleTableManager table)
+        {
+            if (!table.tryGetServant(_cardId, out Servant servant))
+                yield break;
+            Vector3 position = servant.positionLerp.transform.position;
+            table.removeServant(_cardId);
+            HandItem hand = table.createHand(table.getCardDescriptor(_cardId), _to.owner, _position);
+            hand.card.positionLerp.transform.position = position;
         }
     }
 }

@@ -1,4 +1,4 @@
-using System;
+using UnityEngine;
 
 namespace Game.BattleTable
 {
@@ -9,7 +9,7 @@ namespace Game.BattleTable
     {
         public void setExpand(bool expand)
         {
-            throw new NotImplementedException();
+            GetComponent<Animator>().SetBool("isExpand", expand);
         }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 namespace Game.BattleTable
@@ -29,7 +28,7 @@ namespace Game.BattleTable
         /// </summary>
         public void setSpellReady(bool value)
         {
-            throw new NotImplementedException();
+            animator.SetBool("isSpellReady", value);
         }
 
         /// <summary>
@@ -37,12 +36,18 @@ namespace Game.BattleTable
         /// </summary>
         public void startHovered(bool isSelf)
         {
-            throw new NotImplementedException();
+            animator.SetBool("isSelf", isSelf);
+            animator.SetBool("isHovered", true);
         }
 
         public void stopHovered()
         {
-            throw new NotImplementedException();
+            animator.SetBool("isHovered", false);
+        }
+
+        public override float getHeight()
+        {
+            return _card.height;
         }
 
         public void destroy()

@@ -100,7 +100,7 @@ namespace Game.BattleTable
         /// </summary>
         public void setOpen(bool value)
         {
-            throw new NotImplementedException();
+            animator.SetBool("isOpen", value);
         }
 
         void IPointerEnterHandler.OnPointerEnter(PointerEventData eventData)

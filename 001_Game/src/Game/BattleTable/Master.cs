@@ -1,4 +1,5 @@
 using System;
+using TMPro;
 using UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -40,6 +41,9 @@ namespace Game.BattleTable
         [SerializeField]
         private HeadSlots _headSlots;
 
+        [SerializeField]
+        private TextMeshPro _healText;
+
         public ParticleSystem healEffectPrefab => _healEffectPrefab;
 
         public PropertyNumber attackNumber => _attackNumber;
@@ -77,6 +81,7 @@ namespace Game.BattleTable
             _stealthObj = transform.Find("Stealth").gameObject;
             _shackleObj = transform.Find("Shackle").gameObject;
             _headSlots = transform.Find("HeadSlots").GetComponent<HeadSlots>();
+            _healText = transform.Find("HealText").GetComponent<TextMeshPro>();
         }
 
         public void setImageSprite(Sprite sprite)
@@ -140,7 +145,8 @@ namespace Game.BattleTable
         /// </summary>
         public void setHighlight(bool highlight, bool target = false)
         {
-            throw new NotImplementedException();
+            animator.SetBool("isHighlight", highlight);
+            animator.SetBool("isTarget", target);
         }
 
         /// <summary>
@@ -148,15 +154,20 @@ namespace Game.BattleTable
         /// </summary>
         public void showHealText(int value)
         {
-            throw new NotImplementedException();
+            _healText.text = "+" + value;
+            _healText.gameObject.SetActive(true);
         }
 
         /// <summary>
-        /// Returns the master to its state at the start of a match.
+        /// Returns the master to its state at the start of a match: no secrets, no markers, no heal
+        /// text, its animator at its first state.
         /// </summary>
         public void reset()
         {
-            throw new NotImplementedException();
+            HeadSlots.clear();
+            setShield(false);
+            _healText.gameObject.SetActive(false);
+            animator.Rebind();
         }
 
         void IPointerClickHandler.OnPointerClick(PointerEventData eventData)

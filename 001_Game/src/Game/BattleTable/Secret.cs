@@ -1,4 +1,3 @@
-using System;
 using UI;
 using UnityEngine;
 
@@ -38,7 +37,7 @@ namespace Game.BattleTable
         /// </summary>
         public void setSecretOpen(bool value)
         {
-            throw new NotImplementedException();
+            animator.SetBool("isOpen", value);
         }
 
         /// <summary>
@@ -46,7 +45,12 @@ namespace Game.BattleTable
         /// </summary>
         public void setMission(bool value)
         {
-            throw new NotImplementedException();
+            animator.SetBool("isMission", value);
+        }
+
+        public override float getHeight()
+        {
+            return _card.height;
         }
 
         public void destroy()

@@ -1,16 +1,32 @@
-using System;
+using System.Collections.Generic;
+using TMPro;
 using UnityEngine;
 
 namespace Game.BattleTable
 {
     /// <summary>
-    /// Marker over a chosen target, showing the order numbers (from 1) under which it was chosen.
+    /// Marker over a chosen target, showing the order numbers (from 1) under which it was chosen in
+    /// its child "Number", which follows the marker smoothly.
     /// </summary>
     public class SelectionTarget : MonoBehaviour
     {
+        [SerializeField]
+        private TextMeshPro _numberText;
+
+        [SerializeField]
+        private float _followSpeed = 10;
+
+        private readonly List<int> _numbers = new List<int>();
+
+        private void Awake()
+        {
+            _numberText = transform.Find("Number").GetComponent<TextMeshPro>();
+        }
+
         public void addNumber(int number)
         {
-            throw new NotImplementedException();
+            _numbers.Add(number);
+            _numberText.text = string.Join(",", _numbers);
         }
 
         /// <summary>
@@ -18,7 +34,8 @@ namespace Game.BattleTable
         /// </summary>
         public void updateNumberPosition(float deltaTime)
         {
-            throw new NotImplementedException();
+            Transform number = _numberText.transform;
+            number.position = Vector3.Lerp(number.position, transform.position, 1 - Mathf.Exp(-_followSpeed * deltaTime));
         }
     }
 }

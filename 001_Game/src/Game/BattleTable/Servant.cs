@@ -1,14 +1,16 @@
 using System;
+using TMPro;
 using UI;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 namespace Game.BattleTable
 {
     /// <summary>
     /// A servant on the field: image, attack and life numbers and one marker object per keyword
-    /// state.
+    /// state. Relays pointer and drag events as C# events carrying the servant itself.
     /// </summary>
-    public class Servant : TableUnit
+    public class Servant : TableUnit, IPointerClickHandler, IEventSystemHandler, IBeginDragHandler, IDragHandler, IEndDragHandler, IPointerEnterHandler, IPointerExitHandler, IPointerUpHandler
     {
         public SimpleAnim onHeal;
         public SimpleAnim onSilenceTrue;
@@ -50,11 +52,28 @@ namespace Game.BattleTable
         [SerializeField]
         private GameObject _sealedObj;
 
+        [SerializeField]
+        private TextMeshPro _healText;
+
         public ParticleSystem healEffectPrefab => _healEffectPrefab;
 
         public PropertyNumber attackNumber => _attackNumber;
 
         public PropertyNumber lifeNumber => _lifeNumber;
+
+        public event Action<Servant, PointerEventData> onClick;
+
+        public event Action<Servant, PointerEventData> onBeginDrag;
+
+        public event Action<Servant, PointerEventData> onDrag;
+
+        public event Action<Servant, PointerEventData> onEndDrag;
+
+        public event Action<Servant, PointerEventData> onPointerEnter;
+
+        public event Action<Servant, PointerEventData> onPointerExit;
+
+        public event Action<Servant, PointerEventData> onPointerUp;
 
         public override void autoBind()
         {
@@ -70,6 +89,7 @@ namespace Game.BattleTable
             _lifeDrainObj = transform.Find("LifeDrain").gameObject;
             _shackleObj = transform.Find("Shackle").gameObject;
             _sealedObj = transform.Find("Sealed").gameObject;
+            _healText = transform.Find("HealText").GetComponent<TextMeshPro>();
         }
 
         public void setImageSprite(Sprite sprite)
@@ -133,7 +153,8 @@ namespace Game.BattleTable
         /// </summary>
         public void setHighlight(bool highlight, bool target)
         {
-            throw new NotImplementedException();
+            animator.SetBool("isHighlight", highlight);
+            animator.SetBool("isTarget", target);
         }
 
         /// <summary>
@@ -141,12 +162,48 @@ namespace Game.BattleTable
         /// </summary>
         public void showHealText(int value)
         {
-            throw new NotImplementedException();
+            _healText.text = "+" + value;
+            _healText.gameObject.SetActive(true);
         }
 
         public void destroy()
         {
             UnityEngine.Object.Destroy(base.gameObject);
+        }
+
+        void IPointerClickHandler.OnPointerClick(PointerEventData eventData)
+        {
+            onClick?.Invoke(this, eventData);
+        }
+
+        void IBeginDragHandler.OnBeginDrag(PointerEventData eventData)
+        {
+            onBeginDrag?.Invoke(this, eventData);
+        }
+
+        void IDragHandler.OnDrag(PointerEventData eventData)
+        {
+            onDrag?.Invoke(this, eventData);
+        }
+
+        void IEndDragHandler.OnEndDrag(PointerEventData eventData)
+        {
+            onEndDrag?.Invoke(this, eventData);
+        }
+
+        void IPointerEnterHandler.OnPointerEnter(PointerEventData eventData)
+        {
+            onPointerEnter?.Invoke(this, eventData);
+        }
+
+        void IPointerExitHandler.OnPointerExit(PointerEventData eventData)
+        {
+            onPointerExit?.Invoke(this, eventData);
+        }
+
+        void IPointerUpHandler.OnPointerUp(PointerEventData eventData)
+        {
+            onPointerUp?.Invoke(this, eventData);
         }
     }
 }

@@ -57,17 +57,17 @@ namespace Game.BattleTable
         /// </summary>
         public void setOpen(bool value)
         {
-            throw new NotImplementedException();
+            animator.SetBool("isOpen", value);
         }
 
         public void setUsable(bool value)
         {
-            throw new NotImplementedException();
+            animator.SetBool("isCanUse", value);
         }
 
         public void setHighlight(bool value)
         {
-            throw new NotImplementedException();
+            animator.SetBool("isHighlight", value);
         }
 
         void IPointerClickHandler.OnPointerClick(PointerEventData eventData)

@@ -65,9 +65,13 @@ namespace Game.BattleTable
             return _opponentCustomCards;
         }
 
+        /// <summary>
+        /// Empties the mulligan and the opponent's custom cards.
+        /// </summary>
         public void clearChoices()
         {
-            throw new NotImplementedException();
+            getMulliganDialog().clear();
+            getOpponentCustomCards().clear();
         }
 
         /// <summary>
@@ -75,7 +79,7 @@ namespace Game.BattleTable
         /// </summary>
         public void setHomebrewMode()
         {
-            throw new NotImplementedException();
+            getOpponentCustomCards().gameObject.SetActive(true);
         }
 
         /// <summary>
@@ -83,7 +87,7 @@ namespace Game.BattleTable
         /// </summary>
         public void setCustomMode()
         {
-            throw new NotImplementedException();
+            getOpponentCustomCards().gameObject.SetActive(false);
         }
 
         private void onMulliganItemPointerEnterCallback(int index)

@@ -1,4 +1,3 @@
-using System;
 using UI;
 using UnityEngine;
 
@@ -17,6 +16,9 @@ namespace Game.BattleTable
 
         [SerializeField]
         private PositionLerp _positionLerp;
+
+        [SerializeField]
+        private float _height = 3;
 
         public Animator animator => _animator;
 
@@ -38,7 +40,7 @@ namespace Game.BattleTable
         /// </summary>
         public virtual float getHeight()
         {
-            throw new NotImplementedException();
+            return _height;
         }
     }
 }

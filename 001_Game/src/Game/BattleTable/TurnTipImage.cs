@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 namespace Game.BattleTable
@@ -41,7 +40,10 @@ namespace Game.BattleTable
         /// </summary>
         public void play()
         {
-            throw new NotImplementedException();
+            setActive(true);
+            Animator animator = GetComponent<Animator>();
+            if (animator)
+                animator.Rebind();
         }
     }
 }

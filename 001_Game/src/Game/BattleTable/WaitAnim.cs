@@ -1,3 +1,6 @@
+using System.Collections;
+using UnityEngine;
+
 namespace Game.BattleTable
 {
     /// <summary>
@@ -10,6 +13,11 @@ namespace Game.BattleTable
         public WaitAnim(float duration)
         {
             _duration = duration;
+        }
+
+        protected override IEnumerator play(BattleTableManager table)
+        {
+            yield return new WaitForSeconds(_duration);
         }
     }
 }
