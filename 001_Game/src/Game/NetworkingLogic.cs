@@ -328,6 +328,14 @@ namespace Game
         }
         #endregion
 
+        /// <summary>
+        /// Sends a chat message to the other players of the room; they get it through OnRecvChat.
+        /// </summary>
+        public Task SendChat(string message)
+        {
+            return clientLogic.sendChat(message);
+        }
+
         public Task StartGame()
         {
             return clientLogic.curNetwork.GameStart();

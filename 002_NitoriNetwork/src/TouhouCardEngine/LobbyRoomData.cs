@@ -81,7 +81,8 @@ public class LobbyRoomData
 		return new LobbyRoomData(IP, Port, RoomID, OwnerId, RoomName, IsLocked ? "******" : "")
 		{
 			PlayerCount = PlayerCount,
-			MaxPlayerCount = MaxPlayerCount
+			MaxPlayerCount = MaxPlayerCount,
+			Mode = Mode
 		};
 	}
 }

@@ -23,8 +23,17 @@ namespace TouhouCardEngine
         public string name { get; set; }
         [Key(2)]
         public RoomPlayerType type { get; set; }
-        [Key(3)]
+        [IgnoreMember]
         public Dictionary<string, object> propDict { get; set; } = new Dictionary<string, object>();
+        /// <summary>
+        /// 序列化时的玩家属性：属性值经ObjectProxy包装，反序列化后还原为原来的类型
+        /// </summary>
+        [Key(3)]
+        public Dictionary<string, object> proxiedPropDict
+        {
+            get => RoomData.proxy(propDict);
+            set => propDict = RoomData.convertBack(value);
+        }
 
         [SerializationConstructor]
         public RoomPlayerData(int id, string name, RoomPlayerType type)
@@ -37,7 +46,7 @@ namespace TouhouCardEngine
         public bool hasProp(string name) => propDict.ContainsKey(name);
         public T getProp<T>(string name)
         {
-            if (propDict.TryGetValue(name, out var value) && value is T t)
+            if (propDict.TryGetValue(name, out var value) && RoomData.tryCast(value, out T t))
                 return t;
             return default;
         }
