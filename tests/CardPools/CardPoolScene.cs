@@ -13,15 +13,22 @@ namespace Tests.CardPools
     /// </summary>
     public sealed class CardPoolScene : IDisposable
     {
-        public readonly string dir = Path.Combine(Path.GetTempPath(), "cardpools-" + Guid.NewGuid().ToString("N"));
+        public readonly string dir;
         public readonly GameObject root;
         public readonly MainManager main;
         public readonly CardManager card;
+        private readonly bool _ownsDir;
 
-        public CardPoolScene()
+        /// <summary>
+        /// A new data folder, or the one of an earlier scene (which is then left to that scene to
+        /// delete).
+        /// </summary>
+        public CardPoolScene(string dir = null)
         {
-            Application.persistentDataPath = Path.Combine(dir, "persistent");
-            Application.streamingAssetsPath = Path.Combine(dir, "StreamingAssets");
+            _ownsDir = dir == null;
+            this.dir = dir ?? Path.Combine(Path.GetTempPath(), "cardpools-" + Guid.NewGuid().ToString("N"));
+            Application.persistentDataPath = Path.Combine(this.dir, "persistent");
+            Application.streamingAssetsPath = Path.Combine(this.dir, "StreamingAssets");
             Directory.CreateDirectory(Application.persistentDataPath);
             root = new GameObject("Game");
             root.SetActive(false);
@@ -44,7 +51,8 @@ namespace Tests.CardPools
         public void Dispose()
         {
             UnityEngine.Object.DestroyImmediate(root);
-            try { Directory.Delete(dir, true); } catch (IOException) { }
+            if (_ownsDir)
+                try { Directory.Delete(dir, true); } catch (IOException) { }
         }
     }
 }

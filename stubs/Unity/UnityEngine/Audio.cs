@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.AudioClip (an interleaved float sample buffer), AudioSource (stores what it plays; no sound), AudioType, and the WAV/Ogg decoding behind UnityWebRequestMultimedia (NVorbis for Ogg).
+// Stand-in for UnityEngine.AudioClip (an interleaved float sample buffer), AudioSource (stores what it plays; no sound), AudioType, and the WAV/Ogg/MP3 decoding behind UnityWebRequestMultimedia (NVorbis for Ogg, NLayer for MP3).
 using System;
 using System.IO;
 using System.Text;
@@ -44,12 +44,28 @@ namespace UnityEngine
             return true;
         }
 
-        /// <summary>Decodes a WAV (PCM 8/16/24/32-bit, float) or Ogg Vorbis file; null when the format can't be read here (MPEG).</summary>
+        /// <summary>Decodes a WAV (PCM 8/16/24/32-bit, float), Ogg Vorbis or MP3 file; null for other formats.</summary>
         internal static AudioClip decode(byte[] bytes, AudioType type, string name)
         {
             if (type == AudioType.WAV) return decodeWav(bytes, name);
             if (type == AudioType.OGGVORBIS) return decodeOgg(bytes, name);
+            if (type == AudioType.MPEG) return decodeMp3(bytes, name);
             return null;
+        }
+        static AudioClip decodeMp3(byte[] bytes, string name)
+        {
+            using (var reader = new NLayer.MpegFile(new MemoryStream(bytes)))
+            {
+                int ch = reader.Channels;
+                var all = new System.Collections.Generic.List<float>();
+                var buf = new float[4096 * ch];
+                int n;
+                while ((n = reader.ReadSamples(buf, 0, buf.Length)) > 0)
+                    for (int i = 0; i < n; i++) all.Add(buf[i]);
+                AudioClip clip = Create(name, Math.Max(1, all.Count / ch), ch, reader.SampleRate, false);
+                all.CopyTo(0, clip._data, 0, Math.Min(all.Count, clip._data.Length));
+                return clip;
+            }
         }
         static AudioClip decodeOgg(byte[] bytes, string name)
         {
