@@ -155,6 +155,13 @@ namespace Controllers
 		{
 			while (classMap is { })
 			{
+				// A type built through its BsonConstructor (the engine's references) keeps the
+				// properties the constructor takes.
+				if (classMap.ClassType.GetConstructors().Any(c => c.GetCustomAttribute<BsonConstructorAttribute>() != null))
+				{
+					classMap = classMap.BaseClassMap;
+					continue;
+				}
 				foreach (var memberMap in classMap.DeclaredMemberMaps.ToArray())
 				{
 					if (memberMap.MemberInfo.MemberType == MemberTypes.Property)
