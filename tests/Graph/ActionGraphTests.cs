@@ -150,6 +150,22 @@ namespace Tests.Graph
         }
 
         [Fact]
+        public async Task doUntilReadsItsConditionAgainAfterEachPass()
+        {
+            // do n = n + 1 until n >= 3 (at most 10 passes).
+            var loop = node(ID.DoUntilAction);
+            loop.setInputDefaultValue("maxRepeatTime", 10);
+            var one = node(ID.IntegerOperation);
+            one.setInputDefaultValue("a", 1);
+            connect(loop, "action", setTempVariable("n", operation(IntegerOperator.add, tempVariable("n"), "return", one)));
+            connect(compare(CompareOperator.greaterEquals, tempVariable("n"), "return", 3), "return", loop, "condition");
+
+            await run(loop);
+
+            Assert.Equal(3, flow.getFlowVariable("n"));
+        }
+
+        [Fact]
         public async Task whereEvaluatesItsConditionForEachElement()
         {
             var array = node(ID.CreateArray);

@@ -83,8 +83,9 @@ namespace TouhouCardEngine
         /// <summary>
         /// Builds the node's ports from the port defines, in their order: control defines give
         /// control ports, the others value ports, and a params input as many ports as paramsCount
-        /// says (by default as many as it had, at least one). A port the node already has under
-        /// the same name, kind and param index is kept, so the graph's connections to it stay.
+        /// says (by default as many as it had or has default values for, at least one). A port the
+        /// node already has under the same name, kind and param index is kept, so the graph's
+        /// connections to it stay.
         /// </summary>
         protected void definePorts(IEnumerable<PortDefine> inputs, IEnumerable<PortDefine> outputs, Func<PortDefine, int> paramsCount = null)
         {
@@ -100,8 +101,9 @@ namespace TouhouCardEngine
                 }
                 else if (define.isParams)
                 {
-                    int count = paramsCount?.Invoke(define) ??
-                        Math.Max(1, oldInputs.OfType<ValueInput>().Count(p => p.name == define.name && p.paramIndex >= 0));
+                    int count = paramsCount?.Invoke(define) ?? Math.Max(1, Math.Max(
+                        oldInputs.OfType<ValueInput>().Count(p => p.name == define.name && p.paramIndex >= 0),
+                        _inputDefaultValues.Where(v => v.name == define.name).Select(v => v.paramIndex + 1).DefaultIfEmpty().Max()));
                     for (int i = 0; i < count; i++)
                         inputList.Add(findPort(oldInputs, define, i) ?? new ValueInput(this, define, i));
                 }
