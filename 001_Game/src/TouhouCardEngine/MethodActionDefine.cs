@@ -20,6 +20,7 @@ namespace TouhouCardEngine
         {
             _method = method;
             _parameters = method.GetParameters();
+            _attributes = _parameters.Select(p => p.GetCustomAttribute<ActionNodeParamAttribute>()).ToArray();
             category = attribute.category;
             type = attribute.type;
             var obsolete = method.GetCustomAttribute<ObsoleteAttribute>();
@@ -38,9 +39,10 @@ namespace TouhouCardEngine
                 var returnAttribute = method.ReturnParameter.GetCustomAttribute<ActionNodeParamAttribute>();
                 valueOutputs.Add(new PortDefine(_returnType, returnPortName, returnAttribute?.displayName, false, false, null, getMetas(method.ReturnParameter)));
             }
-            foreach (var parameter in _parameters)
+            for (int i = 0; i < _parameters.Length; i++)
             {
-                var paramAttribute = parameter.GetCustomAttribute<ActionNodeParamAttribute>();
+                var parameter = _parameters[i];
+                var paramAttribute = _attributes[i];
                 if (paramAttribute == null)
                     continue;
                 var parameterType = parameter.ParameterType.IsByRef ? parameter.ParameterType.GetElementType() : parameter.ParameterType;
@@ -66,7 +68,7 @@ namespace TouhouCardEngine
             var args = new object[_parameters.Length];
             for (int i = 0; i < args.Length; i++)
             {
-                args[i] = await getArgument(flow, node, _parameters[i]);
+                args[i] = await getArgument(flow, node, _parameters[i], _attributes[i]);
             }
             object result;
             try
@@ -92,10 +94,9 @@ namespace TouhouCardEngine
             }
             return node.getOutputPort<ControlOutput>(exitPortDefine.name);
         }
-        private static async Task<object> getArgument(Flow flow, Node node, ParameterInfo parameter)
+        private static async Task<object> getArgument(Flow flow, Node node, ParameterInfo parameter, ActionNodeParamAttribute attribute)
         {
             var type = parameter.ParameterType;
-            var attribute = parameter.GetCustomAttribute<ActionNodeParamAttribute>();
             if (attribute == null)
                 return getInjected(flow, node, type);
             if (type == typeof(ControlInput))
@@ -172,6 +173,7 @@ namespace TouhouCardEngine
         private const string returnPortName = "return";
         private readonly MethodInfo _method;
         private readonly ParameterInfo[] _parameters;
+        private readonly ActionNodeParamAttribute[] _attributes;
         private readonly Type _returnType;
         private readonly List<PortDefine> _inputs = new List<PortDefine>();
         private readonly List<PortDefine> _outputs = new List<PortDefine>();
