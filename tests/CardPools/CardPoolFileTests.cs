@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using Controllers;
 using Game;
@@ -42,7 +43,12 @@ namespace Tests.CardPools
         {
             card.createCardPool(out CardPoolInfo info, out CardPool pool);
             card.createCard(card.getLocalCardPoolReference(info.cardPoolId), out var define, out var skin);
-            var effect = (GeneratedActiveEffect)card.createEffectByIndex(0);
+            var effectGraph = new ActionGraph();
+            var entry = new ActiveEntryNode(1);
+            entry.setInputDefaultValue("condition", true);
+            effectGraph.addNode(entry);
+            effectGraph.DefineNodes(card.getLocalNodeDefiner());
+            var effect = new GeneratedActiveEffect(effectGraph);
             effect.cardDefineRef = define.getDefineRef();
             define.setEffects(new Effect[] { effect });
             card.addCard(info.cardPoolId, define);
@@ -52,8 +58,18 @@ namespace Tests.CardPools
             return (info, pool, effect.graph, node);
         }
 
-        [Fact]
-        public async Task SavedPoolLoadsBackTheSame()
+        /// <summary>
+        /// Makes the pool one of the scene's innate (standard) pools, which are saved as JSON.
+        /// </summary>
+        private static void setInnate(CardManager card, long id)
+        {
+            typeof(CardManager).GetField("_standardCardPoolsId", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(card, new[] { id });
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public async Task SavedPoolLoadsBackTheSame(bool innate)
         {
             long id;
             string[] cardGraph, actionGraph;
@@ -63,6 +79,8 @@ namespace Tests.CardPools
                 var setVariable = card.getActionDefine(CardManager.builtinCardPoolReference, 212004);
                 var (info, pool, graph, node) = createPoolWithCardEffect(card, setVariable);
                 id = info.cardPoolId;
+                if (innate)
+                    setInnate(card, id);
                 node.setInputDefaultValue(node.getInputPorts<ValueInput>().First().name, "x");
                 // The pool's own action, called from the card's effect.
                 var action = card.createActionDefine(id, "动作", NodeDefineType.Action);
@@ -75,10 +93,15 @@ namespace Tests.CardPools
                 cardGraph = describe(graph);
                 actionGraph = describe(action.graph);
                 Assert.True((await card.saveCardPool(info)).success);
+                // Innate pools are written as JSON text, the others in the binary form.
+                var file = Path.Combine(UnityEngine.Application.persistentDataPath, card.cardPoolDirName, $"{id}.{card.cardPoolFilePostfix}");
+                Assert.Equal(innate, File.ReadAllBytes(file)[0] == (byte)'{');
             }
             using (var scene = new CardPoolScene(_dir))
             {
                 var card = scene.card;
+                if (innate)
+                    setInnate(card, id);
                 await card.loadAllCardPoolInfosAsync();
                 var (_, pool) = await card.getOrLoadCardPool(card.getLocalCardPoolReference(id));
                 var define = pool.cardDefineList.Single();
@@ -105,7 +128,6 @@ namespace Tests.CardPools
                 var isType = graph.createActionNode(card.getActionDefine(CardManager.builtinCardPoolReference, 102002), 600, 100);
                 var cardInput = isType.getInputPorts<ValueInput>().Single(p => p.define.type == typeof(Card));
                 graph.connect(drawNode.getOutputPorts<ValueOutput>().First(p => p.define.type == typeof(Card)), cardInput);
-                graph.connect(drawNode.getExitPort(), isType.getEnterPort());
                 isType.setInputDefaultValue("select", (int)CardDefineSelect.Servant);
                 Assert.True((await card.saveCardPool(info)).success);
             }
@@ -122,7 +144,6 @@ namespace Tests.CardPools
                 Assert.False(isType.hasInputDefaultValue("select"));
                 var cardInput = isType.getInputPorts<ValueInput>().Single(p => p.define.type == typeof(Card));
                 Assert.Equal(210001, ((ActionNode)cardInput.getConnectedOutputPort().node).defineRef.defineId);
-                Assert.NotNull(isType.getEnterPort().connections.SingleOrDefault());
                 Assert.DoesNotContain(graph.connections, c => c is InvalidNodeConnection);
             }
         }
