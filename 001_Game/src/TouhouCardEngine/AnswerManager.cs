@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
 using System.Threading.Tasks;
 
 namespace TouhouCardEngine
@@ -9,7 +12,8 @@ namespace TouhouCardEngine
     public class AnswerManager
     {
         /// <summary>
-        /// Raised for every response a player gives, in the order they arrive.
+        /// Raised for every response the game takes (a player's, or a timed out request's
+        /// default), in the order they are taken: feeding them back in that order replays a game.
         /// </summary>
         public event Action<IResponse> onResponse;
         /// <summary>
@@ -17,11 +21,78 @@ namespace TouhouCardEngine
         /// </summary>
         public IRequest[] getAllRequests()
         {
-            throw new NotImplementedException();
+            lock (_pending)
+                return _pending.Select(p => p.request).ToArray();
         }
+        /// <summary>
+        /// Answers the first waiting request that asks the player and accepts the response. A
+        /// response no request waits for is ignored.
+        /// </summary>
         public Task answer(int playerId, IResponse response)
         {
-            throw new NotImplementedException();
+            PendingRequest pending;
+            lock (_pending)
+            {
+                pending = _pending.FirstOrDefault(p => p.request.playersId.Contains(playerId) && p.request.isValidResponse(playerId, response));
+                if (pending == null)
+                    return Task.CompletedTask;
+                _pending.Remove(pending);
+            }
+            if (response is Response r)
+                r.playerId = playerId;
+            complete(pending, response);
+            return Task.CompletedTask;
         }
+        /// <summary>
+        /// Asks the request's players and waits for the first valid response; after timeout seconds
+        /// (none when 0 or less) the request's default response is taken.
+        /// </summary>
+        internal Task<IResponse> ask(Request request, float timeout)
+        {
+            var pending = new PendingRequest(request, timeout);
+            lock (_pending)
+                _pending.Add(pending);
+            if (timeout > 0)
+            {
+                Task.Delay(TimeSpan.FromSeconds(timeout)).ContinueWith(_ =>
+                {
+                    lock (_pending)
+                    {
+                        if (!_pending.Remove(pending))
+                            return;
+                    }
+                    complete(pending, request.getDefaultResponse());
+                });
+            }
+            return pending.completion.Task;
+        }
+        /// <summary>
+        /// The timer of the waiting request, or null.
+        /// </summary>
+        internal ITimer getTimer(IRequest request)
+        {
+            lock (_pending)
+                return _pending.FirstOrDefault(p => p.request == request);
+        }
+        void complete(PendingRequest pending, IResponse response)
+        {
+            onResponse?.Invoke(response);
+            pending.completion.TrySetResult(response);
+        }
+
+        class PendingRequest : ITimer
+        {
+            public PendingRequest(Request request, float time)
+            {
+                this.request = request;
+                this.time = time;
+            }
+            public Request request { get; }
+            public float time { get; }
+            public float remainedTime => Math.Max(0, time - (float)_watch.Elapsed.TotalSeconds);
+            public TaskCompletionSource<IResponse> completion { get; } = new TaskCompletionSource<IResponse>();
+            readonly Stopwatch _watch = Stopwatch.StartNew();
+        }
+        readonly List<PendingRequest> _pending = new List<PendingRequest>();
     }
 }

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
+using TouhouCardEngine.Histories;
 using TouhouCardEngine.Interfaces;
 using TouhouCardEngine.Shared;
 
@@ -56,39 +58,96 @@ namespace TouhouCardEngine
         /// </summary>
         public CardSnapshot getCardSnapshotBeforeEvent(ICardData card, IEventArg eventArg)
         {
-            throw new NotImplementedException();
+            var source = getCardOf(card);
+            if (source == null)
+                return null;
+            var snapshot = snapshotCard(source);
+            triggers.revertChanges(snapshot, triggers.getEventIndexBefore(eventArg));
+            return snapshot;
         }
         /// <summary>
-        /// The card as it was just after the event happened.
+        /// The card as it was just after the event happened (as it is now while the event runs).
         /// </summary>
         public CardSnapshot getCardSnapshotAfterEvent(ICardData card, IEventArg eventArg)
         {
-            throw new NotImplementedException();
+            var source = getCardOf(card);
+            if (source == null)
+                return null;
+            var snapshot = snapshotCard(source);
+            if (eventArg is EventArg arg && arg.endChangeIndex >= 0)
+                triggers.revertChanges(snapshot, arg.endChangeIndex);
+            return snapshot;
+        }
+        static Card getCardOf(ICardData card)
+        {
+            return card is CardSnapshot snapshot ? snapshot.card : card as Card;
+        }
+        /// <summary>
+        /// The cards in the players' piles, player by player and pile by pile.
+        /// </summary>
+        internal IEnumerable<Card> getCardsInPiles()
+        {
+            return players.SelectMany(p => p.getPiles().ToArray()).SelectMany(p => p.ToArray());
+        }
+        internal void recordChange(CardChange change)
+        {
+            trigger.recordChange(change);
+        }
+        /// <summary>
+        /// Moves the card into the pile at the position (the end when out of range), recording the
+        /// change, then updates its passive effects.
+        /// </summary>
+        internal async Task moveCard(Card card, Pile to, int position)
+        {
+            var from = card.pile;
+            recordChange(new CardPileChange(card, from, from?.indexOf(card) ?? -1, card.owner));
+            from?.removeValue(card);
+            card.pile = to;
+            if (to != null)
+            {
+                to.insertValue(position, card);
+                card.owner = to.owner;
+            }
+            await updateCardEffects(card);
         }
         #endregion
 
         #region Defines
         /// <summary>
+        /// Adds card pools' defines to the game, where getDefine and getBuffDefine find them.
+        /// </summary>
+        public void addDefines(IEnumerable<CardDefine> cardDefines, IEnumerable<BuffDefine> buffDefines = null)
+        {
+            foreach (var define in cardDefines ?? Enumerable.Empty<CardDefine>())
+                _defines[(define.cardPoolId, define.id)] = define;
+            foreach (var define in buffDefines ?? Enumerable.Empty<BuffDefine>())
+                _buffDefines[(define.cardPoolId, define.id)] = define;
+        }
+        /// <summary>
         /// The card define the reference names, among the card pools of the game.
         /// </summary>
         public CardDefine getDefine(DefineReference defineRef)
         {
-            throw new NotImplementedException();
+            return defineRef == null ? null : getDefine(defineRef.cardPoolId, defineRef.defineId);
         }
         public CardDefine getDefine(long cardPoolId, int defineId)
         {
-            throw new NotImplementedException();
+            _defines.TryGetValue((cardPoolId, defineId), out var define);
+            return define;
         }
         /// <summary>
         /// Every card define of the card pools of the game.
         /// </summary>
         public CardDefine[] getDefines()
         {
-            throw new NotImplementedException();
+            return _defines.Values.ToArray();
         }
         public BuffDefine getBuffDefine(DefineReference defineRef)
         {
-            throw new NotImplementedException();
+            if (defineRef == null)
+                return null;
+            _buffDefines.TryGetValue((defineRef.cardPoolId, defineRef.defineId), out var define);
+            return define;
         }
         #endregion
 
@@ -102,6 +161,207 @@ namespace TouhouCardEngine
                 return value;
             return null;
         }
+        public void setProp(string propName, object value)
+        {
+            _props[propName] = value;
+        }
+        #endregion
+
+        #region Events
+        /// <summary>
+        /// Runs an event of the built-in define T with the variables: the triggers before it, its
+        /// action unless it is canceled, the triggers after it.
+        /// </summary>
+        internal Task<EventArg> doEvent<T>(Func<EventArg, Task> action, params (string name, object value)[] vars) where T : EventDefine, new()
+        {
+            return doEvent(EventHelper.getDefine<T>(), action, vars);
+        }
+        internal Task<EventArg> doEvent(EventDefine define, Func<EventArg, Task> action, params (string name, object value)[] vars)
+        {
+            return doEvent(createEvent(define, vars), action);
+        }
+        /// <summary>
+        /// An event not run yet, to run with doEvent.
+        /// </summary>
+        internal EventArg createEvent<T>(params (string name, object value)[] vars) where T : EventDefine, new()
+        {
+            return createEvent(EventHelper.getDefine<T>(), vars);
+        }
+        internal EventArg createEvent(EventDefine define, params (string name, object value)[] vars)
+        {
+            var eventArg = new EventArg() { define = define };
+            foreach (var (name, value) in vars)
+                eventArg.setVar(name, value);
+            return eventArg;
+        }
+        internal Task<EventArg> doEvent(EventArg eventArg, Func<EventArg, Task> action)
+        {
+            return trigger.doEvent(eventArg, action, runTriggers);
+        }
+        /// <summary>
+        /// Calls the action at that trigger time of every event, before the cards' effects.
+        /// </summary>
+        internal void addTrigger(EventTriggerTime time, Func<EventArg, Task> action)
+        {
+            _triggers.Add((time, action));
+        }
+        async Task runTriggers(EventArg eventArg, EventTriggerTimeType type)
+        {
+            var reference = eventArg.define.getReference();
+            foreach (var (time, action) in _triggers.ToArray())
+            {
+                if (time.type == type && (time.defineRef == reference || time.defineRef == EventReference.ANY))
+                    await action(eventArg);
+            }
+            // The event effects of the cards in piles their effects name.
+            foreach (var card in getCardsInPiles().ToArray())
+            {
+                foreach (var pair in card.getEffectPairs(this).ToArray())
+                {
+                    if (eventArg.isCanceled && type == EventTriggerTimeType.before)
+                        return;
+                    if (!(pair.effect is GeneratedEventEffect effect) || effect.eventEntry == null)
+                        continue;
+                    var time = effect.eventEntry.triggerTime;
+                    if (time == null || time.type != type || (time.defineRef != reference && time.defineRef != EventReference.ANY))
+                        continue;
+                    if (!isEffectInPile(effect, card) || (pair.buff != null && pair.buff.card != card))
+                        continue;
+                    await EffectTriggerEventDefine.doEventIfValid(this, card, pair.buff, effect, eventArg, null);
+                }
+            }
+            if (type == EventTriggerTimeType.after && eventArg.parent == null)
+                await updateAuras();
+        }
+        #endregion
+
+        #region Effects
+        /// <summary>
+        /// Whether the card's pile is one the passive effect or aura works in.
+        /// </summary>
+        internal static bool isEffectInPile(Effect effect, Card card)
+        {
+            object piles = null;
+            if (effect is GeneratedPassiveEffect passive)
+                piles = passive.entryNode?.getPiles();
+            else if (effect is GeneratedAura aura)
+                piles = aura.auraEntry?.getInputDefaultValue("piles");
+            return card.pile != null && isPileInNames(card.pile.name, piles);
+        }
+        internal static bool isPileInNames(string pileName, object names)
+        {
+            return names is IEnumerable<string> list && list.Any(n => n == pileName || n == "BUILTIN_ANY");
+        }
+        /// <summary>
+        /// Activates the card's passive effects and auras that work in its pile now and deactivates
+        /// those that don't, each through an effect activation event.
+        /// </summary>
+        internal async Task updateCardEffects(Card card)
+        {
+            var pairs = card.pile == null ? new BuffEffectPair[0] :
+                card.getEffectPairs(this).Where(p => (p.effect is GeneratedPassiveEffect || p.effect is GeneratedAura) && isEffectInPile(p.effect, card)).ToArray();
+            foreach (var old in card.activeEffects.ToArray())
+            {
+                if (!pairs.Any(p => p.buff == old.buff && p.effect == old.effect))
+                    await setEffectActive(card, old, false);
+            }
+            foreach (var pair in pairs)
+            {
+                if (!card.activeEffects.Any(p => p.buff == pair.buff && p.effect == pair.effect))
+                    await setEffectActive(card, pair, true);
+            }
+        }
+        Task<EventArg> setEffectActive(Card card, BuffEffectPair pair, bool enable)
+        {
+            if (enable)
+                card.activeEffects.Add(pair);
+            else
+                card.activeEffects.RemoveAll(p => p.buff == pair.buff && p.effect == pair.effect);
+            return doEvent<EffectActivationEventDefine>(async arg =>
+            {
+                var flow = EffectRunner.createFlow(this, card, pair.buff, pair.effect, arg);
+                if (pair.effect is GeneratedPassiveEffect passive)
+                    await EffectRunner.runAction(flow, enable ? passive.onEnableAction : passive.onDisableAction);
+                else if (pair.effect is GeneratedAura)
+                    await updateAuras();
+            }, (EffectActivationEventDefine.VAR_CARD, card), (EffectActivationEventDefine.VAR_BUFF, pair.buff),
+            (EffectActivationEventDefine.VAR_EFFECT, pair.effect), (EffectActivationEventDefine.VAR_ENABLE, enable));
+        }
+        /// <summary>
+        /// Gives each active aura's buff to the cards in the aura's ranges that meet its condition,
+        /// and takes it from the others.
+        /// </summary>
+        internal async Task updateAuras()
+        {
+            if (_updatingAuras)
+                return;
+            _updatingAuras = true;
+            try
+            {
+                foreach (var card in _cards.Values.ToArray())
+                {
+                    foreach (var pair in card.activeEffects.Where(p => p.effect is GeneratedAura).ToArray())
+                        await updateAura(card, pair.buff, (GeneratedAura)pair.effect, true);
+                }
+                // Auras no longer active take their buffs back.
+                foreach (var kv in _auraBuffs.ToArray())
+                {
+                    if (!kv.Key.card.activeEffects.Any(p => p.buff == kv.Key.buff && p.effect == kv.Key.aura))
+                        await updateAura(kv.Key.card, kv.Key.buff, kv.Key.aura, false);
+                }
+            }
+            finally
+            {
+                _updatingAuras = false;
+            }
+        }
+        async Task updateAura(Card card, Buff buff, GeneratedAura aura, bool active)
+        {
+            var key = (card, buff, aura);
+            if (!_auraBuffs.TryGetValue(key, out var given))
+                _auraBuffs[key] = given = new Dictionary<Card, Buff>();
+            var affected = new List<Card>();
+            BuffDefine buffDefine = null;
+            if (active && aura.auraEntry != null)
+            {
+                var flow = EffectRunner.createFlow(this, card, buff, aura, null);
+                if (aura.getAuraBuffDefine != null && aura.getAuraBuffDefine.hasValue())
+                    buffDefine = await flow.getValue<BuffDefine>(aura.getAuraBuffDefine);
+                var ranges = aura.auraEntry.getInputDefaultValue("ranges");
+                foreach (var target in getCardsInPiles().Where(c => isPileInNames(c.pile.name, ranges)))
+                {
+                    var targetFlow = EffectRunner.createFlow(this, card, buff, aura, null);
+                    foreach (var output in aura.auraEntry.getOutputPorts<ValueOutput>().Where(o => o.define?.type == typeof(Card)))
+                        targetFlow.setValue(output, target);
+                    if (await EffectRunner.getCondition(targetFlow, aura.affectCondition))
+                        affected.Add(target);
+                }
+            }
+            foreach (var target in given.Keys.ToArray())
+            {
+                if (!affected.Contains(target) || given[target].define != buffDefine)
+                {
+                    var old = given[target];
+                    given.Remove(target);
+                    if (target.removeBuffValue(this, old))
+                        await updateCardEffects(target);
+                }
+            }
+            if (buffDefine == null)
+                return;
+            foreach (var target in affected.Where(t => !given.ContainsKey(t)))
+            {
+                var newBuff = new Buff(nextBuffId(), buffDefine);
+                given[target] = newBuff;
+                target.addBuffValue(this, newBuff);
+                await updateCardEffects(target);
+            }
+            if (!active)
+                _auraBuffs.Remove(key);
+            else
+                await EffectRunner.run(this, card, buff, aura, null, null);
+        }
+        internal int nextBuffId() => _nextBuffId++;
         #endregion
 
         #region Actions
@@ -137,9 +397,16 @@ namespace TouhouCardEngine
             return _rng.next(min, max);
         }
 
+        TriggerManager trigger => (TriggerManager)triggers;
         private readonly RNG _rng;
         private int _nextCardId = 1;
+        private int _nextBuffId = 1;
+        private bool _updatingAuras;
         private readonly Dictionary<int, Card> _cards = new Dictionary<int, Card>();
         private readonly Dictionary<string, object> _props = new Dictionary<string, object>();
+        private readonly Dictionary<(long, int), CardDefine> _defines = new Dictionary<(long, int), CardDefine>();
+        private readonly Dictionary<(long, int), BuffDefine> _buffDefines = new Dictionary<(long, int), BuffDefine>();
+        private readonly List<(EventTriggerTime time, Func<EventArg, Task> action)> _triggers = new List<(EventTriggerTime, Func<EventArg, Task>)>();
+        private readonly Dictionary<(Card card, Buff buff, GeneratedAura aura), Dictionary<Card, Buff>> _auraBuffs = new Dictionary<(Card, Buff, GeneratedAura), Dictionary<Card, Buff>>();
     }
 }

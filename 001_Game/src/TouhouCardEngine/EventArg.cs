@@ -52,6 +52,28 @@ namespace TouhouCardEngine
                 return t;
             return default;
         }
+        /// <summary>
+        /// Sets the variable; only the game's rules change a happening event's variables.
+        /// </summary>
+        public bool hasVar(string varName)
+        {
+            return varName != null && _variables.ContainsKey(varName);
+        }
+        internal void setVar(string varName, object value)
+        {
+            _variables[varName] = value;
+        }
+        internal IEnumerable<KeyValuePair<string, object>> getVars() => _variables;
+        /// <summary>
+        /// Number of changes recorded when the event started and when it ended (-1 while it runs).
+        /// </summary>
+        internal int startChangeIndex { get; set; }
+        internal int endChangeIndex { get; set; } = -1;
+        /// <summary>
+        /// Set once the event's action has run: events raised from then on are its after-children.
+        /// </summary>
+        internal bool isActionDone { get; set; }
+        public override string ToString() => $"{define?.eventName}({string.Join(",", _variables.Select(p => p.Key + "=" + p.Value))})";
         private readonly Dictionary<string, object> _variables = new Dictionary<string, object>();
     }
 }

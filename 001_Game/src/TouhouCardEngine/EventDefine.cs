@@ -8,6 +8,19 @@ namespace TouhouCardEngine
     /// </summary>
     public abstract class EventDefine
     {
+        protected EventDefine()
+        {
+            eventName = EventHelper.getName(GetType());
+        }
+        /// <summary>
+        /// Declares the event's variables: the same names before and after it.
+        /// </summary>
+        protected void setVariables(params EventVariableInfo[] infos)
+        {
+            beforeVariableInfos = infos;
+            afterVariableInfos = infos;
+        }
+        protected static EventVariableInfo var<T>(string name) => new EventVariableInfo(name, typeof(T));
         public EventReference getReference()
         {
             return new EventReference(cardPoolId, eventName);

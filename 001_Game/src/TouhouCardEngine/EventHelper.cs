@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace TouhouCardEngine
 {
@@ -35,5 +36,21 @@ namespace TouhouCardEngine
         {
             return "After" + eventName;
         }
+        /// <summary>
+        /// The one define of a built-in event type the running games share.
+        /// </summary>
+        internal static T getDefine<T>() where T : EventDefine, new()
+        {
+            lock (_defines)
+            {
+                if (!_defines.TryGetValue(typeof(T), out var define))
+                {
+                    define = new T();
+                    _defines.Add(typeof(T), define);
+                }
+                return (T)define;
+            }
+        }
+        static readonly Dictionary<Type, EventDefine> _defines = new Dictionary<Type, EventDefine>();
     }
 }

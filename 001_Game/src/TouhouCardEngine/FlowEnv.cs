@@ -13,6 +13,13 @@ namespace TouhouCardEngine
         }
         public CardEngine game { get; }
         /// <summary>
+        /// The card, buff, effect and event the running effect belongs to (null when none).
+        /// </summary>
+        public Card card { get; set; }
+        public Buff buff { get; set; }
+        public Effect effect { get; set; }
+        public EventArg eventArg { get; set; }
+        /// <summary>
         /// Binds the element the condition is evaluated for.
         /// </summary>
         public void setElement(object element)

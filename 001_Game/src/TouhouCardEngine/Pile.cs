@@ -31,6 +31,20 @@ namespace TouhouCardEngine
         {
             return _cards.IndexOf(card);
         }
+        /// <summary>
+        /// Puts the card at the index (at the end when the index is out of range).
+        /// </summary>
+        internal void insertValue(int index, Card card)
+        {
+            if (index < 0 || index > _cards.Count)
+                index = _cards.Count;
+            _cards.Insert(index, card);
+        }
+        internal bool removeValue(Card card)
+        {
+            return _cards.Remove(card);
+        }
+        public override string ToString() => $"{owner?.id}.{name}";
         public IEnumerator<Card> GetEnumerator()
         {
             return _cards.GetEnumerator();

@@ -41,6 +41,12 @@ namespace TouhouCardEngine
         /// <summary>
         /// The property's value, or null when it is not set.
         /// </summary>
+        internal IEnumerable<Pile> getPiles() => _piles;
+        internal bool removePile(Pile pile)
+        {
+            return _piles.Remove(pile);
+        }
+        public override string ToString() => $"Player({id})";
         public object getProp(string propName)
         {
             if (propName != null && _props.TryGetValue(propName, out var value))

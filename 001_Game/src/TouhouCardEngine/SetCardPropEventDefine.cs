@@ -1,9 +1,10 @@
 namespace TouhouCardEngine
 {
     /// <summary>
-    /// A property of a card is set.
+    /// A property of a card is set (the obsolete name of a card property change).
     /// </summary>
-    public class SetCardPropEventDefine : EventDefine
+    public class SetCardPropEventDefine : CardPropChangeEventDefine
     {
+
     }
 }

@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Threading.Tasks;
 using TouhouCardEngine;
 
 namespace TouhouHeartstone
@@ -32,6 +34,18 @@ namespace TouhouHeartstone
         public void ReplaceReference(Func<object, bool> match, Func<object, object> replace)
         {
             throw new NotImplementedException();
+        }
+        /// <summary>
+        /// Runs the logic's graph from its entry node's action, with the event that triggered it.
+        /// </summary>
+        internal Task run(CardEngine game, EventArg eventArg)
+        {
+            var entry = graph?.nodes.FirstOrDefault(n => n is EventRuleEntryNode || n is GameRuleEntryNode);
+            if (entry == null)
+                return Task.CompletedTask;
+            var flow = EffectRunner.createFlow(game, null, null, null, eventArg);
+            EffectRunner.setEntryOutputs(flow, entry, eventArg);
+            return EffectRunner.runAction(flow, entry.getOutputPorts<ControlOutput>().FirstOrDefault());
         }
         public override string ToString() => $"{GetType().Name}({id},{name})";
         public int id { get; set; }

@@ -5,7 +5,12 @@ namespace TouhouHeartstone
     /// <summary>
     /// Several cards are sealed (silenced).
     /// </summary>
-    public class MassSealEventDefine : EventDefine
+    public class MassSealEventDefine : THHEventDefine
     {
+        public MassSealEventDefine()
+        {
+            setVariables(var<Card[]>(VAR_CARD));
+        }
+        protected override string logName => "群体封印";
     }
 }

@@ -5,7 +5,13 @@ namespace TouhouHeartstone
     /// <summary>
     /// A card comes back to life.
     /// </summary>
-    public class RebornEventDefine : EventDefine
+    public class RebornEventDefine : THHEventDefine
     {
+        public RebornEventDefine()
+        {
+            setVariables(var<Card>(VAR_CARD));
+        }
+        protected override string template => "{1}复活了";
+        protected override string logName => "复活";
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Threading.Tasks;
 using TouhouCardEngine;
 
@@ -11,7 +10,11 @@ namespace TouhouHeartstone
     {
         public static Task<EventArg> setProp(this Buff buff, CardEngine game, string propName, object value)
         {
-            throw new NotImplementedException();
+            return game.doEvent<BuffPropertyChangeEventDefine>(arg =>
+            {
+                buff.setPropValue(arg.getVar<string>(BuffPropertyChangeEventDefine.VAR_PROP_NAME), arg.getVar(BuffPropertyChangeEventDefine.VAR_VALUE));
+                return Task.CompletedTask;
+            }, (BuffPropertyChangeEventDefine.VAR_BUFF, buff), (BuffPropertyChangeEventDefine.VAR_PROP_NAME, propName), (BuffPropertyChangeEventDefine.VAR_VALUE, value));
         }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Threading.Tasks;
 using TouhouCardEngine;
 
@@ -14,7 +13,11 @@ namespace TouhouHeartstone
         /// </summary>
         public static Task<EventArg> changeEventVar(this EventArg eventArg, CardEngine game, string varName, object value)
         {
-            throw new NotImplementedException();
+            return game.doEvent<SetEventVarEventDefine>(arg =>
+            {
+                eventArg.setVar(arg.getVar<string>(SetEventVarEventDefine.VAR_VAR_NAME), arg.getVar(SetEventVarEventDefine.VAR_VALUE));
+                return Task.CompletedTask;
+            }, (SetEventVarEventDefine.VAR_EVENT, eventArg), (SetEventVarEventDefine.VAR_VAR_NAME, varName), (SetEventVarEventDefine.VAR_VALUE, value));
         }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Threading.Tasks;
 using TouhouCardEngine;
 
@@ -14,11 +13,11 @@ namespace TouhouHeartstone
         /// </summary>
         public static Task<EventArg> add(this Pile pile, CardEngine game, Card card)
         {
-            throw new NotImplementedException();
+            return card.moveCardFromPileToPile(game, card.pile, pile);
         }
         public static Task<EventArg> insert(this Pile pile, CardEngine game, Card card, int position)
         {
-            throw new NotImplementedException();
+            return card.moveCardFromPileToPile(game, card.pile, pile, position);
         }
     }
 }
