@@ -216,9 +216,10 @@ namespace Controllers
             return Task.CompletedTask;
         }
 
-        public Task display(RoomData roomData, string ipText, RoomMode roomMode)
+        public async Task display(RoomData roomData, string ipText, RoomMode roomMode)
         {
-            return display(new DisplayInfo(roomData, ipText, roomMode));
+            await display(new DisplayInfo(roomData, ipText, roomMode));
+            await scene.chatCtrl.display();
         }
 
         public Task hide()
@@ -765,11 +766,12 @@ namespace Controllers
         {
             quitRoomLogic();
             _ui.gameObject.SetActive(false);
+            scene.chatCtrl.hide();
             scene.menu.display();
             if (!_isLocalGame)
             {
                 game.ui.mainUI.display(game.ui.mainUI.NetworkingPage);
-                scene.lan.display();
+                scene.lan.display(_displayInfo.roomMode == RoomMode.Server);
             }
         }
 
