@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Controllers;
 using Game;
 using UnityEngine;
@@ -17,9 +18,17 @@ namespace Tests.Editors
         public readonly GameObject sceneRoot = new GameObject("MainScene");
         public readonly MainManager main;
         public readonly MainSceneCtrl scene;
+        public readonly UI.UIDialog dialog;
+        public readonly UI.Main mainUI;
 
-        public EditorScene()
+        readonly Xunit.Abstractions.ITestOutputHelper _out;
+
+        public EditorScene(Xunit.Abstractions.ITestOutputHelper output = null)
         {
+            _out = output;
+            Application.logMessageReceived += log;
+            // the test's thread is the scene's main thread: async handlers come back through the loop
+            HostLoop.install();
             Application.persistentDataPath = Path.Combine(dir, "persistent");
             Application.streamingAssetsPath = Path.Combine(dir, "StreamingAssets");
             Directory.CreateDirectory(Application.persistentDataPath);
@@ -32,6 +41,7 @@ namespace Tests.Editors
             root.AddComponent<AnimationManager>();
             root.AddComponent<ConfigManager>();
             root.AddComponent<DeckManager>();
+            root.AddComponent<Game.PVE.PVEManager>();
             root.AddComponent<BJSYGameCore.THHResourceManager>();
             var card = root.AddComponent<CardManager>();
             main = root.AddComponent<MainManager>();
@@ -40,8 +50,21 @@ namespace Tests.Editors
             editor.game = main;
             Views.set(main, "_editor", editor);
             Views.set(root.GetComponent<CacheManager>(), "main", main);
+            var ui = root.AddComponent<UIManager>();
+            // the UI is a root of its own, woken after the managers
+            dialog = Views.build<UI.UIDialog>(sceneRoot.transform);
+            Views.set(ui, "_dialog", dialog);
+            mainUI = Views.build<UI.Main>(sceneRoot.transform);
+            Views.set(ui, "_main", mainUI);
+            // the managers' references to the main manager, as the scene sets them
+            foreach (var manager in root.GetComponents<BJSYGameCore.Manager>())
+                if (manager.GetType().GetField("_game", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic) != null)
+                    Views.set(manager, "_game", main);
             scene = sceneRoot.AddComponent<MainSceneCtrl>();
             Views.set(scene, "_game", main);
+            Views.fill(scene, "_waitingBlocker", "_cardPopup", "_singleSelectCardPoolDialogObj", "_singleSelectCardPoolDialogTitle", "_singleSelectCardPoolDialog",
+                "_singleSelectCardPoolCancelButton", "_multiSelectCardPoolDialogObj", "_multiSelectCardPoolDialogTitle", "_multiSelectCardPoolDialog",
+                "_multiSelectCardPoolConfirmButton", "_multiSelectCardPoolCancelButton");
         }
 
         /// <summary>
@@ -62,8 +85,37 @@ namespace Tests.Editors
             sceneRoot.SetActive(true);
         }
 
+        /// <summary>
+        /// Runs frames until the condition holds; fails after the timeout.
+        /// </summary>
+        public static void waitUntil(Func<bool> condition, float seconds = 20, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0)
+        {
+            if (!HostLoop.runUntil(condition, seconds))
+                throw new TimeoutException("the scene did not get there, line " + line);
+        }
+
+        /// <summary>
+        /// Answers the dialog's question with yes, as its button does.
+        /// </summary>
+        public void answerYes()
+        {
+            waitUntil(() => dialog.isDisplaying);
+            Views.get<UnityEngine.UI.Button>(dialog, "_yesButton").onClick.Invoke();
+        }
+
+        /// <summary>
+        /// Errors the scene logs go to the test's output, with their first frames in the game.
+        /// </summary>
+        void log(string message, string stack, LogType type)
+        {
+            if (_out != null && (type == LogType.Exception || type == LogType.Error))
+                _out.WriteLine($"{type}: {message.Split('\n')[0]} " + string.Join(" | ", (message + stack).Split('\n')
+                    .Where(l => l.Contains("001_Game")).Take(4).Select(l => l.Trim())));
+        }
+
         public void Dispose()
         {
+            Application.logMessageReceived -= log;
             UnityEngine.Object.DestroyImmediate(sceneRoot);
             UnityEngine.Object.DestroyImmediate(root);
             try { Directory.Delete(dir, true); } catch (IOException) { }

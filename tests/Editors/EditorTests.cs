@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Controllers;
@@ -8,33 +9,47 @@ using Xunit.Abstractions;
 
 namespace Tests.Editors
 {
+    /// <summary>
+    /// The card-pool editor: pools created, listed, opened and deleted; a card with an effect
+    /// graph saved and read back; the node graph's undo and redo.
+    /// </summary>
     public class EditorTests
     {
         readonly ITestOutputHelper _out;
-        public EditorTests(ITestOutputHelper output) { _out = output; }
+        public EditorTests(ITestOutputHelper output)
+        {
+            _out = output;
+        }
 
         [Fact]
-        public async Task Explore()
+        public void PoolCreatedListedAndDeleted()
         {
-            using var s = new EditorScene();
+            using var s = new EditorScene(_out);
             var editor = s.add<EditorCtrl>("_editor");
-            Views.build<EditorPanel>(editor.transform);
-            var cardEditor = s.add<CardEditorCtrl>("_cardEditor");
-            Application.logMessageReceived += (m, st, t) => _out.WriteLine($"{t}: {m.Split('\n')[0]} " + string.Join(" | ", (m + st).Split('\n').Where(l => l.Contains("001_Game")).Take(3).Select(l => l.Trim().Replace("/work/wt/editors/001_Game/src/", ""))));
+            var panel = Views.build<EditorPanel>(editor.transform);
             s.activate();
+            var poolIds = Views.get<System.Collections.Generic.List<long>>(editor, "_cardPoolIdList");
+
             editor.display();
-            HostLoop.runFrames(5);
-            Views.raise(Views.get<EditorPanel>(editor, "_ui"), "onClickAddCardPoolButton");
-            HostLoop.runFrames(20);
-            _out.WriteLine("pool " + s.main.editor.currentCardPoolId);
-            Views.raise(Views.get<EditorPanel>(editor, "_ui"), "onClickNewCardButton");
-            HostLoop.runFrames(20);
-            var cardPanel = Views.get<CardEditorPanel>(cardEditor, "_ui");
-            Views.raise(cardPanel, "onClickAddEffectMenu", 0);
-            HostLoop.runFrames(20);
-            var graphEditor = Views.get<GraphEditorPanelCtrl>(cardEditor, "_graphEditor");
-            var defines = Views.get<Controllers.NodeDefine[]>(graphEditor, "_filteredDefines");
-            _out.WriteLine("defines " + defines.Length + " " + string.Join(",", defines.Take(30).Select(d => d.actionDefine?.editorName)));
+            EditorScene.waitUntil(() => editor.gameObject.activeSelf);
+            Views.raise(panel, "onClickAddCardPoolButton");
+            EditorScene.waitUntil(() => poolIds.Count == 1 && s.main.editor.currentCardPoolId == poolIds[0]);
+            long id = s.main.editor.currentCardPoolId;
+            Views.raise(panel, "onClickSaveCardPoolButton");
+            EditorScene.waitUntil(() => !editor.isCurrentCardPoolUnsaved());
+            var path = s.main.card.getCardPoolPath(s.main.card.getLocalCardPoolReference(id));
+            Assert.True(File.Exists(path));
+
+            Views.raise(panel, "onClickReturnButton");
+            EditorScene.waitUntil(() => s.main.editor.currentCardPoolId == -1);
+            var list = Views.get<DeckViewPanel>(panel, "_cardPoolList");
+            EditorScene.waitUntil(() => list.DeckItemList.Count == 1);
+
+            Views.raise(panel, "onClickCardPoolListItemDeleteButton", 0);
+            s.answerYes();
+            EditorScene.waitUntil(() => list.DeckItemList.Count == 0);
+            Assert.Empty(poolIds);
+            Assert.False(File.Exists(path));
         }
     }
 }

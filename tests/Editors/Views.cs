@@ -26,9 +26,23 @@ namespace Tests.Editors
             return (T)build(typeof(T), parent, name ?? typeof(T).Name, new List<Type>());
         }
 
-        public static void fill(Component component)
+        /// <summary>
+        /// Fills only the named serialized fields of the component.
+        /// </summary>
+        public static void fill(Component component, params string[] fields)
         {
-            fill(component, new List<Type> { component.GetType() });
+            foreach (var name in fields)
+            {
+                var field = component.GetType().GetField(name, ALL);
+                if (field.FieldType == typeof(GameObject))
+                {
+                    var go = new GameObject(name.TrimStart('_'));
+                    go.transform.SetParent(component.transform, false);
+                    field.SetValue(component, go);
+                }
+                else
+                    field.SetValue(component, build(field.FieldType, component.transform, name.TrimStart('_'), new List<Type> { component.GetType() }));
+            }
         }
 
         static Component build(Type type, Transform parent, string name, List<Type> ancestors)
@@ -60,10 +74,18 @@ namespace Tests.Editors
                     target = next;
                 }
                 var fieldType = field.FieldType;
-                if (fieldType == typeof(GameObject) || fieldType == typeof(Transform) || target.GetComponent(fieldType) != null ||
-                    !typeof(Component).IsAssignableFrom(fieldType) || fieldType.IsAbstract || ancestors.Contains(fieldType) || ancestors.Count >= 16)
-                    continue;
-                fill(target.gameObject.AddComponent(fieldType), ancestors.Append(fieldType).ToList());
+                if (fieldType == typeof(GameObject))
+                    field.SetValue(component, target.gameObject);
+                else if (fieldType == typeof(Transform))
+                    field.SetValue(component, target);
+                else if (typeof(Component).IsAssignableFrom(fieldType) && (target.GetComponent(fieldType) != null || fieldType.IsAbstract || ancestors.Contains(fieldType) || ancestors.Count >= 16))
+                    field.SetValue(component, target.GetComponent(fieldType));
+                else if (typeof(Component).IsAssignableFrom(fieldType))
+                {
+                    var bound = target.gameObject.AddComponent(fieldType);
+                    field.SetValue(component, bound);
+                    fill(bound, ancestors.Append(fieldType).ToList());
+                }
             }
             for (var t = component.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
             {
@@ -81,11 +103,23 @@ namespace Tests.Editors
                         continue;
                     var name = field.Name.TrimStart('_');
                     if (name.StartsWith("m_")) name = name.Substring(2);
-                    if (fieldType == typeof(GameObject))
+                    if (field.Name.StartsWith("m_as_") && typeof(Component).IsAssignableFrom(fieldType) && !fieldType.IsAbstract)
+                    {
+                        // generated views name a component of their own object m_as_<Type>
+                        field.SetValue(component, component.GetComponent(fieldType) ?? component.gameObject.AddComponent(fieldType));
+                    }
+                    else if (fieldType == typeof(GameObject))
                     {
                         var child = new GameObject(name);
                         child.transform.SetParent(component.transform, false);
                         field.SetValue(component, child);
+                    }
+                    else if ((fieldType == typeof(RectTransform) || fieldType == typeof(Transform)) && name.EndsWith("Template") &&
+                        itemType(name.Substring(0, name.Length - "Template".Length)) is Type item && !ancestors.Contains(item))
+                    {
+                        // an item template holds the view its name says, as the item prefab does
+                        var built = build(item, component.transform, name, ancestors);
+                        field.SetValue(component, fieldType == typeof(RectTransform) ? built.transform as RectTransform ?? built.gameObject.AddComponent<RectTransform>() : built.transform);
                     }
                     else if (typeof(Component).IsAssignableFrom(fieldType) && !fieldType.IsAbstract && ancestors.Count < 16 && !ancestors.Contains(fieldType) &&
                         // managers and the scene's root controller are the scene's own, found by lookup
@@ -95,6 +129,28 @@ namespace Tests.Editors
                     }
                 }
             }
+        }
+
+        static Type itemType(string name)
+        {
+            if (name.Length == 0)
+                return null;
+            var typeName = "UI." + char.ToUpper(name[0]) + name.Substring(1);
+            var type = typeof(UI.Card).Assembly.GetType(typeName);
+            return type != null && typeof(Component).IsAssignableFrom(type) ? type : null;
+        }
+
+        /// <summary>
+        /// Gives an element list an item template holding T, as the list's prefab does.
+        /// </summary>
+        public static T template<T>(UI.ElementList list) where T : Component
+        {
+            var item = build<T>(list.transform, typeof(T).Name);
+            item.gameObject.SetActive(false);
+            set(list, "_template", item.transform as RectTransform ?? item.gameObject.AddComponent<RectTransform>());
+            if (get<RectTransform>(list, "_listRoot") == null)
+                set(list, "_listRoot", list.transform as RectTransform ?? list.gameObject.AddComponent<RectTransform>());
+            return item;
         }
 
         /// <summary>
@@ -108,19 +164,20 @@ namespace Tests.Editors
                 var il = method.GetMethodBody()?.GetILAsByteArray();
                 if (il == null)
                     continue;
-                string path = null;
+                var parts = new List<string>();
                 for (int i = 0; i + 4 < il.Length; i++)
                 {
-                    // ldstr (0x72) takes a string token (0x70......), stfld (0x7D) a field token (0x04......)
+                    // ldstr (0x72) takes a string token (0x70......), stfld (0x7D) a field token
+                    // (0x04......); the strings before a store are the steps of a Find chain
                     if (il[i] == 0x72 && il[i + 4] == 0x70)
-                        path = method.Module.ResolveString(BitConverter.ToInt32(il, i + 1));
-                    else if (il[i] == 0x7D && il[i + 4] == 0x04 && path != null)
+                        parts.Add(method.Module.ResolveString(BitConverter.ToInt32(il, i + 1)));
+                    else if (il[i] == 0x7D && il[i + 4] == 0x04)
                     {
                         FieldInfo field = null;
                         try { field = method.Module.ResolveField(BitConverter.ToInt32(il, i + 1)); } catch (ArgumentException) { }
-                        if (field != null && field.DeclaringType.IsAssignableFrom(type))
-                            yield return (path, field);
-                        path = null;
+                        if (field != null && parts.Count > 0 && field.DeclaringType.IsAssignableFrom(type))
+                            yield return (string.Join("/", parts), field);
+                        parts.Clear();
                     }
                 }
             }

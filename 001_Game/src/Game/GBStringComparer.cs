@@ -11,10 +11,9 @@ namespace Game
     public class GBStringComparer : StringComparer
     {
         /// <summary>
-        /// GB18030 needs a code-pages encoding provider on runtimes that don't build it in,
-        /// otherwise GetEncoding throws.
+        /// GB18030 comes from the code-pages encoding provider, which .NET does not build in.
         /// </summary>
-        private readonly Encoding gbEncoding = Encoding.GetEncoding("GB18030");
+        private readonly Encoding gbEncoding = CodePagesEncodingProvider.Instance.GetEncoding("GB18030");
 
         // 单例实例（推荐使用）
         public static readonly GBStringComparer Default = new GBStringComparer();
