@@ -1,4 +1,5 @@
 using System;
+using MessagePack;
 using TouhouCardEngine;
 
 namespace TouhouHeartstone
@@ -7,6 +8,7 @@ namespace TouhouHeartstone
     /// The ids of the starting cards to replace.
     /// </summary>
     [Serializable]
+    [MessagePackObject]
     public class InitReplaceResponse : Response
     {
         public int[] cardsId { get; set; } = new int[0];
@@ -16,6 +18,7 @@ namespace TouhouHeartstone
     /// Uses the card at the position of the field (for a servant) with the targets.
     /// </summary>
     [Serializable]
+    [MessagePackObject]
     public class UseResponse : Response
     {
         public int cardId { get; set; }
@@ -27,6 +30,7 @@ namespace TouhouHeartstone
     /// The card attacks the target.
     /// </summary>
     [Serializable]
+    [MessagePackObject]
     public class AttackResponse : Response
     {
         public int cardId { get; set; }
@@ -34,11 +38,13 @@ namespace TouhouHeartstone
     }
 
     [Serializable]
+    [MessagePackObject]
     public class TurnEndResponse : Response
     {
     }
 
     [Serializable]
+    [MessagePackObject]
     public class SurrenderResponse : Response
     {
     }
@@ -47,9 +53,12 @@ namespace TouhouHeartstone
     /// The chosen card's id, or the chosen card define's reference.
     /// </summary>
     [Serializable]
+    [MessagePackObject]
     public class DiscoverResponse : Response
     {
+        [Key(0)]
         public int cardId { get; set; }
+        [Key(1)]
         public DefineReference cardDefRef { get; set; }
     }
 }
