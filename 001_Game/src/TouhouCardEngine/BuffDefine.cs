@@ -25,7 +25,7 @@ namespace TouhouCardEngine
         /// </summary>
         public virtual BuffDefine Clone()
         {
-            throw new NotImplementedException();
+            return (BuffDefine)MemberwiseClone();
         }
         public override string ToString() => $"BuffDefine{{{cardPoolId},{id}}}";
         public long cardPoolId { get; set; }

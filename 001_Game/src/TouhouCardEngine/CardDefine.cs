@@ -71,14 +71,15 @@ namespace TouhouCardEngine
         /// </summary>
         public Effect[] getFullTargetActiveEffects(CardEngine game, Card source)
         {
-            throw new NotImplementedException();
+            return _effects.Where(e => e is GeneratedActiveEffect active && active.targetCheckers?.Count > 0 &&
+                EffectHelper.getAvaliableTargets(e, game, source, null, new Card[0]).Length > 0).ToArray();
         }
         /// <summary>
         /// The cards that source, using this define, can still target besides selectedCards.
         /// </summary>
         public Card[] getAvaliableTargets(CardEngine game, Card source, Card[] selectedCards)
         {
-            throw new NotImplementedException();
+            return _effects.SelectMany(e => EffectHelper.getAvaliableTargets(e, game, source, null, selectedCards)).Distinct().ToArray();
         }
         private List<Effect> _effects = new List<Effect>();
         #endregion
@@ -89,7 +90,7 @@ namespace TouhouCardEngine
         /// </summary>
         public CardDefine Clone()
         {
-            throw new NotImplementedException();
+            return new CardDefine(id, type, _props, _effects.Select(e => e is GeneratedEffect g ? g.clone() : e)) { cardPoolId = cardPoolId };
         }
         /// <summary>
         /// Replaces every reference value in the properties and the effects' graphs that matches
@@ -97,7 +98,10 @@ namespace TouhouCardEngine
         /// </summary>
         public void ReplaceReference(Func<object, bool> match, Func<object, object> replace)
         {
-            throw new NotImplementedException();
+            foreach (var name in _props.Keys.ToArray())
+                _props[name] = ReferenceHelper.replaceValue(_props[name], match, replace);
+            foreach (var effect in _effects)
+                (effect as GeneratedEffect)?.replaceReference(match, replace);
         }
         public DefineReference getDefineRef()
         {

@@ -18,7 +18,7 @@ namespace TouhouCardEngine
         /// </summary>
         public static Card[] getAvaliableTargets(Effect effect, CardEngine game, Card source, Buff buff, Card[] selectedTargets)
         {
-            throw new NotImplementedException();
+            return EffectRunner.getAvaliableTargets(effect, game, source, buff, selectedTargets);
         }
         private static bool hasTag(IEnumerable<Effect> effects, string tag)
         {

@@ -34,7 +34,15 @@ namespace TouhouCardEngine
         /// </summary>
         public static EventTriggerTime fromName(long cardPoolId, string name)
         {
-            throw new NotImplementedException();
+            if (string.IsNullOrEmpty(name))
+                return null;
+            var before = EventHelper.getNameBefore(string.Empty);
+            var after = EventHelper.getNameAfter(string.Empty);
+            if (name.StartsWith(before))
+                return new EventTriggerTime(new EventReference(cardPoolId, name.Substring(before.Length)), EventTriggerTimeType.before);
+            if (name.StartsWith(after))
+                return new EventTriggerTime(new EventReference(cardPoolId, name.Substring(after.Length)), EventTriggerTimeType.after);
+            return new EventTriggerTime(new EventReference(cardPoolId, name), EventTriggerTimeType.after);
         }
         /// <summary>
         /// The event's name before or after, e.g. the name of the time before a damage event.

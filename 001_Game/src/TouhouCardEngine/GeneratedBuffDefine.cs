@@ -22,7 +22,14 @@ namespace TouhouCardEngine
         /// </summary>
         public void ReplaceReference(Func<object, bool> match, Func<object, object> replace)
         {
-            throw new NotImplementedException();
+            foreach (var modifier in propModifierList)
+                modifier.replaceReference(match, replace);
+            foreach (var effect in effectList)
+                effect.replaceReference(match, replace);
+        }
+        public override BuffDefine Clone()
+        {
+            return new GeneratedBuffDefine(cardPoolId, id, propModifierList.Select(m => m.clone()).ToArray(), effectList.Select(e => e.clone()));
         }
         public List<PropModifier> propModifierList { get; } = new List<PropModifier>();
         public List<GeneratedEffect> effectList { get; } = new List<GeneratedEffect>();

@@ -18,7 +18,43 @@ namespace TouhouCardEngine
         /// </summary>
         public virtual void Init()
         {
-            throw new NotImplementedException();
+            if (graph == null || this is IEntryNodeEffect entry && entry.entryNode != null)
+                return;
+            Node node = this switch
+            {
+                GeneratedActiveEffect _ => new ActiveEntryNode(0),
+                GeneratedEventEffect _ => new EventEntryNode(null),
+                GeneratedPassiveEffect _ => new PassiveEntryNode(),
+                GeneratedAura _ => new AuraEntryNode(),
+                _ => null,
+            };
+            if (node == null)
+                return;
+            node.id = graph.getUniqueNodeId();
+            graph.addNode(node);
+        }
+        /// <summary>
+        /// A copy of the effect with its own copy of the graph.
+        /// </summary>
+        internal GeneratedEffect clone()
+        {
+            var copy = (GeneratedEffect)Activator.CreateInstance(GetType(), graph?.clone());
+            copy.name = name;
+            copy.propDict = propDict == null ? null : new Dictionary<string, object>(propDict);
+            copy.cardDefineRef = cardDefineRef;
+            copy.buffDefineRef = buffDefineRef;
+            return copy;
+        }
+        internal void replaceReference(Func<object, bool> match, Func<object, object> replace)
+        {
+            graph?.replaceReference(match, replace);
+            if (propDict != null)
+            {
+                foreach (var name in propDict.Keys.ToArray())
+                    propDict[name] = ReferenceHelper.replaceValue(propDict[name], match, replace);
+            }
+            cardDefineRef = ReferenceHelper.replaceValue(cardDefineRef, match, replace) as DefineReference;
+            buffDefineRef = ReferenceHelper.replaceValue(buffDefineRef, match, replace) as BuffReference;
         }
 
         #region 属性

@@ -13,6 +13,10 @@ namespace TouhouCardEngine
         }
         public string propertyName { get; }
         public string relatedPropName { get; set; }
+        internal PropModifier clone() => (PropModifier)MemberwiseClone();
+        internal virtual void replaceReference(Func<object, bool> match, Func<object, object> replace)
+        {
+        }
     }
     /// <summary>
     /// 带有变化量的属性修改器。
@@ -27,6 +31,11 @@ namespace TouhouCardEngine
         /// 变化量。
         /// </summary>
         public T defaultValue { get; set; }
+        internal override void replaceReference(Func<object, bool> match, Func<object, object> replace)
+        {
+            if (ReferenceHelper.replaceValue(defaultValue, match, replace) is T value)
+                defaultValue = value;
+        }
     }
     /// <summary>
     /// 整数属性修改器：isSet为真时把属性设为defaultValue，否则加上defaultValue。

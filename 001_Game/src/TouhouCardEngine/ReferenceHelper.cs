@@ -1,3 +1,4 @@
+using System;
 using TouhouCardEngine.Shared;
 
 namespace TouhouCardEngine
@@ -7,6 +8,21 @@ namespace TouhouCardEngine
     /// </summary>
     public static class ReferenceHelper
     {
+        /// <summary>
+        /// What replace gives for a value that matches, else the value, whose list items are
+        /// replaced the same way.
+        /// </summary>
+        internal static object replaceValue(object value, Func<object, bool> match, Func<object, object> replace)
+        {
+            if (value != null && match(value))
+                return replace(value);
+            if (value is System.Collections.IList list && !list.IsReadOnly)
+            {
+                for (int i = 0; i < list.Count; i++)
+                    list[i] = replaceValue(list[i], match, replace);
+            }
+            return value;
+        }
         /// <summary>
         /// Whether value is a reference into the card pool.
         /// </summary>

@@ -19,21 +19,29 @@ namespace TouhouHeartstone
         /// </summary>
         public GeneratedRuleLogic Clone()
         {
-            throw new NotImplementedException();
+            var copy = this switch
+            {
+                GeneratedRuleGameLogic game => new GeneratedRuleGameLogic(game.logicType, graph?.clone()),
+                GeneratedRuleEventLogic e => new GeneratedRuleEventLogic(e.triggerTime, graph?.clone()),
+                _ => (GeneratedRuleLogic)MemberwiseClone(),
+            };
+            copy.id = id;
+            copy.name = name;
+            return copy;
         }
         /// <summary>
         /// A copy with its own graph, as kept in a cloned card pool.
         /// </summary>
         public GeneratedRuleLogic cloneValue()
         {
-            throw new NotImplementedException();
+            return Clone();
         }
         /// <summary>
         /// Replaces every reference value in the graph that matches with what replace returns for it.
         /// </summary>
         public void ReplaceReference(Func<object, bool> match, Func<object, object> replace)
         {
-            throw new NotImplementedException();
+            graph?.replaceReference(match, replace);
         }
         /// <summary>
         /// Runs the logic's graph from its entry node's action, with the event that triggered it.
@@ -57,7 +65,10 @@ namespace TouhouHeartstone
     /// </summary>
     public class GeneratedRuleGameLogic : GeneratedRuleLogic
     {
-        public GeneratedRuleGameLogic(GameRuleLogicType logicType) : base(new ActionGraph())
+        public GeneratedRuleGameLogic(GameRuleLogicType logicType) : this(logicType, new ActionGraph())
+        {
+        }
+        internal GeneratedRuleGameLogic(GameRuleLogicType logicType, ActionGraph graph) : base(graph)
         {
             this.logicType = logicType;
         }
@@ -68,7 +79,10 @@ namespace TouhouHeartstone
     /// </summary>
     public class GeneratedRuleEventLogic : GeneratedRuleLogic
     {
-        public GeneratedRuleEventLogic(EventTriggerTime triggerTime) : base(new ActionGraph())
+        public GeneratedRuleEventLogic(EventTriggerTime triggerTime) : this(triggerTime, new ActionGraph())
+        {
+        }
+        internal GeneratedRuleEventLogic(EventTriggerTime triggerTime, ActionGraph graph) : base(graph)
         {
             this.triggerTime = triggerTime;
         }

@@ -31,11 +31,8 @@ namespace TouhouHeartstone
                 if (options.Length == 0 || player == null)
                     return;
                 var request = new DiscoverRequest() { playersId = new[] { player.id }, cardRefArray = options.Select(d => d.getDefineRef()).ToArray() };
-                await THHGame.askRequest(game, request, THHGame.getRequestTimeout(game), response =>
-                {
-                    var reference = (response as DiscoverResponse)?.cardDefRef;
-                    arg.setVar(VAR_SELECTED, options.FirstOrDefault(d => d.getDefineRef() == reference));
-                });
+                var reference = (await THHGame.askRequest(game, request, THHGame.getRequestTimeout(game)) as DiscoverResponse)?.cardDefRef;
+                arg.setVar(VAR_SELECTED, options.FirstOrDefault(d => d.getDefineRef() == reference));
             }, (VAR_PLAYER, player), (VAR_DEFINES, defines), (VAR_SELECTED, null));
         }
     }

@@ -31,8 +31,8 @@ namespace TouhouHeartstone
                 if (options.Length == 0 || player == null)
                     return;
                 var request = new DiscoverRequest() { playersId = new[] { player.id }, cardIdArray = options.Select(c => c.id).ToArray() };
-                await THHGame.askRequest(game, request, THHGame.getRequestTimeout(game), response =>
-                    arg.setVar(VAR_SELECTED, game.getCard((response as DiscoverResponse)?.cardId ?? 0)));
+                var response = await THHGame.askRequest(game, request, THHGame.getRequestTimeout(game));
+                arg.setVar(VAR_SELECTED, game.getCard((response as DiscoverResponse)?.cardId ?? 0));
             }, (VAR_PLAYER, player), (VAR_CARD, cards), (VAR_SELECTED, null), (VAR_REVEALED, false));
         }
     }

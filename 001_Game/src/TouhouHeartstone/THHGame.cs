@@ -187,7 +187,7 @@ namespace TouhouHeartstone
                     await card.moveCardFromPileToPile(game, player.getDeck(), player.getInit());
             }
             // Every player replaces cards of its starting hand at the same time.
-            var requests = sorted.Select(p => askInitReplace(game, p, option.timeoutForInitReplace)).ToArray();
+            var requests = sorted.Select(p => askRequest(game, new InitReplaceRequest() { playersId = new[] { p.id } }, option.timeoutForInitReplace)).ToArray();
             var responses = await Task.WhenAll(requests);
             for (int i = 0; i < sorted.Count; i++)
                 await initReplace(game, sorted[i], responses[i] as InitReplaceResponse);
@@ -206,24 +206,22 @@ namespace TouhouHeartstone
                 deck.insertValue(-1, card);
             }
         }
-        static async Task<IResponse> askInitReplace(CardEngine game, Player player, float timeout)
-        {
-            IResponse response = null;
-            var request = new InitReplaceRequest() { playersId = new[] { player.id } };
-            await askRequest(game, request, timeout, r => response = r);
-            return response;
-        }
         /// <summary>
-        /// Asks the request through a request event, so that views see it while it waits.
+        /// Asks the request through a request event, which ends once the request is asked (so
+        /// that requests asked at once don't nest), and waits for the response, which the event
+        /// then holds. A canceled request event takes the request's default response.
         /// </summary>
-        internal static Task<EventArg> askRequest(CardEngine game, Request request, float timeout, Action<IResponse> onResponse)
+        internal static async Task<IResponse> askRequest(CardEngine game, Request request, float timeout)
         {
-            return game.doEvent<RequestEventDefine>(async arg =>
+            Task<IResponse> response = null;
+            var arg = await game.doEvent<RequestEventDefine>(a =>
             {
-                var response = await game.answers.ask(request, timeout);
-                arg.setVar(RequestEventDefine.VAR_RESPONSE, response);
-                onResponse(response);
+                response = game.answers.ask(request, timeout);
+                return Task.CompletedTask;
             }, (RequestEventDefine.VAR_REQUEST, request));
+            var result = response == null ? request.getDefaultResponse() : await response;
+            arg.setVar(RequestEventDefine.VAR_RESPONSE, result);
+            return result;
         }
         /// <summary>
         /// The chosen starting cards go back into the deck at random places and as many are drawn
