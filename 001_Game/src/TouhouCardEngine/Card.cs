@@ -90,6 +90,13 @@ namespace TouhouCardEngine
         {
             return _visibleTo.Contains(player);
         }
+        internal void setVisibleValue(Player player, bool visible)
+        {
+            if (visible)
+                _visibleTo.Add(player);
+            else
+                _visibleTo.Remove(player);
+        }
         public Task<EventArg> setCardVisibleTo(CardEngine game, Player player, bool visible)
         {
             return game.doEvent<ChangeCardVisibilityEventDefine>(arg =>

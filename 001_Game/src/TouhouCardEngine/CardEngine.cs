@@ -130,9 +130,13 @@ namespace TouhouCardEngine
         {
             return defineRef == null ? null : getDefine(defineRef.cardPoolId, defineRef.defineId);
         }
+        /// <summary>
+        /// Throws an UnknowDefineException when the game's card pools have no such define.
+        /// </summary>
         public CardDefine getDefine(long cardPoolId, int defineId)
         {
-            _defines.TryGetValue((cardPoolId, defineId), out var define);
+            if (!_defines.TryGetValue((cardPoolId, defineId), out var define))
+                throw new UnknowDefineException($"no card define {defineId} in card pool {cardPoolId}");
             return define;
         }
         /// <summary>
@@ -199,6 +203,11 @@ namespace TouhouCardEngine
             return trigger.doEvent(eventArg, action, runTriggers);
         }
         /// <summary>
+        /// Uses a card's event effect when its event happens (the game's rules may set it);
+        /// EffectTriggerEventDefine.doEventIfValid when null.
+        /// </summary>
+        internal Func<CardEngine, Card, Buff, Effect, EventArg, Card[], Task<EventArg>> eventEffectRunner { get; set; }
+        /// <summary>
         /// Calls the action at that trigger time of every event, before the cards' effects.
         /// </summary>
         internal void addTrigger(EventTriggerTime time, Func<EventArg, Task> action)
@@ -227,7 +236,7 @@ namespace TouhouCardEngine
                         continue;
                     if (!isEffectInPile(effect, card) || (pair.buff != null && pair.buff.card != card))
                         continue;
-                    await EffectTriggerEventDefine.doEventIfValid(this, card, pair.buff, effect, eventArg, null);
+                    await (eventEffectRunner ?? EffectTriggerEventDefine.doEventIfValid)(this, card, pair.buff, effect, eventArg, null);
                 }
             }
             if (type == EventTriggerTimeType.after && eventArg.parent == null)

@@ -107,11 +107,19 @@ namespace TouhouCardEngine
             var input = action?.getConnectedInputPort();
             if (input == null)
                 return;
-            await runInFlow(flow, async () =>
+            // A broken graph of a pool's card is logged and does not stop the game.
+            try
             {
-                await flow.env.game.runActions(flow, input);
-                return true;
-            });
+                await runInFlow(flow, async () =>
+                {
+                    await flow.env.game.runActions(flow, input);
+                    return true;
+                });
+            }
+            catch (Exception e)
+            {
+                flow.env.game.logger?.logError($"{flow.env.effect?.ToString() ?? "graph"} of {flow.env.card} failed: {e}");
+            }
         }
 
         #region Targets

@@ -44,15 +44,18 @@ namespace TouhouHeartstone
             graph?.replaceReference(match, replace);
         }
         /// <summary>
-        /// Runs the logic's graph from its entry node's action, with the event that triggered it.
+        /// Runs the logic's graph from its entry node's action, with the event that triggered it
+        /// (or the player that entered or left, on the entry's player output).
         /// </summary>
-        internal Task run(CardEngine game, EventArg eventArg)
+        internal Task run(CardEngine game, EventArg eventArg, Player player = null)
         {
             var entry = graph?.nodes.FirstOrDefault(n => n is EventRuleEntryNode || n is GameRuleEntryNode);
             if (entry == null)
                 return Task.CompletedTask;
             var flow = EffectRunner.createFlow(game, null, null, null, eventArg);
             EffectRunner.setEntryOutputs(flow, entry, eventArg);
+            foreach (var output in entry.getOutputPorts<ValueOutput>().Where(o => player != null && o.define?.type == typeof(Player)))
+                flow.setValue(output, player);
             return EffectRunner.runAction(flow, entry.getOutputPorts<ControlOutput>().FirstOrDefault());
         }
         public override string ToString() => $"{GetType().Name}({id},{name})";

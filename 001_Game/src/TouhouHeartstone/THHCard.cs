@@ -753,10 +753,28 @@ namespace TouhouHeartstone
                     card.setPropValue(game, PROP_HAS_STEALTH, hasKeyword(card, game, "stealth"));
                     card.setPropValue(game, PROP_HAS_SHIELD, hasKeyword(card, game, "shield"));
                 }
+                updateVisibility(card, game, to);
                 arg.setVar(MoveCardEventDefine.VAR_SUCCESS, true);
             }, (MoveCardEventDefine.VAR_CARD, card), (MoveCardEventDefine.VAR_FROM_PILE, fromPile), (MoveCardEventDefine.VAR_TO_PILE, toPile),
             (MoveCardEventDefine.VAR_POSITION, position), (MoveCardEventDefine.VAR_SUCCESS, false));
         }
+        /// <summary>
+        /// Cards in the piles on the table are seen by every player, those in a hand or the delay
+        /// area by their owner too, and no one sees the cards of a deck.
+        /// </summary>
+        static void updateVisibility(Card card, CardEngine game, Pile pile)
+        {
+            bool isPublic = PUBLIC_PILES.Contains(pile.name);
+            foreach (var player in game.players)
+            {
+                if (pile.name == "Deck")
+                    card.setVisibleValue(player, false);
+                else if (isPublic || player == pile.owner && OWNER_PILES.Contains(pile.name))
+                    card.setVisibleValue(player, true);
+            }
+        }
+        static readonly string[] PUBLIC_PILES = { "Field", "Grave", "Master", "Skill", "Item", "Warp" };
+        static readonly string[] OWNER_PILES = { "Hand", "Init", "Head" };
         /// <summary>
         /// A new card of the same define with the card's properties and buffs, put into the pile.
         /// </summary>

@@ -38,7 +38,7 @@ namespace TouhouHeartstone
         public static CardEngine create(HearthstoneOption option, IEnumerable<CardDefine> cardDefines, IEnumerable<BuffDefine> buffDefines = null, IEnumerable<GeneratedRuleLogic> ruleLogics = null)
         {
             option ??= new HearthstoneOption();
-            var game = new CardEngine(option.randomSeed);
+            var game = new CardEngine(option.randomSeed) { logger = new ULogger("Game"), eventEffectRunner = runEventEffect };
             game.setProp(PROP_OPTION, option);
             game.addDefines(cardDefines, buffDefines);
             var logics = ruleLogics?.ToArray() ?? new GeneratedRuleLogic[0];
@@ -66,7 +66,8 @@ namespace TouhouHeartstone
                 player.getPile("Master").insertValue(-1, masterCard);
                 masterCard.pile = player.getPile("Master");
                 masterCard.owner = player;
-                var skill = game.getDefine(master.getSkillRef());
+                var skillRef = master.getSkillRef();
+                var skill = skillRef == null ? null : game.getDefines().FirstOrDefault(d => d.getDefineRef() == skillRef);
                 if (skill != null)
                 {
                     var skillCard = game.createCard(skill);
@@ -104,6 +105,25 @@ namespace TouhouHeartstone
         public static Player[] getWinners(this CardEngine game)
         {
             return game.getProp(PROP_WINNERS) as Player[];
+        }
+        /// <summary>
+        /// A trap in the delay area triggers only in another player's turn, through a trap trigger
+        /// event, and then goes to the grave.
+        /// </summary>
+        static async Task<EventArg> runEventEffect(CardEngine game, Card card, Buff buff, Effect effect, EventArg eventArg, Card[] targets)
+        {
+            if (!(effect is GeneratedEffect generated && generated.hasTag("trap") && card.pile == card.owner?.getHead()))
+                return await EffectTriggerEventDefine.doEventIfValid(game, card, buff, effect, eventArg, targets);
+            if (getCurrentPlayer(game) == card.owner || !await EffectRunner.checkCondition(game, card, buff, effect, eventArg))
+                return null;
+            EventArg result = null;
+            await game.doEvent<SecretTriggerEventDefine>(async arg =>
+            {
+                result = await EffectTriggerEventDefine.doEvent(game, card, buff, effect, eventArg, targets);
+                if (card.pile == card.owner.getHead())
+                    await card.moveCardFromPileToPile(game, card.pile, card.owner.getGrave());
+            }, (SecretTriggerEventDefine.VAR_CARD, card));
+            return result;
         }
         #endregion
 
@@ -172,9 +192,16 @@ namespace TouhouHeartstone
                 player.setProp(game, THHPlayer.PROP_MAX_GEM, option.startGem);
                 if (option.shuffle)
                     shuffleDeck(game, player);
+                foreach (var card in new[] { player.getMaster(), player.getSkill() }.Where(c => c != null))
+                {
+                    foreach (var viewer in sorted)
+                        card.setVisibleValue(viewer, true);
+                }
             }
             foreach (var card in game.getCardsInPiles().ToArray())
                 await game.updateCardEffects(card);
+            foreach (var player in sorted)
+                await runRuleLogics(game, GameRuleLogicType.PlayerEnter, player);
             await runRuleLogics(game, GameRuleLogicType.GameStart);
             // Starting hands: mission cards first, then from the top of the deck.
             for (int i = 0; i < sorted.Count; i++)
@@ -307,6 +334,7 @@ namespace TouhouHeartstone
             {
                 case SurrenderResponse surrender:
                     var loser = game.players.FirstOrDefault(p => p.id == surrender.playerId);
+                    await runRuleLogics(game, GameRuleLogicType.PlayerExit, loser);
                     await gameEnd(game, game.getSortedPlayers().Where(p => p != loser).ToArray());
                     break;
                 case UseResponse use:
@@ -454,12 +482,12 @@ namespace TouhouHeartstone
         /// <summary>
         /// Runs the game rule logics of the card pools of that type.
         /// </summary>
-        static async Task runRuleLogics(CardEngine game, GameRuleLogicType type)
+        static async Task runRuleLogics(CardEngine game, GameRuleLogicType type, Player player = null)
         {
             foreach (var logic in (game.getProp(PROP_RULE_LOGICS) as GeneratedRuleLogic[] ?? new GeneratedRuleLogic[0]).OfType<GeneratedRuleGameLogic>())
             {
                 if (logic.logicType == type)
-                    await logic.run(game, null);
+                    await logic.run(game, null, player);
             }
         }
 
