@@ -66,5 +66,35 @@ namespace Tests.Engine
             Assert.Equal(2, card.getLife(game));
             Assert.Equal(2, card.getCurrentLife(game));      // capped at the lower maximum
         }
+
+        [Fact]
+        public void auraBuffsTheCardsInItsRangeWhileActive()
+        {
+            var buff = new GeneratedBuffDefine(POOL, 2, new PropModifier[] { new AttackModifier(1) }, null);
+            var lord = servant(32, 1, 1, 1);
+            lord.setEffects(new[] { effect<GeneratedAura>(lord, a =>
+            {
+                a.auraEntry.setPiles(new[] { "Field" });
+                a.auraEntry.setRanges(new[] { "Field" });
+                a.auraEntry.setInputDefaultValue("getAuraBuffDefine", buff);
+            }) });
+            var game = createGame(Enumerable.Repeat(lord, 5).ToArray(), Enumerable.Repeat(servant(33, 1, 2, 3, "charge"), 5).ToArray());
+            var run = start(game);
+            var p1 = game.player(1);
+            var p2 = game.player(2);
+            p1.cmdUse(game, p1.getHand().First(), 0);
+            var aura = p1.getField().Single();
+            Assert.Equal(2, aura.getAttack(game));
+            p1.cmdTurnEnd(game);
+            p2.cmdUse(game, p2.getHand().First(), 0);
+            var enemy = p2.getField().Single();
+            Assert.Equal(3, enemy.getAttack(game));             // entered the aura's range
+
+            p2.cmdAttack(game, enemy, aura);                    // the aura's card dies
+            check(run);
+            Assert.Same(p1.getGrave(), aura.pile);
+            Assert.Equal(2, enemy.getAttack(game));
+            Assert.Empty(enemy.getBuffs());
+        }
     }
 }

@@ -127,5 +127,50 @@ namespace Tests.Rules
             Assert.Equal(1, burnt);
             Assert.Single(p1.getGrave());
         }
+
+        [Fact]
+        public void trapTriggersInTheOpponentsTurnThenGoesToTheGrave()
+        {
+            var trap = TestPool.spell(80, 1);
+            var effect = effect<GeneratedEventEffect>(trap, e =>
+            {
+                e.setTags("trap");
+                e.eventEntry.setEventDefine(new UseEventDefine(), EventTriggerTimeType.after);
+                e.setPiles(new[] { "Head" });
+            });
+            var armor = node(effect.graph, 202018);
+            armor.setInputDefaultValue("count", 2);
+            var owner = node(effect.graph, 102010);
+            effect.graph.connect(node(effect.graph, 102001).getOutputPort("return"), owner.getInputPort("card"));
+            effect.graph.connect(owner.getOutputPort("return"), armor.getInputPort("player"));
+            effect.graph.connect(effect.entryNode.getActionOutputPort(), armor.getEnterPort());
+            trap.setEffects(new[] { effect });
+            var game = createGame(Enumerable.Repeat(trap, 5).ToArray(), Enumerable.Repeat(servant(81, 1, 1, 1), 5).ToArray());
+            var run = start(game);
+            var p1 = game.player(1);
+            var p2 = game.player(2);
+            var card = p1.getHand().First();
+            Assert.True(card.isTrap(game));
+            p1.cmdUse(game, card, 0);
+            Assert.Same(p1.getHead(), card.pile);
+            Assert.Equal(0, p1.getMaster().getArmor(game));    // not in its owner's turn
+            p1.cmdTurnEnd(game);
+            p2.cmdUse(game, p2.getHand().First(), 0);
+            check(run);
+            Assert.Equal(2, p1.getMaster().getArmor(game));
+            Assert.Same(p1.getGrave(), card.pile);
+        }
+
+        [Fact]
+        public void surrenderEndsTheGameForTheOthers()
+        {
+            var game = createGame(new[] { servant(82, 1, 1, 1) }, new[] { servant(82, 1, 1, 1) });
+            var run = start(game);
+            game.answers.answer(2, new SurrenderResponse());   // not its turn
+            check(run);
+            Assert.True(game.isGameEnd());
+            Assert.Equal(new[] { game.player(1) }, game.getWinners());
+            Assert.True(run.IsCompleted);
+        }
     }
 }

@@ -170,7 +170,8 @@ namespace TouhouHeartstone
             return draw(player, game, card, out drawEvent, out burnEvent);
         }
         /// <summary>
-        /// Draws that card of the deck; a full hand burns it instead.
+        /// Draws that card of the deck; a full hand burns it instead. A drawn autocast spell casts
+        /// itself and another card is drawn.
         /// </summary>
         public static Task draw(this Player player, CardEngine game, Card card, out EventArg drawEvent, out EventArg burnEvent)
         {
@@ -193,6 +194,15 @@ namespace TouhouHeartstone
             {
                 var drawn = arg.getVar<Card>(DrawEventDefine.VAR_CARD);
                 await drawn.moveCardFromPileToPile(game, drawn.pile, hand);
+                // An autocast spell casts itself once drawn, and its player draws another card.
+                if (drawn.pile == hand && drawn.isSpell() && drawn.hasKeyword(game, "autocast"))
+                {
+                    await drawn.moveCardFromPileToPile(game, hand, player.getWarp());
+                    await drawn.triggerActiveEffect(game, new Card[0]);
+                    if (drawn.pile == player.getWarp())
+                        await drawn.moveCardFromPileToPile(game, drawn.pile, player.getGrave());
+                    await draw(player, game, out _, out _);
+                }
             });
         }
         /// <summary>
