@@ -96,5 +96,31 @@ namespace Tests.Engine
             Assert.Equal(2, enemy.getAttack(game));
             Assert.Empty(enemy.getBuffs());
         }
+
+        [Fact]
+        public void targetConditionFiltersTheTargets()
+        {
+            var spell = Tests.Rules.TestPool.spell(34, 0);
+            var effect = effect<GeneratedActiveEffect>(spell, e => e.entryNode.AddTargetChecker(new TargetChecker("Servant", "not taunt")));
+            var isTaunt = node(effect.graph, 102003);
+            isTaunt.setInputDefaultValue("select", new Game.KeywordName("taunt"));
+            effect.graph.connect(effect.entryNode.getOutputPort(ActiveEntryNode.getTargetPortName(0)), isTaunt.getInputPort("card"));
+            effect.graph.connect(isTaunt.getOutputPort("return"), effect.entryNode.getTargetConditionPort(0));
+            spell.setEffects(new[] { effect });
+            var plain = servant(35, 1, 1, 1);
+            var game = createGame(new[] { spell, plain, spell }, new[] { servant(36, 1, 1, 1, "taunt") });
+            var run = start(game);
+            var p1 = game.player(1);
+            var p2 = game.player(2);
+            p1.cmdUse(game, p1.getHand().First(c => c.define == plain), 0);
+            p1.cmdTurnEnd(game);
+            p2.cmdUse(game, p2.getHand().First(), 0);
+            p2.cmdTurnEnd(game);
+            var card = p1.getHand().First(c => c.define == spell);
+            check(run);
+            Assert.Equal(p2.getField().ToArray(), card.getAvaliableTargets(game, card.getFullTargetActiveEffects(game)));
+            Assert.False(card.isValidTargetForEffects(game, card.getFullTargetActiveEffects(game), p1.getField().Single(), out var error));
+            Assert.Equal("not taunt", error);
+        }
     }
 }
