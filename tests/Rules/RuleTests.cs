@@ -172,5 +172,31 @@ namespace Tests.Rules
             Assert.Equal(new[] { game.player(1) }, game.getWinners());
             Assert.True(run.IsCompleted);
         }
+
+        [Fact]
+        public void masterAttacksWithItsItemUntilItBreaks()
+        {
+            var item = define(83, "Item", ("cost", 1), ("attack", 2), ("life", 2));
+            var game = createGame(Enumerable.Repeat(item, 5).ToArray(), Enumerable.Repeat(servant(84, 9, 1, 1), 10).ToArray());
+            var run = start(game);
+            var p1 = game.player(1);
+            var p2 = game.player(2);
+            var master = p1.getMaster();
+            var equipped = p1.getHand().First();
+            p1.cmdUse(game, equipped, 0);
+            Assert.Same(equipped, p1.getItem());
+            for (int turn = 0; turn < 2; turn++)
+            {
+                Assert.True(master.canAttack(game));
+                p1.cmdAttack(game, master, p2.getMaster());
+                Assert.False(master.canAttack(game));
+                p1.cmdTurnEnd(game);
+                p2.cmdTurnEnd(game);
+            }
+            check(run);
+            Assert.Equal(26, p2.getMaster().getCurrentLife(game));
+            Assert.Same(p1.getGrave(), equipped.pile);
+            Assert.Null(p1.getItem());
+        }
     }
 }

@@ -286,10 +286,12 @@ namespace TouhouHeartstone
             {
                 await player.setMaxGem(game, Math.Min(player.getMaxGem() + 1, MAX_GEM));
                 await player.setGem(game, player.getMaxGem());
-                foreach (var card in player.getField().ToArray())
+                foreach (var card in player.getField().Append(player.getMaster()).Where(c => c != null).ToArray())
                 {
-                    await card.setAttackTimes(game, 0);
-                    await card.setProp(game, THHCard.PROP_IS_READY, true);
+                    if (card.getAttackTimes(game) != 0)
+                        await card.setAttackTimes(game, 0);
+                    if (!card.getProp<bool>(game, THHCard.PROP_IS_READY))
+                        await card.setProp(game, THHCard.PROP_IS_READY, true);
                 }
                 if (player.getSkill() != null)
                     await player.getSkill().setUsed(game, false);
