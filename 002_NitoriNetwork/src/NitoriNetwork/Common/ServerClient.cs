@@ -392,7 +392,8 @@ namespace NitoriNetwork.Common
         /// </summary>
         private async Task<T> call<T>(IRestRequest request)
         {
-            var response = await send(request);
+            // ConfigureAwait(false)：GetUserInfo在主线程上同步等待时不会死锁
+            var response = await send(request).ConfigureAwait(false);
             return BsonSerializer.Deserialize<ExecuteResult<T>>(response.Content).result;
         }
 
@@ -401,7 +402,7 @@ namespace NitoriNetwork.Common
         /// </summary>
         private async Task<IRestResponse> send(IRestRequest request)
         {
-            var response = await _client.ExecuteAsync(request);
+            var response = await _client.ExecuteAsync(request).ConfigureAwait(false);
             if (response.ResponseStatus == ResponseStatus.Completed && response.IsSuccessful)
                 return response;
             string message = response.ErrorMessage ?? response.StatusDescription;
