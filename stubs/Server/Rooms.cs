@@ -56,7 +56,8 @@ namespace StandInServer
             app.MapPost("/api/rooms", async (HttpContext c) =>
             {
                 var body = await readDocument(c);
-                return withUser(c, user =>
+                OnlineRoom created = null;
+                var result = withUser(c, user =>
                 {
                     var room = new OnlineRoom(this);
                     if (!room.start())
@@ -66,10 +67,14 @@ namespace StandInServer
                     data.setProp(PROP_ROOM_PASSWORD, body.GetValue("password", "").AsString);
                     data.setProp("RoomMode", body.GetValue("mode", 0).ToInt32());
                     room.CreateRoom(data, null);
-                    lock (_rooms)
-                        _rooms.Add(room);
+                    created = room;
                     return ok(lobbyData(room, c));
                 });
+                // Added outside the user lock: the rooms' pump takes the rooms' lock, then the user lock.
+                if (created != null)
+                    lock (_rooms)
+                        _rooms.Add(created);
+                return result;
             });
         }
 
