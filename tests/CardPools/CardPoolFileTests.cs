@@ -115,6 +115,38 @@ namespace Tests.CardPools
         }
 
         [Fact]
+        public async Task LoaderRenamesActionByItsOldNameAndReconnectsIt()
+        {
+            long id;
+            using (var scene = new CardPoolScene(_dir))
+            {
+                var card = scene.card;
+                var setVariable = card.getActionDefine(CardManager.builtinCardPoolReference, 212004);
+                var (info, _, graph, node) = createPoolWithCardEffect(card, setVariable);
+                id = info.cardPoolId;
+                setInnate(card, id);
+                // 获取所有仆从 stored as an old file has it: an id that no longer exists and its old name.
+                var servants = graph.createActionNode(card.getActionDefine(CardManager.builtinCardPoolReference, 102012), 0, 200);
+                graph.connect(servants.getOutputPorts<ValueOutput>().Single(), node.getInputPorts<ValueInput>().Last());
+                servants.defineRef = new ActionReference(0, 999999);
+                servants.defineName = "获取所有随从";
+                Assert.True((await card.saveCardPool(info)).success);
+            }
+            using (var scene = new CardPoolScene(_dir))
+            {
+                var card = scene.card;
+                setInnate(card, id);
+                await card.loadAllCardPoolInfosAsync();
+                var (_, pool) = await card.getOrLoadCardPool(card.getLocalCardPoolReference(id));
+                var graph = pool.cardDefineList.Single().getGeneratedEffects().Single().graph;
+                var servants = graph.nodes.OfType<ActionNode>().Single(n => n.posY == 200);
+                Assert.Equal(new ActionReference(0, 102012), servants.defineRef);
+                Assert.Equal(212004, ((ActionNode)servants.getOutputPorts<ValueOutput>().Single().connections.Single().destination.node).defineRef.defineId);
+                Assert.DoesNotContain(graph.connections, c => c is InvalidNodeConnection);
+            }
+        }
+
+        [Fact]
         public async Task LoaderSwapsOldArrangementActionKeepingItsConnections()
         {
             long id;

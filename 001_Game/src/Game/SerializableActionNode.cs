@@ -31,6 +31,7 @@ namespace Game
         public SerializableActionNode(ActionNode node) : base(node)
         {
             defineRef = node.defineRef;
+            defineName = node.defineName;
         }
 
         public ActionNode ToActionNode(ActionGraph graph)
@@ -41,6 +42,7 @@ namespace Game
                 posX = posX,
                 posY = posY,
                 defineRef = defineRef,
+                defineName = defineName,
             };
             InitNode(node, graph, inputDefaultValues?.Select(dv => dv.deserialize()));
             return node;
