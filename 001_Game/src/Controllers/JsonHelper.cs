@@ -28,6 +28,10 @@ namespace Controllers
 
 		public static void init()
 		{
+			conventions = new ConventionPack { new CustomClassMapConvention() };
+			readFriendlyWriterSettings = new JsonWriterSettings { Indent = true };
+			// Values held as object (props, default values, the written object itself) may be of any type.
+			BsonSerializer.TryRegisterSerializer(new ObjectSerializer(ObjectSerializer.AllAllowedTypes));
 			registerClass<ExecuteResult<string>>();
 			registerClass<ExecuteResult<LobbyRoomData>>();
 			registerClass<ExecuteResult<LobbyRoomData[]>>();
@@ -151,6 +155,13 @@ namespace Controllers
 		{
 			while (classMap is { })
 			{
+				// A type built through its BsonConstructor (the engine's references) keeps the
+				// properties the constructor takes.
+				if (classMap.ClassType.GetConstructors().Any(c => c.GetCustomAttribute<BsonConstructorAttribute>() != null))
+				{
+					classMap = classMap.BaseClassMap;
+					continue;
+				}
 				foreach (var memberMap in classMap.DeclaredMemberMaps.ToArray())
 				{
 					if (memberMap.MemberInfo.MemberType == MemberTypes.Property)
