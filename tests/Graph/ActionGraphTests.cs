@@ -185,12 +185,14 @@ namespace Tests.Graph
             Assert.Equal(new object[] { 5, 7 }, result);
         }
 
-        [Fact]
-        public async Task customActionRunsAsANodeAndReturnsItsValue()
+        [Theory]
+        [InlineData(NodeDefineType.Action)]
+        [InlineData(NodeDefineType.effect)]
+        public async Task customActionRunsAsANodeAndReturnsItsValue(NodeDefineType type)
         {
             // A pool's action "double": y = x * 2, computed by its own graph.
             var actionGraph = new ActionGraph();
-            var define = new GeneratedActionDefine(actionGraph, 1, NodeDefineType.Action, "其他", "double",
+            var define = new GeneratedActionDefine(actionGraph, 1, type, "其他", "double",
                 new[] { PortDefine.Value(typeof(int), "x") }, new[] { PortDefine.Value(typeof(int), "y") }) { cardPoolId = 5 };
             poolDefines.Add(define);
             define.InitNodes();
@@ -206,9 +208,17 @@ namespace Tests.Graph
             var store = setTempVariable("r", call, "y");
             connect(call, "exit", store);
 
+            var events = new List<IEventArg>();
+            game.triggers.onEventAfter += events.Add;
+
             await run(call);
 
             Assert.Equal(42, flow.getFlowVariable("r"));
+            // An effect action runs as its event, with the inputs and outputs as its variables.
+            if (type == NodeDefineType.effect)
+                Assert.Equal((define.getEventName(), 21, 42), (events.Single().define.eventName, events[0].getVar("x"), events[0].getVar("y")));
+            else
+                Assert.Empty(events);
             Assert.Equal(new[] { "x" }, define.getBeforeEventArgVarInfos().Select(v => v.name));
             Assert.Equal(new[] { "x", "y" }, define.getAfterEventArgVarInfos().Select(v => v.name));
         }

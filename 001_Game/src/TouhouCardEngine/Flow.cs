@@ -139,11 +139,12 @@ namespace TouhouCardEngine
 
         #region Values
         /// <summary>
-        /// Sets the port's value in the current scope.
+        /// Sets the port's value in the current scope; a missing port (null) holds none.
         /// </summary>
         public void setValue(ValueOutput port, object value)
         {
-            scope.setValue(port, value);
+            if (port != null)
+                scope.setValue(port, value);
         }
         /// <summary>
         /// The value set on the port in the current scope or an outer one, or null.

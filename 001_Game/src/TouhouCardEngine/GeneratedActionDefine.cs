@@ -45,12 +45,13 @@ namespace TouhouCardEngine
         }
         /// <summary>
         /// Runs the action's graph in a flow of its own: the entry node gives the node's inputs,
-        /// the actions after it run, and the return node's inputs become the node's outputs.
+        /// the actions after it run, and the return node's inputs become the node's outputs. An
+        /// event or effect action runs as its event, whose variables are the inputs and then the
+        /// outputs, so the triggers before it may change the inputs and a canceled one runs nothing.
         /// </summary>
         public override async Task<ControlOutput> run(Flow flow, Node node)
         {
-            var actionFlow = new Flow(flow.env);
-            var entryNode = getEntryNode();
+            var inputs = new List<(string name, object value)>();
             foreach (var input in getValueDefines(_inputs))
             {
                 object value;
@@ -66,17 +67,53 @@ namespace TouhouCardEngine
                 {
                     value = await flow.getValue(node.getInputPort<ValueInput>(input.name), input.type);
                 }
-                actionFlow.setValue(entryNode?.getOutputPort<ValueOutput>(input.name), value);
+                inputs.Add((input.name, value));
             }
             var game = flow.env.game;
-            await game.runActions(actionFlow, entryNode?.getExitPort()?.getConnectedInputPort());
-            var returnNode = getReturnNode();
+            Dictionary<string, object> outputs;
+            if (type == NodeDefineType.Event || type == NodeDefineType.effect)
+            {
+                outputs = new Dictionary<string, object>();
+                var eventDefine = new GeneratedEventDefine(getReference())
+                {
+                    cardPoolId = cardPoolId,
+                    eventName = getEventName(),
+                    beforeVariableInfos = getBeforeEventArgVarInfos(),
+                    afterVariableInfos = getAfterEventArgVarInfos(),
+                };
+                await game.doEvent(eventDefine, async arg =>
+                {
+                    var values = await runGraph(flow.env, inputs.Select(i => (i.name, arg.getVar(i.name))));
+                    foreach (var pair in values)
+                    {
+                        arg.setVar(pair.Key, pair.Value);
+                        outputs[pair.Key] = pair.Value;
+                    }
+                }, inputs.ToArray());
+            }
+            else
+            {
+                outputs = await runGraph(flow.env, inputs);
+            }
             foreach (var output in getValueDefines(_outputs))
             {
-                var value = await actionFlow.getValue(returnNode?.getInputPort<ValueInput>(output.name), output.type);
+                outputs.TryGetValue(output.name, out var value);
                 flow.setValue(node.getOutputPort<ValueOutput>(output.name), value);
             }
             return node.getOutputPort<ControlOutput>(exitPortDefine.name);
+        }
+        private async Task<Dictionary<string, object>> runGraph(FlowEnv env, IEnumerable<(string name, object value)> inputs)
+        {
+            var flow = new Flow(env);
+            var entryNode = getEntryNode();
+            foreach (var (name, value) in inputs)
+                flow.setValue(entryNode?.getOutputPort<ValueOutput>(name), value);
+            await env.game.runActions(flow, entryNode?.getExitPort()?.getConnectedInputPort());
+            var returnNode = getReturnNode();
+            var outputs = new Dictionary<string, object>();
+            foreach (var output in getValueDefines(_outputs))
+                outputs[output.name] = await flow.getValue(returnNode?.getInputPort<ValueInput>(output.name), output.type);
+            return outputs;
         }
         public ActionGraph graph { get; }
         #endregion
