@@ -1,4 +1,5 @@
 using System;
+using MessagePack;
 using TouhouCardEngine;
 
 namespace TouhouHeartstone
@@ -7,8 +8,10 @@ namespace TouhouHeartstone
     /// The ids of the starting cards to replace.
     /// </summary>
     [Serializable]
+    [MessagePackObject]
     public class InitReplaceResponse : Response
     {
+        [Key(1)]
         public int[] cardsId { get; set; } = new int[0];
     }
 
@@ -16,10 +19,14 @@ namespace TouhouHeartstone
     /// Uses the card at the position of the field (for a servant) with the targets.
     /// </summary>
     [Serializable]
+    [MessagePackObject]
     public class UseResponse : Response
     {
+        [Key(1)]
         public int cardId { get; set; }
+        [Key(2)]
         public int position { get; set; }
+        [Key(3)]
         public int[] targetsId { get; set; } = new int[0];
     }
 
@@ -27,18 +34,23 @@ namespace TouhouHeartstone
     /// The card attacks the target.
     /// </summary>
     [Serializable]
+    [MessagePackObject]
     public class AttackResponse : Response
     {
+        [Key(1)]
         public int cardId { get; set; }
+        [Key(2)]
         public int targetId { get; set; }
     }
 
     [Serializable]
+    [MessagePackObject]
     public class TurnEndResponse : Response
     {
     }
 
     [Serializable]
+    [MessagePackObject]
     public class SurrenderResponse : Response
     {
     }
@@ -47,9 +59,12 @@ namespace TouhouHeartstone
     /// The chosen card's id, or the chosen card define's reference.
     /// </summary>
     [Serializable]
+    [MessagePackObject]
     public class DiscoverResponse : Response
     {
+        [Key(1)]
         public int cardId { get; set; }
+        [Key(2)]
         public DefineReference cardDefRef { get; set; }
     }
 }
