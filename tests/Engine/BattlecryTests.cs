@@ -20,7 +20,6 @@ namespace Tests.Engine
             {
                 e.setTags("played");
                 e.entryNode.AddTargetChecker(new TargetChecker("Character", "not a character"));
-                e.entryNode.setInputDefaultValue("condition", true);
             }) });
             var active = (GeneratedActiveEffect)define.getEffects()[0];
             var graph = active.graph;

@@ -31,7 +31,7 @@ namespace Tests.Engine
             var define = servant(30, 1, 1, 3);
             var effect = effect<GeneratedEventEffect>(define, e =>
             {
-                e.eventEntry.setEventDefine(new TurnStartEventDefine(), EventTriggerTimeType.after);
+                THHActionGraph.createEventEntryNode(e.graph, new TurnStartEventDefine(), EventTriggerTimeType.after, 0, 0);
                 e.setPiles(new[] { "Field" });
             });
             gainArmorAction(effect, effect.entryNode.getActionOutputPort());

@@ -134,8 +134,8 @@ namespace Tests.Rules
             var trap = TestPool.spell(80, 1);
             var effect = effect<GeneratedEventEffect>(trap, e =>
             {
+                THHActionGraph.createEventEntryNode(e.graph, new UseEventDefine(), EventTriggerTimeType.after, 0, 0);
                 e.setTags("trap");
-                e.eventEntry.setEventDefine(new UseEventDefine(), EventTriggerTimeType.after);
                 e.setPiles(new[] { "Head" });
             });
             var armor = node(effect.graph, 202018);

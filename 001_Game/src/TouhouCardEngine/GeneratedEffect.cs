@@ -14,16 +14,16 @@ namespace TouhouCardEngine
             this.graph = graph;
         }
         /// <summary>
-        /// Adds the effect's entry node to its graph.
+        /// Adds the effect's entry node to its graph; an event effect's entry node, which needs its
+        /// event, is added by its maker.
         /// </summary>
         public virtual void Init()
         {
-            if (graph == null || this is IEntryNodeEffect entry && entry.entryNode != null)
+            if (graph == null || this is GeneratedEventEffect || this is IEntryNodeEffect entry && entry.entryNode != null)
                 return;
             Node node = this switch
             {
                 GeneratedActiveEffect _ => new ActiveEntryNode(0),
-                GeneratedEventEffect _ => new EventEntryNode(null),
                 GeneratedPassiveEffect _ => new PassiveEntryNode(),
                 GeneratedAura _ => new AuraEntryNode(),
                 _ => null,
@@ -32,6 +32,10 @@ namespace TouhouCardEngine
                 return;
             node.id = graph.getUniqueNodeId();
             graph.addNode(node);
+            node.Define();
+            // The condition holds until something is connected to it, as for loaded entry nodes.
+            if (!(node is AuraEntryNode))
+                node.setInputDefaultValue(EntryNodePorts.condition, true);
         }
         /// <summary>
         /// A copy of the effect with its own copy of the graph.
