@@ -34,19 +34,24 @@ namespace Tests.Engine
             Assert.Subset(game.player(1).getHand().ToHashSet(), init.ToHashSet());  // kept
         }
 
+        static readonly CardDefine[] deck = Enumerable.Range(0, 15).Select(i => servant(50 + i, i % 3, 1 + i % 4, 2)).ToArray();
         /// <summary>
-        /// The events of a game with shuffled decks and a random first player, answered the same
-        /// way: what was drawn and played, in order.
+        /// A game with shuffled decks and a random first player, and what was drawn and played in
+        /// it, in order.
         /// </summary>
-        static string[] playSeeded(int seed)
+        static (CardEngine game, List<string> log) seededGame(int seed)
         {
-            var deck = Enumerable.Range(0, 15).Select(i => servant(50 + i, i % 3, 1 + i % 4, 2)).ToArray();
             var option = new HearthstoneOption() { randomSeed = seed, shuffle = true, timeoutForInitReplace = 0, timeoutForTurn = 0 };
             var game = THHGame.create(option, deck.Append(master()));
             game.addPlayer(1, master(), deck);
             game.addPlayer(2, master(), deck);
             var log = new List<string>();
             game.triggers.onEventAfter += e => log.Add(e.define.eventName + ":" + (e.getVar<Card>("卡牌")?.define.id ?? 0));
+            return (game, log);
+        }
+        static List<string> playScripted(CardEngine game, List<string> log, List<IResponse> responses)
+        {
+            game.answers.onResponse += responses.Add;
             var run = start(game);
             for (int turn = 0; turn < 6; turn++)
             {
@@ -57,14 +62,27 @@ namespace Tests.Engine
                 current.cmdTurnEnd(game);
             }
             check(run);
-            return log.ToArray();
+            return log;
         }
 
         [Fact]
-        public void sameSeedAndAnswersGiveTheSameGame()
+        public void recordedAnswersReplayTheSameGame()
         {
-            Assert.Equal(playSeeded(123), playSeeded(123));
-            Assert.NotEqual(playSeeded(123), playSeeded(456));
+            var (game, log) = seededGame(123);
+            var responses = new List<IResponse>();
+            playScripted(game, log, responses);
+
+            var (replay, replayLog) = seededGame(123);
+            var run = replay.run();
+            foreach (Response response in responses)
+            {
+                Assert.Contains(replay.answers.getAllRequests(), r => ((Request)r).playersId.Contains(response.playerId));
+                replay.answers.answer(response.playerId, response);
+            }
+            check(run);
+            Assert.Equal(log, replayLog);
+            var (other, otherLog) = seededGame(456);
+            Assert.NotEqual(log, playScripted(other, otherLog, new List<IResponse>()));
         }
     }
 }
