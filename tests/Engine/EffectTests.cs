@@ -10,21 +10,6 @@ namespace Tests.Engine
 {
     public class EffectTests
     {
-        /// <summary>
-        /// "Its owner's master gains 1 armor": "this card", "card owner" and "gain armor" nodes
-        /// after the entry's action.
-        /// </summary>
-        static void gainArmorAction(GeneratedEffect effect, ControlOutput action)
-        {
-            var graph = effect.graph;
-            var armor = node(graph, 202018);
-            armor.setInputDefaultValue("count", 1);
-            var owner = node(graph, 102010);
-            graph.connect(node(graph, 102001).getOutputPort("return"), owner.getInputPort("card"));
-            graph.connect(owner.getOutputPort("return"), armor.getInputPort("player"));
-            graph.connect(action, armor.getEnterPort());
-        }
-
         [Fact]
         public void eventEffectFiresOnlyInItsPiles()
         {
@@ -34,7 +19,7 @@ namespace Tests.Engine
                 THHActionGraph.createEventEntryNode(e.graph, new TurnStartEventDefine(), EventTriggerTimeType.after, 0, 0);
                 e.setPiles(new[] { "Field" });
             });
-            gainArmorAction(effect, effect.entryNode.getActionOutputPort());
+            gainArmorAction(effect, effect.entryNode.getActionOutputPort(), 1);
             define.setEffects(new[] { effect });
             var game = createGame(Enumerable.Repeat(define, 10).ToArray(), Enumerable.Repeat(servant(31, 9, 1, 1), 10).ToArray());
             var run = start(game);

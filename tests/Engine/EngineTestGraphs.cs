@@ -36,5 +36,19 @@ namespace Tests.Engine
             effect.graph.DefineNodes(definer);
             return effect;
         }
+        /// <summary>
+        /// "Its owner's master gains count armor": "this card", "card owner" and "gain armor" nodes
+        /// after the entry's action.
+        /// </summary>
+        public static void gainArmorAction(GeneratedEffect effect, ControlOutput action, int count)
+        {
+            var graph = effect.graph;
+            var armor = node(graph, 202018);
+            armor.setInputDefaultValue("count", count);
+            var owner = node(graph, 102010);
+            graph.connect(node(graph, 102001).getOutputPort("return"), owner.getInputPort("card"));
+            graph.connect(owner.getOutputPort("return"), armor.getInputPort("player"));
+            graph.connect(action, armor.getEnterPort());
+        }
     }
 }

@@ -81,12 +81,7 @@ namespace Tests.Rules
         {
             var rattle = servant(66, 1, 1, 1);
             var effect = effect<GeneratedPassiveEffect>(rattle, e => { e.setTags("lastword"); e.setPiles(new[] { "Field" }); });
-            var armor = node(effect.graph, 202018);
-            armor.setInputDefaultValue("count", 3);
-            var owner = node(effect.graph, 102010);
-            effect.graph.connect(node(effect.graph, 102001).getOutputPort("return"), owner.getInputPort("card"));
-            effect.graph.connect(owner.getOutputPort("return"), armor.getInputPort("player"));
-            effect.graph.connect(effect.entryNode.getActionOutputPort(), armor.getEnterPort());
+            gainArmorAction(effect, effect.entryNode.getActionOutputPort(), 3);
             rattle.setEffects(new[] { effect });
             var game = createGame(Enumerable.Repeat(rattle, 5).ToArray(), Enumerable.Repeat(servant(67, 1, 2, 2, "charge"), 5).ToArray());
             var run = start(game);
@@ -138,12 +133,7 @@ namespace Tests.Rules
                 e.setTags("trap");
                 e.setPiles(new[] { "Head" });
             });
-            var armor = node(effect.graph, 202018);
-            armor.setInputDefaultValue("count", 2);
-            var owner = node(effect.graph, 102010);
-            effect.graph.connect(node(effect.graph, 102001).getOutputPort("return"), owner.getInputPort("card"));
-            effect.graph.connect(owner.getOutputPort("return"), armor.getInputPort("player"));
-            effect.graph.connect(effect.entryNode.getActionOutputPort(), armor.getEnterPort());
+            gainArmorAction(effect, effect.entryNode.getActionOutputPort(), 2);
             trap.setEffects(new[] { effect });
             var game = createGame(Enumerable.Repeat(trap, 5).ToArray(), Enumerable.Repeat(servant(81, 1, 1, 1), 5).ToArray());
             var run = start(game);
