@@ -54,17 +54,18 @@ namespace UnityEngine
         }
         static AudioClip decodeMp3(byte[] bytes, string name)
         {
-            var reader = new NLayer.MpegFile(new MemoryStream(bytes));
-            int ch = reader.Channels;
-            var all = new System.Collections.Generic.List<float>();
-            var buf = new float[4096 * ch];
-            int n;
-            while ((n = reader.ReadSamples(buf, 0, buf.Length)) > 0)
-                for (int i = 0; i < n; i++) all.Add(buf[i]);
-            if (all.Count == 0) return null;
-            AudioClip clip = Create(name, all.Count / ch, ch, reader.SampleRate, false);
-            Array.Copy(all.ToArray(), clip._data, clip._data.Length);
-            return clip;
+            using (var reader = new NLayer.MpegFile(new MemoryStream(bytes)))
+            {
+                int ch = reader.Channels;
+                var all = new System.Collections.Generic.List<float>();
+                var buf = new float[4096 * ch];
+                int n;
+                while ((n = reader.ReadSamples(buf, 0, buf.Length)) > 0)
+                    for (int i = 0; i < n; i++) all.Add(buf[i]);
+                AudioClip clip = Create(name, Math.Max(1, all.Count / ch), ch, reader.SampleRate, false);
+                all.CopyTo(0, clip._data, 0, Math.Min(all.Count, clip._data.Length));
+                return clip;
+            }
         }
         static AudioClip decodeOgg(byte[] bytes, string name)
         {
