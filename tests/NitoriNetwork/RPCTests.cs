@@ -35,7 +35,7 @@ namespace Tests.NitoriNetwork
             public int fail() => throw new InvalidOperationException("boom");
             public int slow()
             {
-                Thread.Sleep(1500);
+                Thread.Sleep(3000);
                 return 1;
             }
             public int take(Unreadable value) => 0;
@@ -66,7 +66,7 @@ namespace Tests.NitoriNetwork
             foreach (var name in new[] { nameof(Host.add), nameof(Host.fail), nameof(Host.slow), nameof(Host.take), nameof(Host.ping) })
                 server.addRPCMethod(host, name);
             Assert.True(server.start());
-            client.net = new NetManager(client) { DisconnectTimeout = 1000 };
+            client.net = new NetManager(client) { DisconnectTimeout = 2000 };
             Assert.True(client.start());
             Task.Run(() =>
             {
@@ -127,7 +127,7 @@ namespace Tests.NitoriNetwork
         {
             var late = client.invoke<int>(peer, nameof(Host.slow));
             await Assert.ThrowsAnyAsync<OperationCanceledException>(() => late.WaitAsync(TimeSpan.FromSeconds(10)));
-            Thread.Sleep(1000);
+            Thread.Sleep(1500);
             Assert.Empty(pollErrors);
             Assert.Equal(3, await client.invoke<int>(peer, nameof(Host.add), 1, 2).WaitAsync(TimeSpan.FromSeconds(10)));
         }
