@@ -10,6 +10,7 @@ namespace TouhouCardEngine
     [MessagePackObject]
     public class Response : IResponse
     {
+        [Key(0)]
         public int playerId { get; set; }
     }
 }

@@ -11,6 +11,7 @@ namespace TouhouHeartstone
     [MessagePackObject]
     public class InitReplaceResponse : Response
     {
+        [Key(1)]
         public int[] cardsId { get; set; } = new int[0];
     }
 
@@ -21,8 +22,11 @@ namespace TouhouHeartstone
     [MessagePackObject]
     public class UseResponse : Response
     {
+        [Key(1)]
         public int cardId { get; set; }
+        [Key(2)]
         public int position { get; set; }
+        [Key(3)]
         public int[] targetsId { get; set; } = new int[0];
     }
 
@@ -33,7 +37,9 @@ namespace TouhouHeartstone
     [MessagePackObject]
     public class AttackResponse : Response
     {
+        [Key(1)]
         public int cardId { get; set; }
+        [Key(2)]
         public int targetId { get; set; }
     }
 
@@ -56,9 +62,9 @@ namespace TouhouHeartstone
     [MessagePackObject]
     public class DiscoverResponse : Response
     {
-        [Key(0)]
-        public int cardId { get; set; }
         [Key(1)]
+        public int cardId { get; set; }
+        [Key(2)]
         public DefineReference cardDefRef { get; set; }
     }
 }
