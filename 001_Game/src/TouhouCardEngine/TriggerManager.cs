@@ -92,7 +92,14 @@ namespace TouhouCardEngine
             {
                 eventArg.state = EventState.End;
                 eventArg.endChangeIndex = changeCount;
-                currentEvent = parent;
+                // Events running at once (requests asked together) may end out of order: the
+                // current event goes back to the nearest one not ended yet.
+                if (currentEvent == eventArg)
+                {
+                    while (parent != null && parent.state == EventState.End)
+                        parent = parent.parent as EventArg;
+                    currentEvent = parent;
+                }
                 lock (_records)
                     _records.Add(eventArg);
             }

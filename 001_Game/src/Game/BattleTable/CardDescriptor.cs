@@ -40,12 +40,25 @@ namespace Game.BattleTable
         }
 
         /// <summary>
-        /// Visibility is the card's own, for a snapshot that of the card it was taken from.
+        /// A card revealed to the player is visible to it; else a deck card to no one, a card in a
+        /// hand, the head slots or the starting hand to its owner only, any other card to all.
         /// </summary>
         public bool isVisibleTo(Player player)
         {
             Card live = card as Card ?? (card as CardSnapshot)?.card;
-            return live != null && live.isCardVisibleTo(player);
+            if (live != null && live.isCardVisibleTo(player))
+                return true;
+            switch ((card as Card)?.pile?.name ?? (card as CardSnapshot)?.pile?.name)
+            {
+                case "Deck":
+                    return false;
+                case "Hand":
+                case "Head":
+                case "Init":
+                    return card.owner == player;
+                default:
+                    return true;
+            }
         }
 
         public bool isSkill()
@@ -83,30 +96,26 @@ namespace Game.BattleTable
             return card.getTags(_game);
         }
 
-        /// <summary>
-        /// The buffs of the card, for a snapshot those of the card it was taken from.
-        /// </summary>
         public IEnumerable<Buff> getBuffs()
         {
-            Card live = card as Card ?? (card as CardSnapshot)?.card;
-            return live != null ? live.getBuffs() : new Buff[0];
+            return (card as Card)?.getBuffs() ?? (card as CardSnapshot)?.getBuffs() ?? new Buff[0];
         }
 
         /// <summary>
         /// Used this turn (a skill).
         /// </summary>
-        public bool isUsed => card.getProp<bool>(_game, "isUsed");
+        public bool isUsed => card.getProp<bool>(_game, THHCard.PROP_IS_USED);
 
         /// <summary>
         /// Made unplayable by a change of its keywords; an unplayable define shows no cost instead.
         /// </summary>
         public bool isModifiedUnplayable => card.hasKeyword(_game, "unplayable");
 
-        public bool hasShield => card.getProp<bool>(_game, "hasShield");
+        public bool hasShield => card.getProp<bool>(_game, THHCard.PROP_HAS_SHIELD);
 
-        public bool isStealth => card.getProp<bool>(_game, "hasStealth");
+        public bool isStealth => card.getProp<bool>(_game, THHCard.PROP_HAS_STEALTH);
 
-        public bool isFrozen => card.getProp<bool>(_game, "isFrozen");
+        public bool isFrozen => card.getProp<bool>(_game, THHCard.PROP_IS_FROZEN);
 
         public bool isTaunt => card.hasKeyword(_game, "taunt");
 
