@@ -40,25 +40,12 @@ namespace Game.BattleTable
         }
 
         /// <summary>
-        /// A card revealed to the player is visible to it; else a deck card to no one, a card in a
-        /// hand, the head slots or the starting hand to its owner only, any other card to all.
+        /// The card's visibility, for a snapshot that of the card it was taken from.
         /// </summary>
         public bool isVisibleTo(Player player)
         {
             Card live = card as Card ?? (card as CardSnapshot)?.card;
-            if (live != null && live.isCardVisibleTo(player))
-                return true;
-            switch ((card as Card)?.pile?.name ?? (card as CardSnapshot)?.pile?.name)
-            {
-                case "Deck":
-                    return false;
-                case "Hand":
-                case "Head":
-                case "Init":
-                    return card.owner == player;
-                default:
-                    return true;
-            }
+            return live != null && live.isCardVisibleTo(player);
         }
 
         public bool isSkill()
