@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using Game;
 using TouhouCardEngine;
 using Xunit;
@@ -49,6 +50,30 @@ namespace Tests.Managers
             _decks.RemoveDeck(id);
             Assert.False(_decks.HasDeck(id));
             Assert.Equal(new[] { 77 }, _decks.getOrLoadDeckList().Select(d => d.id));
+        }
+
+        [Fact]
+        public void OnlyCompleteDecksWithinTheRulesAreValidAndHiddenPoolsOnlyLocally()
+        {
+            var pool = _scene.createPool();
+            Deck deck = ManagersScene.deck(pool);
+            Assert.True(_decks.isValidDeck(deck));
+            Assert.True(_decks.isValidDeckForOnlineGame(deck));
+            Assert.Equal(15, _decks.getCustomCardRefs(deck).Length);
+
+            // Pools the scene hides (such as the PVE pools) can't be shared with other players.
+            typeof(CardManager).GetField("_hiddenCardPoolsId", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(_scene.main.card, new[] { pool.cardPoolId });
+            Assert.True(_decks.isValidDeck(deck));
+            Assert.False(_decks.isValidDeckForOnlineGame(deck));
+
+            deck.removeCard(deck.cardList[0]);
+            Assert.False(_decks.isValidDeck(deck));
+            deck.addCard(deck.cardList[1].cardRef);
+            Assert.False(_decks.isValidDeck(deck));         // a third copy
+            deck.masterCardRef = new DefineReference(pool.cardPoolId, 99);
+            deck.removeCard(deck.cardList[1]);
+            deck.addCard(deck.cardList[0].cardRef);
+            Assert.False(_decks.isValidDeck(deck));         // an unknown master
         }
 
         [Theory]

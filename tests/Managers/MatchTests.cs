@@ -1,0 +1,88 @@
+using System.Linq;
+using Game;
+using Game.Replays;
+using TouhouCardEngine;
+using TouhouHeartstone;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Managers
+{
+    /// <summary>
+    /// A match against the AI started by the game manager, recorded, and played back from its
+    /// replay.
+    /// </summary>
+    public class MatchTests
+    {
+        /// <summary>
+        /// Runs frames until the game manager's game finishes, the test answering the local seat:
+        /// it keeps its hand and ends each of its turns. Returns the winners.
+        /// </summary>
+        static Player[] runToEnd(GameManager games, bool answerLocal)
+        {
+            Player[] winners = null;
+            void finished(Player[] w) => winners = w;
+            games.onGameFinished += finished;
+            Assert.True(HostLoop.runUntil(() =>
+            {
+                var game = games.game;
+                var local = games.localPlayer;
+                if (answerLocal && game != null)
+                {
+                    foreach (var request in game.answers.getAllRequests().OfType<Request>().Where(r => r.playersId.Contains(local.id)))
+                    {
+                        if (request is InitReplaceRequest)
+                            local.cmdInitReplace(game);
+                        else if (request is FreeActRequest act && act.currentPlayerId == local.id)
+                            local.cmdTurnEnd(game);
+                    }
+                }
+                return winners != null;
+            }, 30));
+            games.onGameFinished -= finished;
+            return winners;
+        }
+
+        [Fact]
+        public void MatchAgainstAIEndsAndItsReplayPlaysBackToTheSameWinner()
+        {
+            using (var scene = new ManagersScene())
+            {
+                GameManager games = scene.main.game;
+                var pool = scene.createPool();
+                var room = new RoomData();
+                room.playerDataList.Add(new RoomPlayerData(1, "玩家", RoomPlayerType.Player));
+                room.playerDataList.Add(new RoomPlayerData(-1, "AI", RoomPlayerType.AI));
+                foreach (var player in room.playerDataList)
+                    player.setDeck(ManagersScene.deck(pool));
+                room.setOption(new HearthstoneOption { randomSeed = 3, sortedPlayers = new[] { 1, -1 }, shuffle = true, timeoutForInitReplace = 0, timeoutForTurn = 0, cardPools = new[] { pool } });
+
+                var start = games.startLocalGame(room);
+                Assert.True(HostLoop.runUntil(() => start.IsCompleted, 10));
+                Assert.Equal(1, games.localPlayer.id);
+                CardEngine played = games.game;
+                Player[] winners = runToEnd(games, true);
+                Assert.Equal(new[] { -1 }, winners.Select(p => p.id));
+
+                games.saveReplay();
+                ReplayManager replays = scene.main.replays;
+                Assert.True(HostLoop.runUntil(() => replays.getPaths().Length == 1, 10));
+                string path = replays.getPaths()[0];
+                var meta = replays.loadMetas(new[] { path }).Result.Single();
+                Assert.Equal(new DefineReference(pool.cardPoolId, 1), meta.playerAMasterDefRef);
+                int quits = 0;
+                games.onGameQuit += () => quits++;
+                games.quitGame();
+                Assert.Equal(1, quits);
+
+                ReplayData replay = replays.loadReplay(path).Result;
+                games.startReplayGame(replay);
+                Assert.Equal(new[] { -1 }, runToEnd(games, false).Select(p => p.id));
+                foreach (var player in played.players)
+                    Assert.Equal(player.getMaster().getCurrentLife(played), games.game.players.First(p => p.id == player.id).getMaster().getCurrentLife(games.game));
+                Assert.True(replays.deleteReplay(path));
+                Assert.Empty(replays.getPaths());
+            }
+        }
+    }
+}
