@@ -1,8 +1,10 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using Game;
 using TouhouCardEngine;
+using UnityEngine;
 using Xunit;
 
 namespace Tests.Managers
@@ -74,6 +76,29 @@ namespace Tests.Managers
             deck.removeCard(deck.cardList[1]);
             deck.addCard(deck.cardList[0].cardRef);
             Assert.False(_decks.isValidDeck(deck));         // an unknown master
+        }
+
+        [Fact]
+        public void PresetDeckIsAddedOnceAndOnlyWithAllItsCards()
+        {
+            var pool = _scene.createPool();
+            string dir = Path.Combine(Application.streamingAssetsPath, DeckManager.PRESET_DECK_DIRECTORY);
+            Directory.CreateDirectory(dir);
+            var refs = ManagersScene.deck(pool).toDefRefArray(true);
+            File.WriteAllLines(Path.Combine(dir, "a.txt"), new[] { "预设", _decks.DeckToString(refs) });
+            File.WriteAllLines(Path.Combine(dir, "b.txt"), new[] { "缺卡", _decks.DeckToString(refs.Append(new DefineReference(pool.cardPoolId, 99)).ToArray()) });
+
+            var check = _decks.checkPresetDecks();
+            Assert.True(HostLoop.runUntil(() => check.IsCompleted, 10));
+            Deck deck = _decks.getOrLoadDeckList().Single();
+            Assert.Equal("预设", deck.name);
+            Assert.Equal(refs, deck.toDefRefArray(true));
+
+            // A preset the player removed stays removed.
+            _decks.RemoveDeck(deck.id);
+            check = _decks.checkPresetDecks();
+            Assert.True(HostLoop.runUntil(() => check.IsCompleted, 10));
+            Assert.Empty(_decks.getOrLoadDeckList());
         }
 
         [Theory]

@@ -45,27 +45,49 @@ namespace Tests.Managers
         }
 
         /// <summary>
-        /// A card pool made and saved by the card manager: a master (id 1, life 30) and 15 servants of
-        /// cost 1 and 5/5 (ids 2 to 16); returns it as a room's pool.
+        /// A master (life 30) and servants of cost 1 and 5/5, for a pool of that id.
         /// </summary>
-        public CardPoolInfoPack createPool()
+        public static CardDefine[] cards(long poolId, int masterId, params int[] servantIds)
         {
-            CardManager card = main.card;
-            card.createCardPool(out CardPoolInfo info, out CardPool pool);
-            var master = new CardDefine(1, "Master") { cardPoolId = info.cardPoolId };
+            var master = new CardDefine(masterId, "Master") { cardPoolId = poolId };
             master.setProp("life", 30);
-            card.addCard(info.cardPoolId, master);
-            for (int id = 2; id <= 16; id++)
+            return servantIds.Select(id =>
             {
-                var servant = new CardDefine(id, "Servant") { cardPoolId = info.cardPoolId };
+                var servant = new CardDefine(id, "Servant") { cardPoolId = poolId };
                 servant.setProp("cost", 1);
                 servant.setProp("attack", 5);
                 servant.setProp("life", 5);
-                card.addCard(info.cardPoolId, servant);
-            }
-            var save = card.saveCardPool(info);
+                return servant;
+            }).Prepend(master).ToArray();
+        }
+
+        /// <summary>
+        /// A pool of that id holding the defines, saved by the card manager where it keeps local
+        /// pools and loaded; returns it as a room's pool.
+        /// </summary>
+        public CardPoolInfoPack createPool(long id, params CardDefine[] defines)
+        {
+            CardManager card = main.card;
+            var info = new CardPoolInfo { cardPoolId = id, cardPoolNameKey = "卡池" + id, versionNumber = 5 };
+            var pool = new CardPool();
+            pool.cardDefineList.AddRange(defines);
+            string path = Path.Combine(Application.persistentDataPath, card.cardPoolDirName, $"{id}.{card.cardPoolFilePostfix}");
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            var save = card.saveCardPoolFileOnly(info, pool, path);
             HostLoop.runUntil(() => save.IsCompleted, 10);
-            return save.Result.cardPoolInfo.ToCardPoolInfoPack();
+            var load = card.loadAllCardPoolInfosAsync();
+            HostLoop.runUntil(() => load.IsCompleted, 10);
+            var loadPool = card.getOrLoadCardPool(card.getLocalCardPoolReference(id));
+            HostLoop.runUntil(() => loadPool.IsCompleted, 10);
+            return loadPool.Result.cardPoolInfo.ToCardPoolInfoPack();
+        }
+
+        /// <summary>
+        /// A pool (id 100) of a master (id 1) and 15 servants (ids 2 to 16).
+        /// </summary>
+        public CardPoolInfoPack createPool()
+        {
+            return createPool(100, cards(100, 1, Enumerable.Range(2, 15).ToArray()));
         }
 
         /// <summary>

@@ -15,30 +15,33 @@ namespace Tests.Managers
     public class MatchTests
     {
         /// <summary>
-        /// Runs frames until the game manager's game finishes, the test answering the local seat:
-        /// it keeps its hand and ends each of its turns. Returns the winners.
+        /// Answers what the game asks the local seat: it keeps its hand and ends each of its turns.
+        /// Returns false.
+        /// </summary>
+        public static bool answerLocalSeat(GameManager games)
+        {
+            var game = games.game;
+            var local = games.localPlayer;
+            foreach (var request in game.answers.getAllRequests().OfType<Request>().Where(r => r.playersId.Contains(local.id)))
+            {
+                if (request is InitReplaceRequest)
+                    local.cmdInitReplace(game);
+                else if (request is FreeActRequest act && act.currentPlayerId == local.id)
+                    local.cmdTurnEnd(game);
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Runs frames until the game manager's game finishes, the test answering the local seat
+        /// when answerLocal. Returns the winners.
         /// </summary>
         static Player[] runToEnd(GameManager games, bool answerLocal)
         {
             Player[] winners = null;
             void finished(Player[] w) => winners = w;
             games.onGameFinished += finished;
-            Assert.True(HostLoop.runUntil(() =>
-            {
-                var game = games.game;
-                var local = games.localPlayer;
-                if (answerLocal && game != null)
-                {
-                    foreach (var request in game.answers.getAllRequests().OfType<Request>().Where(r => r.playersId.Contains(local.id)))
-                    {
-                        if (request is InitReplaceRequest)
-                            local.cmdInitReplace(game);
-                        else if (request is FreeActRequest act && act.currentPlayerId == local.id)
-                            local.cmdTurnEnd(game);
-                    }
-                }
-                return winners != null;
-            }, 30));
+            Assert.True(HostLoop.runUntil(() => (answerLocal && answerLocalSeat(games)) || winners != null, 30));
             games.onGameFinished -= finished;
             return winners;
         }
