@@ -1,4 +1,5 @@
 using System;
+using MessagePack;
 
 namespace TouhouCardEngine
 {
@@ -6,8 +7,10 @@ namespace TouhouCardEngine
     /// Base of the players' responses: the id of the player who answered.
     /// </summary>
     [Serializable]
+    [MessagePackObject]
     public class Response : IResponse
     {
+        [Key(0)]
         public int playerId { get; set; }
     }
 }
