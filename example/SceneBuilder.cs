@@ -1,0 +1,289 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace Example
+{
+    /// <summary>
+    /// Makes a scene's objects as Unity loads them from the scene file. The scene's shared objects
+    /// (managers, pages, controllers) are made first; then every component gets what its scene
+    /// entry holds: the children its autoBind finds by path, and for each serialized field a
+    /// shared object of that type, the owner it sits under, or else a new child of the field's
+    /// name; arrays and lists are empty, strings "" and [Serializable] values new, as Unity
+    /// deserializes them. Children are UI objects (RectTransform); a button has its label. Art
+    /// (sprites, clips, materials) stays missing.
+    /// </summary>
+    public class SceneBuilder
+    {
+        const BindingFlags ALL = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+        const int MAX_DEPTH = 12;
+        static readonly string[] bindingMethods = { "autoBind", "autoInit", "init", "Awake", "Start" };
+
+        readonly List<GameObject> _roots = new List<GameObject>();
+        readonly Dictionary<Type, Component> _shared = new Dictionary<Type, Component>();
+
+        /// <summary>
+        /// A new root object (inactive until activate) holding a shared T.
+        /// </summary>
+        public Component root(Type type, string name = null)
+        {
+            var go = new GameObject(name ?? type.Name);
+            go.SetActive(false);
+            _roots.Add(go);
+            return share(go.AddComponent(type));
+        }
+
+        public T root<T>(string name = null) where T : Component
+        {
+            return (T)root(typeof(T), name);
+        }
+
+        /// <summary>
+        /// A new child object holding a shared T.
+        /// </summary>
+        public T child<T>(Component parent, string name = null) where T : Component
+        {
+            return (T)share(newChild(parent.transform, name ?? typeof(T).Name).AddComponent(typeof(T)));
+        }
+
+        /// <summary>
+        /// Makes the components of the game's own types that owner's autoBind and serialized fields
+        /// hold, one of a type, as shared objects (pages of a page group, controllers of a scene
+        /// controller).
+        /// </summary>
+        public void shareFields(Component owner)
+        {
+            var types = serializedFields(owner.GetType()).Select(f => f.FieldType).ToList();
+            bool shares(Type type) => isBuilt(type) && type.Assembly != typeof(Component).Assembly && types.Count(t => t == type) <= 1 && !_shared.ContainsKey(type);
+            foreach (var (path, field) in boundPaths(owner.GetType()))
+                if (shares(field.FieldType) && isMissing(field.GetValue(owner)))
+                    field.SetValue(owner, share(ensure(at(owner.transform, path), field.FieldType)));
+            foreach (var field in serializedFields(owner.GetType()))
+                if (shares(field.FieldType) && isMissing(field.GetValue(owner)))
+                    field.SetValue(owner, share(newChild(owner.transform, childName(field)).AddComponent(field.FieldType)));
+        }
+
+        /// <summary>
+        /// Fills every shared object and what it holds.
+        /// </summary>
+        public void fill()
+        {
+            foreach (var component in _shared.Values.Distinct().ToList())
+                fill(component, new List<Component> { component });
+        }
+
+        /// <summary>
+        /// Activates the roots in the order they were made, which runs their Awake.
+        /// </summary>
+        public void activate()
+        {
+            foreach (var go in _roots)
+                go.SetActive(true);
+        }
+
+        /// <summary>
+        /// Sets a serialized field of component to a value its scene entry holds.
+        /// </summary>
+        public static void set(Component component, string field, object value)
+        {
+            for (var t = component.GetType(); t != null; t = t.BaseType)
+            {
+                var f = t.GetField(field, ALL | BindingFlags.DeclaredOnly);
+                if (f != null)
+                {
+                    f.SetValue(component, value);
+                    return;
+                }
+            }
+            throw new MissingFieldException(component.GetType().Name, field);
+        }
+
+        Component share(Component component)
+        {
+            _shared.TryAdd(component.GetType(), component);
+            return component;
+        }
+
+        void fill(Component component, List<Component> owners)
+        {
+            foreach (var (path, field) in boundPaths(component.GetType()))
+            {
+                var target = at(component.transform, path);
+                object value = field.FieldType == typeof(GameObject) ? target.gameObject
+                    : field.FieldType == typeof(Transform) ? target
+                    : isBuilt(field.FieldType) && owners.Count < MAX_DEPTH && !owners.Any(o => o.GetType() == field.FieldType) ? ensure(target, field.FieldType, owners)
+                    : null;
+                if (value != null && isMissing(field.GetValue(component)))
+                    field.SetValue(component, value);
+            }
+            foreach (var field in serializedFields(component.GetType()))
+            {
+                var value = field.GetValue(component);
+                if (!isMissing(value))
+                    continue;
+                var type = field.FieldType;
+                if (type == typeof(string))
+                    field.SetValue(component, "");
+                else if (type.IsArray)
+                    field.SetValue(component, Array.CreateInstance(type.GetElementType(), 0));
+                else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+                    field.SetValue(component, Activator.CreateInstance(type));
+                else if (type == typeof(GameObject))
+                    field.SetValue(component, newChild(component.transform, childName(field)));
+                else if (typeof(Transform).IsAssignableFrom(type))
+                    field.SetValue(component, ensure(newChild(component.transform, childName(field)).transform, type));
+                else if (typeof(Component).IsAssignableFrom(type))
+                    field.SetValue(component, reference(component, field, owners));
+                else if (!typeof(Object).IsAssignableFrom(type) && type.IsClass && !type.IsAbstract && type.IsDefined(typeof(SerializableAttribute), false)
+                    && !typeof(Delegate).IsAssignableFrom(type) && type.GetConstructor(ALL, null, Type.EmptyTypes, null) != null)
+                    field.SetValue(component, Activator.CreateInstance(type, true));
+            }
+        }
+
+        /// <summary>
+        /// What a component field refers to: the shared object of its type, else the owner it sits
+        /// under, else a new child (none past the depth limit or for an abstract type).
+        /// </summary>
+        Component reference(Component component, FieldInfo field, List<Component> owners)
+        {
+            var type = field.FieldType;
+            if (_shared.TryGetValue(type, out var shared))
+                return shared;
+            var owner = owners.LastOrDefault(o => type.IsInstanceOfType(o));
+            if (owner != null)
+                return owner;
+            if (!isBuilt(type) || owners.Count >= MAX_DEPTH)
+                return null;
+            return ensure(newChild(component.transform, childName(field)).transform, type, owners);
+        }
+
+        Component ensure(Transform target, Type type, List<Component> owners = null)
+        {
+            if (type == typeof(Transform))
+                return target;
+            var existing = target.GetComponent(type);
+            if (existing != null)
+                return existing;
+            var added = target.gameObject.AddComponent(type);
+            // a button as Unity makes it, with its label
+            if (added is UnityEngine.UI.Button)
+                newChild(target, "Text").AddComponent<UnityEngine.UI.Text>();
+            if (owners != null)
+                fill(added, owners.Append(added).ToList());
+            return added;
+        }
+
+        static bool isBuilt(Type type)
+        {
+            return typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters;
+        }
+
+        static bool isMissing(object value)
+        {
+            return value == null || (value is Object o && o == null);
+        }
+
+        static GameObject newChild(Transform parent, string name)
+        {
+            var go = new GameObject(name, typeof(RectTransform));
+            go.transform.SetParent(parent, false);
+            return go;
+        }
+
+        /// <summary>
+        /// The object at a path of child names under parent, made where missing.
+        /// </summary>
+        static Transform at(Transform parent, string path)
+        {
+            foreach (var name in path.Split('/').Where(p => p != "" && p != "."))
+                parent = parent.Find(name) ?? newChild(parent, name).transform;
+            return parent;
+        }
+
+        static string childName(FieldInfo field)
+        {
+            var name = field.Name.TrimStart('_');
+            return name.StartsWith("m_") ? name.Substring(2) : name;
+        }
+
+        static IEnumerable<FieldInfo> serializedFields(Type type)
+        {
+            for (var t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
+                foreach (var field in t.GetFields(ALL | BindingFlags.DeclaredOnly))
+                    if (!field.IsInitOnly && !field.IsDefined(typeof(NonSerializedAttribute)) && (field.IsPublic || field.IsDefined(typeof(SerializeField))))
+                        yield return field;
+        }
+
+        /// <summary>
+        /// The children a view binds in its autoBind (autoInit, init, Awake, Start), each paired
+        /// with the field the result is stored in (or the property it sets): the path given to Transform.Find or
+        /// TransformHelper.findByPath, "." for its own GetComponent, a child of the field's name
+        /// for its own GetComponentInChildren.
+        /// </summary>
+        static IEnumerable<(string path, FieldInfo field)> boundPaths(Type type)
+        {
+            for (var t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            {
+                foreach (var method in t.GetMethods(ALL | BindingFlags.DeclaredOnly))
+                {
+                    if (!bindingMethods.Contains(method.Name) || method.GetParameters().Length != 0)
+                        continue;
+                    var il = method.GetMethodBody()?.GetILAsByteArray();
+                    if (il == null)
+                        continue;
+                    string text = null, path = null;
+                    for (int i = 0; i + 4 < il.Length; i++)
+                    {
+                        int token = BitConverter.ToInt32(il, i + 1);
+                        // ldstr (0x72) of a string (0x70) token; call/callvirt (0x28/0x6F) of a method
+                        // (0x06, 0x0A, generic 0x2B) token, "this." being ldarg.0 (0x02); stfld (0x7D) of a field (0x04) token
+                        if (il[i] == 0x72 && il[i + 4] == 0x70)
+                            text = method.Module.ResolveString(token);
+                        else if ((il[i] == 0x28 || il[i] == 0x6F) && (il[i + 4] == 0x0A || il[i + 4] == 0x06 || il[i + 4] == 0x2B) && resolve(method, token) is MethodBase m)
+                        {
+                            if (text != null && (m.Name == "Find" && m.DeclaringType == typeof(Transform) || m.Name == "findByPath"))
+                                path = path == null ? text : path + "/" + text;
+                            else if (path != null && m.Name.StartsWith("set_") && backingField(type, m.Name.Substring(4)) is FieldInfo backing)
+                            {
+                                yield return (path, backing);
+                                path = null;
+                            }
+                            else if (path == null && i > 0 && il[i - 1] == 0x02 && m.IsGenericMethod && (m.Name == "GetComponent" || m.Name == "GetComponentInChildren"))
+                                path = m.Name == "GetComponent" ? "." : "";
+                            text = null;
+                        }
+                        else if (il[i] == 0x7D && il[i + 4] == 0x04 && path != null)
+                        {
+                            if (resolve(method, token) is FieldInfo field)
+                                yield return (path == "" ? childName(field) : path, field);
+                            path = null;
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// The serialized field behind a property.
+        /// </summary>
+        static FieldInfo backingField(Type type, string property)
+        {
+            return serializedFields(type).FirstOrDefault(f => f.Name == "_" + property || f.Name == "m_" + property);
+        }
+
+        static MemberInfo resolve(MethodInfo method, int token)
+        {
+            try
+            {
+                return method.Module.ResolveMember(token, method.DeclaringType.IsGenericType ? method.DeclaringType.GetGenericArguments() : null, null);
+            }
+            catch (ArgumentException)
+            {
+                return null;
+            }
+        }
+    }
+}
