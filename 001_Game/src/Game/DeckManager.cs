@@ -61,6 +61,9 @@ namespace Game
                 {
                     string[] lines = await fileManager.readStreamingTextFile(path, 0, 2);
                     DefineReference[] refs = StringToDeckWithCardPoolID(lines[1].Trim());
+                    // 卡池启动时只读了信息，先载入卡组用到的本地卡池
+                    foreach (var poolRef in refs.Select(r => r.cardPoolId).Distinct().Select(cards.getLocalCardPoolReference).Where(r => r != null))
+                        await cards.getOrLoadCardPool(poolRef);
                     if (refs.Any(r => cards.getLocalCardDefine(r) == null))
                         continue;
                     int deckId = (int)CreateDeck(lines[0].Trim(), refs[0]);
