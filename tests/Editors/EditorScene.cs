@@ -115,6 +115,8 @@ namespace Tests.Editors
 
         public void Dispose()
         {
+            // what the scene still has under way ends before it goes
+            HostLoop.runFrames(10);
             Application.logMessageReceived -= log;
             UnityEngine.Object.DestroyImmediate(sceneRoot);
             UnityEngine.Object.DestroyImmediate(root);

@@ -31,6 +31,19 @@ namespace Tests.Editors
         public void SettingChangedOnThePageIsReadBackAfterReload()
         {
             PlayerPrefs.DeleteAll();
+            try
+            {
+                changeAndReload();
+            }
+            finally
+            {
+                // the prefs are the process's own, as Unity's are the machine's
+                PlayerPrefs.DeleteAll();
+            }
+        }
+
+        void changeAndReload()
+        {
             string other;
             using (var s = new EditorScene(_out))
             {
@@ -39,7 +52,6 @@ namespace Tests.Editors
                 // the language the page switches to: the one of the two that is not on now
                 other = s.main.lang.getLanguage() == "en-US" ? "zh-Hans" : "en-US";
                 var page = s.mainUI.SettingPage;
-                Views.template<SettingPageTab>(Views.get<ElementList>(page, "_pageTabs"));
                 s.mainUI.display(page);
                 Views.get<GameOptionItemSlider>(page, "_BGMGameOptionItemSlider").Slider.value = 0.25f;
                 Views.get<GameOptionItemDropdown>(page, "_LanguageGameOptionItemDropdown").DropdownLight.asDropdown.value = other == "en-US" ? 1 : 0;

@@ -48,6 +48,8 @@ namespace Tests.Editors
         static Component build(Type type, Transform parent, string name, List<Type> ancestors)
         {
             var go = new GameObject(name);
+            // views are UI objects, laid out by rect transforms
+            go.AddComponent<RectTransform>();
             if (parent != null)
                 go.transform.SetParent(parent, false);
             else
@@ -58,6 +60,15 @@ namespace Tests.Editors
         }
 
         static void fill(Component component, List<Type> ancestors)
+        {
+            fillFields(component, ancestors);
+            // the dropdown of a multi-select dropdown opens its own list from its template
+            if (component is UI.MultiInputDropdown multi && get<Component>(multi, "_dropdown") is Component dropdown &&
+                get<RectTransform>(dropdown, "_template") is RectTransform template && template.GetComponent<UI.MultiDropdownList>() == null)
+                fill(template.gameObject.AddComponent<UI.MultiDropdownList>(), ancestors);
+        }
+
+        static void fillFields(Component component, List<Type> ancestors)
         {
             foreach (var (path, field) in boundPaths(component.GetType()))
             {
@@ -95,6 +106,13 @@ namespace Tests.Editors
                         continue;
                     var value = field.GetValue(component);
                     var fieldType = field.FieldType;
+                    if (value == null && fieldType.IsClass && !fieldType.IsAbstract && !typeof(Object).IsAssignableFrom(fieldType) &&
+                        fieldType.IsSerializable && fieldType.GetConstructor(Type.EmptyTypes) != null && fieldType != typeof(string))
+                    {
+                        // the serializer makes every serializable value a scene holds (events and the like)
+                        field.SetValue(component, Activator.CreateInstance(fieldType));
+                        continue;
+                    }
                     if (fieldType.IsArray && value == null)
                         field.SetValue(component, Array.CreateInstance(fieldType.GetElementType(), 0));
                     else if (fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(List<>) && value == null)
@@ -115,11 +133,21 @@ namespace Tests.Editors
                         field.SetValue(component, child);
                     }
                     else if ((fieldType == typeof(RectTransform) || fieldType == typeof(Transform)) && name.EndsWith("Template") &&
-                        itemType(name.Substring(0, name.Length - "Template".Length)) is Type item && !ancestors.Contains(item))
+                        itemType(component.GetType(), name) is Type item && !ancestors.Contains(item))
                     {
-                        // an item template holds the view its name says, as the item prefab does
+                        // an item template holds the view the panel takes from its items, as the item prefab does
                         var built = build(item, component.transform, name, ancestors);
+                        built.gameObject.SetActive(false);
                         field.SetValue(component, fieldType == typeof(RectTransform) ? built.transform as RectTransform ?? built.gameObject.AddComponent<RectTransform>() : built.transform);
+                    }
+                    else if (fieldType == typeof(UI.ElementList) && itemType(component.GetType(), name) is Type listItem && !ancestors.Contains(listItem))
+                    {
+                        var list = (UI.ElementList)build(fieldType, component.transform, name, ancestors);
+                        set(list, "_listRoot", list.transform as RectTransform ?? list.gameObject.AddComponent<RectTransform>());
+                        var built = build(listItem, list.transform, listItem.Name, ancestors);
+                        built.gameObject.SetActive(false);
+                        set(list, "_template", built.transform as RectTransform ?? built.gameObject.AddComponent<RectTransform>());
+                        field.SetValue(component, list);
                     }
                     else if (typeof(Component).IsAssignableFrom(fieldType) && !fieldType.IsAbstract && ancestors.Count < 16 && !ancestors.Contains(fieldType) &&
                         // managers and the scene's root controller are the scene's own, found by lookup
@@ -131,13 +159,53 @@ namespace Tests.Editors
             }
         }
 
-        static Type itemType(string name)
+        /// <summary>
+        /// The view an item template or element list of the panel holds: of the components the
+        /// panel's code takes with GetComponent, the one whose name shares the most words with the
+        /// field's name.
+        /// </summary>
+        static Type itemType(Type panel, string field)
         {
-            if (name.Length == 0)
-                return null;
-            var typeName = "UI." + char.ToUpper(name[0]) + name.Substring(1);
-            var type = typeof(UI.Card).Assembly.GetType(typeName);
-            return type != null && typeof(Component).IsAssignableFrom(type) ? type : null;
+            var words = System.Text.RegularExpressions.Regex.Matches(field.Replace("Template", "").Replace("ElementList", ""), "[A-Za-z][a-z]+")
+                .Select(m => m.Value.ToLower().TrimEnd('s')).Where(w => w.Length > 1).ToArray();
+            return components(panel).OrderByDescending(t => words.Count(w => t.Name.ToLower().Contains(w)))
+                .FirstOrDefault(t => words.Any(w => t.Name.ToLower().Contains(w)) || components(panel).Count() == 1);
+        }
+
+        static IEnumerable<Type> components(Type panel)
+        {
+            var found = new HashSet<Type>();
+            foreach (var t in new[] { panel }.Concat(panel.GetNestedTypes(ALL)))
+                foreach (var method in t.GetMethods(ALL | BindingFlags.DeclaredOnly))
+                {
+                    var il = method.GetMethodBody()?.GetILAsByteArray();
+                    for (int i = 0; il != null && i + 4 < il.Length; i++)
+                    {
+                        // call/callvirt of a generic method instance (token 0x2B......)
+                        if ((il[i] != 0x28 && il[i] != 0x6F) || il[i + 4] != 0x2B)
+                            continue;
+                        try
+                        {
+                            var m = method.Module.ResolveMethod(BitConverter.ToInt32(il, i + 1));
+                            if (m.Name.StartsWith("GetComponent") && m.IsGenericMethod && m.GetGenericArguments()[0] is Type c &&
+                                typeof(Component).IsAssignableFrom(c) && !typeof(Transform).IsAssignableFrom(c) && c.Namespace == "UI")
+                                found.Add(c);
+                        }
+                        catch (ArgumentException) { }
+                    }
+                }
+            return found;
+        }
+
+        /// <summary>
+        /// Sets the view's template field to an inactive item holding T, as the item prefab does.
+        /// </summary>
+        public static T template<T>(Component view, string field) where T : Component
+        {
+            var item = build<T>(view.transform, typeof(T).Name);
+            item.gameObject.SetActive(false);
+            set(view, field, item.transform as RectTransform ?? item.gameObject.AddComponent<RectTransform>());
+            return item;
         }
 
         /// <summary>
@@ -165,19 +233,26 @@ namespace Tests.Editors
                 if (il == null)
                     continue;
                 var parts = new List<string>();
+                bool getComponent = false;
                 for (int i = 0; i + 4 < il.Length; i++)
                 {
                     // ldstr (0x72) takes a string token (0x70......), stfld (0x7D) a field token
-                    // (0x04......); the strings before a store are the steps of a Find chain
+                    // (0x04......); the strings before a store are the steps of a Find chain, and
+                    // a GetComponent with no Find before it is the object's own component
                     if (il[i] == 0x72 && il[i + 4] == 0x70)
                         parts.Add(method.Module.ResolveString(BitConverter.ToInt32(il, i + 1)));
+                    else if ((il[i] == 0x28 || il[i] == 0x6F) && il[i + 4] == 0x2B)
+                    {
+                        try { getComponent |= method.Module.ResolveMethod(BitConverter.ToInt32(il, i + 1)).Name.StartsWith("GetComponent"); } catch (ArgumentException) { }
+                    }
                     else if (il[i] == 0x7D && il[i + 4] == 0x04)
                     {
                         FieldInfo field = null;
                         try { field = method.Module.ResolveField(BitConverter.ToInt32(il, i + 1)); } catch (ArgumentException) { }
-                        if (field != null && parts.Count > 0 && field.DeclaringType.IsAssignableFrom(type))
+                        if (field != null && (parts.Count > 0 || getComponent) && field.DeclaringType.IsAssignableFrom(type))
                             yield return (string.Join("/", parts), field);
                         parts.Clear();
+                        getComponent = false;
                     }
                 }
             }

@@ -65,10 +65,11 @@ namespace Game
             // Updated only after both checks pass, so a failed call leaves the last timestamp as
             // it was.
             lastTimestamp = timestamp;
-            // Bits 0–29 hold the timestamp and bits 30 and up hold playerKey. For example,
-            // playerKey 3 and timestamp 100 give (3 << 30) | 100 = 3221225572. The mask keeps only
-            // the low 30 bits, so timestamps past 2^30 - 1 seconds wrap around.
-            var id = ((long)playerKey << playerKeyShift) | (timestamp & timestampMask);
+            // Bits 0–29 hold the timestamp and bits 30 to 61 hold playerKey. For example,
+            // playerKey 3 and timestamp 100 give (3 << 30) | 100 = 3221225572. The masks keep the
+            // low 30 bits of the timestamp, so timestamps past 2^30 - 1 seconds wrap around, and
+            // the 32 bits of the key, so a negative key still gives a positive id.
+            var id = (((long)playerKey << playerKeyShift) & playerKeyMask) | (timestamp & timestampMask);
             return id;
         }
 

@@ -37,6 +37,9 @@ namespace TouhouCardEngine
         {
             if (from == null || to == null)
                 return false;
+            // A control output leads to a control input.
+            if (typeof(ControlOutput).IsAssignableFrom(from) && typeof(ControlInput).IsAssignableFrom(to))
+                return true;
             // A port that takes a value reference connects to outputs of the referenced type.
             from = NodeValueRef.getValueType(from) ?? from;
             to = NodeValueRef.getValueType(to) ?? to;
