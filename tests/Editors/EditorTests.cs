@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Controllers;
+using TouhouCardEngine;
 using TouhouCardEngine.Interfaces;
 using UI;
 using UnityEngine;
@@ -58,68 +59,29 @@ namespace Tests.Editors
             Assert.False(File.Exists(path));
         }
 
-        /// <summary>
-        /// The card editor of the scene, whose effect editor and graph editor share one node graph
-        /// as in the scene.
-        /// </summary>
-        static (CardEditorCtrl card, ActionNodeGraphCtrl graph, GraphEditorPanelCtrl graphEditor) addCardEditor(EditorScene s)
-        {
-            var cardEditor = s.add<CardEditorCtrl>("_cardEditor");
-            var effectEditor = Views.get<EffectEditorCtrl>(cardEditor, "_effectEditorCtrl");
-            var graphEditor = Views.get<GraphEditorPanelCtrl>(cardEditor, "_graphEditor");
-            var graph = Views.get<ActionNodeGraphCtrl>(effectEditor, "_actionNodeGraphCtrl");
-            UnityEngine.Object.DestroyImmediate(Views.get<ActionNodeGraphCtrl>(graphEditor, "_actionGraphCtrl").gameObject);
-            Views.set(graphEditor, "_actionGraphCtrl", graph);
-            return (cardEditor, graph, graphEditor);
-        }
-
         [Fact]
         public async Task CardWithEffectGraphSavedAndReadBack()
         {
             using var s = new EditorScene(_out);
-            var editor = s.add<EditorCtrl>("_editor");
-            var panel = Views.build<EditorPanel>(editor.transform);
-            var (cardEditor, graph, graphEditor) = addCardEditor(s);
-            s.activate();
-            editor.display();
-            EditorScene.waitUntil(() => editor.gameObject.activeSelf);
-            Views.raise(panel, "onClickAddCardPoolButton");
-            EditorScene.waitUntil(() => editor.isCurrentCardPoolUnsaved());
-            long poolId = s.main.editor.currentCardPoolId;
-
-            // a new card, and an active effect on it: the effect's graph holds its entry node
-            Views.raise(panel, "onClickNewCardButton");
-            EditorScene.waitUntil(() => Views.get<NodeDefine[]>(graphEditor, "_filteredDefines") != null);
-            var cardPanel = Views.get<CardEditorPanel>(cardEditor, "_ui");
-            Views.raise(cardPanel, "onClickAddEffectMenu", 0);
-            var effectEditor = Views.get<EffectEditorCtrl>(cardEditor, "_effectEditorCtrl");
-            EditorScene.waitUntil(() => effectEditor.getCurrentEffect() != null);
-            var effect = effectEditor.getCurrentEffect();
-            var entry = effect.graph.nodes.Single();
-
+            // a new card in a new pool, with an active effect: its graph holds the entry node
+            var c = new CardEditing(s);
             // a node added from the node list, and connected after the entry
-            var defines = Views.get<NodeDefine[]>(graphEditor, "_filteredDefines");
-            int index = System.Array.FindIndex(defines, d => d.actionDefine?.editorName == "使玩家获胜");
-            Views.raise(Views.get<NodesPanel>(graphEditor, "_nodesPanel"), "onItemDoubleClicked", index);
-            EditorScene.waitUntil(() => effect.graph.nodes.Count() == 2);
-            var node = effect.graph.nodes.Single(n => n != entry);
-            var graphPanel = Views.get<ActionNodeGraphPanel>(graph, "_ui");
-            var action = entry.getOutputPort<TouhouCardEngine.ControlOutput>("action");
-            var enter = node.getInputPort<TouhouCardEngine.ControlInput>("enter");
-            Views.raise(graphPanel, "onConnectNodes", Views.call(graph, "getActionNodeItem", entry), action.GetPortIndex(),
-                Views.call(graph, "getActionNodeItem", node), enter.GetPortIndex());
-            Assert.True(effect.graph.isConnected(action, enter));
+            var node = c.addNode("使玩家获胜");
+            var action = c.entry.getOutputPort<ControlOutput>("action");
+            var enter = node.getInputPort<ControlInput>("enter");
+            c.connect(action, enter);
+            Assert.True(c.effect.graph.isConnected(action, enter));
 
             // the card saved into the pool, the pool saved to its file
-            Views.raise(cardPanel, "onClickSaveButton");
-            Views.raise(panel, "onClickSaveCardPoolButton");
-            EditorScene.waitUntil(() => !editor.isCardPoolUnsaved(poolId));
-            var path = s.main.card.getCardPoolPath(s.main.card.getLocalCardPoolReference(poolId));
+            Views.raise(c.cardPanel, "onClickSaveButton");
+            Views.raise(c.panel, "onClickSaveCardPoolButton");
+            EditorScene.waitUntil(() => !c.editor.isCardPoolUnsaved(c.poolId));
+            var path = s.main.card.getCardPoolPath(s.main.card.getLocalCardPoolReference(c.poolId));
             var (_, pool) = await s.main.card.loadCardPool(path);
-            var savedEffect = pool.cardDefineList.Single().getEffects().OfType<TouhouCardEngine.GeneratedEffect>().Single();
-            var savedEntry = savedEffect.graph.nodes.OfType<TouhouCardEngine.ActiveEntryNode>().Single();
-            var savedNode = (TouhouCardEngine.ActionNode)savedEntry.getOutputPort<TouhouCardEngine.ControlOutput>("action").getConnectedInputPort().node;
-            Assert.Equal(((TouhouCardEngine.ActionNode)node).defineRef, savedNode.defineRef);
+            var savedEffect = pool.cardDefineList.Single().getEffects().OfType<GeneratedEffect>().Single();
+            var savedEntry = savedEffect.graph.nodes.OfType<ActiveEntryNode>().Single();
+            var savedNode = (ActionNode)savedEntry.getOutputPort<ControlOutput>("action").getConnectedInputPort().node;
+            Assert.Equal(node.defineRef, savedNode.defineRef);
         }
     }
 }

@@ -5,7 +5,8 @@ namespace Game.UndoRedo
     /// <summary>
     /// The undo history. Records added between two breakpoints make one step, which undo and redo
     /// handle as a whole (undo in reverse order). Adding a record after an undo drops the steps
-    /// that could have been redone.
+    /// that could have been redone; what the records do while they are undone or redone is not
+    /// recorded.
     /// </summary>
     public class OperationRecordList
     {
@@ -18,9 +19,12 @@ namespace Game.UndoRedo
         /// Records added since the last breakpoint.
         /// </summary>
         private List<OperationRecord> _current = new List<OperationRecord>();
+        private bool _replaying;
 
         public void addOperation(OperationRecord record)
         {
+            if (_replaying)
+                return;
             if (_appliedCount < _steps.Count)
             {
                 _steps.RemoveRange(_appliedCount, _steps.Count - _appliedCount);
@@ -30,7 +34,7 @@ namespace Game.UndoRedo
 
         public void addBreakpoint()
         {
-            if (_current.Count == 0)
+            if (_replaying || _current.Count == 0)
                 return;
             _steps.Add(_current);
             _appliedCount = _steps.Count;
@@ -54,9 +58,15 @@ namespace Game.UndoRedo
                 return;
             _appliedCount--;
             var step = _steps[_appliedCount];
-            for (int i = step.Count - 1; i >= 0; i--)
+            _replaying = true;
+            try
             {
-                step[i].undo();
+                for (int i = step.Count - 1; i >= 0; i--)
+                    step[i].undo();
+            }
+            finally
+            {
+                _replaying = false;
             }
         }
 
@@ -64,9 +74,15 @@ namespace Game.UndoRedo
         {
             if (!canRedo())
                 return;
-            foreach (var record in _steps[_appliedCount])
+            _replaying = true;
+            try
             {
-                record.redo();
+                foreach (var record in _steps[_appliedCount])
+                    record.redo();
+            }
+            finally
+            {
+                _replaying = false;
             }
             _appliedCount++;
         }
