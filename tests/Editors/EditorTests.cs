@@ -83,5 +83,44 @@ namespace Tests.Editors
             var savedNode = (ActionNode)savedEntry.getOutputPort<ControlOutput>("action").getConnectedInputPort().node;
             Assert.Equal(node.defineRef, savedNode.defineRef);
         }
+
+        [Fact]
+        public async Task BuffRenamedGivenAModifierSavedAndReadBack()
+        {
+            using var s = new EditorScene(_out);
+            var editor = s.add<EditorCtrl>("_editor");
+            var panel = Views.build<EditorPanel>(editor.transform);
+            var buffEditor = s.add<BuffEditorCtrl>("_buffEditor");
+            var buffPanel = Views.get<BuffEditorPanel>(buffEditor, "_ui");
+            s.activate();
+            editor.display();
+            EditorScene.waitUntil(() => editor.gameObject.activeSelf);
+            HostLoop.runFrames(10);
+            Views.raise(panel, "onClickAddCardPoolButton");
+            EditorScene.waitUntil(() => editor.isCurrentCardPoolUnsaved());
+            long poolId = s.main.editor.currentCardPoolId;
+            // a buff of the pool opened in the buff editor, as a card's buff property opens it
+            var buff = s.main.card.createBuffDefine(poolId);
+            s.main.card.addBuffDefine(poolId, buff);
+            await editor.openBuffEditor(buff);
+            Assert.True(buffEditor.gameObject.activeSelf);
+
+            Views.raise(buffPanel, "onChangeName", "护盾");
+            Views.raise(buffPanel, "onAddModifier");
+            Views.raise(buffPanel, "OnChangeModifierOperator", 0, 1);
+            Views.raise(buffPanel, "OnChangeModifierValue", 0, 3);
+            Assert.True(buffEditor.hasUnsavedChanges);
+            Views.raise(buffPanel, "onClickSaveButton");
+            Assert.False(buffEditor.hasUnsavedChanges);
+            Views.raise(panel, "onClickSaveCardPoolButton");
+            EditorScene.waitUntil(() => !editor.isCardPoolUnsaved(poolId));
+
+            var path = s.main.card.getCardPoolPath(s.main.card.getLocalCardPoolReference(poolId));
+            var (_, pool) = await s.main.card.loadCardPool(path);
+            var attack = Assert.IsType<AttackModifier>(pool.buffDefineList.Single().propModifierList.Single());
+            Assert.Equal(3, attack.defaultValue);
+            Assert.True(attack.isSet);
+            Assert.Equal("护盾", s.main.card.getLocalizedBuffName(s.main.card.getLocalCardPoolReference(poolId), pool.buffSkinList.Single(), "SOURCE"));
+        }
     }
 }

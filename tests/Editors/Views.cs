@@ -166,9 +166,12 @@ namespace Tests.Editors
         /// </summary>
         static Type itemType(Type panel, string field)
         {
-            var words = System.Text.RegularExpressions.Regex.Matches(field.Replace("Template", "").Replace("ElementList", ""), "[A-Za-z][a-z]+")
-                .Select(m => m.Value.ToLower().TrimEnd('s')).Where(w => w.Length > 1).ToArray();
+            var generic = new[] { "list", "item", "element", "template", "root" };
+            var words = System.Text.RegularExpressions.Regex.Matches(field, "[A-Za-z][a-z]+")
+                .Select(m => m.Value.ToLower().TrimEnd('s')).Where(w => w.Length > 1 && !generic.Contains(w)).ToArray();
+            // ties go to the plainer name: a "custom property list" holds property items, not property modifier items
             return components(panel).OrderByDescending(t => words.Count(w => t.Name.ToLower().Contains(w)))
+                .ThenBy(t => t.Name.Count(char.IsUpper))
                 .FirstOrDefault(t => words.Any(w => t.Name.ToLower().Contains(w)) || components(panel).Count() == 1);
         }
 
