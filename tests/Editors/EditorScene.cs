@@ -23,7 +23,8 @@ namespace Tests.Editors
 
         readonly Xunit.Abstractions.ITestOutputHelper _out;
 
-        public EditorScene(Xunit.Abstractions.ITestOutputHelper output = null)
+        /// <param name="server">the game server the scene's networking talks to; none when null</param>
+        public EditorScene(Xunit.Abstractions.ITestOutputHelper output = null, string server = null)
         {
             _out = output;
             Application.logMessageReceived += log;
@@ -42,6 +43,11 @@ namespace Tests.Editors
             root.AddComponent<ConfigManager>();
             root.AddComponent<DeckManager>();
             root.AddComponent<Game.PVE.PVEManager>();
+            if (server != null)
+            {
+                root.AddComponent<GameManager>();
+                Views.set(root.AddComponent<NetworkingManager>(), "_accountServerBaseUri", server);
+            }
             root.AddComponent<BJSYGameCore.THHResourceManager>();
             var card = root.AddComponent<CardManager>();
             main = root.AddComponent<MainManager>();
@@ -92,6 +98,21 @@ namespace Tests.Editors
         {
             if (!HostLoop.runUntil(condition, seconds))
                 throw new TimeoutException("the scene did not get there, line " + line);
+        }
+
+        /// <summary>
+        /// Runs frames until the task is done, as the scene's loop runs the work it awaits.
+        /// </summary>
+        public static T wait<T>(System.Threading.Tasks.Task<T> task, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0)
+        {
+            waitUntil(() => task.IsCompleted, 20, line);
+            return task.GetAwaiter().GetResult();
+        }
+
+        public static void wait(System.Threading.Tasks.Task task, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0)
+        {
+            waitUntil(() => task.IsCompleted, 20, line);
+            task.GetAwaiter().GetResult();
         }
 
         /// <summary>

@@ -60,7 +60,7 @@ namespace Tests.Editors
         }
 
         [Fact]
-        public async Task CardWithEffectGraphSavedAndReadBack()
+        public void CardWithEffectGraphSavedAndReadBack()
         {
             using var s = new EditorScene(_out);
             // a new card in a new pool, with an active effect: its graph holds the entry node
@@ -77,7 +77,7 @@ namespace Tests.Editors
             Views.raise(c.panel, "onClickSaveCardPoolButton");
             EditorScene.waitUntil(() => !c.editor.isCardPoolUnsaved(c.poolId));
             var path = s.main.card.getCardPoolPath(s.main.card.getLocalCardPoolReference(c.poolId));
-            var (_, pool) = await s.main.card.loadCardPool(path);
+            var (_, pool) = EditorScene.wait(s.main.card.loadCardPool(path));
             var savedEffect = pool.cardDefineList.Single().getEffects().OfType<GeneratedEffect>().Single();
             var savedEntry = savedEffect.graph.nodes.OfType<ActiveEntryNode>().Single();
             var savedNode = (ActionNode)savedEntry.getOutputPort<ControlOutput>("action").getConnectedInputPort().node;
@@ -85,7 +85,7 @@ namespace Tests.Editors
         }
 
         [Fact]
-        public async Task BuffRenamedGivenAModifierSavedAndReadBack()
+        public void BuffRenamedGivenAModifierSavedAndReadBack()
         {
             using var s = new EditorScene(_out);
             var editor = s.add<EditorCtrl>("_editor");
@@ -102,7 +102,7 @@ namespace Tests.Editors
             // a buff of the pool opened in the buff editor, as a card's buff property opens it
             var buff = s.main.card.createBuffDefine(poolId);
             s.main.card.addBuffDefine(poolId, buff);
-            await editor.openBuffEditor(buff);
+            EditorScene.wait(editor.openBuffEditor(buff));
             Assert.True(buffEditor.gameObject.activeSelf);
 
             Views.raise(buffPanel, "onChangeName", "护盾");
@@ -116,7 +116,7 @@ namespace Tests.Editors
             EditorScene.waitUntil(() => !editor.isCardPoolUnsaved(poolId));
 
             var path = s.main.card.getCardPoolPath(s.main.card.getLocalCardPoolReference(poolId));
-            var (_, pool) = await s.main.card.loadCardPool(path);
+            var (_, pool) = EditorScene.wait(s.main.card.loadCardPool(path));
             var attack = Assert.IsType<AttackModifier>(pool.buffDefineList.Single().propModifierList.Single());
             Assert.Equal(3, attack.defaultValue);
             Assert.True(attack.isSet);

@@ -316,7 +316,8 @@ namespace Controllers
             var ok = await run(async () =>
             {
                 var bytes = await game.network.getWorkshopResource(ResourceTypeHelper.GetString(ResourceType.CardPool), CardPoolReference.GetResourceID(pool.CardPoolId, pool.Version));
-                var info = game.card.parseCardPoolInfoBytes(bytes);
+                if (!game.card.tryParseCardPoolBytes(bytes, out var info, out _))
+                    throw new InvalidDataException(game.lang._("卡池文件已损坏"));
                 var path = game.card.allocCardPoolPathById(info);
                 await game.fileManager.saveFile(path, bytes);
                 await game.card.loadLocalCardPoolInfoAsync(path);
