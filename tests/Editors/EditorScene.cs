@@ -24,14 +24,15 @@ namespace Tests.Editors
         readonly Xunit.Abstractions.ITestOutputHelper _out;
 
         /// <param name="server">the game server the scene's networking talks to; none when null</param>
-        public EditorScene(Xunit.Abstractions.ITestOutputHelper output = null, string server = null)
+        /// <param name="shipped">whether the streaming assets are the game's shipped ones</param>
+        public EditorScene(Xunit.Abstractions.ITestOutputHelper output = null, string server = null, bool shipped = false)
         {
             _out = output;
             Application.logMessageReceived += log;
             // the test's thread is the scene's main thread: async handlers come back through the loop
             HostLoop.install();
             Application.persistentDataPath = Path.Combine(dir, "persistent");
-            Application.streamingAssetsPath = Path.Combine(dir, "StreamingAssets");
+            Application.streamingAssetsPath = shipped ? Path.Combine(AppContext.BaseDirectory, "StreamingAssets") : Path.Combine(dir, "StreamingAssets");
             Directory.CreateDirectory(Application.persistentDataPath);
             root.SetActive(false);
             sceneRoot.SetActive(false);
