@@ -56,6 +56,20 @@ namespace Tests.Editors
         }
 
         [Fact]
+        public void NodeDocumentationShownAsHtml()
+        {
+            // the node documentation ships with the game's streaming assets
+            using var s = new EditorScene(_out, shipped: true);
+            var c = new CardEditing(s);
+            var node = c.addNode("使玩家获胜");
+            Views.raise(c.graphPanel, "onClickActionNodeHelpButton", node.defineRef.defineId);
+            var document = Views.get<Game.NodeDocument>(c.graphPanel, "_nodeDocument");
+            var html = Views.get<BelvoTro.HTMLRenderer>(document, "_contentRenderer").Html;
+            Assert.Contains(s.main.lang._("使玩家获胜"), html);
+            Assert.Contains(s.main.lang._p("节点参数名称", "玩家"), html);
+        }
+
+        [Fact]
         public void ActionWithEmptyNameRefused()
         {
             using var s = new EditorScene(_out);

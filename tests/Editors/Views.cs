@@ -79,6 +79,7 @@ namespace Tests.Editors
                     if (next == null)
                     {
                         var go = new GameObject(part);
+                        go.AddComponent<RectTransform>();
                         go.transform.SetParent(target, false);
                         next = go.transform;
                     }
