@@ -122,5 +122,20 @@ namespace Tests.Editors
             Assert.True(attack.isSet);
             Assert.Equal("护盾", s.main.card.getLocalizedBuffName(s.main.card.getLocalCardPoolReference(poolId), pool.buffSkinList.Single(), "SOURCE"));
         }
+
+        [Fact]
+        public void RuleAddedRenamedAndSaved()
+        {
+            using var s = new EditorScene(_out);
+            var ruleEditor = s.add<RuleEditorCtrl>("_ruleEditor");
+            var rulePanel = Views.build<RuleEditorPanel>(ruleEditor.transform);
+            var c = new CardEditing(s);
+            // the pool's page: a game-end rule added from the rule list
+            Views.raise(c.panel, "onClickAddRuleItem", 1);
+            EditorScene.waitUntil(() => ruleEditor.gameObject.activeSelf);
+            Views.raise(rulePanel, "onNameChanged", "先到十分者胜");
+            Views.raise(rulePanel, "onClickSaveButton");
+            Assert.Equal("先到十分者胜", s.main.card.getLocalCardPool(c.poolId).ruleLogicList.Single().name);
+        }
     }
 }

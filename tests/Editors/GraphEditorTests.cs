@@ -79,5 +79,22 @@ namespace Tests.Editors
             Assert.Equal(s.main.lang._(GraphEditorPanelCtrl.EDITOR_ERROR_ACTION_DEFINE_NAME_EMPTY), Views.get<Text>(dialog, "_errorTipText").text);
             Assert.Empty(s.main.card.getLocalCardPool(c.poolId).actionDefineList);
         }
+
+        [Fact]
+        public void ActionCreatedOpenedAndSaved()
+        {
+            using var s = new EditorScene(_out);
+            var actionEditor = s.add<ActionEditorCtrl>("_actionEditor");
+            var actionPanel = Views.build<ActionEditorPanel>(actionEditor.transform);
+            var c = new CardEditing(s);
+            Views.raise(Views.get<CreateActionDefineDialog>(c.graphEditor, "_createActionDefineDialog"), "onConfirm", "造成两次伤害", "", 0);
+            EditorScene.waitUntil(() => actionEditor.gameObject.activeSelf);
+            var action = s.main.card.getLocalCardPool(c.poolId).actionDefineList.Single();
+            Assert.Equal("造成两次伤害", action.editorName);
+            Views.raise(actionPanel, "onChangeCategory", "伤害");
+            Views.raise(actionPanel, "onClickSaveButton");
+            Assert.Equal("伤害", s.main.card.getLocalCardPool(c.poolId).actionDefineList.Single().category);
+            Assert.True(c.editor.isCardPoolUnsaved(c.poolId));
+        }
     }
 }
