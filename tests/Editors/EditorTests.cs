@@ -137,5 +137,36 @@ namespace Tests.Editors
             Views.raise(rulePanel, "onClickSaveButton");
             Assert.Equal("先到十分者胜", s.main.card.getLocalCardPool(c.poolId).ruleLogicList.Single().name);
         }
+
+        [Fact]
+        public void CardImageChosenAndCardFaceSavedAsPng()
+        {
+            using var s = new EditorScene(_out);
+            // the card-shot rig the UI manager renders a card face with
+            Views.fill(s.root.GetComponent<Game.UIManager>(), "_cardshotRoot", "_shotcard", "_cardshotCamera");
+            var c = new CardEditing(s);
+            var picture = Path.Combine(s.dir, "reimu.png");
+            File.WriteAllBytes(picture, new Texture2D(64, 64).EncodeToPNG());
+            SFB.StandaloneFileBrowser.queueAnswer(picture);
+            try
+            {
+                var sprite = EditorScene.wait((Task<Sprite>)Views.raise(c.cardPanel, "onNeedSelectImage"));
+                Assert.Equal(64, sprite.texture.width);
+                var skin = Views.get<UI.CardSkinData>(c.cardEditor, "_curCardSkin");
+                Assert.False(string.IsNullOrEmpty(s.main.card.getCardImagePath(s.main.card.getLocalCardPoolReference(c.poolId), skin)));
+
+                var face = Path.Combine(s.dir, "face.png");
+                SFB.StandaloneFileBrowser.queueAnswer(face);
+                Views.raise(c.cardPanel, "onSaveCardFaceToImage");
+                EditorScene.waitUntil(() => File.Exists(face) && new FileInfo(face).Length > 0);
+                var saved = new Texture2D(2, 2);
+                Assert.True(saved.LoadImage(File.ReadAllBytes(face)));
+                Assert.Equal((800, 1024), (saved.width, saved.height));
+            }
+            finally
+            {
+                SFB.StandaloneFileBrowser.clearAnswers();
+            }
+        }
     }
 }
