@@ -22,12 +22,15 @@ namespace Tests.Start
         readonly GameServer _server = new GameServer(new ServerOptions());
         readonly string _persistent = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
         readonly List<string> _errors = new List<string>();
+        readonly string _oldPersistent = Application.persistentDataPath, _oldStreaming = Application.streamingAssetsPath;
 
         public Task InitializeAsync()
         {
             Application.persistentDataPath = _persistent;
             Directory.CreateDirectory(_persistent);
             Application.streamingAssetsPath = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+            // what earlier tests' scenes left queued on the loop runs first
+            HostLoop.runFrame();
             Application.logMessageReceived += onLog;
             return _server.StartAsync();
         }
@@ -38,6 +41,8 @@ namespace Tests.Start
             foreach (var root in SceneManager.GetActiveScene().GetRootGameObjects())
                 UnityEngine.Object.DestroyImmediate(root);
             _server.Dispose();
+            Application.persistentDataPath = _oldPersistent;
+            Application.streamingAssetsPath = _oldStreaming;
             try { Directory.Delete(_persistent, true); } catch (IOException) { }
             return Task.CompletedTask;
         }
@@ -46,7 +51,7 @@ namespace Tests.Start
         {
             // Steam is never running here: the game reports it and offers a restart through Steam.
             if ((type == LogType.Error || type == LogType.Exception || type == LogType.Assert) && !message.StartsWith("[Steamworks.NET] SteamAPI_Init() failed"))
-                _errors.Add(message);
+                _errors.Add(message + stackTrace);
         }
 
         [Fact]
@@ -70,7 +75,7 @@ namespace Tests.Start
             Assert.Equal(LangManager.EN, main.lang.getLanguage());
             Assert.Equal("Continue", main.lang._("继续游戏"));
             Assert.Equal("Classic", main.card.getCardPoolName(main.card.getLocalCardPoolReference(1)));
-            Assert.Empty(_errors);
+            Assert.True(_errors.Count == 0, string.Join("\n", _errors));
         }
     }
 }
