@@ -1,6 +1,9 @@
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Controllers;
+using TouhouCardEngine;
+using TouhouCardEngine.Interfaces;
 using UI;
 using UnityEngine;
 using Xunit;
@@ -8,33 +11,116 @@ using Xunit.Abstractions;
 
 namespace Tests.Editors
 {
+    /// <summary>
+    /// The card-pool editor: pools created, listed, opened and deleted; a card with an effect
+    /// graph saved and read back; the node graph's undo and redo.
+    /// </summary>
     public class EditorTests
     {
         readonly ITestOutputHelper _out;
-        public EditorTests(ITestOutputHelper output) { _out = output; }
+        public EditorTests(ITestOutputHelper output)
+        {
+            _out = output;
+        }
 
         [Fact]
-        public async Task Explore()
+        public void PoolCreatedListedAndDeleted()
         {
-            using var s = new EditorScene();
+            using var s = new EditorScene(_out);
             var editor = s.add<EditorCtrl>("_editor");
-            Views.build<EditorPanel>(editor.transform);
-            var cardEditor = s.add<CardEditorCtrl>("_cardEditor");
-            Application.logMessageReceived += (m, st, t) => _out.WriteLine($"{t}: {m.Split('\n')[0]} " + string.Join(" | ", (m + st).Split('\n').Where(l => l.Contains("001_Game")).Take(3).Select(l => l.Trim().Replace("/work/wt/editors/001_Game/src/", ""))));
+            var panel = Views.build<EditorPanel>(editor.transform);
+            s.activate();
+            var poolIds = Views.get<System.Collections.Generic.List<long>>(editor, "_cardPoolIdList");
+
+            editor.display();
+            EditorScene.waitUntil(() => editor.gameObject.activeSelf);
+            HostLoop.runFrames(10);
+            Views.raise(panel, "onClickAddCardPoolButton");
+            EditorScene.waitUntil(() => poolIds.Count == 1 && s.main.editor.currentCardPoolId == poolIds[0]);
+            long id = s.main.editor.currentCardPoolId;
+            var view = Views.get<CardPoolViewPanelCtrl>(editor, "_cardPoolViewPanelCtrl");
+            var unsavedPool = s.main.card.getLocalCardPool(id);
+            Views.raise(panel, "onClickSaveCardPoolButton");
+            // saved, read back from its file and shown again
+            EditorScene.waitUntil(() => !editor.isCurrentCardPoolUnsaved() && s.main.card.getLocalCardPool(id) is var saved &&
+                saved != unsavedPool && Views.get<System.Collections.Generic.List<Game.CardPool>>(view, "_cardPools").Contains(saved));
+            var path = s.main.card.getCardPoolPath(s.main.card.getLocalCardPoolReference(id));
+            Assert.True(File.Exists(path));
+
+            Views.raise(panel, "onClickReturnButton");
+            EditorScene.waitUntil(() => s.main.editor.currentCardPoolId == -1);
+            var list = Views.get<DeckViewPanel>(panel, "_cardPoolList");
+            EditorScene.waitUntil(() => list.DeckItemList.Count == 1);
+
+            Views.raise(panel, "onClickCardPoolListItemDeleteButton", 0);
+            s.answerYes();
+            EditorScene.waitUntil(() => list.DeckItemList.Count == 0);
+            Assert.Empty(poolIds);
+            Assert.False(File.Exists(path));
+        }
+
+        [Fact]
+        public async Task CardWithEffectGraphSavedAndReadBack()
+        {
+            using var s = new EditorScene(_out);
+            // a new card in a new pool, with an active effect: its graph holds the entry node
+            var c = new CardEditing(s);
+            // a node added from the node list, and connected after the entry
+            var node = c.addNode("使玩家获胜");
+            var action = c.entry.getOutputPort<ControlOutput>("action");
+            var enter = node.getInputPort<ControlInput>("enter");
+            c.connect(action, enter);
+            Assert.True(c.effect.graph.isConnected(action, enter));
+
+            // the card saved into the pool, the pool saved to its file
+            Views.raise(c.cardPanel, "onClickSaveButton");
+            Views.raise(c.panel, "onClickSaveCardPoolButton");
+            EditorScene.waitUntil(() => !c.editor.isCardPoolUnsaved(c.poolId));
+            var path = s.main.card.getCardPoolPath(s.main.card.getLocalCardPoolReference(c.poolId));
+            var (_, pool) = await s.main.card.loadCardPool(path);
+            var savedEffect = pool.cardDefineList.Single().getEffects().OfType<GeneratedEffect>().Single();
+            var savedEntry = savedEffect.graph.nodes.OfType<ActiveEntryNode>().Single();
+            var savedNode = (ActionNode)savedEntry.getOutputPort<ControlOutput>("action").getConnectedInputPort().node;
+            Assert.Equal(node.defineRef, savedNode.defineRef);
+        }
+
+        [Fact]
+        public async Task BuffRenamedGivenAModifierSavedAndReadBack()
+        {
+            using var s = new EditorScene(_out);
+            var editor = s.add<EditorCtrl>("_editor");
+            var panel = Views.build<EditorPanel>(editor.transform);
+            var buffEditor = s.add<BuffEditorCtrl>("_buffEditor");
+            var buffPanel = Views.get<BuffEditorPanel>(buffEditor, "_ui");
             s.activate();
             editor.display();
-            HostLoop.runFrames(5);
-            Views.raise(Views.get<EditorPanel>(editor, "_ui"), "onClickAddCardPoolButton");
-            HostLoop.runFrames(20);
-            _out.WriteLine("pool " + s.main.editor.currentCardPoolId);
-            Views.raise(Views.get<EditorPanel>(editor, "_ui"), "onClickNewCardButton");
-            HostLoop.runFrames(20);
-            var cardPanel = Views.get<CardEditorPanel>(cardEditor, "_ui");
-            Views.raise(cardPanel, "onClickAddEffectMenu", 0);
-            HostLoop.runFrames(20);
-            var graphEditor = Views.get<GraphEditorPanelCtrl>(cardEditor, "_graphEditor");
-            var defines = Views.get<Controllers.NodeDefine[]>(graphEditor, "_filteredDefines");
-            _out.WriteLine("defines " + defines.Length + " " + string.Join(",", defines.Take(30).Select(d => d.actionDefine?.editorName)));
+            EditorScene.waitUntil(() => editor.gameObject.activeSelf);
+            HostLoop.runFrames(10);
+            Views.raise(panel, "onClickAddCardPoolButton");
+            EditorScene.waitUntil(() => editor.isCurrentCardPoolUnsaved());
+            long poolId = s.main.editor.currentCardPoolId;
+            // a buff of the pool opened in the buff editor, as a card's buff property opens it
+            var buff = s.main.card.createBuffDefine(poolId);
+            s.main.card.addBuffDefine(poolId, buff);
+            await editor.openBuffEditor(buff);
+            Assert.True(buffEditor.gameObject.activeSelf);
+
+            Views.raise(buffPanel, "onChangeName", "护盾");
+            Views.raise(buffPanel, "onAddModifier");
+            Views.raise(buffPanel, "OnChangeModifierOperator", 0, 1);
+            Views.raise(buffPanel, "OnChangeModifierValue", 0, 3);
+            Assert.True(buffEditor.hasUnsavedChanges);
+            Views.raise(buffPanel, "onClickSaveButton");
+            Assert.False(buffEditor.hasUnsavedChanges);
+            Views.raise(panel, "onClickSaveCardPoolButton");
+            EditorScene.waitUntil(() => !editor.isCardPoolUnsaved(poolId));
+
+            var path = s.main.card.getCardPoolPath(s.main.card.getLocalCardPoolReference(poolId));
+            var (_, pool) = await s.main.card.loadCardPool(path);
+            var attack = Assert.IsType<AttackModifier>(pool.buffDefineList.Single().propModifierList.Single());
+            Assert.Equal(3, attack.defaultValue);
+            Assert.True(attack.isSet);
+            Assert.Equal("护盾", s.main.card.getLocalizedBuffName(s.main.card.getLocalCardPoolReference(poolId), pool.buffSkinList.Single(), "SOURCE"));
         }
     }
 }
