@@ -88,16 +88,14 @@ namespace Tests.Managers
             File.WriteAllLines(Path.Combine(dir, "a.txt"), new[] { "预设", _decks.DeckToString(refs) });
             File.WriteAllLines(Path.Combine(dir, "b.txt"), new[] { "缺卡", _decks.DeckToString(refs.Append(new DefineReference(pool.cardPoolId, 99)).ToArray()) });
 
-            var check = _decks.checkPresetDecks();
-            Assert.True(HostLoop.runUntil(() => check.IsCompleted, 10));
+            ManagersScene.wait(_decks.checkPresetDecks());
             Deck deck = _decks.getOrLoadDeckList().Single();
             Assert.Equal("预设", deck.name);
             Assert.Equal(refs, deck.toDefRefArray(true));
 
             // A preset the player removed stays removed.
             _decks.RemoveDeck(deck.id);
-            check = _decks.checkPresetDecks();
-            Assert.True(HostLoop.runUntil(() => check.IsCompleted, 10));
+            ManagersScene.wait(_decks.checkPresetDecks());
             Assert.Empty(_decks.getOrLoadDeckList());
         }
 

@@ -1,12 +1,14 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Reflection;
 using Game;
 using Controllers;
 using Game.PVE;
 using TouhouCardEngine;
 using UnityEngine;
+using Xunit;
 
 namespace Tests.Managers
 {
@@ -73,13 +75,9 @@ namespace Tests.Managers
             pool.cardDefineList.AddRange(defines);
             string path = Path.Combine(Application.persistentDataPath, card.cardPoolDirName, $"{id}.{card.cardPoolFilePostfix}");
             Directory.CreateDirectory(Path.GetDirectoryName(path));
-            var save = card.saveCardPoolFileOnly(info, pool, path);
-            HostLoop.runUntil(() => save.IsCompleted, 10);
-            var load = card.loadAllCardPoolInfosAsync();
-            HostLoop.runUntil(() => load.IsCompleted, 10);
-            var loadPool = card.getOrLoadCardPool(card.getLocalCardPoolReference(id));
-            HostLoop.runUntil(() => loadPool.IsCompleted, 10);
-            return loadPool.Result.cardPoolInfo.ToCardPoolInfoPack();
+            wait(card.saveCardPoolFileOnly(info, pool, path));
+            wait(card.loadAllCardPoolInfosAsync());
+            return wait(card.getOrLoadCardPool(card.getLocalCardPoolReference(id))).cardPoolInfo.ToCardPoolInfoPack();
         }
 
         /// <summary>
@@ -96,6 +94,21 @@ namespace Tests.Managers
         public static Deck deck(CardPoolInfoPack pool)
         {
             return new Deck(new DefineReference(pool.cardPoolId, 1), Enumerable.Range(2, 30).Select(i => new DefineReference(pool.cardPoolId, 2 + i % 15)));
+        }
+
+        /// <summary>
+        /// Runs frames until the task is done (its continuations come back in frames).
+        /// </summary>
+        public static T wait<T>(Task<T> task)
+        {
+            wait((Task)task);
+            return task.Result;
+        }
+
+        public static void wait(Task task)
+        {
+            Assert.True(HostLoop.runUntil(() => task.IsCompleted, 10));
+            task.GetAwaiter().GetResult();
         }
 
         public void Dispose()

@@ -67,18 +67,17 @@ namespace Tests.Managers
                 Player[] winners = runToEnd(games, true);
                 Assert.Equal(new[] { -1 }, winners.Select(p => p.id));
 
-                games.saveReplay();
+                ManagersScene.wait(games.saveReplay());
                 ReplayManager replays = scene.main.replays;
-                Assert.True(HostLoop.runUntil(() => replays.getPaths().Length == 1, 10));
-                string path = replays.getPaths()[0];
-                var meta = replays.loadMetas(new[] { path }).Result.Single();
+                string path = replays.getPaths().Single();
+                var meta = ManagersScene.wait(replays.loadMetas(new[] { path })).Single();
                 Assert.Equal(new DefineReference(pool.cardPoolId, 1), meta.playerAMasterDefRef);
                 int quits = 0;
                 games.onGameQuit += () => quits++;
                 games.quitGame();
                 Assert.Equal(1, quits);
 
-                ReplayData replay = replays.loadReplay(path).Result;
+                ReplayData replay = ManagersScene.wait(replays.loadReplay(path));
                 games.startReplayGame(replay);
                 Assert.Equal(new[] { -1 }, runToEnd(games, false).Select(p => p.id));
                 foreach (var player in played.players)

@@ -15,12 +15,6 @@ namespace Tests.Managers
     /// </summary>
     public class PVETests
     {
-        static T wait<T>(Task<T> task)
-        {
-            Assert.True(HostLoop.runUntil(() => task.IsCompleted, 10));
-            return task.Result;
-        }
-
         [Fact]
         public void BattleOfANewRunIsAPVEGameWonAgainstTheStageBoss()
         {
@@ -34,18 +28,18 @@ namespace Tests.Managers
                 PVEManager pve = scene.main.pve;
                 GameManager games = scene.main.game;
 
-                PVECharacter character = wait(pve.getStartingCharacterList()).Single();
-                SaveData save = wait(pve.generateNewSaveData(character));
+                PVECharacter character = ManagersScene.wait(pve.getStartingCharacterList()).Single();
+                SaveData save = ManagersScene.wait(pve.generateNewSaveData(character));
                 pve.createGeneratedCardPool("default", out CardPoolInfo info, out CardPool pool);
-                Assert.True(wait(pve.saveGeneratedCardPool("default", info, pool)));
-                StageData stage = wait(pve.generateStageData(save.currentStage, save.stageSeed));
+                Assert.True(ManagersScene.wait(pve.saveGeneratedCardPool("default", info, pool)));
+                StageData stage = ManagersScene.wait(pve.generateStageData(save.currentStage, save.stageSeed));
 
                 var room = new RoomData();
                 room.playerDataList.Add(new RoomPlayerData(1, "本地玩家", RoomPlayerType.Player));
                 room.playerDataList.Add(new RoomPlayerData(-1, "AI", RoomPlayerType.AI));
                 room.playerDataList[0].setDeck(save.deck);
                 room.playerDataList[1].setDeck(stage.boss.deck);
-                var generated = wait(pve.getGeneratedCardPool("default"));
+                var generated = ManagersScene.wait(pve.getGeneratedCardPool("default"));
                 room.setOption(new HearthstoneOption
                 {
                     randomSeed = stage.fightSeed,

@@ -162,7 +162,7 @@ namespace Game
             if (battle != null)
             {
                 battle.ui.GameResultDialog.onQuitButtonClicked -= quitGame;
-                battle.ui.GameResultDialog.onSaveReplayButtonClicked -= saveReplay;
+                battle.ui.GameResultDialog.onSaveReplayButtonClicked -= onSaveReplayClicked;
                 battle.setGame(main, null, null);
                 battle.gameObject.SetActive(false);
             }
@@ -181,7 +181,7 @@ namespace Game
         /// <summary>
         /// 把这局的回放存进回放文件夹
         /// </summary>
-        public async void saveReplay()
+        public async Task saveReplay()
         {
             if (_recorder == null)
                 return;
@@ -257,9 +257,14 @@ namespace Game
                 battle.init();
                 battle.ui.GameResultDialog.setReplayButtonVisible(replayResponses == null);
                 battle.ui.GameResultDialog.onQuitButtonClicked += quitGame;
-                battle.ui.GameResultDialog.onSaveReplayButtonClicked += saveReplay;
+                battle.ui.GameResultDialog.onSaveReplayButtonClicked += onSaveReplayClicked;
             }
             runGame(newGame);
+        }
+
+        void onSaveReplayClicked()
+        {
+            _ = saveReplay();
         }
 
         async void runGame(CardEngine runningGame)
@@ -323,7 +328,19 @@ namespace Game
         void onResponse(IResponse response)
         {
             if (response is Response r && (r.playerId == localPlayer.id || _aiPlayers.Any(ai => ai.player.id == r.playerId)))
-                _ = ((IClient)nwLogic).send<INetworkData>(new ResponseNetworkData { response = response });
+                sendResponse(response);
+        }
+
+        async void sendResponse(IResponse response)
+        {
+            try
+            {
+                await ((IClient)nwLogic).send<INetworkData>(new ResponseNetworkData { response = response });
+            }
+            catch (Exception e)
+            {
+                Debug.LogError($"发送响应时出现异常：{e}");
+            }
         }
 
         Task onReceiveNetworkData(int clientId, object data)
