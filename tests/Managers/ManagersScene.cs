@@ -1,11 +1,13 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Reflection;
 using Game;
 using Controllers;
 using Game.PVE;
+using Tests.BattleTable;
 using TouhouCardEngine;
 using UnityEngine;
 using Xunit;
@@ -21,6 +23,8 @@ namespace Tests.Managers
         public readonly GameObject root = new GameObject("Main");
         public readonly MainManager main;
         readonly string _dir = Path.Combine(Path.GetTempPath(), "managers-test-" + Guid.NewGuid().ToString("N"));
+        readonly string _oldPersistent = Application.persistentDataPath, _oldStreaming = Application.streamingAssetsPath;
+        readonly SynchronizationContext _oldContext = SynchronizationContext.Current;
 
         public ManagersScene()
         {
@@ -35,6 +39,9 @@ namespace Tests.Managers
             root.AddComponent<EventManager>();
             root.AddComponent<PVEManager>();
             root.AddComponent<AnimationManager>();
+            root.AddComponent<SEManager>();
+            root.AddComponent<BJSYGameCore.THHResourceManager>();
+            root.AddComponent<ConfigManager>();
             var card = root.AddComponent<CardManager>();
             root.AddComponent<DeckManager>();
             root.AddComponent<ReplayManager>();
@@ -47,12 +54,16 @@ namespace Tests.Managers
         }
 
         /// <summary>
-        /// A master (life 30) and servants of cost 1 and 5/5, for a pool of that id.
+        /// A master (life 30) with a skill (id 1000, cost 2, no effect) and servants of cost 1 and
+        /// 5/5, for a pool of that id.
         /// </summary>
         public static CardDefine[] cards(long poolId, int masterId, params int[] servantIds)
         {
+            var skill = new CardDefine(1000, "Skill") { cardPoolId = poolId };
+            skill.setProp("cost", 2);
             var master = new CardDefine(masterId, "Master") { cardPoolId = poolId };
             master.setProp("life", 30);
+            master.setSkillRef(skill.getDefineRef());
             return servantIds.Select(id =>
             {
                 var servant = new CardDefine(id, "Servant") { cardPoolId = poolId };
@@ -60,7 +71,7 @@ namespace Tests.Managers
                 servant.setProp("attack", 5);
                 servant.setProp("life", 5);
                 return servant;
-            }).Prepend(master).ToArray();
+            }).Prepend(skill).Prepend(master).ToArray();
         }
 
         /// <summary>
@@ -111,9 +122,27 @@ namespace Tests.Managers
             task.GetAwaiter().GetResult();
         }
 
+        /// <summary>
+        /// The battle table as its scene holds it, beside the managers.
+        /// </summary>
+        public Game.BattleTable.BattleTableManager buildTable()
+        {
+            _table = new GameObject("Battle");
+            return TableScene.build(_table);
+        }
+
+        GameObject _table;
+
         public void Dispose()
         {
+            // What the scene's scripts posted to the loop (the start's logs among them) runs now.
+            HostLoop.runFrame();
+            if (_table != null)
+                UnityEngine.Object.DestroyImmediate(_table);
             UnityEngine.Object.DestroyImmediate(root);
+            Application.persistentDataPath = _oldPersistent;
+            Application.streamingAssetsPath = _oldStreaming;
+            SynchronizationContext.SetSynchronizationContext(_oldContext);
             try { Directory.Delete(_dir, true); } catch (IOException) { }
         }
     }

@@ -1,16 +1,19 @@
 using System.Linq;
 using Game;
+using Game.BattleTable;
 using Game.Replays;
+using UI;
 using TouhouCardEngine;
 using TouhouHeartstone;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests.Managers
 {
     /// <summary>
-    /// A match against the AI started by the game manager, recorded, and played back from its
-    /// replay.
+    /// A match against the AI started by the game manager and shown on the battle table, its
+    /// replay saved and the game left from the table's result dialog, then played back.
     /// </summary>
     public class MatchTests
     {
@@ -60,6 +63,7 @@ namespace Tests.Managers
                     player.setDeck(ManagersScene.deck(pool));
                 room.setOption(new HearthstoneOption { randomSeed = 3, sortedPlayers = new[] { 1, -1 }, shuffle = true, timeoutForInitReplace = 0, timeoutForTurn = 0, cardPools = new[] { pool } });
 
+                BattleTableManager table = scene.buildTable();
                 var start = games.startLocalGame(room);
                 Assert.True(HostLoop.runUntil(() => start.IsCompleted, 10));
                 Assert.Equal(1, games.localPlayer.id);
@@ -67,15 +71,21 @@ namespace Tests.Managers
                 Player[] winners = runToEnd(games, true);
                 Assert.Equal(new[] { -1 }, winners.Select(p => p.id));
 
-                ManagersScene.wait(games.saveReplay());
+                // The table shows the result; the replay is saved and the game left from its dialog.
+                GameResultDialog dialog = table.ui.GameResultDialog;
+                Assert.True(HostLoop.runUntil(() => dialog.isActiveAndEnabled, 30));
+                dialog.transform.Find("SaveReplayButton").GetComponent<Button>().onClick.Invoke();
                 ReplayManager replays = scene.main.replays;
-                string path = replays.getPaths().Single();
-                var meta = ManagersScene.wait(replays.loadMetas(new[] { path })).Single();
+                string path = null;
+                ReplayMeta meta = null;
+                Assert.True(HostLoop.runUntil(() => (path = replays.getPaths().SingleOrDefault()) != null &&
+                    !((meta = ManagersScene.wait(replays.loadMetas(new[] { path })).Single()) is InvalidReplayMeta), 10));
                 Assert.Equal(new DefineReference(pool.cardPoolId, 1), meta.playerAMasterDefRef);
                 int quits = 0;
                 games.onGameQuit += () => quits++;
-                games.quitGame();
+                dialog.transform.Find("QuitButton").GetComponent<Button>().onClick.Invoke();
                 Assert.Equal(1, quits);
+                Assert.False(table.gameObject.activeSelf);
 
                 ReplayData replay = ManagersScene.wait(replays.loadReplay(path));
                 games.startReplayGame(replay);

@@ -23,7 +23,7 @@ namespace Tests.Managers
                 // The standard pool holds the starting character's cards; the PVE pool holds no
                 // boss for stage 1, so the stage's boss is the placeholder with an empty deck.
                 int[] starting = { -2147418104, -2147418101, -2147418109, -2147418090, -2147418111, -2147418110, -2147418107, -2147418108, -2147418096, -2147418091 };
-                var standard = scene.createPool(1, ManagersScene.cards(1, 139, starting).Append(ManagersScene.cards(1, 142)[0]).ToArray());
+                var standard = scene.createPool(1, ManagersScene.cards(1, 139, starting).Append(new CardDefine(142, "Master") { cardPoolId = 1 }).ToArray());
                 var pvePool = scene.createPool(2);
                 PVEManager pve = scene.main.pve;
                 GameManager games = scene.main.game;
