@@ -1,12 +1,16 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Reflection;
 using Game;
 using Controllers;
 using Game.PVE;
+using Tests.BattleTable;
 using TouhouCardEngine;
 using UnityEngine;
+using Xunit;
 
 namespace Tests.Managers
 {
@@ -19,6 +23,8 @@ namespace Tests.Managers
         public readonly GameObject root = new GameObject("Main");
         public readonly MainManager main;
         readonly string _dir = Path.Combine(Path.GetTempPath(), "managers-test-" + Guid.NewGuid().ToString("N"));
+        readonly string _oldPersistent = Application.persistentDataPath, _oldStreaming = Application.streamingAssetsPath;
+        readonly SynchronizationContext _oldContext = SynchronizationContext.Current;
 
         public ManagersScene()
         {
@@ -33,6 +39,9 @@ namespace Tests.Managers
             root.AddComponent<EventManager>();
             root.AddComponent<PVEManager>();
             root.AddComponent<AnimationManager>();
+            root.AddComponent<SEManager>();
+            root.AddComponent<BJSYGameCore.THHResourceManager>();
+            root.AddComponent<ConfigManager>();
             var card = root.AddComponent<CardManager>();
             root.AddComponent<DeckManager>();
             root.AddComponent<ReplayManager>();
@@ -45,12 +54,16 @@ namespace Tests.Managers
         }
 
         /// <summary>
-        /// A master (life 30) and servants of cost 1 and 5/5, for a pool of that id.
+        /// A master (life 30) with a skill (id 1000, cost 2, no effect) and servants of cost 1 and
+        /// 5/5, for a pool of that id.
         /// </summary>
         public static CardDefine[] cards(long poolId, int masterId, params int[] servantIds)
         {
+            var skill = new CardDefine(1000, "Skill") { cardPoolId = poolId };
+            skill.setProp("cost", 2);
             var master = new CardDefine(masterId, "Master") { cardPoolId = poolId };
             master.setProp("life", 30);
+            master.setSkillRef(skill.getDefineRef());
             return servantIds.Select(id =>
             {
                 var servant = new CardDefine(id, "Servant") { cardPoolId = poolId };
@@ -58,7 +71,7 @@ namespace Tests.Managers
                 servant.setProp("attack", 5);
                 servant.setProp("life", 5);
                 return servant;
-            }).Prepend(master).ToArray();
+            }).Prepend(skill).Prepend(master).ToArray();
         }
 
         /// <summary>
@@ -73,13 +86,9 @@ namespace Tests.Managers
             pool.cardDefineList.AddRange(defines);
             string path = Path.Combine(Application.persistentDataPath, card.cardPoolDirName, $"{id}.{card.cardPoolFilePostfix}");
             Directory.CreateDirectory(Path.GetDirectoryName(path));
-            var save = card.saveCardPoolFileOnly(info, pool, path);
-            HostLoop.runUntil(() => save.IsCompleted, 10);
-            var load = card.loadAllCardPoolInfosAsync();
-            HostLoop.runUntil(() => load.IsCompleted, 10);
-            var loadPool = card.getOrLoadCardPool(card.getLocalCardPoolReference(id));
-            HostLoop.runUntil(() => loadPool.IsCompleted, 10);
-            return loadPool.Result.cardPoolInfo.ToCardPoolInfoPack();
+            wait(card.saveCardPoolFileOnly(info, pool, path));
+            wait(card.loadAllCardPoolInfosAsync());
+            return wait(card.getOrLoadCardPool(card.getLocalCardPoolReference(id))).cardPoolInfo.ToCardPoolInfoPack();
         }
 
         /// <summary>
@@ -98,9 +107,42 @@ namespace Tests.Managers
             return new Deck(new DefineReference(pool.cardPoolId, 1), Enumerable.Range(2, 30).Select(i => new DefineReference(pool.cardPoolId, 2 + i % 15)));
         }
 
+        /// <summary>
+        /// Runs frames until the task is done (its continuations come back in frames).
+        /// </summary>
+        public static T wait<T>(Task<T> task)
+        {
+            wait((Task)task);
+            return task.Result;
+        }
+
+        public static void wait(Task task)
+        {
+            Assert.True(HostLoop.runUntil(() => task.IsCompleted, 10));
+            task.GetAwaiter().GetResult();
+        }
+
+        /// <summary>
+        /// The battle table as its scene holds it, beside the managers.
+        /// </summary>
+        public Game.BattleTable.BattleTableManager buildTable()
+        {
+            _table = new GameObject("Battle");
+            return TableScene.build(_table);
+        }
+
+        GameObject _table;
+
         public void Dispose()
         {
+            // What the scene's scripts posted to the loop (the start's logs among them) runs now.
+            HostLoop.runFrame();
+            if (_table != null)
+                UnityEngine.Object.DestroyImmediate(_table);
             UnityEngine.Object.DestroyImmediate(root);
+            Application.persistentDataPath = _oldPersistent;
+            Application.streamingAssetsPath = _oldStreaming;
+            SynchronizationContext.SetSynchronizationContext(_oldContext);
             try { Directory.Delete(_dir, true); } catch (IOException) { }
         }
     }

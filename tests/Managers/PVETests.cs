@@ -15,12 +15,6 @@ namespace Tests.Managers
     /// </summary>
     public class PVETests
     {
-        static T wait<T>(Task<T> task)
-        {
-            Assert.True(HostLoop.runUntil(() => task.IsCompleted, 10));
-            return task.Result;
-        }
-
         [Fact]
         public void BattleOfANewRunIsAPVEGameWonAgainstTheStageBoss()
         {
@@ -29,23 +23,23 @@ namespace Tests.Managers
                 // The standard pool holds the starting character's cards; the PVE pool holds no
                 // boss for stage 1, so the stage's boss is the placeholder with an empty deck.
                 int[] starting = { -2147418104, -2147418101, -2147418109, -2147418090, -2147418111, -2147418110, -2147418107, -2147418108, -2147418096, -2147418091 };
-                var standard = scene.createPool(1, ManagersScene.cards(1, 139, starting).Append(ManagersScene.cards(1, 142)[0]).ToArray());
+                var standard = scene.createPool(1, ManagersScene.cards(1, 139, starting).Append(new CardDefine(142, "Master") { cardPoolId = 1 }).ToArray());
                 var pvePool = scene.createPool(2);
                 PVEManager pve = scene.main.pve;
                 GameManager games = scene.main.game;
 
-                PVECharacter character = wait(pve.getStartingCharacterList()).Single();
-                SaveData save = wait(pve.generateNewSaveData(character));
+                PVECharacter character = ManagersScene.wait(pve.getStartingCharacterList()).Single();
+                SaveData save = ManagersScene.wait(pve.generateNewSaveData(character));
                 pve.createGeneratedCardPool("default", out CardPoolInfo info, out CardPool pool);
-                Assert.True(wait(pve.saveGeneratedCardPool("default", info, pool)));
-                StageData stage = wait(pve.generateStageData(save.currentStage, save.stageSeed));
+                Assert.True(ManagersScene.wait(pve.saveGeneratedCardPool("default", info, pool)));
+                StageData stage = ManagersScene.wait(pve.generateStageData(save.currentStage, save.stageSeed));
 
                 var room = new RoomData();
                 room.playerDataList.Add(new RoomPlayerData(1, "本地玩家", RoomPlayerType.Player));
                 room.playerDataList.Add(new RoomPlayerData(-1, "AI", RoomPlayerType.AI));
                 room.playerDataList[0].setDeck(save.deck);
                 room.playerDataList[1].setDeck(stage.boss.deck);
-                var generated = wait(pve.getGeneratedCardPool("default"));
+                var generated = ManagersScene.wait(pve.getGeneratedCardPool("default"));
                 room.setOption(new HearthstoneOption
                 {
                     randomSeed = stage.fightSeed,
