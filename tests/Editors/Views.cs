@@ -111,7 +111,7 @@ namespace Tests.Editors
                         fieldType.IsSerializable && fieldType.GetConstructor(Type.EmptyTypes) != null && fieldType != typeof(string))
                     {
                         // the serializer makes every serializable value a scene holds (events and the like)
-                        field.SetValue(component, Activator.CreateInstance(fieldType));
+                        field.SetValue(component, serializable(fieldType, 0));
                         continue;
                     }
                     if (fieldType.IsArray && value == null)
@@ -126,6 +126,12 @@ namespace Tests.Editors
                     {
                         // generated views name a component of their own object m_as_<Type>
                         field.SetValue(component, component.GetComponent(fieldType) ?? component.gameObject.AddComponent(fieldType));
+                    }
+                    else if (fieldType == typeof(GameObject) && name.EndsWith("Template") && itemType(component.GetType(), name) is Type goItem && !ancestors.Contains(goItem))
+                    {
+                        var built = build(goItem, component.transform, name, ancestors);
+                        built.gameObject.SetActive(false);
+                        field.SetValue(component, built.gameObject);
                     }
                     else if (fieldType == typeof(GameObject))
                     {
@@ -260,6 +266,22 @@ namespace Tests.Editors
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// A serializable value as the serializer makes it, its serializable fields made too.
+        /// </summary>
+        static object serializable(Type type, int depth)
+        {
+            var value = Activator.CreateInstance(type);
+            foreach (var field in type.GetFields(ALL))
+            {
+                var t = field.FieldType;
+                if (depth < 4 && field.GetValue(value) == null && t.IsClass && !t.IsAbstract && t.IsSerializable && t != typeof(string) &&
+                    !typeof(Object).IsAssignableFrom(t) && !t.IsArray && t.GetConstructor(Type.EmptyTypes) != null)
+                    field.SetValue(value, serializable(t, depth + 1));
+            }
+            return value;
         }
 
         public static T get<T>(object target, string member)
