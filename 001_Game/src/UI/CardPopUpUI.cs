@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Threading.Tasks;
 using UnityEngine;
 using BJSYGameCore.UI;
@@ -16,7 +17,11 @@ namespace UI
         private Card _tokenCard;
         [SerializeField]
         private RectTransform _keywordRoot;
-        private System.Collections.Generic.List<RectTransform> _keywordItems = new System.Collections.Generic.List<RectTransform>();
+        /// <summary>
+        /// The keywords' names and explanations, a line each.
+        /// </summary>
+        [SerializeField]
+        private TMPro.TextMeshProUGUI _keywordText;
 
         /// <summary>
         /// The battle table the popup is shown over; null outside a battle.
@@ -40,15 +45,8 @@ namespace UI
             setPosition(position);
             display();
             _tokenCard.gameObject.SetActive(token != null);
-            // The keyword items are copies of the first child of the keyword root, each with a
-            // "Name" and a "Desc" text.
-            var template = _keywordRoot.GetChild(0) as RectTransform;
-            template.gameObject.SetActive(false);
-            BJSYGameCore.UI.UIHelper.updateList(_keywordRoot, template, _keywordItems, keywords.Length, (i, item) =>
-            {
-                item.Find("Name").GetComponent<TMPro.TMP_Text>().text = cardManager.getKeywordName(keywords[i]);
-                item.Find("Desc").GetComponent<TMPro.TMP_Text>().text = cardManager.getKeywordDesc(keywords[i]);
-            });
+            _keywordRoot.gameObject.SetActive(keywords.Length > 0);
+            _keywordText.text = string.Join("\n", keywords.Select(k => $"<b>{cardManager.getKeywordName(k)}</b>: {cardManager.getKeywordDesc(k)}"));
             if (token == null)
                 return;
             if (_table != null)
@@ -72,6 +70,7 @@ namespace UI
         {
             _tokenCard = transform.Find("TokenCard").GetComponent<Card>();
             _keywordRoot = transform.Find("Keywords") as RectTransform;
+            _keywordText = transform.Find("Keywords/Text").GetComponent<TMPro.TextMeshProUGUI>();
         }
     }
 }
