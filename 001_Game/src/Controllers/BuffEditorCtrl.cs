@@ -216,6 +216,28 @@ namespace Controllers
             };
             _effectEditorCtrl.onCreateEffect += onCreateEffect;
             _effectEditorCtrl.OnGraphEdited += markUnsaved;
+            _graphEditor.onOpenNodeAnimationDialog += node =>
+            {
+                var source = new VFXSelectSourceNode(this, node);
+                _graphEditor.displayAnimationDialog(source);
+                _graphEditor.initNodeAnimationDialogEvents(game.anims.getNodeVisualEffectEventEditorNames(node));
+                _graphEditor.updateAnimationDialog(source.getAnimationViewData());
+                _graphEditor.updateAnimationDialogColors(source.getColorViewDatas());
+            };
+            // 皮肤的特效引用（由节点的特效对话框添加）
+            _ui.onAnimationRefAnimationChanged += (index, anim) => changeAnimRef(index, r =>
+            {
+                var defines = game.anims.getAnimationDefinesForNode();
+                r.animRef = anim > 0 ? new DefineReference(defines[anim - 1].cardPoolId, defines[anim - 1].id) : null;
+            });
+            _ui.onAnimationRefSourcePositionChanged += (index, position) => changeAnimRef(index, r => r.sourcePosition = position);
+            _ui.onAnimationRefTargetPositionChanged += (index, position) => changeAnimRef(index, r => r.targetPosition = position);
+            _ui.onRemoveAnimationRefButtonClicked += index =>
+            {
+                _curSkin.removeAnimRef(_curSkin.getAllAnimRefs()[index].key);
+                markUnsaved();
+                updateAnimationRefs();
+            };
 
             _ui.onClickSaveButton += saveBuff;
             _ui.onClickCloseButton += onClickCloseButton;
@@ -308,7 +330,28 @@ namespace Controllers
             _ui.setName(game.card.getLocalizedBuffName(poolRef, _curSkin, _curNameLang));
             _ui.setDesc(game.card.getLocalizedBuffDesc(poolRef, _curSkin, _curDescLang));
             _ui.setPersistentAnim(getPersistentAnimName());
+            updateAnimationRefs();
             _ui.setImage(await game.card.loadBuffImage(poolRef, _curSkin));
+        }
+
+        private void updateAnimationRefs()
+        {
+            var defines = game.anims.getAnimationDefinesForNode();
+            _ui.updateAnimationRefs(_curSkin.getAllAnimRefs().Select(r => new AnimationRefViewData
+            {
+                key = r.key,
+                animationIndex = Array.FindIndex(defines, d => r.animRef != null && d.cardPoolId == r.animRef.cardPoolId && d.id == r.animRef.defineId) + 1,
+                sourcePosition = r.sourcePosition,
+                targetPosition = r.targetPosition,
+            }).ToArray(), game.anims.getAnimationEditorNamesForNode(),
+                UI.GraphEditorPanelCtrl.visualEffectPositionNames.Select(p => game.lang._p(UI.GraphEditorPanelCtrl.CONTEXT_VISUAL_EFFECT, p)).ToArray());
+        }
+
+        private void changeAnimRef(int index, Action<SkinAnimationRef> change)
+        {
+            change(_curSkin.getAllAnimRefs()[index]);
+            markUnsaved();
+            updateAnimationRefs();
         }
 
         private string getPersistentAnimName()
@@ -431,6 +474,55 @@ namespace Controllers
             _ui.initValueFields(game.editor.getBuffInputProperties());
         }
         #endregion
+
+        /// <summary>
+        /// 在特效对话框中编辑效果图中一个节点在当前皮肤中的特效。
+        /// </summary>
+        private class VFXSelectSourceNode : VFXSelectSource
+        {
+            private readonly BuffEditorCtrl _editor;
+            private readonly Node _node;
+            public VFXSelectSourceNode(BuffEditorCtrl editor, Node node)
+            {
+                _editor = editor;
+                _node = node;
+            }
+            private MainManager game => _editor.game;
+            private BuffSkin skin => _editor._curSkin;
+
+            public override void changeProp(VisualEffectDialogInfo info)
+            {
+                game.anims.updateNodeAnimRef(_node, skin, info);
+                _editor.markUnsaved();
+                _editor.updateAnimationRefs();
+            }
+            public override string[] getAnimationNames() => game.anims.getAnimationEditorNamesForNode();
+            public override VisualEffectDialogViewData getAnimationViewData() => game.anims.getNodeAnimationViewData(_node, skin);
+            public override ColorModifyViewData[] getColorViewDatas() => game.anims.getAnimationColorViewDataForNode(_node, skin);
+            public override void resetColors()
+            {
+                game.anims.resetNodeAnimColor(_node, skin);
+                _editor.markUnsaved();
+            }
+            public override Color getAnimationColor(int index) => game.anims.getAnimationColorForNode(_node, skin, index);
+            public override void setAnimationColor(int index, Color color)
+            {
+                game.anims.setNodeAnimColor(_node, skin, index, color);
+                _editor.markUnsaved();
+            }
+            public override VFXPreviewData getPreviewData()
+            {
+                if (Game.Animations.SkinAnimationHelper.getNodeAnimationRef(_node, skin) is not { } refe)
+                    return default;
+                return new VFXPreviewData
+                {
+                    animDefine = game.anims.findAnimationDefineForNode(refe.animRef),
+                    colorModifies = refe.getColorModifies(),
+                    sourcePosition = refe.sourcePosition,
+                    targetPosition = refe.targetPosition,
+                };
+            }
+        }
 
         /// <summary>
         /// 在特效对话框中编辑当前皮肤的持续特效。
