@@ -23,14 +23,16 @@ namespace Tests.Editors
 
         readonly Xunit.Abstractions.ITestOutputHelper _out;
 
-        public EditorScene(Xunit.Abstractions.ITestOutputHelper output = null)
+        /// <param name="server">the game server the scene's networking talks to; none when null</param>
+        /// <param name="shipped">whether the streaming assets are the game's shipped ones</param>
+        public EditorScene(Xunit.Abstractions.ITestOutputHelper output = null, string server = null, bool shipped = false)
         {
             _out = output;
             Application.logMessageReceived += log;
             // the test's thread is the scene's main thread: async handlers come back through the loop
             HostLoop.install();
             Application.persistentDataPath = Path.Combine(dir, "persistent");
-            Application.streamingAssetsPath = Path.Combine(dir, "StreamingAssets");
+            Application.streamingAssetsPath = shipped ? Path.Combine(AppContext.BaseDirectory, "StreamingAssets") : Path.Combine(dir, "StreamingAssets");
             Directory.CreateDirectory(Application.persistentDataPath);
             root.SetActive(false);
             sceneRoot.SetActive(false);
@@ -42,6 +44,11 @@ namespace Tests.Editors
             root.AddComponent<ConfigManager>();
             root.AddComponent<DeckManager>();
             root.AddComponent<Game.PVE.PVEManager>();
+            if (server != null)
+            {
+                root.AddComponent<GameManager>();
+                Views.set(root.AddComponent<NetworkingManager>(), "_accountServerBaseUri", server);
+            }
             root.AddComponent<BJSYGameCore.THHResourceManager>();
             var card = root.AddComponent<CardManager>();
             main = root.AddComponent<MainManager>();
@@ -92,6 +99,21 @@ namespace Tests.Editors
         {
             if (!HostLoop.runUntil(condition, seconds))
                 throw new TimeoutException("the scene did not get there, line " + line);
+        }
+
+        /// <summary>
+        /// Runs frames until the task is done, as the scene's loop runs the work it awaits.
+        /// </summary>
+        public static T wait<T>(System.Threading.Tasks.Task<T> task, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0)
+        {
+            waitUntil(() => task.IsCompleted, 20, line);
+            return task.GetAwaiter().GetResult();
+        }
+
+        public static void wait(System.Threading.Tasks.Task task, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0)
+        {
+            waitUntil(() => task.IsCompleted, 20, line);
+            task.GetAwaiter().GetResult();
         }
 
         /// <summary>

@@ -56,6 +56,20 @@ namespace Tests.Editors
         }
 
         [Fact]
+        public void NodeDocumentationShownAsHtml()
+        {
+            // the node documentation ships with the game's streaming assets
+            using var s = new EditorScene(_out, shipped: true);
+            var c = new CardEditing(s);
+            var node = c.addNode("使玩家获胜");
+            Views.raise(c.graphPanel, "onClickActionNodeHelpButton", node.defineRef.defineId);
+            var document = Views.get<Game.NodeDocument>(c.graphPanel, "_nodeDocument");
+            var html = Views.get<BelvoTro.HTMLRenderer>(document, "_contentRenderer").Html;
+            Assert.Contains(s.main.lang._("使玩家获胜"), html);
+            Assert.Contains(s.main.lang._p("节点参数名称", "玩家"), html);
+        }
+
+        [Fact]
         public void ActionWithEmptyNameRefused()
         {
             using var s = new EditorScene(_out);
@@ -64,6 +78,23 @@ namespace Tests.Editors
             Views.raise(dialog, "onConfirm", "", "", 0);
             Assert.Equal(s.main.lang._(GraphEditorPanelCtrl.EDITOR_ERROR_ACTION_DEFINE_NAME_EMPTY), Views.get<Text>(dialog, "_errorTipText").text);
             Assert.Empty(s.main.card.getLocalCardPool(c.poolId).actionDefineList);
+        }
+
+        [Fact]
+        public void ActionCreatedOpenedAndSaved()
+        {
+            using var s = new EditorScene(_out);
+            var actionEditor = s.add<ActionEditorCtrl>("_actionEditor");
+            var actionPanel = Views.build<ActionEditorPanel>(actionEditor.transform);
+            var c = new CardEditing(s);
+            Views.raise(Views.get<CreateActionDefineDialog>(c.graphEditor, "_createActionDefineDialog"), "onConfirm", "造成两次伤害", "", 0);
+            EditorScene.waitUntil(() => actionEditor.gameObject.activeSelf);
+            var action = s.main.card.getLocalCardPool(c.poolId).actionDefineList.Single();
+            Assert.Equal("造成两次伤害", action.editorName);
+            Views.raise(actionPanel, "onChangeCategory", "伤害");
+            Views.raise(actionPanel, "onClickSaveButton");
+            Assert.Equal("伤害", s.main.card.getLocalCardPool(c.poolId).actionDefineList.Single().category);
+            Assert.True(c.editor.isCardPoolUnsaved(c.poolId));
         }
     }
 }
