@@ -85,7 +85,7 @@ namespace Tests.Editors
         }
 
         [Fact]
-        public void BuffRenamedGivenAModifierSavedAndReadBack()
+        public void BuffRenamedGivenAModifierALimitAndAPropertySavedAndReadBack()
         {
             using var s = new EditorScene(_out);
             var editor = s.add<EditorCtrl>("_editor");
@@ -109,6 +109,15 @@ namespace Tests.Editors
             Views.raise(buffPanel, "onAddModifier");
             Views.raise(buffPanel, "OnChangeModifierOperator", 0, 1);
             Views.raise(buffPanel, "OnChangeModifierValue", 0, 3);
+            // removed after the second time of the second trigger time
+            Views.raise(buffPanel, "onAddExistLimit");
+            Views.raise(buffPanel, "onChangeExistLimitEvent", 0, 1);
+            Views.raise(buffPanel, "onChangeExistLimitCount", 0, 2);
+            // a custom property created in its dialog, then changed in its field
+            Views.raise(buffPanel, "onAddCustomProperty");
+            Views.raise(buffPanel, "onConfirmCreateCustomProperty", new PropertyItemInfo("层数", new NodeValueType(ActionNodeValueType.integer)));
+            Views.raise(buffPanel, "onCustomPropertyChanged", "层数", 5);
+            Views.raise(buffPanel, "onAddAnimationRefButtonClicked");
             Assert.True(buffEditor.hasUnsavedChanges);
             Views.raise(buffPanel, "onClickSaveButton");
             Assert.False(buffEditor.hasUnsavedChanges);
@@ -117,9 +126,14 @@ namespace Tests.Editors
 
             var path = s.main.card.getCardPoolPath(s.main.card.getLocalCardPoolReference(poolId));
             var (_, pool) = EditorScene.wait(s.main.card.loadCardPool(path));
-            var attack = Assert.IsType<AttackModifier>(pool.buffDefineList.Single().propModifierList.Single());
+            var savedBuff = pool.buffDefineList.Single();
+            var attack = Assert.IsType<AttackModifier>(savedBuff.propModifierList.Single());
             Assert.Equal(3, attack.defaultValue);
             Assert.True(attack.isSet);
+            var limit = savedBuff.existLimitList.Single();
+            Assert.Equal((editor.eventTriggerTimes[1], 2), (limit.triggerTime, limit.count));
+            Assert.Equal(5, savedBuff.propDict["层数"]);
+            Assert.Single(pool.buffSkinList.Single().getAllAnimRefs());
             Assert.Equal("护盾", s.main.card.getLocalizedBuffName(s.main.card.getLocalCardPoolReference(poolId), pool.buffSkinList.Single(), "SOURCE"));
         }
 

@@ -13,7 +13,8 @@ using UI;
 namespace Controllers
 {
     /// <summary>
-    /// 增益编辑器Controller（BuffEditorPanel）：增益的皮肤、名称、描述、图片、持续特效、属性修改器与效果。
+    /// 增益编辑器Controller（BuffEditorPanel）：增益的皮肤、名称、描述、图片、持续特效、属性修改器、
+    /// 存在时限、自定义属性与效果。
     /// </summary>
     internal class BuffEditorCtrl : CardPoolEditor
     {
@@ -66,11 +67,15 @@ namespace Controllers
             _ui.initLanguages(game.lang.getLanguagesWithSource().Select(l => game.lang.getLanguageShortCode(l)).ToArray());
             _ui.initModifierPropertyTypes(modifierProperties.Select(p => game.lang._p(StringTable.CONTEXT_CARD_PROPERTY, p.name)).ToArray());
             _ui.initValueFields(game.editor.getBuffInputProperties());
+            _ui.initEventTriggerTimeNames(scene.editor.eventTriggerTimeEditorNames);
+            _ui.setCustomPropertyTypes(EditorManager.getCustomPropTypes(), game.editor.getCustomPropNames());
             _ui.setEffectTypes(game.card.getEffectNames());
             _curSkin = _skins[0];
             updateSkinNames();
             await setSkin(0);
             updateModifiers();
+            updateExistLimits();
+            await updateCustomProperties();
 
             var effects = buffDefine.effectList.ToArray();
             _effectEditorCtrl.hideActionGraph();
@@ -119,6 +124,16 @@ namespace Controllers
                     updateSkinNames();
                 }
                 await setSkin(index);
+            };
+            // 皮肤以它的增益名称列出，改名即改这个名称
+            _ui.onChangeSkinName += async name =>
+            {
+                if (string.IsNullOrEmpty(name))
+                    return;
+                markUnsaved();
+                game.card.setBuffName(getCurrentCardPoolRef(), _curSkin, game.lang.getLanguage(), name);
+                updateSkinNames();
+                await setSkin(_skins.IndexOf(_curSkin));
             };
             _ui.onClickDeleteSkinButton += async () =>
             {
@@ -183,6 +198,59 @@ namespace Controllers
                 markUnsaved();
             };
 
+            _ui.onAddExistLimit += () =>
+            {
+                _buffDefine.existLimitList.Add(new BuffExistLimitDefine { triggerTime = scene.editor.eventTriggerTimes[0], count = 1 });
+                markUnsaved();
+                updateExistLimits();
+            };
+            _ui.onRemoveExistLimit += index =>
+            {
+                _buffDefine.existLimitList.RemoveAt(index);
+                markUnsaved();
+                updateExistLimits();
+            };
+            _ui.onChangeExistLimitEvent += (index, eventIndex) =>
+            {
+                _buffDefine.existLimitList[index].triggerTime = scene.editor.eventTriggerTimes[eventIndex];
+                markUnsaved();
+            };
+            _ui.onChangeExistLimitCount += (index, count) =>
+            {
+                _buffDefine.existLimitList[index].count = count;
+                markUnsaved();
+            };
+
+            _ui.onAddCustomProperty += () => _ui.setCustomPropertyDialogVisible(true);
+            _ui.onConfirmCreateCustomProperty += async item =>
+            {
+                if (string.IsNullOrEmpty(item.propertyName))
+                {
+                    _ui.showCustomPropertyDialogError(game.lang._("请输入名称！"));
+                    return;
+                }
+                if (_buffDefine.propDict.ContainsKey(item.propertyName))
+                {
+                    _ui.showCustomPropertyDialogError(game.lang._("该名称已被使用！"));
+                    return;
+                }
+                setCustomProperty(item.propertyName, item.value ?? NodeValueTypeHelper.getDefaultValue(item.type));
+                _ui.setCustomPropertyDialogVisible(false);
+                await updateCustomProperties();
+            };
+            _ui.onCustomPropertyChanged += async (name, value) =>
+            {
+                setCustomProperty(name, value);
+                await updateCustomProperty(name);
+            };
+            _ui.onRemoveCustomProperty += async name =>
+            {
+                _buffDefine.propDict.Remove(name);
+                markUnsaved();
+                await updateCustomProperties();
+            };
+            _ui.onClickCustomPropertyButton += onClickCustomPropertyButton;
+
             _ui.onClickAddEffectMenu += index => _effectEditorCtrl.createEffectByIndex(index);
             _ui.onClickEditEffectButton += async index =>
             {
@@ -224,7 +292,14 @@ namespace Controllers
                 _graphEditor.updateAnimationDialog(source.getAnimationViewData());
                 _graphEditor.updateAnimationDialogColors(source.getColorViewDatas());
             };
-            // 皮肤的特效引用（由节点的特效对话框添加）
+            // 皮肤的特效引用（也由节点的特效对话框添加）
+            _ui.onAddAnimationRefButtonClicked += () =>
+            {
+                var key = Enumerable.Range(0, _curSkin.getAllAnimRefs().Length + 1).Select(i => "AnimRef" + i).First(k => _curSkin.getAnimRef(k) == null);
+                _curSkin.addAnimRef(new SkinAnimationRef(key, new DefineReference(0, 0)));
+                markUnsaved();
+                updateAnimationRefs();
+            };
             _ui.onAnimationRefAnimationChanged += (index, anim) => changeAnimRef(index, r =>
             {
                 var defines = game.anims.getAnimationDefinesForNode();
@@ -472,6 +547,113 @@ namespace Controllers
         {
             game.editor.updateBuffDefines();
             _ui.initValueFields(game.editor.getBuffInputProperties());
+        }
+        #endregion
+
+        #region 存在时限
+        private void updateExistLimits()
+        {
+            _ui.updateExistLimits(_buffDefine.existLimitList.Select((l, i) => new BuffExistLimitInfo
+            {
+                header = (i + 1).ToString(),
+                eventIndex = Array.IndexOf(scene.editor.eventTriggerTimes, l.triggerTime),
+                count = l.count,
+            }).ToArray());
+        }
+        #endregion
+
+        #region 自定义属性
+        /// <summary>
+        /// 设置自定义属性的值（复制一份）。
+        /// </summary>
+        private void setCustomProperty(string name, object value)
+        {
+            _buffDefine.propDict[name] = game.editor.validatePropertyValue(ListValueHelper.cloneValue(value), updateEditorBuffs);
+            markUnsaved();
+        }
+
+        /// <summary>
+        /// 把自定义属性列表值中indexes处的元素换成element。
+        /// </summary>
+        private async Task setCustomPropertyElement(string name, int[] indexes, object element)
+        {
+            if (ListValueHelper.replaceListElementByIndexes(_buffDefine.propDict[name], indexes, element, out var newValue))
+                setCustomProperty(name, newValue);
+            await updateCustomProperty(name);
+        }
+
+        private PropertyItemInfo getCustomPropertyItem(string name)
+        {
+            var value = _buffDefine.propDict[name];
+            return new PropertyItemInfo(name, NodeValueTypeHelper.getNodeValueType(value.GetType())) { value = value };
+        }
+
+        private async Task updateCustomProperties()
+        {
+            var items = _buffDefine.propDict.Keys.Select(getCustomPropertyItem).ToArray();
+            _ui.updateCustomProperties(items);
+            var fields = _ui.getCustomPropertyItemFields();
+            for (int i = 0; i < items.Length; i++)
+                await fields[i].valueInputField.setInputFieldByValue(items[i].value, getCardPoolReferenceEnv(), game);
+        }
+
+        private async Task updateCustomProperty(string name)
+        {
+            var field = _ui.getCustomPropertyItemField(name);
+            var item = getCustomPropertyItem(name);
+            field.updateItem(item);
+            await field.valueInputField.setInputFieldByValue(item.value, getCardPoolReferenceEnv(), game);
+        }
+
+        private async void onClickCustomPropertyButton(string name, int[] indexes, ValueInputFieldButton button)
+        {
+            var value = _buffDefine.propDict[name];
+            switch (button)
+            {
+                case ValueInputFieldButton.CardButton:
+                    // 选择卡牌时打开已引用卡牌所在的卡池
+                    var cardPoolId = ListValueHelper.tryGetListElementByIndexes(value, indexes, out DefineReference cardRef) && cardRef.defineId != 0 ?
+                        cardRef.cardPoolId : curCardPoolId;
+                    await displayCardSelectPanel(new CardSelectSourceCustomProperty { propName = name, propIndexes = indexes }, new[] { cardPoolId }, null, c => true);
+                    break;
+                case ValueInputFieldButton.CardEditButton:
+                    if (ListValueHelper.tryGetListElementByIndexes(value, indexes, out DefineReference editRef))
+                        await scene.editor.openReferedCard(editRef, async card => await setCustomPropertyElement(name, indexes, card.getDefineRef()));
+                    break;
+                case ValueInputFieldButton.BuffEditButton:
+                    if (ListValueHelper.tryGetListElementByIndexes(value, indexes, out object buffValue) &&
+                        game.editor.tryGetBuffDefine(curCardPoolId, buffValue, out var buffDefine))
+                        await scene.editor.openBuffEditor(buffDefine);
+                    break;
+                case ValueInputFieldButton.CardPoolButton:
+                    await scene.displayCardPoolSingleSelectPanel(new CardPoolSelectSourceCustomProperty(getCardPoolReferenceEnv(),
+                        async poolRef => await setCustomPropertyElement(name, indexes, new CardPoolIDProxy(poolRef.cardPoolId))) { title = game.lang._("选择卡池") });
+                    break;
+            }
+        }
+
+        protected override async void onCardSelected(ICardSelectSource source, CardDefine cardDefine)
+        {
+            base.onCardSelected(source, cardDefine);
+            if (source is CardSelectSourceCustomProperty property)
+                await setCustomPropertyElement(property.propName, property.propIndexes, cardDefine.getDefineRef());
+        }
+
+        /// <summary>
+        /// 为自定义属性选择卡池
+        /// </summary>
+        private class CardPoolSelectSourceCustomProperty : CardPoolSelectSource
+        {
+            private readonly Action<CardPoolReference> _onConfirm;
+            public CardPoolSelectSourceCustomProperty(IEnumerable<ICardPoolReference> cardPools, Action<CardPoolReference> onConfirm) : base(cardPools)
+            {
+                _onConfirm = onConfirm;
+            }
+            public override bool Confirm()
+            {
+                _onConfirm(_selectedCardPools.FirstOrDefault()?.ToReference());
+                return true;
+            }
         }
         #endregion
 

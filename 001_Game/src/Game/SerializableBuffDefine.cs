@@ -20,6 +20,13 @@ namespace Game
         public List<SerializablePropModifier> propModifierList = new List<SerializablePropModifier>();
         [Key(2)]
         public List<SerializableEffect> effects = new List<SerializableEffect>();
+        [Key(3)]
+        public List<SerializableBuffExistLimitDefine> existLimitList = new List<SerializableBuffExistLimitDefine>();
+        /// <summary>
+        /// 值经过ObjectProxy
+        /// </summary>
+        [Key(4)]
+        public Dictionary<string, object> propDict = new Dictionary<string, object>();
         [IgnoreMember, Obsolete]
         public List<SerializableGeneratedEffect> effectList = new List<SerializableGeneratedEffect>();
 
@@ -32,6 +39,8 @@ namespace Game
             id = define.id;
             propModifierList = define.propModifierList.Select(p => SerializeHelper.ToSerializable(p)).ToList();
             effects = define.effectList.Select(e => SerializeHelper.ToSerializable(e)).ToList();
+            existLimitList = define.existLimitList.Select(l => new SerializableBuffExistLimitDefine(l)).ToList();
+            propDict = define.propDict.ToDictionary(p => p.Key, p => ObjectProxy.TryProxy(p.Value));
         }
 
         /// <summary>
@@ -39,12 +48,16 @@ namespace Game
         /// </summary>
         public GeneratedBuffDefine toGeneratedBuffDefine(INodeDefiner definer)
         {
-            return new GeneratedBuffDefine(
+            var define = new GeneratedBuffDefine(
                 0,
                 id,
                 propModifierList?.Select(p => p.deserialize()).ToArray() ?? new PropModifier[0],
                 effects?.Select(e => e.Deserialize(definer)).ToList() ?? new List<GeneratedEffect>()
             );
+            define.existLimitList.AddRange(existLimitList?.Select(l => l.toDefine()) ?? Enumerable.Empty<BuffExistLimitDefine>());
+            foreach (var prop in SerializeHelper.UnproxyPropDict(propDict) ?? new Dictionary<string, object>())
+                define.propDict[prop.Key] = prop.Value;
+            return define;
         }
     }
 }

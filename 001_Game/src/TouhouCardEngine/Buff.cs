@@ -14,6 +14,11 @@ namespace TouhouCardEngine
         {
             this.instanceID = instanceID;
             this.define = define;
+            if (define is GeneratedBuffDefine generated)
+            {
+                foreach (var prop in generated.propDict)
+                    _props[prop.Key] = prop.Value;
+            }
             // A modifier that reads a buff property starts from the modifier's own value.
             foreach (var modifier in getPropModifiers())
             {

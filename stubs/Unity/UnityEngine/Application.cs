@@ -89,6 +89,8 @@ namespace UnityEngine
                 foreach (Component c in go.componentsSnapshot())
                     if (c is MonoBehaviour mb && mb._awoken && !mb._destroyed) Lifecycle.call(mb, "OnApplicationQuit");
             quitting?.Invoke();
+            // Unity writes the player prefs when the application quits
+            PlayerPrefs.Save();
             HostLoop.quitRequested = true;
         }
     }

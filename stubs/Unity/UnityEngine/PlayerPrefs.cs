@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.PlayerPrefs: a dictionary saved to <persistentDataPath>/PlayerPrefs.txt on Save (and loaded from it at first use), with Unity's defaults.
+// Stand-in for UnityEngine.PlayerPrefs: a dictionary saved to <persistentDataPath>/PlayerPrefs.txt on Save and at Application.Quit (and loaded from it at first use), with Unity's defaults.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
