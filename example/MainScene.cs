@@ -10,8 +10,8 @@ namespace Example
 {
     /// <summary>
     /// The main scene as Unity loads it: an object per manager MainManager reads, the UI (UIManager
-    /// with UI.Main and its pages, UI.UIDialog) and the main scene controller with its controllers,
-    /// each with the children its Awake, Start and autoBind find.
+    /// with UI.Main and its pages, UI.UIDialog), the main scene controller with its controllers,
+    /// each with the children its Awake, Start and autoBind find, and the battle table.
     /// </summary>
     public static class MainScene
     {
@@ -37,6 +37,10 @@ namespace Example
             scene.shareFields(scene.child<UI.Main>(ui, "Main"));
             scene.child<UI.UIDialog>(ui, "UIDialog");
             scene.shareFields(scene.root<MainSceneCtrl>("MainScene"));
+            // the battle table, shown while a game runs
+            var table = TableScene.build(new GameObject("BattleTable"));
+            table.gameObject.SetActive(false);
+            scene.share(table);
             scene.fill();
             // the mixer asset the scene refers to (a blank one)
             SceneBuilder.set(main.config, "mixer", new AudioMixer());

@@ -60,7 +60,7 @@ namespace Example
             bool shares(Type type) => isBuilt(type) && type.Assembly != typeof(Component).Assembly && types.Count(t => t == type) <= 1 && !_shared.ContainsKey(type);
             foreach (var (path, field) in boundPaths(owner.GetType()))
                 if (shares(field.FieldType) && isMissing(field.GetValue(owner)))
-                    field.SetValue(owner, share(ensure(at(owner.transform, path), field.FieldType)));
+                    field.SetValue(owner, share(ensure(at(owner.transform, path == "" ? childName(field) : path), field.FieldType)));
             foreach (var field in serializedFields(owner.GetType()))
                 if (shares(field.FieldType) && isMissing(field.GetValue(owner)))
                     field.SetValue(owner, share(newChild(owner.transform, childName(field)).AddComponent(field.FieldType)));
@@ -101,7 +101,10 @@ namespace Example
             throw new MissingFieldException(component.GetType().Name, field);
         }
 
-        Component share(Component component)
+        /// <summary>
+        /// Makes component a shared object of the scene (what its fields of that type refer to).
+        /// </summary>
+        public Component share(Component component)
         {
             _shared.TryAdd(component.GetType(), component);
             return component;
@@ -111,7 +114,8 @@ namespace Example
         {
             foreach (var (path, field) in boundPaths(component.GetType()))
             {
-                var target = at(component.transform, path);
+                // what the code looks for in its children when the field is empty is the scene's shared object of the type
+                var target = path == "" && _shared.TryGetValue(field.FieldType, out var shared) ? shared.transform : at(component.transform, path == "" ? childName(field) : path);
                 object value = field.FieldType == typeof(GameObject) ? target.gameObject
                     : field.FieldType == typeof(Transform) ? target
                     : isBuilt(field.FieldType) && owners.Count < MAX_DEPTH && !owners.Any(o => o.GetType() == field.FieldType) ? ensure(target, field.FieldType, owners)
@@ -140,7 +144,50 @@ namespace Example
                 else if (!typeof(Object).IsAssignableFrom(type) && type.IsClass && !type.IsAbstract && type.IsDefined(typeof(SerializableAttribute), false)
                     && !typeof(Delegate).IsAssignableFrom(type) && type.GetConstructor(ALL, null, Type.EmptyTypes, null) != null)
                     field.SetValue(component, Activator.CreateInstance(type, true));
+                holdItem(component, field, owners);
             }
+        }
+
+        /// <summary>
+        /// A list's item template (an element list's template, or a field named ...Template) holds,
+        /// inactive, the item view the panel's code takes from its items, as the item prefab does.
+        /// </summary>
+        void holdItem(Component panel, FieldInfo field, List<Component> owners)
+        {
+            var value = field.GetValue(panel);
+            var template = value is UI.ElementList list ? list.getTemplate()
+                : !field.Name.EndsWith("Template") ? null
+                : value is GameObject go ? go.transform : value as Transform;
+            var item = template == null || owners.Count >= MAX_DEPTH ? null : itemType(panel.GetType(), field.Name);
+            if (item == null || owners.Any(o => o.GetType() == item) || template.GetComponent(item) != null)
+                return;
+            var added = template.gameObject.AddComponent(item);
+            fill(added, owners.Append(added).ToList());
+            template.gameObject.SetActive(false);
+        }
+
+        /// <summary>
+        /// Of the game's views the panel's code takes with GetComponent, the one whose name shares
+        /// the most words with the field's name (the only one, if it is alone).
+        /// </summary>
+        static Type itemType(Type panel, string field)
+        {
+            var generic = new[] { "list", "item", "element", "template", "root" };
+            var words = System.Text.RegularExpressions.Regex.Matches(field, "[A-Z]?[a-z]+").Select(m => m.Value.ToLower())
+                .Where(w => w.Length > 1 && !generic.Contains(w)).ToList();
+            var views = new HashSet<Type>();
+            foreach (var t in panel.GetNestedTypes(ALL).Prepend(panel))
+                foreach (var method in t.GetMethods(ALL | BindingFlags.DeclaredOnly))
+                {
+                    var il = method.GetMethodBody()?.GetILAsByteArray();
+                    for (int i = 0; il != null && i + 4 < il.Length; i++)
+                        // call/callvirt (0x28/0x6F) of a generic method instance (0x2B) token
+                        if ((il[i] == 0x28 || il[i] == 0x6F) && il[i + 4] == 0x2B && resolve(method, BitConverter.ToInt32(il, i + 1)) is MethodInfo m
+                            && m.Name.StartsWith("GetComponent") && m.GetGenericArguments()[0] is Type c && isBuilt(c) && c.Assembly == panel.Assembly)
+                            views.Add(c);
+                }
+            return views.OrderByDescending(v => words.Count(w => v.Name.ToLower().Contains(w)))
+                .FirstOrDefault(v => views.Count == 1 || words.Any(w => v.Name.ToLower().Contains(w)));
         }
 
         /// <summary>
@@ -220,8 +267,8 @@ namespace Example
         /// <summary>
         /// The children a view binds in its autoBind (autoInit, init, Awake, Start), each paired
         /// with the field the result is stored in (or the property it sets): the path given to Transform.Find or
-        /// TransformHelper.findByPath, "." for its own GetComponent, a child of the field's name
-        /// for its own GetComponentInChildren.
+        /// TransformHelper.findByPath, "." for its own GetComponent, "" for its own
+        /// GetComponentInChildren (a child of the field's name).
         /// </summary>
         static IEnumerable<(string path, FieldInfo field)> boundPaths(Type type)
         {
@@ -258,7 +305,7 @@ namespace Example
                         else if (il[i] == 0x7D && il[i + 4] == 0x04 && path != null)
                         {
                             if (resolve(method, token) is FieldInfo field)
-                                yield return (path == "" ? childName(field) : path, field);
+                                yield return (path, field);
                             path = null;
                         }
                     }

@@ -1,3 +1,4 @@
+using Example;
 using Game;
 using Game.BattleTable;
 using TouhouCardEngine;

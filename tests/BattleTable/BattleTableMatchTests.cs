@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Controllers;
+using Example;
 using Game;
 using Game.BattleTable;
 using TouhouCardEngine;

@@ -7,7 +7,7 @@ using System.Reflection;
 using Game;
 using Controllers;
 using Game.PVE;
-using Tests.BattleTable;
+using Example;
 using TouhouCardEngine;
 using UnityEngine;
 using Xunit;

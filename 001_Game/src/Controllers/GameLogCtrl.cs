@@ -36,20 +36,35 @@ namespace Controllers
 
 		private List<LogItem> logItems = new List<LogItem>();
 
+		/// <summary>
+		/// Leaves the previous game's events; a null game only detaches.
+		/// </summary>
 		public void setGame(CardEngine game, MainManager main, BattleTableManager battleTableManager, Player localPlayer)
 		{
+			if (this._game != null)
+			{
+				this._game.triggers.onEventBefore -= this.cacheEventBefore;
+				this._game.triggers.onEventAfter -= this.cacheEventAfter;
+			}
 			this._game = game;
 			this._main = main;
 			this._battleTableManager = battleTableManager;
 			this._localPlayer = localPlayer;
-			game.triggers.onEventBefore += (t1) =>
+			if (game != null)
 			{
-				this.gameTriggerEventCache.cache(this.onEventBefore, t1);
-			};
-			game.triggers.onEventAfter += (t1) =>
-			{
-				this.gameTriggerEventCache.cache(this.onEventAfter, t1);
-			};
+				game.triggers.onEventBefore += this.cacheEventBefore;
+				game.triggers.onEventAfter += this.cacheEventAfter;
+			}
+		}
+
+		void cacheEventBefore(IEventArg t1)
+		{
+			this.gameTriggerEventCache.cache(this.onEventBefore, t1);
+		}
+
+		void cacheEventAfter(IEventArg t1)
+		{
+			this.gameTriggerEventCache.cache(this.onEventAfter, t1);
 		}
 
 		public void reset()

@@ -163,6 +163,7 @@ namespace Game
             {
                 battle.ui.GameResultDialog.onQuitButtonClicked -= quitGame;
                 battle.ui.GameResultDialog.onSaveReplayButtonClicked -= onSaveReplayClicked;
+                battle.setGame(main, null, null);
                 battle.gameObject.SetActive(false);
             }
             _aiPlayers.Clear();

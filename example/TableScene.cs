@@ -15,7 +15,7 @@ using Deck = Game.BattleTable.Deck;
 using BJSYGameCore.UI;
 using Text = UnityEngine.UI.Text;
 
-namespace Tests.BattleTable
+namespace Example
 {
     /// <summary>
     /// Builds the battle table's objects as its scene holds them: each part a child named as the
@@ -23,7 +23,7 @@ namespace Tests.BattleTable
     /// the child named like the field (case aside, less a leading "_" and an "Obj"/"Trans" suffix)
     /// or else to the same object's component, and serializable class fields filled.
     /// </summary>
-    static class TableScene
+    public static class TableScene
     {
         public static BattleTableManager build(GameObject root)
         {
