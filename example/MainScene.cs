@@ -34,7 +34,11 @@ namespace Example
             foreach (var type in managers)
                 scene.root(type);
             var ui = scene.root<Game.UIManager>();
-            scene.shareFields(scene.child<UI.Main>(ui, "Main"));
+            var pages = scene.child<UI.Main>(ui, "Main");
+            scene.shareFields(pages);
+            // views their controllers show and hide by themselves: in the UI, hidden until shown
+            scene.child<UI.PVERoomPanel>(pages).gameObject.SetActive(false);
+            scene.child<UI.ReplaySelectPanel>(pages).gameObject.SetActive(false);
             scene.child<UI.UIDialog>(ui, "UIDialog");
             scene.shareFields(scene.root<MainSceneCtrl>("MainScene"));
             // the battle table, shown while a game runs

@@ -129,23 +129,38 @@ namespace Example
                 if (!isMissing(value))
                     continue;
                 var type = field.FieldType;
-                if (type == typeof(string))
-                    field.SetValue(component, "");
-                else if (type.IsArray)
-                    field.SetValue(component, Array.CreateInstance(type.GetElementType(), 0));
-                else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
-                    field.SetValue(component, Activator.CreateInstance(type));
-                else if (type == typeof(GameObject))
+                if (type == typeof(GameObject))
                     field.SetValue(component, newChild(component.transform, childName(field)));
                 else if (typeof(Transform).IsAssignableFrom(type))
                     field.SetValue(component, ensure(newChild(component.transform, childName(field)).transform, type));
                 else if (typeof(Component).IsAssignableFrom(type))
                     field.SetValue(component, reference(component, field, owners));
-                else if (!typeof(Object).IsAssignableFrom(type) && type.IsClass && !type.IsAbstract && type.IsDefined(typeof(SerializableAttribute), false)
-                    && !typeof(Delegate).IsAssignableFrom(type) && type.GetConstructor(ALL, null, Type.EmptyTypes, null) != null)
-                    field.SetValue(component, Activator.CreateInstance(type, true));
+                else if (plainValue(type, owners.Count) is object plain)
+                    field.SetValue(component, plain);
                 holdItem(component, field, owners);
             }
+        }
+
+        /// <summary>
+        /// What Unity gives an empty serialized field that is no object: "", an empty array or
+        /// list, or a new [Serializable] value with its own such fields made too.
+        /// </summary>
+        static object plainValue(Type type, int depth)
+        {
+            if (type == typeof(string))
+                return "";
+            if (type.IsArray)
+                return Array.CreateInstance(type.GetElementType(), 0);
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+                return Activator.CreateInstance(type);
+            if (typeof(Object).IsAssignableFrom(type) || !type.IsClass || type.IsAbstract || !type.IsDefined(typeof(SerializableAttribute), false)
+                || typeof(Delegate).IsAssignableFrom(type) || type.GetConstructor(ALL, null, Type.EmptyTypes, null) == null || depth >= MAX_DEPTH)
+                return null;
+            var value = Activator.CreateInstance(type, true);
+            foreach (var field in serializedFields(type))
+                if (field.GetValue(value) == null && plainValue(field.FieldType, depth + 1) is object inner)
+                    field.SetValue(value, inner);
+            return value;
         }
 
         /// <summary>

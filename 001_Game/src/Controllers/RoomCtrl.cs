@@ -1475,7 +1475,8 @@ namespace Controllers
         private bool isAbleToReady(RoomPlayerData player)
         {
             // While pools are still loading, nobody can ready up, and that includes AI players.
-            if (cardPoolManager.state != PlayerLoadState.None)
+            // Before the room is first displayed there is no pool manager, so nothing is loading.
+            if (cardPoolManager != null && cardPoolManager.state != PlayerLoadState.None)
             {
                 return false;
             }

@@ -52,6 +52,9 @@ namespace Game.PVE {
         [Key(2)]
         public string[] _tags;
 
+        public SerializableCardGem() {
+        }
+
         /// <summary>
         /// Tags and cardRef are taken by reference, so the gem and this copy share the tags array.
         /// </summary>

@@ -786,6 +786,10 @@ namespace Game.PVE
         [Key(8)] public SerializableCardGem[] plugins;
         [Key(9)] public int[] usedGems;
 
+        public SerializableSaveData()
+        {
+        }
+
         public SerializableSaveData(SaveData data)
         {
             this.version = data.version;
