@@ -10,8 +10,8 @@ namespace Example
 {
     /// <summary>
     /// The main scene as Unity loads it: an object per manager MainManager reads, the UI (UIManager
-    /// with UI.Main and its pages, UI.UIDialog) and the main scene controller with its controllers,
-    /// each with the children its Awake, Start and autoBind find.
+    /// with UI.Main and its pages, UI.UIDialog), the main scene controller with its controllers,
+    /// each with the children its Awake, Start and autoBind find, and the battle table.
     /// </summary>
     public static class MainScene
     {
@@ -34,9 +34,17 @@ namespace Example
             foreach (var type in managers)
                 scene.root(type);
             var ui = scene.root<Game.UIManager>();
-            scene.shareFields(scene.child<UI.Main>(ui, "Main"));
+            var pages = scene.child<UI.Main>(ui, "Main");
+            scene.shareFields(pages);
+            // views their controllers show and hide by themselves: in the UI, hidden until shown
+            scene.child<UI.PVERoomPanel>(pages).gameObject.SetActive(false);
+            scene.child<UI.ReplaySelectPanel>(pages).gameObject.SetActive(false);
             scene.child<UI.UIDialog>(ui, "UIDialog");
             scene.shareFields(scene.root<MainSceneCtrl>("MainScene"));
+            // the battle table, shown while a game runs
+            var table = TableScene.build(new GameObject("BattleTable"));
+            table.gameObject.SetActive(false);
+            scene.share(table);
             scene.fill();
             // the mixer asset the scene refers to (a blank one)
             SceneBuilder.set(main.config, "mixer", new AudioMixer());
