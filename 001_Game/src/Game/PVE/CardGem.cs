@@ -58,9 +58,6 @@ namespace Game.PVE {
         /// <summary>
         /// Tags and cardRef are taken by reference, so the gem and this copy share the tags array.
         /// </summary>
-        public SerializableCardGem() {
-        }
-
         public SerializableCardGem(CardGem gem) {
             _id = gem.id;
             _cardRef = gem.cardRef;
