@@ -86,6 +86,7 @@ namespace Example
             node(ui, "CardPopUp/TokenCard/Back");
             node(ui, "CardPopUp/TokenCard/Center");
             node(ui, "CardPopUp/Keywords", typeof(RectTransform));
+            uiText(ui, "CardPopUp/Keywords/Text");
             node(ui, "ErrorTip", typeof(TextMeshProUGUI));
             Transform result = node(ui, "GameResultDialog", typeof(GameResultDialog)).transform;
             Transform rating = node(result, "RatingDialog", typeof(CardRatingDialog)).transform;
