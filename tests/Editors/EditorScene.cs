@@ -140,6 +140,7 @@ namespace Tests.Editors
             // what the scene still has under way ends before it goes
             HostLoop.runFrames(10);
             Application.logMessageReceived -= log;
+            Lan.close();
             UnityEngine.Object.DestroyImmediate(sceneRoot);
             UnityEngine.Object.DestroyImmediate(root);
             try { Directory.Delete(dir, true); } catch (IOException) { }

@@ -137,6 +137,7 @@ namespace Tests.Managers
         {
             // What the scene's scripts posted to the loop (the start's logs among them) runs now.
             HostLoop.runFrame();
+            Lan.close();
             if (_table != null)
                 UnityEngine.Object.DestroyImmediate(_table);
             UnityEngine.Object.DestroyImmediate(root);

@@ -44,6 +44,7 @@ namespace Tests.Managers
             public void Dispose()
             {
                 logic.ClearRoom();
+                ((ClientLogic)logic.roomClient).curNetwork.Dispose();
                 scene.Dispose();
             }
         }

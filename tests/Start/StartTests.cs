@@ -42,6 +42,7 @@ namespace Tests.Start
         public Task DisposeAsync()
         {
             Application.logMessageReceived -= onLog;
+            Lan.close();
             foreach (var root in SceneManager.GetActiveScene().GetRootGameObjects())
                 UnityEngine.Object.DestroyImmediate(root);
             _server.Dispose();

@@ -112,19 +112,27 @@ namespace Controllers
 			ConventionRegistry.Register("CustomClassMapConvention", conventions, t => { return true; });
 			var settings = readFriendly ? JsonHelper.readFriendlyWriterSettings : null;
 
-			string json = obj.ToJson(settings);
-
-			ConventionRegistry.Remove("CustomClassMapConvention");
-			return json;
+			try
+			{
+				return obj.ToJson(settings);
+			}
+			finally
+			{
+				ConventionRegistry.Remove("CustomClassMapConvention");
+			}
 		}
 		public static T fromJson<T>(string json)
 		{
 			ConventionRegistry.Register("CustomClassMapConvention", conventions, t => { return true; });
 
-			T obj = BsonSerializer.Deserialize<T>(json);
-
-			ConventionRegistry.Remove("CustomClassMapConvention");
-			return obj;
+			try
+			{
+				return BsonSerializer.Deserialize<T>(json);
+			}
+			finally
+			{
+				ConventionRegistry.Remove("CustomClassMapConvention");
+			}
 		}
 
 		public static byte[] toBytes(this object obj)

@@ -13,7 +13,8 @@ namespace TouhouCardEngine
     {
         /// <summary>
         /// Raised for every response the game takes (a player's, or a timed out request's
-        /// default), in the order they are taken: feeding them back in that order replays a game.
+        /// default), one at a time in the order they are taken: feeding them back in that order
+        /// replays a game.
         /// </summary>
         public event Action<IResponse> onResponse;
         /// <summary>
@@ -37,10 +38,11 @@ namespace TouhouCardEngine
                 if (pending == null)
                     return Task.CompletedTask;
                 _pending.Remove(pending);
+                if (response is Response r)
+                    r.playerId = playerId;
+                onResponse?.Invoke(response);
             }
-            if (response is Response r)
-                r.playerId = playerId;
-            complete(pending, response);
+            pending.completion.TrySetResult(response);
             return Task.CompletedTask;
         }
         /// <summary>
@@ -56,12 +58,14 @@ namespace TouhouCardEngine
             {
                 Task.Delay(TimeSpan.FromSeconds(timeout)).ContinueWith(_ =>
                 {
+                    var response = request.getDefaultResponse();
                     lock (_pending)
                     {
                         if (!_pending.Remove(pending))
                             return;
+                        onResponse?.Invoke(response);
                     }
-                    complete(pending, request.getDefaultResponse());
+                    pending.completion.TrySetResult(response);
                 });
             }
             return pending.completion.Task;
@@ -74,12 +78,6 @@ namespace TouhouCardEngine
             lock (_pending)
                 return _pending.FirstOrDefault(p => p.request == request);
         }
-        void complete(PendingRequest pending, IResponse response)
-        {
-            onResponse?.Invoke(response);
-            pending.completion.TrySetResult(response);
-        }
-
         class PendingRequest : ITimer
         {
             public PendingRequest(Request request, float time)
