@@ -102,7 +102,7 @@ namespace UnityEngine
                 }
 
                 // async continuations posted to the loop
-                _context.pump();
+                runInContext(_context.pump);
 
                 List<MonoBehaviour> scripts = liveScripts();
                 foreach (MonoBehaviour mb in scripts)
