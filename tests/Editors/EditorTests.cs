@@ -172,7 +172,8 @@ namespace Tests.Editors
                 var face = Path.Combine(s.dir, "face.png");
                 SFB.StandaloneFileBrowser.queueAnswer(face);
                 Views.raise(c.cardPanel, "onSaveCardFaceToImage");
-                EditorScene.waitUntil(() => File.Exists(face) && new FileInfo(face).Length > 0);
+                // the editor tells the face was exported once the file is written
+                EditorScene.waitUntil(() => Views.get<UnityEngine.UI.Text>(s.dialog, "_contentText").text == s.main.lang._(CardEditorCtrl.CARD_PICTURE_EXPORTED));
                 var saved = new Texture2D(2, 2);
                 Assert.True(saved.LoadImage(File.ReadAllBytes(face)));
                 Assert.Equal((800, 1024), (saved.width, saved.height));

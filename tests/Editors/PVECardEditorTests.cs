@@ -58,6 +58,7 @@ namespace Tests.Editors
             Assert.True(EditorScene.wait(s.main.pve.saveGeneratedCardPool("default", info, pool)));
 
             var ui = Views.get<PVECardEditor>(editor, "_ui");
+            UnityEngine.UI.Text gemName() => Views.get<UnityEngine.UI.Text>(ui.getSlotGem(0, 0), "_nameText");
             EditorScene.wait(editor.display("default", save));
             Assert.Empty(save.getInventoryGems());
             Views.raise(ui, "onDeckItemClicked", 0, new PointerEventData(EventSystem.current));
@@ -69,7 +70,9 @@ namespace Tests.Editors
             Views.raise(ui, "onSlotGemEndDrag", 0, 0, nowhere);
             EditorScene.waitUntil(() => save.getInventoryGems().Length == 1);
             Assert.Equal(0, card.getProp<int[]>(PVEManager.CARD_PROP_INSERTED_GEMS)[0]);
-            EditorScene.waitUntil(() => EditorScene.wait(s.main.pve.loadData("default")).usedGems.Count == 0);
+            // the drop ends when the run is saved and the slot shows no gem
+            EditorScene.waitUntil(() => !gemName().gameObject.activeSelf);
+            Assert.Empty(EditorScene.wait(s.main.pve.loadData("default")).usedGems);
 
             // dropped on the slot: back in it
             var slot = ui.getSlot(0, 0);
@@ -80,6 +83,8 @@ namespace Tests.Editors
             Views.raise(ui, "onInventoryGemEndDrag", 0, onSlot);
             EditorScene.waitUntil(() => save.getInventoryGems().Length == 0);
             Assert.Equal(gem.id, card.getProp<int[]>(PVEManager.CARD_PROP_INSERTED_GEMS)[0]);
+            // the drop ends when the run is saved and the slot shows its gem again
+            EditorScene.waitUntil(() => gemName().gameObject.activeSelf);
         }
     }
 }
