@@ -286,7 +286,7 @@ namespace Controllers
             _effectEditorCtrl.OnGraphEdited += markUnsaved;
             _graphEditor.onOpenNodeAnimationDialog += node =>
             {
-                var source = new VFXSelectSourceNode(this, node);
+                var source = new CardEditorCtrl.VFXSelectSourceNode(this, node, () => _curSkin, updateAnimationRefs);
                 _graphEditor.displayAnimationDialog(source);
                 _graphEditor.initNodeAnimationDialogEvents(game.anims.getNodeVisualEffectEventEditorNames(node));
                 _graphEditor.updateAnimationDialog(source.getAnimationViewData());
@@ -656,55 +656,6 @@ namespace Controllers
             }
         }
         #endregion
-
-        /// <summary>
-        /// 在特效对话框中编辑效果图中一个节点在当前皮肤中的特效。
-        /// </summary>
-        private class VFXSelectSourceNode : VFXSelectSource
-        {
-            private readonly BuffEditorCtrl _editor;
-            private readonly Node _node;
-            public VFXSelectSourceNode(BuffEditorCtrl editor, Node node)
-            {
-                _editor = editor;
-                _node = node;
-            }
-            private MainManager game => _editor.game;
-            private BuffSkin skin => _editor._curSkin;
-
-            public override void changeProp(VisualEffectDialogInfo info)
-            {
-                game.anims.updateNodeAnimRef(_node, skin, info);
-                _editor.markUnsaved();
-                _editor.updateAnimationRefs();
-            }
-            public override string[] getAnimationNames() => game.anims.getAnimationEditorNamesForNode();
-            public override VisualEffectDialogViewData getAnimationViewData() => game.anims.getNodeAnimationViewData(_node, skin);
-            public override ColorModifyViewData[] getColorViewDatas() => game.anims.getAnimationColorViewDataForNode(_node, skin);
-            public override void resetColors()
-            {
-                game.anims.resetNodeAnimColor(_node, skin);
-                _editor.markUnsaved();
-            }
-            public override Color getAnimationColor(int index) => game.anims.getAnimationColorForNode(_node, skin, index);
-            public override void setAnimationColor(int index, Color color)
-            {
-                game.anims.setNodeAnimColor(_node, skin, index, color);
-                _editor.markUnsaved();
-            }
-            public override VFXPreviewData getPreviewData()
-            {
-                if (Game.Animations.SkinAnimationHelper.getNodeAnimationRef(_node, skin) is not { } refe)
-                    return default;
-                return new VFXPreviewData
-                {
-                    animDefine = game.anims.findAnimationDefineForNode(refe.animRef),
-                    colorModifies = refe.getColorModifies(),
-                    sourcePosition = refe.sourcePosition,
-                    targetPosition = refe.targetPosition,
-                };
-            }
-        }
 
         /// <summary>
         /// 在特效对话框中编辑当前皮肤的持续特效。

@@ -966,7 +966,7 @@ namespace Controllers
             var names = game.anims.getNodeVisualEffectEventEditorNames(node);
             var viewData = game.anims.getNodeAnimationViewData(node, _curCardSkin);
             var colorViewDatas = game.anims.getAnimationColorViewDataForNode(node, _curCardSkin);
-            _graphEditor.displayAnimationDialog(new VFXSelectSourceNode(this, node));
+            _graphEditor.displayAnimationDialog(new VFXSelectSourceNode(this, node, () => _curCardSkin));
             _graphEditor.initNodeAnimationDialogEvents(names);
             _graphEditor.updateAnimationDialog(viewData);
             _graphEditor.updateAnimationDialogColors(colorViewDatas);
@@ -1556,20 +1556,28 @@ namespace Controllers
             }
         }
 
-        private class VFXSelectSourceNode : VFXSelectSource
+        /// <summary>
+        /// The effects of a node of the graph in the editor's current skin (the buff editor's too);
+        /// onRefChanged runs after the node's effect reference changed.
+        /// </summary>
+        internal class VFXSelectSourceNode : VFXSelectSource
         {
-            private CardEditorCtrl editorCtrl;
+            private CardPoolEditor editorCtrl;
             private Node node;
+            private Func<ISkin> skin;
+            private Action onRefChanged;
 
-            public VFXSelectSourceNode(CardEditorCtrl editor, Node node)
+            public VFXSelectSourceNode(CardPoolEditor editor, Node node, Func<ISkin> skin, Action onRefChanged = null)
             {
                 this.editorCtrl = editor;
                 this.node = node;
+                this.skin = skin;
+                this.onRefChanged = onRefChanged;
             }
 
             private Game.MainManager game => editorCtrl.game;
 
-            private CardSkinData cardSkin => editorCtrl._curCardSkin;
+            private ISkin cardSkin => skin();
 
             public override void changeProp(VisualEffectDialogInfo info)
             {
@@ -1580,6 +1588,7 @@ namespace Controllers
                 );
 
                 editorCtrl.markUnsaved();
+                onRefChanged?.Invoke();
             }
 
             public override string[] getAnimationNames() => game.anims.getAnimationEditorNamesForNode();
