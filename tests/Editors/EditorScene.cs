@@ -104,15 +104,15 @@ namespace Tests.Editors
         /// <summary>
         /// Runs frames until the task is done, as the scene's loop runs the work it awaits.
         /// </summary>
-        public static T wait<T>(System.Threading.Tasks.Task<T> task, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0)
+        public static T wait<T>(System.Threading.Tasks.Task<T> task, float seconds = 20, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0)
         {
-            waitUntil(() => task.IsCompleted, 20, line);
+            wait((System.Threading.Tasks.Task)task, seconds, line);
             return task.GetAwaiter().GetResult();
         }
 
-        public static void wait(System.Threading.Tasks.Task task, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0)
+        public static void wait(System.Threading.Tasks.Task task, float seconds = 20, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0)
         {
-            waitUntil(() => task.IsCompleted, 20, line);
+            waitUntil(() => task.IsCompleted, seconds, line);
             task.GetAwaiter().GetResult();
         }
 

@@ -10,7 +10,6 @@ using Game.PVE;
 using Example;
 using TouhouCardEngine;
 using UnityEngine;
-using Xunit;
 
 namespace Tests.Managers
 {
@@ -110,16 +109,14 @@ namespace Tests.Managers
         /// <summary>
         /// Runs frames until the task is done (its continuations come back in frames).
         /// </summary>
-        public static T wait<T>(Task<T> task)
+        public static T wait<T>(Task<T> task, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0)
         {
-            wait((Task)task);
-            return task.Result;
+            return Editors.EditorScene.wait(task, 10, line);
         }
 
-        public static void wait(Task task)
+        public static void wait(Task task, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0)
         {
-            Assert.True(HostLoop.runUntil(() => task.IsCompleted, 10));
-            task.GetAwaiter().GetResult();
+            Editors.EditorScene.wait(task, 10, line);
         }
 
         /// <summary>
