@@ -30,6 +30,17 @@ namespace Example
         public static MainManager build(string serverBaseUri = null)
         {
             var scene = new SceneBuilder();
+            // what the scene holds that the code doesn't tell: item views of lists, items of
+            // arrays, components sharing an object, the one node graph of each editor
+            scene.item<UI.CardListPanel>("_cardListLayoutGroup", typeof(UI.EditorCardListItem));
+            scene.item<UI.CardEditorPanel>("_sounds", typeof(UI.LabeledSoundItem));
+            scene.item<UI.MultiInputDropdown>("_dropdown", typeof(UI.MultiDropdownList));
+            // the create-room menu's rules: standard and homebrew
+            scene.items<UI.LANPanel>("_createRoomDropdownListItems", 2, "_createRoomDropdownListObj");
+            scene.items<UI.WorkshopPanel>("_hotWorkshopCardPoolItems", 6, "_hotCardPoolsPage");
+            scene.place<EditorCtrl>("_ui", ".");
+            scene.place<UI.ChatRoom>("_chatInputFieldSubmit", "_chatInputField");
+            scene.oneUnder<ActionNodeGraphCtrl, UI.CardPoolEditor>();
             var main = scene.root<MainManager>();
             foreach (var type in managers)
                 scene.root(type);
@@ -40,7 +51,10 @@ namespace Example
             scene.child<UI.PVERoomPanel>(pages).gameObject.SetActive(false);
             scene.child<UI.ReplaySelectPanel>(pages).gameObject.SetActive(false);
             scene.child<UI.UIDialog>(ui, "UIDialog");
-            scene.shareFields(scene.root<MainSceneCtrl>("MainScene"));
+            var sceneCtrl = scene.root<MainSceneCtrl>("MainScene");
+            scene.shareFields(sceneCtrl);
+            // the PVE card editor, shown by the PVE room over its own hidden page
+            scene.child<PVECardEditorCtrl>(sceneCtrl, "pveCardEditor").gameObject.SetActive(false);
             // the battle table, shown while a game runs
             var table = TableScene.build(new GameObject("BattleTable"));
             table.gameObject.SetActive(false);
@@ -48,6 +62,9 @@ namespace Example
             scene.fill();
             // the mixer asset the scene refers to (a blank one)
             SceneBuilder.set(main.config, "mixer", new AudioMixer());
+            // the main menu's debug label shows the debug page
+            var debugLabel = SceneBuilder.get<BelvoTro.Utilities.DebugLabelEntrance>(SceneBuilder.get<MainMenuCtrl>(sceneCtrl, "_menu"), "debugEntrance");
+            SceneBuilder.get<UnityEngine.Events.UnityEvent>(debugLabel, "onEnter").AddListener(() => pages.display(pages.DebugPage));
             if (serverBaseUri != null)
                 SceneBuilder.set(main.network, "_accountServerBaseUri", serverBaseUri);
             scene.activate();

@@ -24,6 +24,11 @@ namespace Example
 
         readonly List<GameObject> _roots = new List<GameObject>();
         readonly Dictionary<Type, Component> _shared = new Dictionary<Type, Component>();
+        // what the scene holds that its code doesn't tell, by the field's declaring type and name
+        readonly Dictionary<(Type, string), Type> _itemViews = new Dictionary<(Type, string), Type>();
+        readonly Dictionary<(Type, string), (int count, string parent)> _arrays = new Dictionary<(Type, string), (int, string)>();
+        readonly Dictionary<(Type, string), string> _places = new Dictionary<(Type, string), string>();
+        readonly Dictionary<Type, Type> _oneUnder = new Dictionary<Type, Type>();
 
         /// <summary>
         /// A new root object (inactive until activate) holding a shared T.
@@ -89,16 +94,56 @@ namespace Example
         /// </summary>
         public static void set(Component component, string field, object value)
         {
+            fieldOf(component, field).SetValue(component, value);
+        }
+
+        /// <summary>
+        /// The value of a serialized field of component.
+        /// </summary>
+        public static T get<T>(Component component, string field)
+        {
+            return (T)fieldOf(component, field).GetValue(component);
+        }
+
+        static FieldInfo fieldOf(Component component, string field)
+        {
             for (var t = component.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(field, ALL | BindingFlags.DeclaredOnly);
-                if (f != null)
-                {
-                    f.SetValue(component, value);
-                    return;
-                }
-            }
+                if (t.GetField(field, ALL | BindingFlags.DeclaredOnly) is FieldInfo f)
+                    return f;
             throw new MissingFieldException(component.GetType().Name, field);
+        }
+
+        /// <summary>
+        /// The item view that the template of owner's field (an element list, a virtual list, a
+        /// dropdown) holds.
+        /// </summary>
+        public void item<T>(string field, Type view)
+        {
+            _itemViews[(typeof(T), field)] = view;
+        }
+
+        /// <summary>
+        /// Owner's array field holds count items, under the object of its field parent.
+        /// </summary>
+        public void items<T>(string field, int count, string parent)
+        {
+            _arrays[(typeof(T), field)] = (count, parent);
+        }
+
+        /// <summary>
+        /// Owner's field is on the object of its other field on ("." for its own object).
+        /// </summary>
+        public void place<T>(string field, string on)
+        {
+            _places[(typeof(T), field)] = on;
+        }
+
+        /// <summary>
+        /// Under each owner of kind K, the fields of type T refer to one object, the first made there.
+        /// </summary>
+        public void oneUnder<T, K>()
+        {
+            _oneUnder[typeof(T)] = typeof(K);
         }
 
         /// <summary>
@@ -115,7 +160,8 @@ namespace Example
             foreach (var (path, field) in boundPaths(component.GetType()))
             {
                 // what the code looks for in its children when the field is empty is the scene's shared object of the type
-                var target = path == "" && _shared.TryGetValue(field.FieldType, out var shared) ? shared.transform : at(component.transform, path == "" ? childName(field) : path);
+                var target = _places.TryGetValue((field.DeclaringType, field.Name), out var on) ? place(component, on, owners)
+                    : path == "" && _shared.TryGetValue(field.FieldType, out var shared) ? shared.transform : at(component.transform, path == "" ? childName(field) : path);
                 object value = field.FieldType == typeof(GameObject) ? target.gameObject
                     : field.FieldType == typeof(Transform) ? target
                     : isBuilt(field.FieldType) && owners.Count < MAX_DEPTH && !owners.Any(o => o.GetType() == field.FieldType) ? ensure(target, field.FieldType, owners)
@@ -123,13 +169,25 @@ namespace Example
                 if (value != null && isMissing(field.GetValue(component)))
                     field.SetValue(component, value);
             }
-            foreach (var field in serializedFields(component.GetType()))
+            foreach (var field in serializedFields(component.GetType()).OrderBy(f => _places.ContainsKey((f.DeclaringType, f.Name))))
             {
                 var value = field.GetValue(component);
+                var type = field.FieldType;
+                var key = (field.DeclaringType, field.Name);
+                if (_arrays.TryGetValue(key, out var array) && (value == null || value is Array { Length: 0 }))
+                {
+                    var parent = place(component, array.parent, owners);
+                    var items = Array.CreateInstance(type.GetElementType(), array.count);
+                    for (int i = 0; i < array.count; i++)
+                        items.SetValue(ensure(newChild(parent, childName(field) + i).transform, type.GetElementType(), owners), i);
+                    field.SetValue(component, items);
+                    continue;
+                }
                 if (!isMissing(value))
                     continue;
-                var type = field.FieldType;
-                if (type == typeof(GameObject))
+                if (_places.TryGetValue(key, out var on) && typeof(Component).IsAssignableFrom(type))
+                    field.SetValue(component, ensure(place(component, on, owners), type, owners));
+                else if (type == typeof(GameObject))
                     field.SetValue(component, newChild(component.transform, childName(field)));
                 else if (typeof(Transform).IsAssignableFrom(type))
                     field.SetValue(component, ensure(newChild(component.transform, childName(field)).transform, type));
@@ -139,6 +197,21 @@ namespace Example
                     field.SetValue(component, plain);
                 holdItem(component, field, owners);
             }
+        }
+
+        /// <summary>
+        /// The object of component's field on ("." for its own), made first where missing.
+        /// </summary>
+        Transform place(Component component, string on, List<Component> owners)
+        {
+            if (on == ".")
+                return component.transform;
+            var field = serializedFields(component.GetType()).First(f => f.Name == on);
+            if (isMissing(field.GetValue(component)))
+                field.SetValue(component, field.FieldType == typeof(GameObject) ? newChild(component.transform, childName(field))
+                    : (object)ensure(newChild(component.transform, childName(field)).transform, field.FieldType, owners));
+            var value = field.GetValue(component);
+            return value is GameObject go ? go.transform : ((Component)value).transform;
         }
 
         /// <summary>
@@ -164,16 +237,21 @@ namespace Example
         }
 
         /// <summary>
-        /// A list's item template (an element list's template, or a field named ...Template) holds,
-        /// inactive, the item view the panel's code takes from its items, as the item prefab does.
+        /// A list's item template (an element list's template, a virtual list's cell, a dropdown's
+        /// template, or a field named ...Template) holds, inactive, the item view the panel's code
+        /// takes from its items, as the item prefab does: the one the scene names, else the one
+        /// read from the panel's code.
         /// </summary>
         void holdItem(Component panel, FieldInfo field, List<Component> owners)
         {
             var value = field.GetValue(panel);
+            _itemViews.TryGetValue((field.DeclaringType, field.Name), out var named);
             var template = value is UI.ElementList list ? list.getTemplate()
+                : value is BJSYGameCore.UI.VirtualListLayoutGroup cells ? cells.cellPrefab
+                : value is BJSYGameCore.UI.MultiSelectDropdown dropdown ? dropdown.template
                 : !field.Name.EndsWith("Template") ? null
                 : value is GameObject go ? go.transform : value as Transform;
-            var item = template == null || owners.Count >= MAX_DEPTH ? null : itemType(panel.GetType(), field.Name);
+            var item = template == null || owners.Count >= MAX_DEPTH ? null : named ?? (value is UI.ElementList || field.Name.EndsWith("Template") ? itemType(panel.GetType(), field.Name) : null);
             if (item == null || owners.Any(o => o.GetType() == item) || template.GetComponent(item) != null)
                 return;
             var added = template.gameObject.AddComponent(item);
@@ -217,6 +295,8 @@ namespace Example
             var owner = owners.LastOrDefault(o => type.IsInstanceOfType(o));
             if (owner != null)
                 return owner;
+            if (_oneUnder.TryGetValue(type, out var kind) && owners.LastOrDefault(o => kind.IsInstanceOfType(o)) is Component scope && scope.GetComponentInChildren(type, true) is Component one)
+                return one;
             if (!isBuilt(type) || owners.Count >= MAX_DEPTH)
                 return null;
             return ensure(newChild(component.transform, childName(field)).transform, type, owners);
@@ -230,9 +310,12 @@ namespace Example
             if (existing != null)
                 return existing;
             var added = target.gameObject.AddComponent(type);
-            // a button as Unity makes it, with its label
-            if (added is UnityEngine.UI.Button)
+            // a button as Unity makes it, with its image and its label
+            if (added is UnityEngine.UI.Button button)
+            {
+                button.targetGraphic = target.GetComponent<UnityEngine.UI.Image>() ?? target.gameObject.AddComponent<UnityEngine.UI.Image>();
                 newChild(target, "Text").AddComponent<UnityEngine.UI.Text>();
+            }
             if (owners != null)
                 fill(added, owners.Append(added).ToList());
             return added;

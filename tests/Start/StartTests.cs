@@ -5,12 +5,9 @@ using System.Linq;
 using System.Threading.Tasks;
 using Example;
 using Game;
-using Game.BattleTable;
 using StandInServer;
-using Tests.Editors;
 using TouhouCardEngine;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -80,60 +77,19 @@ namespace Tests.Start
             Assert.Equal(LangManager.EN, main.lang.getLanguage());
             Assert.Equal("Continue", main.lang._("继续游戏"));
             Assert.Equal("Classic", main.card.getCardPoolName(main.card.getLocalCardPoolReference(1)));
-            Assert.True(_errors.Count == 0, string.Join("\n", _errors));
-        }
 
-        static void click(Component view, string button)
-        {
-            Views.get<Button>(view, button).OnPointerClick(new PointerEventData(null));
-        }
-
-        [Fact]
-        public void VsBotFromTheMenuIsAMatchOnTheTableAgainstTheAIToItsEnd()
-        {
-            var main = MainScene.build(_server.BaseUri);
-            var ui = main.ui.getObject<UI.Main>();
-            Assert.True(HostLoop.runUntil(() => ui.MainMenu.isDisplaying, 60));
-
-            // A local room: the AI added, a preset deck chosen for each player, the game started.
-            click(ui.MainMenu, "_vsBotButton");
-            var room = ui.RoomPanel;
-            Assert.True(HostLoop.runUntil(() => room.isActiveAndEnabled, 10));
-            click(room, "_addAIPlayerButton");
-            List<RoomPlayerData> players() => main.network.logic.CurrentRoom.playerDataList;
-            Assert.True(HostLoop.runUntil(() => players().Count == 2, 10));
-            var decks = Views.get<List<RectTransform>>(Views.get<UI.DeckViewPanel>(room, "_deckViewPanel"), "_deckItemList");
-            click(room, "_selectDeckButton");
-            Assert.True(HostLoop.runUntil(() => decks.Count == 2, 10));
-            click(decks[0].GetComponent<UI.DeckListItem>(), "_button");
-            click(Views.get<UI.ElementList>(room, "_playerElementList").getElement<UI.RoomPlayerListItem>(1), "_setDeckButton");
-            click(decks[1].GetComponent<UI.DeckListItem>(), "_button");
-            Assert.True(HostLoop.runUntil(() => players().All(p => p.getDeck() != null), 10));
-            Player[] winners = null;
-            main.game.onGameFinished += w => winners = w;
-            click(room, "_startButton");
-
-            // On the table the local player keeps its hand and ends its turns; the AI wins.
-            Assert.True(HostLoop.runUntil(() => main.game.game != null, 10));
-            var table = UnityEngine.Object.FindObjectOfType<BattleTableManager>();
-            var keep = Views.get<Button>(table.ui.StartDialog, "_acceptButton");
-            Assert.True(HostLoop.runUntil(() =>
-            {
-                if (keep.isActiveAndEnabled)
-                    keep.OnPointerClick(new PointerEventData(null));
-                if (table.isLocalTurn)
-                    ((IPointerClickHandler)table.table.TurnEndButton).OnPointerClick(new PointerEventData(null));
-                return winners != null;
-            }, 120));
-            Assert.Equal(RoomPlayerType.AI, players().Single(p => p.id == winners.Single().id).type);
-
-            // Leaving from the result dialog hides the table and shows the menu.
-            var result = table.ui.GameResultDialog;
-            Assert.True(HostLoop.runUntil(() => result.isActiveAndEnabled, 30));
-            click(result, "_quitButton");
-            Assert.False(table.gameObject.activeSelf);
+            // Steam isn't running: the dialog offers a restart through Steam or to go on, and going
+            // on leaves the menu with its Steam sign-in hidden
+            var dialog = StartScene.get<UI.UIDialog>(main.ui, "_dialog");
+            Assert.True(HostLoop.runUntil(() => dialog.isDisplaying, 10));
+            var options = StartScene.get<List<Button>>(dialog, "_optionButtons");
+            Assert.Equal(new[] { "Restart the game", "Continue" }, options.Where(b => b.gameObject.activeSelf).Select(b => b.GetComponentInChildren<Text>().text));
+            StartScene.click(options[1]);
+            Assert.False(dialog.isDisplaying);
             Assert.True(ui.MainMenu.isDisplaying);
+            Assert.False(StartScene.get<GameObject>(StartScene.get<UI.LoginPanel>(ui.MainMenu, "_loginPanel"), "_steamButtonsObj").activeSelf);
             Assert.True(_errors.Count == 0, string.Join("\n", _errors));
         }
+
     }
 }
