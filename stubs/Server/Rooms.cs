@@ -62,7 +62,7 @@ namespace StandInServer
                     var room = new OnlineRoom(this);
                     if (!room.start())
                         return fail(500, "Can't open a port for the room.");
-                    var data = new RoomData { ownerId = user.uid };
+                    var data = new RoomData { ownerId = user.uid, maxPlayerCount = 2 };
                     data.setProp("RoomName", body.GetValue("name", "").AsString);
                     data.setProp(PROP_ROOM_PASSWORD, body.GetValue("password", "").AsString);
                     data.setProp("RoomMode", body.GetValue("mode", 0).ToInt32());

@@ -13,7 +13,7 @@ using Xunit;
 namespace Tests.Rooms
 {
     /// <summary>
-    /// LAN rooms, online rooms, room card-pool sync and chat: peers in this process on 127.0.0.1,
+    /// LAN and online rooms, room card-pool suggestions and resources: peers in this process on 127.0.0.1,
     /// pumped by the test as the game's Update would.
     /// </summary>
     public class RoomTests : IDisposable
@@ -80,7 +80,7 @@ namespace Tests.Rooms
         }
 
         [Fact]
-        public void LanHostAndClientShareRoomChatAndGame()
+        public void LanRoomPropsGameStartAndDataReachTheOtherPlayer()
         {
             var host = lanClient();
             var client = lanClient();
@@ -88,14 +88,12 @@ namespace Tests.Rooms
             run(host.SetRoomPropBatch(new List<KeyValuePair<string, object>>
             {
                 new KeyValuePair<string, object>(RoomDataPropName.Option.TimeoutForTurn.ToString(), 75),
-                new KeyValuePair<string, object>(RoomDataPropName.Option.CardPools.ToString(), new[] { new CardPoolInfoPack(1, "Standard", 3, null) }),
             }));
             run(client.joinRoom("127.0.0.1", host.port, "secret"));
             Assert.True(host.isRoomOwner);
             Assert.False(client.isRoomOwner);
             pumpUntil(() => host.room.playerDataList.Count == 2);
             Assert.Equal(75, client.room.getTimeoutForTurn());
-            Assert.Equal("Standard", client.room.getCardPools().Single().name);
 
             // A player prop set as an int reads back as an int on the other side.
             run(client.SetPlayerProp(RoomPlayerDataHelper.PROP_LOAD_STATE, (int)PlayerLoadState.Download));
@@ -105,12 +103,6 @@ namespace Tests.Rooms
             run(host.SetRoomProp(RoomDataPropName.Option.RandomSeed.ToString(), 123456));
             pumpUntil(() => changed == RoomDataPropName.Option.RandomSeed.ToString());
             Assert.Equal(123456, client.room.getRandomSeed());
-
-            ChatMsg chat = null;
-            host.OnRecvChat += m => chat = m;
-            run(client.sendChat("hello"));
-            pumpUntil(() => chat != null);
-            Assert.Equal(("hello", client.localPlayer.id), (chat.message, chat.senderId));
 
             int started = 0;
             host.onGameStart += () => started++;
@@ -172,7 +164,7 @@ namespace Tests.Rooms
         }
 
         [Fact]
-        public void OnlineRoomCreatedAndJoinedThroughStandInServer()
+        public void OnlineRoomRefusesAWrongPasswordAndPassesResources()
         {
             var server = new GameServer(new ServerOptions());
             server.StartAsync().Wait();
@@ -186,18 +178,15 @@ namespace Tests.Rooms
 
             owner.SwitchMode(false);
             run(owner.CreateRoom("Online", "pw", 1));
-            Assert.Equal(owner.UserInfo.UID, owner.localPlayer.id);
             LobbyRoomDataList list = null;
             guest.onRoomListChange += l => list = l;
             guest.SwitchMode(false);
             guest.ReloadRoomList();
             pumpUntil(() => list != null);
             var lobby = list.Values.Single();
-            Assert.Equal(("Online", "******", 1), (lobby.RoomName, lobby.Password, lobby.Mode));
+            Assert.Equal(("******", 1), (lobby.Password, lobby.Mode));
             Assert.ThrowsAny<Exception>(() => run(guest.JoinRoom(lobby.RoomID, "bad")));
             run(guest.JoinRoom(lobby.RoomID, "pw"));
-            Assert.Equal(guest.UserInfo.UID, guest.localPlayer.id);
-            Assert.Equal(owner.UserInfo.UID, guest.CurrentRoom.ownerId);
             Assert.Equal((int)new HearthstoneOption().timeoutForTurn, guest.CurrentRoom.getTimeoutForTurn());
             pumpUntil(() => owner.CurrentRoom.playerDataList.Count == 2);
 

@@ -140,7 +140,7 @@ namespace TouhouCardEngine
         {
             if (curNetwork is LANNetworking lan)
             {
-                var room = new RoomData();
+                var room = new RoomData { maxPlayerCount = 2 };
                 room.setProp("RoomName", name);
                 room.setProp(LANNetworking.PROP_ROOM_PASSWORD, password);
                 room.setProp("RoomMode", rule);
