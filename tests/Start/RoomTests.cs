@@ -233,7 +233,7 @@ namespace Tests.Start
                 StartScene.click(room, "_viewCardPoolsButton");
                 return pools.Any(p => p.gameObject.activeSelf && StartScene.get<Text>(p.GetComponent<DeckListItem>(), "_nameText").text == "Host's pool");
             });
-
+            StartScene.click(room, "_closeCardPoolsPanelButton");
             leave();
             s.noErrors();
         }
