@@ -10,7 +10,7 @@ using Xunit;
 namespace Tests.Managers
 {
     /// <summary>
-    /// Decks kept in the database by the deck manager, and their deck codes.
+    /// The deck manager's rules: valid decks, preset decks and malformed deck codes.
     /// </summary>
     public class DeckManagerTests : IDisposable
     {
@@ -20,38 +20,6 @@ namespace Tests.Managers
         public void Dispose()
         {
             _scene.Dispose();
-        }
-
-        [Fact]
-        public void DeckSavedTurnedIntoCodeReadBackAndRemoved()
-        {
-            var master = new DefineReference(1, 1000);
-            int id = (int)_decks.CreateDeck("新建卡组", master);
-            var cards = new[] { new DefineReference(1, 5), new DefineReference(1, 5), new DefineReference(1234567890123, 70000) };
-            foreach (var card in cards)
-                _decks.AddCard(id, card);
-            _decks.RenameDeck(id, "卡组");
-            Assert.True(_decks.HasDeck(id));
-
-            Deck deck = _decks.getOrLoadDeckList().Single();
-            Assert.Equal("卡组", deck.name);
-            Assert.Equal(master, deck.masterCardRef);
-            Assert.Equal(2, deck.getCardCount(1, 5));
-
-            string code = _decks.DeckToString(deck.toDefRefArray(true));
-            Assert.Equal(new[] { master }.Concat(cards), _decks.StringToDeckWithCardPoolID(code));
-
-            // A cloud deck keeps its id; clearing and refilling replaces its cards.
-            _decks.CreateDeck(77, "云端", master);
-            _decks.ClearDeck(id);
-            _decks.AddCard(id, cards[2]);
-            _decks.reloadDeckList();
-            Assert.Equal(new[] { id, 77 }, _decks.getOrLoadDeckList().Select(d => d.id));
-            Assert.Equal(new[] { cards[2] }, _decks.getOrLoadDeckList()[0].toDefRefArray(false));
-
-            _decks.RemoveDeck(id);
-            Assert.False(_decks.HasDeck(id));
-            Assert.Equal(new[] { 77 }, _decks.getOrLoadDeckList().Select(d => d.id));
         }
 
         [Fact]

@@ -55,7 +55,7 @@ namespace Tests.Managers
                 Assert.Equal(10, games.localPlayer.getStartDeck().Length);
                 // The local seat keeps its hand and ends its turns; the boss has no cards left to
                 // draw and tires.
-                Assert.True(HostLoop.runUntil(() => MatchTests.answerLocalSeat(games) || winners != null, 30));
+                Assert.True(HostLoop.runUntil(() => RemoteGameTests.answerLocalSeat(games) || winners != null, 30));
                 Assert.Equal(new[] { games.localPlayer }, winners);
             }
         }

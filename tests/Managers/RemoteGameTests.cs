@@ -18,6 +18,24 @@ namespace Tests.Managers
     public class RemoteGameTests
     {
         /// <summary>
+        /// Answers what the game asks the local seat: it keeps its hand and ends each of its turns.
+        /// Returns false.
+        /// </summary>
+        public static bool answerLocalSeat(GameManager games)
+        {
+            var game = games.game;
+            var local = games.localPlayer;
+            foreach (var request in game.answers.getAllRequests().OfType<Request>().Where(r => r.playersId.Contains(local.id)))
+            {
+                if (request is InitReplaceRequest)
+                    local.cmdInitReplace(game);
+                else if (request is FreeActRequest act && act.currentPlayerId == local.id)
+                    local.cmdTurnEnd(game);
+            }
+            return false;
+        }
+
+        /// <summary>
         /// A machine's managers and its networking logic joined to its game manager as the
         /// networking manager joins them (one networking manager per process finds one game
         /// manager, so the test does its part for both machines).
@@ -96,7 +114,7 @@ namespace Tests.Managers
                 {
                     pump(both);
                     hostSeat.update();
-                    MatchTests.answerLocalSeat(guest.games);
+                    answerLocalSeat(guest.games);
                     return finished == 2;
                 }, 30));
 

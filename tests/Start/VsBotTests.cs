@@ -11,7 +11,8 @@ using Xunit;
 namespace Tests.Start
 {
     /// <summary>
-    /// A match against the AI, from the main menu's VS Bot button to the end of the game on the table.
+    /// A match against the AI, from the main menu's VS Bot button to the end of the game on the table,
+    /// and its replay saved, played back from the menu's replay list and deleted.
     /// </summary>
     [Collection("Start")]
     public class VsBotTests
@@ -61,12 +62,43 @@ namespace Tests.Start
                 return winners != null;
             }, 120));
             Assert.Equal(RoomPlayerType.AI, players().Single(p => p.id == winners.Single().id).type);
+            string master = main.card.getCardName(main.card.getLocalCardDefine(players()[0].getDeck().masterCardRef));
 
-            // Leaving from the result dialog hides the table and shows the menu.
+            // The replay is saved from the result dialog; leaving it hides the table and shows the menu.
             var result = table.ui.GameResultDialog;
             Assert.True(HostLoop.runUntil(() => result.isActiveAndEnabled, 30));
+            var saved = main.replays.getPaths();
+            StartScene.click(result, "_saveReplayButton");
+            string path = null;
+            StartScene.waitUntil(() => (path = main.replays.getPaths().Except(saved).SingleOrDefault()) != null);
             StartScene.click(result, "_quitButton");
             Assert.False(table.gameObject.activeSelf);
+            Assert.True(ui.MainMenu.isDisplaying);
+
+            // The replay listed from the menu's Replay button plays back on the table to the same end.
+            StartScene.click(ui.MainMenu, "_replayButton");
+            var replays = UnityEngine.Object.FindObjectOfType<UI.ReplaySelectPanel>(true);
+            StartScene.waitUntil(() => replays.isActiveAndEnabled);
+            UI.ReplayItem item() => StartScene.get<List<RectTransform>>(replays, "_replayList")[System.Array.IndexOf(main.replays.getPaths(), path)].GetComponent<UI.ReplayItem>();
+            StartScene.click(item(), "_itemButton");
+            StartScene.waitUntil(() => StartScene.get<TMPro.TextMeshProUGUI>(replays, "_descText").text.Contains(master));
+            var played = winners;
+            winners = null;
+            StartScene.click(replays, "_playButton");
+            Assert.True(HostLoop.runUntil(() => winners != null, 120));
+            Assert.Equal(played.Single().id, winners.Single().id);
+            Assert.True(HostLoop.runUntil(() => result.isActiveAndEnabled, 30));
+            Assert.False(StartScene.get<Button>(result, "_saveReplayButton").gameObject.activeSelf);
+            StartScene.click(result, "_quitButton");
+            Assert.True(ui.MainMenu.isDisplaying);
+
+            // and deleted from the list
+            StartScene.click(ui.MainMenu, "_replayButton");
+            StartScene.waitUntil(() => replays.isActiveAndEnabled);
+            StartScene.click(item(), "_deleteButton");
+            s.answer("_yesButton");
+            StartScene.waitUntil(() => !main.replays.getPaths().Contains(path));
+            StartScene.click(replays, "_backButton");
             Assert.True(ui.MainMenu.isDisplaying);
             s.noErrors();
         }

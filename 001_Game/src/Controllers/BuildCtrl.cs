@@ -845,9 +845,9 @@ namespace Controllers
                 return false;
             }
 
-            // A character reference of pool 0 and define 0 means the card is usable by any
-            // character; otherwise it must match the deck's master.
-            if (CATEGORY.getCharacterRef(card).cardPoolId != 0 || CATEGORY.getCharacterRef(card).defineId != 0)
+            // No character reference, or one of pool 0 and define 0, means the card is usable by
+            // any character; otherwise it must match the deck's master.
+            if (CATEGORY.getCharacterRef(card) is DefineReference characterRef && (characterRef.cardPoolId != 0 || characterRef.defineId != 0))
             {
                 if (CATEGORY.getCharacterRef(card) != _deck.masterCardRef)
                 {

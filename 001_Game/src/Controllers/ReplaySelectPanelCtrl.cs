@@ -175,14 +175,14 @@ namespace Controllers
         }
 
         /// <summary>
-        /// Falls back to the default sprite when the hero's pool is not among the required pools or
-        /// its card is not found in that pool.
+        /// Falls back to the default sprite when the hero's pool is not among the required pools
+        /// (none for a damaged replay) or its card is not found in that pool.
         /// </summary>
         async Task<Sprite> getMasterRefSprite(DefineReference defRef, ICardPoolReference[] pools)
         {
             CardManager cardManager = game.card;
             // The hero's pool is matched by ID only; the first required pool with that ID is used.
-            ICardPoolReference poolRef = pools.FirstOrDefault(p => p.CardPoolID == defRef.cardPoolId);
+            ICardPoolReference poolRef = pools?.FirstOrDefault(p => p.CardPoolID == defRef.cardPoolId);
             if (poolRef == null) return cardManager.getDefaultSprite();
             await cardManager.getOrLoadCardPool(poolRef, true);
             CardDefine define = game.card.getCardDefine(poolRef, defRef.defineId);
