@@ -272,28 +272,37 @@ namespace Game
                             res => res.getAllTranslations(true).Contains(cachePath));
                     var resourcesUsedThis =
                         cardPool.localizedResourceList.Where(res => res.getAllTranslations(true).Contains(cachePath));
-                    // An image referenced by no localized resource of either the info or the pool
-                    // is left untouched in the cache and is not saved.
-                    if (infoResourcesUsedThis.Count() + resourcesUsedThis.Count() > 0)
+                    // 2. 再看直接使用它的卡池封面和皮肤（源语言的图片不经本地化资源）
+                    var cardSkins = cardPool.cardSkinList.Where(s => s.imagePathKey == cachePath).ToArray();
+                    var buffSkins = cardPool.buffSkinList.Where(s => s.imagePathKey == cachePath).ToArray();
+                    // An image used by nothing of the info or the pool is left untouched in the
+                    // cache and is not saved.
+                    if (infoResourcesUsedThis.Count() + resourcesUsedThis.Count() + cardSkins.Length + buffSkins.Length > 0 ||
+                        cardPoolInfo.imageResPathKey == cachePath)
                     {
                         // 另存图片
                         var savedPath = await saveImage(cardPoolId, sprite.texture, true, 90);
                         removeResourcesPathList.Add(cachePath);
                         savedPathSpritePairList.Add(new KeyValuePair<string, UnityEngine.Object>(savedPath, sprite));
                         // 修正路径
+                        if (cardPoolInfo.imageResPathKey == cachePath)
+                        {
+                            cardPoolInfo.imageResPathKey = savedPath;
+                        }
+                        foreach (var skin in cardSkins)
+                        {
+                            skin.imagePathKey = savedPath;
+                        }
+                        foreach (var skin in buffSkins)
+                        {
+                            skin.imagePathKey = savedPath;
+                        }
                         // info
                         foreach (var localRes in infoResourcesUsedThis)
                         {
                             if (localRes.value == cachePath)
                             {
                                 localRes.value = savedPath;
-                                // The cover image key is only redirected when the default value
-                                // matched. A key that matched only through a translation keeps the
-                                // old path.
-                                if (cardPoolInfo.imageResPathKey == cachePath)
-                                {
-                                    cardPoolInfo.imageResPathKey = savedPath;
-                                }
                             }
 
                             foreach (var language in localRes.getAllLanguages())
@@ -311,19 +320,6 @@ namespace Game
                             if (localRes.value == cachePath)
                             {
                                 localRes.value = savedPath;
-                                // Skins are redirected only when the localized resource's default
-                                // value matched. A match in translations only leaves the skins
-                                // unchanged.
-                                var cardSkins = cardPool.cardSkinList.Where(s=>s.imagePathKey == cachePath);
-                                var buffSkins = cardPool.buffSkinList.Where(s=>s.imagePathKey == cachePath);
-                                foreach (var skin in cardSkins)
-                                {
-                                    skin.imagePathKey = savedPath; 
-                                }
-                                foreach (var skin in buffSkins)
-                                {
-                                    skin.imagePathKey = savedPath; 
-                                }
                             }
 
                             foreach (var language in localRes.getAllLanguages())
