@@ -39,6 +39,7 @@ namespace Example
             scene.items<UI.LANPanel>("_createRoomDropdownListItems", 2, "_createRoomDropdownListObj");
             scene.items<UI.WorkshopPanel>("_hotWorkshopCardPoolItems", 6, "_hotCardPoolsPage");
             scene.place<EditorCtrl>("_ui", ".");
+            scene.place<UI.WorkshopPanel>("_commentDialog", "_commentDialogObj");
             scene.place<UI.ChatRoom>("_chatInputFieldSubmit", "_chatInputField");
             scene.oneUnder<ActionNodeGraphCtrl, UI.CardPoolEditor>();
             var main = scene.root<MainManager>();

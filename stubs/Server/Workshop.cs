@@ -30,7 +30,7 @@ namespace StandInServer
         readonly List<WorkshopCardPoolInfo> _pools = new List<WorkshopCardPoolInfo>();
         readonly Dictionary<string, byte[]> _resources = new Dictionary<string, byte[]>();
         readonly List<Comment> _comments = new List<Comment>();
-        /// <summary>(pool, card, user) to 1 or -1.</summary>
+        /// <summary>(pool, card, user) to 1 or -1; card -1 for the pool itself, rated with a comment.</summary>
         readonly Dictionary<(long pool, int card, int uid), int> _ratings = new Dictionary<(long, int, int), int>();
 
         void mapWorkshop(WebApplication app)
@@ -213,7 +213,7 @@ namespace StandInServer
                     .Select(c =>
                     {
                         // A card comment shows the author's vote on that card, a pool comment the sign
-                        // of the author's votes on the pool's cards.
+                        // of the author's votes on the pool and its cards.
                         int vote = _ratings.Where(r => r.Key.pool == pool && r.Key.uid == c.uid && (card < 0 || r.Key.card == card)).Sum(r => r.Value);
                         return make((c.uid, _users.FirstOrDefault(u => u.uid == c.uid)?.nickname, c.text, c.time, Math.Sign(vote)));
                     }).ToArray());
@@ -222,12 +222,16 @@ namespace StandInServer
 
         async System.Threading.Tasks.Task<IResult> postComment(HttpContext c, long pool, int card)
         {
-            string text = (await readDocument(c)).GetValue("comment", "").AsString;
+            var body = await readDocument(c);
+            string text = body.GetValue("comment", "").AsString;
             return withUser(c, user =>
             {
                 if (string.IsNullOrWhiteSpace(text))
                     return fail(400, "length must be >= 1, but got 0");
                 _comments.Add(new Comment { poolId = pool, cardId = card, uid = user.uid, text = text, time = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + _comments.Count });
+                // the rating given with a comment is the author's vote on what it comments
+                if (body.Contains("positive"))
+                    _ratings[(pool, card, user.uid)] = body["positive"].ToBoolean() ? 1 : -1;
                 return ok("");
             });
         }

@@ -92,7 +92,7 @@ namespace Controllers
             _ui.onCardPoolDetailsCommentPageButtonClick += async next => await showComments(_commentPage + (next ? 1 : -1));
             _ui.onCardPoolDetailsCommentButtonClick += () => _ui.showCommentDialog();
             _ui.onCommentDialogClose += () => _ui.hideCommentDialog();
-            _ui.onSubmitComment += async (comment, positive) => await submitComment(comment);
+            _ui.onSubmitComment += async (comment, positive) => await submitComment(comment, positive);
             _ui.onCardPoolDetailsCreatorClicked += async () =>
             {
                 _viewingUid = _pool.AuthorUID;
@@ -296,9 +296,9 @@ namespace Controllers
             }
         }
 
-        private async Task submitComment(string comment)
+        private async Task submitComment(string comment, bool positive)
         {
-            if (await run(() => game.network.postWorkshopCardPoolComment(_pool.CardPoolId, comment)))
+            if (await run(() => game.network.postWorkshopCardPoolComment(_pool.CardPoolId, comment, positive)))
             {
                 _ui.hideCommentDialog();
                 await showComments(0);

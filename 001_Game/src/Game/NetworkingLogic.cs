@@ -466,9 +466,9 @@ namespace Game
         {
             return ServerClient.getWorkshopCardPoolComments(cardPoolId, offset, count);
         }
-        public Task postWorkshopCardPoolComment(long cardPoolId, string comment)
+        public Task postWorkshopCardPoolComment(long cardPoolId, string comment, bool positive)
         {
-            return ServerClient.postWorkshopCardPoolComment(cardPoolId, comment);
+            return ServerClient.postWorkshopCardPoolComment(cardPoolId, comment, positive);
         }
         public Task<WorkshopCardComment[]> getWorkshopCardComments(long cardPoolId, int cardId, int offset, int count)
         {

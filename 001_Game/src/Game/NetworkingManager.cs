@@ -611,10 +611,11 @@ namespace Game
         /// </summary>
         /// <param name="cardPoolId"></param>
         /// <param name="comment"></param>
+        /// <param name="positive">是否好评</param>
         /// <returns></returns>
-        public Task postWorkshopCardPoolComment(long cardPoolId, string comment)
+        public Task postWorkshopCardPoolComment(long cardPoolId, string comment, bool positive)
         {
-            return logic.postWorkshopCardPoolComment(cardPoolId, comment);
+            return logic.postWorkshopCardPoolComment(cardPoolId, comment, positive);
         }
 
 

@@ -207,9 +207,9 @@ namespace NitoriNetwork.Common
             return call<string>(Method.POST, $"api/workshop/pools/{cardPoolId}/cards/{cardId}/comments", new BsonDocument("comment", comment));
         }
 
-        public Task postWorkshopCardPoolComment(long cardPoolId, string comment)
+        public Task postWorkshopCardPoolComment(long cardPoolId, string comment, bool positive)
         {
-            return call<string>(Method.POST, $"api/workshop/pools/{cardPoolId}/comments", new BsonDocument("comment", comment));
+            return call<string>(Method.POST, $"api/workshop/pools/{cardPoolId}/comments", new BsonDocument { { "comment", comment }, { "positive", positive } });
         }
 
         /// <summary>

@@ -16,7 +16,7 @@ namespace NitoriNetwork.Common
         /// </summary>
         public long Time;
         /// <summary>
-        /// 评论者对卡池中卡牌的评价之和的符号：1好评，-1差评，0未评价
+        /// 评论者对卡池（随评论给出）及其卡牌的评价之和的符号：1好评，-1差评，0未评价
         /// </summary>
         public int Rating;
     }
