@@ -149,7 +149,10 @@ namespace Tests.Server
             await reader.setCardRating(42, 8, true);
             var rating = await reader.getCardPoolRating(42);
             Assert.Equal((2, 0), (rating.Positive, rating.Negative));
-            await reader.postWorkshopCardPoolComment(42, "Great pool", true);
+            // a comment's rating is a vote on the pool
+            await reader.postWorkshopCardPoolComment(42, "Great pool", false);
+            rating = await reader.getCardPoolRating(42);
+            Assert.Equal((2, 1), (rating.Positive, rating.Negative));
             await reader.postWorkshopCardComment(42, 7, "Strong card");
             var comment = Assert.Single(await author.getWorkshopCardPoolComments(42, 0, 10));
             Assert.Equal(("Koakuma", "Great pool", 1), (comment.UserName, comment.Comment, comment.Rating));
