@@ -34,7 +34,10 @@ namespace Example
             // arrays, components sharing an object, the one node graph of each editor
             scene.item<UI.CardListPanel>("_cardListLayoutGroup", typeof(UI.EditorCardListItem));
             scene.item<UI.CardEditorPanel>("_sounds", typeof(UI.LabeledSoundItem));
+            scene.item<UI.BuffEditorPanel>("_customPropertyList", typeof(UI.PropertyItemField));
+            scene.item<UI.EditorPanel>("_ruleLogicElementList", typeof(UI.EffectListItem));
             scene.item<UI.MultiInputDropdown>("_dropdown", typeof(UI.MultiDropdownList));
+            scene.item<BJSYGameCore.UI.DropdownMenu>("_template", typeof(UnityEngine.UI.Button));
             // the create-room menu's rules: standard and homebrew
             scene.items<UI.LANPanel>("_createRoomDropdownListItems", 2, "_createRoomDropdownListObj");
             scene.items<UI.WorkshopPanel>("_hotWorkshopCardPoolItems", 6, "_hotCardPoolsPage");

@@ -238,7 +238,7 @@ namespace Example
 
         /// <summary>
         /// A list's item template (an element list's template, a virtual list's cell, a dropdown's
-        /// template, or a field named ...Template) holds, inactive, the item view the panel's code
+        /// or a menu's template, or a field named ...Template) holds, inactive, the item view the panel's code
         /// takes from its items, as the item prefab does: the one the scene names, else the one
         /// read from the panel's code.
         /// </summary>
@@ -249,13 +249,13 @@ namespace Example
             var template = value is UI.ElementList list ? list.getTemplate()
                 : value is BJSYGameCore.UI.VirtualListLayoutGroup cells ? cells.cellPrefab
                 : value is BJSYGameCore.UI.MultiSelectDropdown dropdown ? dropdown.template
-                : !field.Name.EndsWith("Template") ? null
+                : !field.Name.EndsWith("Template") && !(panel is BJSYGameCore.UI.DropdownMenu) ? null
                 : value is GameObject go ? go.transform : value as Transform;
             var item = template == null || owners.Count >= MAX_DEPTH ? null : named ?? (value is UI.ElementList || field.Name.EndsWith("Template") ? itemType(panel.GetType(), field.Name) : null);
             if (item == null || owners.Any(o => o.GetType() == item) || template.GetComponent(item) != null)
                 return;
-            var added = template.gameObject.AddComponent(item);
-            fill(added, owners.Append(added).ToList());
+            // a menu's list template holds its item (a button with its label), a list's template is its item
+            ensure(panel is BJSYGameCore.UI.DropdownMenu ? newChild(template, "Item").transform : template, item, owners);
             template.gameObject.SetActive(false);
         }
 

@@ -70,7 +70,7 @@ namespace UI
             for (int i = 0; i < options.Length; i++)
             {
                 Button button = _optionButtons[i];
-                button.GetComponentInChildren<Text>().text = options[i];
+                button.GetComponentInChildren<Text>(true).text = options[i];
                 button.onClick.RemoveAllListeners();
                 int index = i;
                 button.onClick.AddListener(() =>
