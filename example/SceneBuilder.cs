@@ -238,9 +238,9 @@ namespace Example
 
         /// <summary>
         /// A list's item template (an element list's template, a virtual list's cell, a dropdown's
-        /// or a menu's template, or a field named ...Template) holds, inactive, the item view the panel's code
-        /// takes from its items, as the item prefab does: the one the scene names, else the one
-        /// read from the panel's code.
+        /// or a menu's template, or a field named ...Template) holds, inactive, the item view the
+        /// panel's code takes from its items, as the item prefab does: the one the scene names, else
+        /// the one read from the panel's code.
         /// </summary>
         void holdItem(Component panel, FieldInfo field, List<Component> owners)
         {
