@@ -5,7 +5,6 @@ using Controllers;
 using SFB;
 using UI;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -61,7 +60,6 @@ namespace Tests.Start
             StartScene.click(header, "_nameButton");
             var field = StartScene.get<LocalizedInputField>(header, "_nameInputField").inputField;
             StartScene.type(field, name);
-            field.GetComponent<EventTrigger>().OnDeselect(new PointerEventData(EventSystem.current));
             Assert.Equal(name, StartScene.get<Text>(header, "_nameText").text);
         }
 

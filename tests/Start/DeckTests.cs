@@ -80,8 +80,6 @@ namespace Tests.Start
             StartScene.click(info, "_nameButton");
             var field = StartScene.get<LocalizedInputField>(info, "_nameInputField").inputField;
             StartScene.type(field, deckName);
-            // the click's deselect also reaches the field's event trigger (StartScene.type sends the field's own only)
-            field.GetComponent<EventTrigger>().OnDeselect(new PointerEventData(EventSystem.current));
             Assert.Equal(deckName, StartScene.get<Text>(info, "_nameText").text);
             Assert.True(StartScene.get<Text>(info, "_nameText").isActiveAndEnabled);
         }

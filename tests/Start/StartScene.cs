@@ -136,9 +136,13 @@ namespace Tests.Start
         public static void type(InputField field, string text)
         {
             Assert.True(field.isActiveAndEnabled, field.name + " is not shown");
-            field.OnSelect(new BaseEventData(EventSystem.current));
+            // the event system sends a click's select and the click elsewhere's deselect to each handler on the field's object
+            var data = new PointerEventData(EventSystem.current);
+            foreach (var handler in field.GetComponents<ISelectHandler>())
+                handler.OnSelect(data);
             field.text = text;
-            field.OnDeselect(new BaseEventData(EventSystem.current));
+            foreach (var handler in field.GetComponents<IDeselectHandler>())
+                handler.OnDeselect(data);
         }
 
         public static void type(Component view, string field, string text)
