@@ -40,6 +40,10 @@ namespace Example
             scene.items<UI.WorkshopPanel>("_hotWorkshopCardPoolItems", 6, "_hotCardPoolsPage");
             scene.place<EditorCtrl>("_ui", ".");
             scene.place<UI.ChatRoom>("_chatInputFieldSubmit", "_chatInputField");
+            // the PVE room's panels are the objects it shows and hides
+            scene.place<UI.PVERoomPanel>("_playerInfoPanel", "_playerInfoPanelObj");
+            scene.place<UI.PVERoomPanel>("_enemyInfoPanel", "_enemyInfoPanelObj");
+            scene.place<UI.PVERoomPanel>("_cardSelectPanel", "_selectCardPanelObj");
             scene.oneUnder<ActionNodeGraphCtrl, UI.CardPoolEditor>();
             var main = scene.root<MainManager>();
             foreach (var type in managers)
@@ -48,7 +52,8 @@ namespace Example
             var pages = scene.child<UI.Main>(ui, "Main");
             scene.shareFields(pages);
             // views their controllers show and hide by themselves: in the UI, hidden until shown
-            scene.child<UI.PVERoomPanel>(pages).gameObject.SetActive(false);
+            var pveRoom = scene.child<UI.PVERoomPanel>(pages);
+            pveRoom.gameObject.SetActive(false);
             scene.child<UI.ReplaySelectPanel>(pages).gameObject.SetActive(false);
             scene.child<UI.UIDialog>(ui, "UIDialog");
             var sceneCtrl = scene.root<MainSceneCtrl>("MainScene");
@@ -60,11 +65,17 @@ namespace Example
             table.gameObject.SetActive(false);
             scene.share(table);
             scene.fill();
+            // the PVE room's pages: the enemy and card choice panels in the game page, it and the
+            // card editor page in the in-run panel
+            foreach (var (page, under) in new[] { ("_enemyInfoPanelObj", "_gamePageObj"), ("_selectCardPanelObj", "_gamePageObj"), ("_gamePageObj", "_inRunPanelObj"), ("_cardEditorPageObj", "_inRunPanelObj") })
+                SceneBuilder.get<GameObject>(pveRoom, page).transform.SetParent(SceneBuilder.get<GameObject>(pveRoom, under).transform, false);
             // the mixer asset the scene refers to (a blank one)
             SceneBuilder.set(main.config, "mixer", new AudioMixer());
             // the main menu's debug label shows the debug page
             var debugLabel = SceneBuilder.get<BelvoTro.Utilities.DebugLabelEntrance>(SceneBuilder.get<MainMenuCtrl>(sceneCtrl, "_menu"), "debugEntrance");
             SceneBuilder.get<UnityEngine.Events.UnityEvent>(debugLabel, "onEnter").AddListener(() => pages.display(pages.DebugPage));
+            // the main menu's EULA panel, shown when asked for
+            SceneBuilder.get<UI.EULAPanel>(pages.MainMenu, "_eulaPanel").gameObject.SetActive(false);
             if (serverBaseUri != null)
                 SceneBuilder.set(main.network, "_accountServerBaseUri", serverBaseUri);
             scene.activate();

@@ -342,6 +342,8 @@ namespace BelvoTro
                     continue;
                 }
             }
+            // Text left outside any block (a plain text document) makes the last block.
+            TryCreateNodeWithContent();
             // Rebuilds the layout now so sizes are correct within the same frame.
             LayoutRebuilder.ForceRebuildLayoutImmediate((RectTransform)transform);
         }
