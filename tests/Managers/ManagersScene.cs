@@ -111,12 +111,12 @@ namespace Tests.Managers
         /// </summary>
         public static T wait<T>(Task<T> task, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0)
         {
-            return Editors.EditorScene.wait(task, 10, line);
+            return Start.StartScene.wait(task, 10, line);
         }
 
         public static void wait(Task task, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0)
         {
-            Editors.EditorScene.wait(task, 10, line);
+            Start.StartScene.wait(task, 10, line);
         }
 
         /// <summary>

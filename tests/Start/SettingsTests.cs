@@ -33,6 +33,12 @@ namespace Tests.Start
             // the scene starts in English, the stand-in's system language
             Assert.Equal(LangManager.EN, s.main.lang.getLanguage());
             float volume = s.main.config.Config.BGM;
+            // no one logged in, so that the login panel shows the menu's messages
+            var info = StartScene.get<PlayerInfoPanel>(s.ui.MainMenu, "_playerInfoPanel");
+            var login = StartScene.get<LoginPanel>(s.ui.MainMenu, "_loginPanel");
+            if (!info.loginButton.gameObject.activeSelf)
+                StartScene.click(info.logoutButton);
+            StartScene.waitUntil(() => info.loginButton.gameObject.activeSelf);
 
             // the page's tabs switch language at once, and so do the menu's messages
             StartScene.click(s.ui.MainMenu, "_settingButton");
@@ -48,11 +54,6 @@ namespace Tests.Start
             // saved: what the config reads back at the next start
             Assert.Equal(0.25f, PlayerPrefs.GetFloat("BGM"));
             Assert.Equal(LangManager.CN, PlayerPrefs.GetString("Language"));
-            var info = StartScene.get<PlayerInfoPanel>(s.ui.MainMenu, "_playerInfoPanel");
-            var login = StartScene.get<LoginPanel>(s.ui.MainMenu, "_loginPanel");
-            if (!info.loginButton.gameObject.activeSelf)
-                StartScene.click(info.logoutButton);
-            StartScene.waitUntil(() => info.loginButton.gameObject.activeSelf);
             StartScene.click(info.loginButton);
             StartScene.type(login, "_usernameInputField", "");
             StartScene.click(login, "_loginButton");

@@ -164,8 +164,14 @@ namespace Tests.Start
         /// </summary>
         public static T wait<T>(Task<T> task, float seconds = 20, [CallerLineNumber] int line = 0, [CallerFilePath] string file = "")
         {
-            waitUntil(() => task.IsCompleted, seconds, line, file);
+            wait((Task)task, seconds, line, file);
             return task.GetAwaiter().GetResult();
+        }
+
+        public static void wait(Task task, float seconds = 20, [CallerLineNumber] int line = 0, [CallerFilePath] string file = "")
+        {
+            waitUntil(() => task.IsCompleted, seconds, line, file);
+            task.GetAwaiter().GetResult();
         }
 
         /// <summary>
