@@ -38,6 +38,7 @@ namespace Example
             scene.item<UI.EditorPanel>("_ruleLogicElementList", typeof(UI.EffectListItem));
             scene.item<UI.MultiInputDropdown>("_dropdown", typeof(UI.MultiDropdownList));
             scene.item<BJSYGameCore.UI.DropdownMenu>("_template", typeof(UnityEngine.UI.Button));
+            scene.item<UI.PVECardEditor>("_gemInventoryElementList", typeof(UI.CardGem));
             // the create-room menu's rules: standard and homebrew
             scene.items<UI.LANPanel>("_createRoomDropdownListItems", 2, "_createRoomDropdownListObj");
             scene.items<UI.WorkshopPanel>("_hotWorkshopCardPoolItems", 6, "_hotCardPoolsPage");
