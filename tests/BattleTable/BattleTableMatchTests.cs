@@ -25,10 +25,12 @@ namespace Tests.BattleTable
         readonly CardPoolScene _scene = new CardPoolScene();
         readonly GameObject _root = new GameObject("BattleTableManager");
         readonly BattleTableManager _table;
-        readonly CardEngine _game;
-        readonly Task _run;
-        readonly Player _self;
-        readonly Player _enemy;
+        readonly HearthstoneOption _option;
+        readonly CardDefine[] _defines;
+        CardEngine _game;
+        Task _run;
+        Player _self;
+        Player _enemy;
         readonly SynchronizationContext _oldContext = SynchronizationContext.Current;
 
         /// <summary>
@@ -45,22 +47,29 @@ namespace Tests.BattleTable
             CardDefineHelper.setSkillRef(master, skill.getDefineRef());
             CardDefine cheap = define(info, "Servant", ("cost", 1), ("attack", 2), ("life", 3));
             CardDefine dear = define(info, "Servant", ("cost", 5), ("attack", 5), ("life", 5));
-            var option = new HearthstoneOption
+            _option = new HearthstoneOption
             {
                 randomSeed = 7, sortedPlayers = new[] { 1, 2 }, shuffle = false, timeoutForInitReplace = 0, timeoutForTurn = 0,
                 cardPools = new[] { new CardPoolInfoPack(info.cardPoolId, "test", 0, new CardPoolReference[0]) },
             };
-            _game = THHGame.create(option, new[] { skill, master, cheap, dear });
-            // The deck's top is its last card: the starting hand is cheap, dear, cheap.
-            var deck = Enumerable.Repeat(cheap, 27).Concat(new[] { cheap, dear, cheap }).ToArray();
-            _self = _game.addPlayer(1, master, deck);
-            _enemy = _game.addPlayer(2, master, deck);
-
+            _defines = new[] { skill, master, cheap, dear };
             _table = TableScene.build(_root);
-            _table.setGame(_scene.main, _game, _self);
-            _table.init();
             // Input comes on the loop's thread, as on Unity's main thread: the game goes on there.
             HostLoop.install();
+            start();
+        }
+
+        /// <summary>
+        /// A new game on the table. The deck's top is its last card: the starting hand is cheap, dear, cheap.
+        /// </summary>
+        void start()
+        {
+            _game = THHGame.create(_option, _defines);
+            var deck = Enumerable.Repeat(_defines[2], 27).Concat(new[] { _defines[2], _defines[3], _defines[2] }).ToArray();
+            _self = _game.addPlayer(1, _defines[1], deck);
+            _enemy = _game.addPlayer(2, _defines[1], deck);
+            _table.setGame(_scene.main, _game, _self);
+            _table.init();
             _run = _game.run();
         }
 
@@ -160,6 +169,16 @@ namespace Tests.BattleTable
             ((IEndDragHandler)servant).OnEndDrag(pointer(_center, _table.table.EnemyMaster.gameObject));
             runUntil(() => _enemy.getMaster().getCurrentLife(_game) == 28);
             runUntil(() => _table.table.EnemyMaster.lifeNumber.text == "28");
+        }
+
+        [Fact]
+        public void NextGameOnTheTableTakesItsOwnMulligan()
+        {
+            mulligan();
+            _game.answers.answer(_self.id, new SurrenderResponse());
+            runUntil(() => _run.IsCompleted);
+            start();
+            Assert.Equal(new[] { _self.getInit()[0].id }, mulligan(0).cardsId);
         }
 
         [Fact]

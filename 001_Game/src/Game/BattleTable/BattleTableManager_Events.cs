@@ -616,6 +616,7 @@ namespace Game.BattleTable
         private void reset()
         {
             isLocalTurn = false;
+            _mulliganConfirmed = false;
             ui.StartDialog.setActive(false);
             ui.StartDialog.clearChoices();
             ui.TurnTipImage.setActive(false);
