@@ -64,13 +64,11 @@ namespace Tests.Start
         }
 
         /// <summary>
-        /// A new pool added with the list's button. Its id is made of the second it is made in, so
-        /// the game makes one a second: the click waits for the next second, as a user's does.
+        /// A new pool added with the list's button, in a second of its own.
         /// </summary>
         internal static void add(EditorPanel panel)
         {
-            long second = System.DateTime.Now.Ticks / System.TimeSpan.TicksPerSecond;
-            StartScene.waitUntil(() => System.DateTime.Now.Ticks / System.TimeSpan.TicksPerSecond > second);
+            StartScene.nextSecond();
             StartScene.click(panel, "_addCardPoolButton");
             StartScene.waitUntil(() => StartScene.get<GameObject>(panel, "_cardPoolEditPanel").activeInHierarchy);
         }

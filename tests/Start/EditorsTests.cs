@@ -257,9 +257,7 @@ namespace Tests.Start
         {
             StartScene.click(s.ui.MainMenu, "_editorButton");
             StartScene.waitUntil(() => panel.isActiveAndEnabled);
-            // a pool's id holds the second it is made in, one pool a second: made in a second of its own
-            int second = DateTime.Now.Second;
-            StartScene.waitUntil(() => DateTime.Now.Second != second);
+            StartScene.nextSecond();
             StartScene.click(panel, "_addCardPoolButton");
             StartScene.waitUntil(() => poolPage());
         }

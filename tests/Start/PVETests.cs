@@ -53,6 +53,8 @@ namespace Tests.Start
                 s.answer("_noButton");
             StartScene.click(room.playerSelectPanel.getCharacterItem(0), "_button");
             StartScene.waitUntil(() => room.playerInfoPanel.isActiveAndEnabled);
+            // the run's card pool is made with it
+            StartScene.nextSecond();
             StartScene.click(room.playerInfoPanel.confirmButton);
             StartScene.waitUntil(() => room.enemyInfoPanel.isActiveAndEnabled);
             Assert.Equal("Great Fairy", StartScene.get<TMPro.TextMeshProUGUI>(room.enemyInfoPanel, "_masterName").text);

@@ -160,6 +160,16 @@ namespace Tests.Start
         }
 
         /// <summary>
+        /// Runs frames into the next second of the clock. The game makes one id a second (a card
+        /// pool's, the PVE run's pool's): a click that makes one comes in a second of its own.
+        /// </summary>
+        public static void nextSecond()
+        {
+            long second = DateTime.Now.Ticks / TimeSpan.TicksPerSecond;
+            waitUntil(() => DateTime.Now.Ticks / TimeSpan.TicksPerSecond > second, 2);
+        }
+
+        /// <summary>
         /// Runs frames until the task is done, as the scene's loop runs the work it awaits.
         /// </summary>
         public static T wait<T>(Task<T> task, float seconds = 20, [CallerLineNumber] int line = 0, [CallerFilePath] string file = "")
