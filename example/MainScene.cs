@@ -35,6 +35,7 @@ namespace Example
             scene.item<UI.CardListPanel>("_cardListLayoutGroup", typeof(UI.EditorCardListItem));
             scene.item<UI.CardEditorPanel>("_sounds", typeof(UI.LabeledSoundItem));
             scene.item<UI.MultiInputDropdown>("_dropdown", typeof(UI.MultiDropdownList));
+            scene.item<UI.PVECardEditor>("_gemInventoryElementList", typeof(UI.CardGem));
             // the create-room menu's rules: standard and homebrew
             scene.items<UI.LANPanel>("_createRoomDropdownListItems", 2, "_createRoomDropdownListObj");
             scene.items<UI.WorkshopPanel>("_hotWorkshopCardPoolItems", 6, "_hotCardPoolsPage");

@@ -615,6 +615,7 @@ namespace Game.BattleTable
         /// </summary>
         private void reset()
         {
+            isLocalTurn = false;
             ui.StartDialog.setActive(false);
             ui.StartDialog.clearChoices();
             ui.TurnTipImage.setActive(false);
