@@ -101,6 +101,8 @@ namespace Tests.Start
             bool won = winners.Contains(me);
             StartScene.waitUntil(() => table.ui.GameResultDialog.isActiveAndEnabled, 30);
             StartScene.click(table.ui.GameResultDialog, "_quitButton");
+            // the next game on the table starts with no local turn of its own
+            Assert.False(table.isLocalTurn);
             return won;
         }
 
