@@ -31,9 +31,7 @@ namespace Tests.Start
             var login = StartScene.get<LoginPanel>(menu, "_loginPanel");
             var register = StartScene.get<RegisterPanel>(menu, "_registerPanel");
             string email = "account-" + Guid.NewGuid().ToString("N") + "@example.com";
-            if (!info.loginButton.gameObject.activeSelf)
-                StartScene.click(info.logoutButton);
-            StartScene.waitUntil(() => info.loginButton.gameObject.activeSelf);
+            s.logOut();
 
             // the login panel opens with its captcha; its register button opens the register
             // panel with its own, and the EULA from the server
@@ -118,9 +116,7 @@ namespace Tests.Start
             var menu = s.ui.MainMenu;
             var info = StartScene.get<PlayerInfoPanel>(menu, "_playerInfoPanel");
             var login = StartScene.get<LoginPanel>(menu, "_loginPanel");
-            if (!info.loginButton.gameObject.activeSelf)
-                StartScene.click(info.logoutButton);
-            StartScene.waitUntil(() => info.loginButton.gameObject.activeSelf);
+            s.logOut();
             var captcha = StartScene.get<Button>(login, "_captchaButton").image;
             var shown = captcha.sprite;
             StartScene.click(info.loginButton);

@@ -189,25 +189,9 @@ namespace Tests.Start
             // an account of its own registered and logged in through the menu's account panels
             var menu = s.ui.MainMenu;
             var info = StartScene.get<PlayerInfoPanel>(menu, "_playerInfoPanel");
-            if (s.main.network.logic.Logined)
-                StartScene.click(info._logoutButton);
-            StartScene.waitUntil(() => info._loginButton.isActiveAndEnabled);
+            s.logOut();
             StartScene.click(info._loginButton);
-            var login = StartScene.get<LoginPanel>(menu, "_loginPanel");
-            StartScene.waitUntil(() => login.isActiveAndEnabled);
-            StartScene.click(login, "_registerButton");
-            var register = StartScene.get<RegisterPanel>(menu, "_registerPanel");
-            StartScene.waitUntil(() => register.isActiveAndEnabled);
-            StartScene.type(register, "_emailInputField", "decks@example.com");
-            StartScene.type(register, "_nickNameInputField", "DeckTests");
-            StartScene.type(register, "_passwordInputField", "deck-password");
-            StartScene.type(register, "_repeatPasswordInputField", "deck-password");
-            StartScene.click(register, "_registerButton");
-            StartScene.waitUntil(() => login.isActiveAndEnabled);
-            StartScene.type(login, "_usernameInputField", "decks@example.com");
-            StartScene.type(login, "_passwordInputField", "deck-password");
-            StartScene.click(login, "_loginButton");
-            StartScene.waitUntil(() => !login.isActiveAndEnabled);
+            s.registerAndLogIn("decks@example.com", "DeckTests", "deck-password");
             Assert.Equal("DeckTests", info.nickNameText.text);
 
             // a deck of its own uploaded, removed here and downloaded back

@@ -36,9 +36,7 @@ namespace Tests.Start
             // no one logged in, so that the login panel shows the menu's messages
             var info = StartScene.get<PlayerInfoPanel>(s.ui.MainMenu, "_playerInfoPanel");
             var login = StartScene.get<LoginPanel>(s.ui.MainMenu, "_loginPanel");
-            if (!info.loginButton.gameObject.activeSelf)
-                StartScene.click(info.logoutButton);
-            StartScene.waitUntil(() => info.loginButton.gameObject.activeSelf);
+            s.logOut();
 
             // the page's tabs switch language at once, and so do the menu's messages
             StartScene.click(s.ui.MainMenu, "_settingButton");

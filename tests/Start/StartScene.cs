@@ -160,6 +160,41 @@ namespace Tests.Start
         }
 
         /// <summary>
+        /// No one logged in: whoever is logs out with the player info's button.
+        /// </summary>
+        public void logOut()
+        {
+            var info = get<UI.PlayerInfoPanel>(ui.MainMenu, "_playerInfoPanel");
+            // The menu asks the server for the account's Steam state as it logs in: that answer comes first.
+            waitUntil(() => get<UnityEngine.UI.Text>(ui.MainMenu, "_playerEditSteamStateText").text != main.lang._("获取中..."));
+            if (main.network.logic.Logined)
+                click(info.logoutButton);
+            waitUntil(() => !main.network.logic.Logined && info.loginButton.gameObject.activeSelf);
+        }
+
+        /// <summary>
+        /// From the login panel shown: a new account registered on its register panel, then logged in with.
+        /// </summary>
+        public void registerAndLogIn(string mail, string name, string password)
+        {
+            var login = get<UI.LoginPanel>(ui.MainMenu, "_loginPanel");
+            var register = get<UI.RegisterPanel>(ui.MainMenu, "_registerPanel");
+            waitUntil(() => login.isActiveAndEnabled);
+            click(login, "_registerButton");
+            waitUntil(() => register.isActiveAndEnabled);
+            type(register, "_emailInputField", mail);
+            type(register, "_nickNameInputField", name);
+            type(register, "_passwordInputField", password);
+            type(register, "_repeatPasswordInputField", password);
+            click(register, "_registerButton");
+            waitUntil(() => login.isActiveAndEnabled);
+            type(login, "_usernameInputField", mail);
+            type(login, "_passwordInputField", password);
+            click(login, "_loginButton");
+            waitUntil(() => main.network.logic.Logined && !login.isActiveAndEnabled);
+        }
+
+        /// <summary>
         /// Runs frames into the next second of the clock. The game makes one id a second (a card
         /// pool's, the PVE run's pool's): a click that makes one comes in a second of its own.
         /// </summary>

@@ -39,28 +39,9 @@ namespace Tests.Start
         /// </summary>
         void login(string mail, string name)
         {
-            var menu = s.ui.MainMenu;
-            if (s.main.network.logic.Logined)
-            {
-                StartScene.click(StartScene.get<PlayerInfoPanel>(menu, "_playerInfoPanel"), "_logoutButton");
-                StartScene.waitUntil(() => !s.main.network.logic.Logined);
-            }
-            var loginPanel = StartScene.get<LoginPanel>(menu, "_loginPanel");
-            var register = StartScene.get<RegisterPanel>(menu, "_registerPanel");
-            StartScene.click(menu, "_workshopButton");
-            StartScene.waitUntil(() => loginPanel.isActiveAndEnabled);
-            StartScene.click(loginPanel, "_registerButton");
-            StartScene.waitUntil(() => register.isActiveAndEnabled);
-            StartScene.type(register, "_emailInputField", mail);
-            StartScene.type(register, "_nickNameInputField", name);
-            StartScene.type(register, "_passwordInputField", "password1");
-            StartScene.type(register, "_repeatPasswordInputField", "password1");
-            StartScene.click(register, "_registerButton");
-            StartScene.waitUntil(() => loginPanel.isActiveAndEnabled);
-            StartScene.type(loginPanel, "_usernameInputField", mail);
-            StartScene.type(loginPanel, "_passwordInputField", "password1");
-            StartScene.click(loginPanel, "_loginButton");
-            StartScene.waitUntil(() => s.main.network.logic.Logined && !loginPanel.isActiveAndEnabled);
+            s.logOut();
+            StartScene.click(s.ui.MainMenu, "_workshopButton");
+            s.registerAndLogIn(mail, name, "password1");
             openWorkshop();
         }
 
