@@ -44,9 +44,7 @@ namespace Tests.Start
         /// </summary>
         bool runToTheEndOfStage1(PVERoomPanel room)
         {
-            // The menu hides its PVE button on every display, and it is the only way to the PVE
-            // room: its own click handler is run.
-            s.ui.MainMenu.pveButton.button.onClick.Invoke();
+            StartScene.click(s.ui.MainMenu.pveButton.button);
             StartScene.waitUntil(() => room.gameObject.activeSelf);
             // the PVE tutorial is offered on the first visit
             if (s.dialog.isDisplaying)

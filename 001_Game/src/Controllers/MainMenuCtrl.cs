@@ -66,9 +66,6 @@ namespace Controllers
         public void display()
         {
             gameObject.SetActive(true);
-            // The PVE button is hidden on every display, yet its new mark is still updated from
-            // the tutorial state.
-            _ui.pveButton.gameObject.SetActive(false);
             _ui.pveButton.setNewMarkVisible(!game.tutorial.isTutorialClosed(Game.TutorialID.PVE));
             _ui.buildButton.setNewMarkVisible(!game.tutorial.isTutorialClosed(Game.TutorialID.Build));
             _ui.setLoginSteamButtonsValid(Game.SteamManager.isValid);
