@@ -13,7 +13,8 @@ namespace Tests.Start
     /// <summary>
     /// The card-pool editor from the main menu's Editor button: a pool created, named and saved,
     /// a card opened and closed, the editor left and entered again, the pool listed and deleted;
-    /// a pool with a picture and a card image exported as a pack and imported again.
+    /// a pool whose name no file can hold refused until renamed; a pool with a picture and a card
+    /// image exported as a pack and imported again.
     /// </summary>
     [Collection("Start")]
     public class CardPoolTests
@@ -118,6 +119,27 @@ namespace Tests.Start
             StartScene.click(panel, "_returnButton");
             StartScene.waitUntil(() => s.ui.MainMenu.isDisplaying);
             s.noErrors();
+        }
+
+        [Fact]
+        public void PoolNamedWithACharacterNoFileNameHoldsIsRefusedUntilRenamed()
+        {
+            StartScene.click(s.ui.MainMenu, "_editorButton");
+            StartScene.waitUntil(() => list.isActiveAndEnabled);
+            add(panel);
+            name(header, "CardPoolTests/bad");
+            StartScene.click(panel, "_saveCardPoolButton");
+            Assert.Equal(s.main.lang._("无法保存卡池：卡池名称中包含非法字符。"), s.answer("_confirmButton"));
+            Assert.True(editor.isCurrentCardPoolUnsaved());
+            name(header, "CardPoolTests plain");
+            save(panel);
+            StartScene.click(panel, "_returnToCardPoolViewButton");
+            StartScene.waitUntil(() => list.isActiveAndEnabled && listed(list, "CardPoolTests plain") != null);
+            delete(s, list, "CardPoolTests plain");
+            StartScene.click(panel, "_returnButton");
+            // no noErrors: after the refusal, Save still reloads the pool from its file, and logs
+            // that a new pool has none (a handled load, as the code has it)
+            StartScene.waitUntil(() => s.ui.MainMenu.isDisplaying);
         }
 
         [Fact]

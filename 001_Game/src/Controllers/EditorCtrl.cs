@@ -954,11 +954,8 @@ namespace Controllers
                 return false;
             }
             var poolNames = poolInfo.getLocalizedString(poolInfo.cardPoolNameKey);
-            if (poolNames == null)
-            {
-                return false;
-            }
-            var translations = poolNames.getAllTranslations(true);
+            // A source name with no localized entry is the key itself.
+            var translations = poolNames?.getAllTranslations(true) ?? new[] { poolInfo.cardPoolNameKey };
             // Every translation is checked. A name that contains any character
             // Path.GetInvalidFileNameChars lists blocks the save in every language.
             return translations.Any(poolName => poolName != null
