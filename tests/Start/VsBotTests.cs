@@ -70,7 +70,13 @@ namespace Tests.Start
             var saved = main.replays.getPaths();
             StartScene.click(result, "_saveReplayButton");
             string path = null;
-            StartScene.waitUntil(() => (path = main.replays.getPaths().Except(saved).SingleOrDefault()) != null);
+            // the file shows as its writing starts: done when its meta reads back
+            bool written(string file)
+            {
+                var read = main.replays.loadMetas(new[] { file });
+                return read.IsCompleted && !(read.Result[0] is Game.Replays.InvalidReplayMeta);
+            }
+            StartScene.waitUntil(() => (path = main.replays.getPaths().Except(saved).SingleOrDefault()) != null && written(path));
             StartScene.click(result, "_quitButton");
             Assert.False(table.gameObject.activeSelf);
             Assert.True(ui.MainMenu.isDisplaying);
