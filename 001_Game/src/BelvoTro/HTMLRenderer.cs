@@ -36,6 +36,7 @@ namespace BelvoTro
         private int currentIndex;
         private int listOrder = 1;
         private bool listIsOrdered;
+        private Stack<KeyValuePair<bool, int>> listStates = new Stack<KeyValuePair<bool, int>>();
         /// <summary>
         /// Setting _cachedHtml first stops Update from seeing a change and rendering the same HTML
         /// again.
@@ -131,11 +132,13 @@ namespace BelvoTro
                     // Flushes text that came before the list so it does not merge into the first
                     // item.
                     TryCreateNodeWithContent();
+                    listStates.Push(new KeyValuePair<bool, int>(listIsOrdered, listOrder));
                     listIsOrdered = false;
                     listIntent++;
                     break;
                 case "ol":
                     TryCreateNodeWithContent();
+                    listStates.Push(new KeyValuePair<bool, int>(listIsOrdered, listOrder));
                     listIsOrdered = true;
                     listOrder = 1;
                     listIntent++;
@@ -272,6 +275,9 @@ namespace BelvoTro
                 case "ul":
                 case "ol":
                     listIntent--;
+                    var listState = listStates.Pop();
+                    listIsOrdered = listState.Key;
+                    listOrder = listState.Value;
                     break;
                 case "a":
                     currentSectionText += "</u></color></link>";
@@ -310,6 +316,7 @@ namespace BelvoTro
             hideAll();
             // Each render starts with no list indent.
             listIntent = 0;
+            listStates.Clear();
             var doc = new HtmlDocument();
             doc.LoadHtml(_cachedHtml);
             HtmlNode node = doc.DocumentNode.FirstChild;
@@ -362,6 +369,8 @@ namespace BelvoTro
         public string ImageUrl { get => _imageUrl; set { _imageUrl = value; loadImage(); } }
         UnityWebRequestAsyncOperation requestOP;
         bool destroyed;
+        Texture2D loadedTexture;
+        Sprite loadedSprite;
         /// <summary>
         /// Enabling the object again starts a new download.
         /// </summary>
@@ -378,6 +387,14 @@ namespace BelvoTro
             destroyed = true;
             if (requestOP != null)
                 requestOP.completed -= requestHandler;
+            releaseLoaded();
+        }
+        private void releaseLoaded()
+        {
+            if (loadedSprite != null)
+                Destroy(loadedSprite);
+            if (loadedTexture != null)
+                Destroy(loadedTexture);
         }
         private void loadImage()
         {
@@ -412,9 +429,10 @@ namespace BelvoTro
             }
             // LoadImage resizes the texture to the downloaded image, so 512x512 is only the
             // starting size.
-            Texture2D texture = new Texture2D(512, 512, TextureFormat.RGB24, true);
+            releaseLoaded();
+            Texture2D texture = loadedTexture = new Texture2D(512, 512, TextureFormat.RGB24, true);
             texture.LoadImage(request.downloadHandler.data);
-            img.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
+            img.sprite = loadedSprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
         }
     }
 }
