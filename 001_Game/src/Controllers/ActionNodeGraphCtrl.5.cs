@@ -532,10 +532,9 @@ namespace Controllers {
                         var portInfo = new PortItemInfo(name, color, portDefine != null && portDefine.GetPortType() == PortType.Event);
                         var valueInfo = getValueInfoFromPortDefine(portDefine);
                         // Constant ports show an inline value, and others show a connection target
-                        // instead. portDefine is dereferenced here without a null check, even
-                        // though the lines above allow null.
-                        var showTarget = portDefine.isConst == false;
-                        var showValue = portDefine.isConst == true;
+                        // instead. A null portDefine shows neither.
+                        var showTarget = portDefine?.isConst == false;
+                        var showValue = portDefine?.isConst == true;
                         inputData[i] = new InputPortInfo(portInfo, valueInfo, showTarget, showValue);
                     }
 
