@@ -435,6 +435,7 @@ namespace Controllers
         private async void onDeckListItemNameValueChanged(int index, string name)
         {
             deckList[index].name = name;
+            game.deck.RenameDeck(deckList[index].id, name);
             await updateDeckListUI();
         }
 
