@@ -826,7 +826,7 @@ namespace Controllers
             // the new one is numbered 3.
             effect.name = getEffectDefaultName(effect, lastEffects.Count() + 1);
             var effects = lastEffects.Append(effect).ToArray();
-            _cardDefine.setEffects(effects);
+            _cardDefine.setEffects(_cardDefine.getEffects().Append(effect).ToArray());
             await _effectEditorCtrl.display(effect);
             _graphEditor.updateUndoRedoButton();
             updateEffectList(effects);
@@ -861,7 +861,7 @@ namespace Controllers
             // Removal compares references, so the other effects stay even if they are equal by
             // value. An index out of range throws.
             var remainEffects = effects.Where(e => !ReferenceEquals(e, removedEffect)).ToArray();
-            _cardDefine.setEffects(remainEffects);
+            _cardDefine.setEffects(_cardDefine.getEffects().Where(e => !ReferenceEquals(e, removedEffect)).ToArray());
 
             // The graph is hidden only when the effect being shown is the one removed.
             if (ReferenceEquals(_effectEditorCtrl.getCurrentEffect(), removedEffect))
@@ -1521,6 +1521,11 @@ namespace Controllers
 
         void setCustomPropertyCardPool(string propName, int[] itemIndexes, CardPoolReference poolRef)
         {
+            if (poolRef == null)
+            {
+                return;
+            }
+
             var oldValue = _cardDefine.getProp<object>(propName);
             var propIsCustom = !isPropertyNameBuiltin(propName);
             if (ListValueHelper.replaceListElementByIndexes(oldValue, itemIndexes,
