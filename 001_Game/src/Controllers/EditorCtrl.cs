@@ -1065,10 +1065,11 @@ namespace Controllers
                 try
                 {
                     startWaiting();
-                    await saveCardPool();
+                    save = await saveCardPool();
                 }
                 catch (Exception ex)
                 {
+                    save = false;
                     Debug.LogException(ex);
                     game.ui.dialog.ShowConfirm(game.i18n._("错误"), ex.Message, null);
                 }
@@ -1102,7 +1103,7 @@ namespace Controllers
                 }
                 else
                 {
-                    var cardPoolRef = game.card.getLocalCardPoolReference(curCardPoolId);
+                    var cardPoolRef = newInfo.ToReference();
                     var newPoolPath = game.card.getCardPoolPath(cardPoolRef);
                     await game.card.loadLocalCardPoolInfoAsync(newPoolPath);
                     await game.card.loadLocalCardPool(newPoolPath, false);
