@@ -62,7 +62,8 @@ namespace Controllers {
                 // 检测并读取随机生成的卡池
                 await game.pve.loadGeneratedCardPool(dataName);
                 // 生成当前关卡数据
-                await generateStageData();
+                if (_saveData != null)
+                    await generateStageData();
             }
 
             // A save that exists but loads as null also lands on the pre-run panel.
