@@ -28,15 +28,18 @@ namespace Tests.Start
         public void DamagedReplayIsListedRefusedWhenPlayedAndDeleted()
         {
             string file = Path.Combine(ReplayManager.getReplayFolder(), "damaged.ddrep");
+            string other = Path.Combine(ReplayManager.getReplayFolder(), "damaged2.ddrep");
             Directory.CreateDirectory(ReplayManager.getReplayFolder());
             File.WriteAllText(file, "not a replay");
+            File.WriteAllText(other, "not a replay");
             StartScene.click(s.ui.MainMenu, "_replayButton");
             var panel = Object.FindObjectOfType<ReplaySelectPanel>(true);
             StartScene.waitUntil(() => panel.isActiveAndEnabled);
 
             // listed by its file name, described as damaged
             var items = StartScene.get<List<RectTransform>>(panel, "_replayList");
-            var item = items.Select(i => i.GetComponent<ReplayItem>()).Single(i => StartScene.get<TextMeshProUGUI>(i, "_nameText").text == "damaged.ddrep");
+            ReplayItem row(string name) => items.Where(i => i.gameObject.activeSelf).Select(i => i.GetComponent<ReplayItem>()).Single(i => StartScene.get<TextMeshProUGUI>(i, "_nameText").text == name);
+            var item = row("damaged.ddrep");
             StartScene.click(item, "_itemButton");
             StartScene.waitUntil(() => StartScene.get<TextMeshProUGUI>(panel, "_descText").text == s.main.lang._(ReplaySelectPanelCtrl.REPLAY_DESC_REPLAY_CORRUPTED));
 
@@ -45,10 +48,17 @@ namespace Tests.Start
             Assert.Equal(s.main.lang._(ReplaySelectPanelCtrl.REPLAY_CANNOT_PLAY_REPLAY_CORRUPTED), s.answer("_confirmButton"));
             Assert.True(panel.isActiveAndEnabled);
 
-            // deleted
-            StartScene.click(item, "_deleteButton");
+            // deleted; a row selected below a deleted one stays selected
+            var names = items.Where(i => i.gameObject.activeSelf).Select(i => StartScene.get<TextMeshProUGUI>(i.GetComponent<ReplayItem>(), "_nameText").text).ToList();
+            var (above, below) = names.IndexOf("damaged.ddrep") < names.IndexOf("damaged2.ddrep") ? (file, other) : (other, file);
+            StartScene.click(row(Path.GetFileName(below)), "_itemButton");
+            StartScene.click(row(Path.GetFileName(above)), "_deleteButton");
             s.answer("_yesButton");
-            StartScene.waitUntil(() => !File.Exists(file));
+            StartScene.waitUntil(() => !File.Exists(above));
+            Assert.True(StartScene.get<GameObject>(row(Path.GetFileName(below)), "_selectedFrameObj").activeSelf);
+            StartScene.click(row(Path.GetFileName(below)), "_deleteButton");
+            s.answer("_yesButton");
+            StartScene.waitUntil(() => !File.Exists(below));
             Assert.DoesNotContain(items, i => i.gameObject.activeSelf && StartScene.get<TextMeshProUGUI>(i.GetComponent<ReplayItem>(), "_nameText").text == "damaged.ddrep");
             StartScene.click(panel, "_backButton");
             Assert.True(s.ui.MainMenu.isDisplaying);

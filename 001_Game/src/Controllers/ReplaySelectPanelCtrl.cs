@@ -220,9 +220,11 @@ namespace Controllers
             string path = _metas[index].path;
             game.replays.deleteReplay(path);
             // Removing from the list shifts later indices down by one, so a selection above the
-            // deleted item now refers to the next replay; only a selection equal to the deleted
+            // deleted item is shifted down with it; only a selection equal to the deleted
             // index is cleared.
             _metas.RemoveAt(index);
+            if (index < _selectIndex)
+                _selectIndex--;
             await updateView();
         }
 
