@@ -963,9 +963,9 @@ namespace Controllers
             {
                 // A null pack is shown with the unknown-deck text.
                 var text = p == null ? game.lang._(ROOM_UNKNOWN_DECK) : game.card.getCardPoolName(p);
-                if (showVersion)
+                if (showVersion && p != null)
                 {
-                    text += game.lang._("{0}（版本{1}）", p.version);
+                    text = game.lang._("{0}（版本{1}）", text, p.version);
                 }
                 return text;
             }).ToArray(), 0, len);
