@@ -155,8 +155,8 @@ namespace Game.Animations
                 forward = parent.TransformDirection(forward);
             }
 
-            // Euler reads the forward vector's components as angles in degrees.
-            var rot = Quaternion.Euler(forward);
+            // The rotation faces along the forward vector.
+            var rot = Quaternion.LookRotation(forward);
             return GameObject.Instantiate(prefab, pos, rot, parent);
         }
         public override ColorTargetGroup[] getColorTargetGroups() {
