@@ -58,9 +58,10 @@ namespace Game.Animations
             }
             else
             {
-                offsetDir = table.WorldToTablePosition(disDir);
+                var tableFrom = table.WorldToTablePosition(fromPos);
+                offsetDir = table.WorldToTablePosition(fromPos + disDir) - tableFrom;
                 offsetDir = Quaternion.Euler(0, 90, 0) * offsetDir;
-                offsetDir = table.TableToWorldPosition(offsetDir);
+                offsetDir = table.TableToWorldPosition(tableFrom + offsetDir) - fromPos;
             }
             var currentTime = time;
             // Curve values in 0..1 span the path between the start and end margins, e.g. distance
@@ -70,7 +71,7 @@ namespace Game.Animations
             var flyDist = _flyCurve.Evaluate(currentTime) * travelDist + _flyStartDistance;
             // The offset curve is sampled with the fixed random value, so TwoCurves mode picks one
             // blend for the whole flight.
-            var offsetDist = _offsetCurve.Evaluate(currentTime, _randomValue) * travelDist + _flyStartDistance;
+            var offsetDist = _offsetCurve.Evaluate(currentTime, _randomValue) * travelDist;
             var position = fromPos + disDir * flyDist + offsetDir * offsetDist;
 
             if (_onLaunchRoot != null)
@@ -82,7 +83,7 @@ namespace Game.Animations
                 {
                     var nextTime = deltaTime;
                     var nextDist = _flyCurve.Evaluate(nextTime) * travelDist + _flyStartDistance;
-                    var nextOffset = _offsetCurve.Evaluate(nextTime, _randomValue) * travelDist + _flyStartDistance;
+                    var nextOffset = _offsetCurve.Evaluate(nextTime, _randomValue) * travelDist;
                     var nextPos = fromPos + disDir * nextDist + offsetDir * nextOffset;
                     _onLaunchRoot.transform.forward = (nextPos - fromPos).normalized;
                 }
