@@ -39,15 +39,15 @@ namespace Game.BattleTable {
 			// position.
 			float yMin = rectTransform2.rect.yMin - rectTransform.localPosition.y;
 			// Bottom edge of the root relative to the pivot. Example: pivot 0.5, height 400,
-			// anchorMin.y 0, offsetMin.y -20 gives -20, which is compared against yMin.
-			float num = rectTransform.pivot.y * rectTransform.rect.height * _rootTransform.anchorMin.y + _rootTransform.offsetMin.y;
+			// anchorMin.y 0, offsetMin.y -20 gives -220, which is compared against yMin.
+			float num = (_rootTransform.anchorMin.y - rectTransform.pivot.y) * rectTransform.rect.height + _rootTransform.offsetMin.y;
 			if (num < yMin) {
 				rectTransform.anchoredPosition += Vector2.up * (yMin - num);
 			}
 			// The top check runs after the bottom shift, so when the content is taller than the
 			// parent, the top edge wins.
 			float yMax = rectTransform2.rect.yMax - rectTransform.localPosition.y;
-			float num2 = rectTransform.pivot.y * rectTransform.rect.height * _rootTransform.anchorMax.y + _rootTransform.offsetMax.y;
+			float num2 = (_rootTransform.anchorMax.y - rectTransform.pivot.y) * rectTransform.rect.height + _rootTransform.offsetMax.y;
 			if (num2 > yMax) {
 				rectTransform.anchoredPosition += Vector2.down * (num2 - yMax);
 			}
