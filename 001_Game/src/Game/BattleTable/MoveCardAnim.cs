@@ -64,6 +64,8 @@ namespace Game.BattleTable
             evaluateBreakDurations(table);
 
             var snapshotCard = table.getEventCardSnapshot(startData, "卡牌");
+            if (snapshotCard == null)
+                yield break; //空气牌没有必要移动
             Pile fromPile = startData.getVar<Pile>("源牌堆");
             Pile toPile = startData.getVar<Pile>("目标牌堆");
             int position = startData.getVar<int>("位置");
