@@ -38,7 +38,10 @@ public static class PileInsertHelper
 	/// </summary>
 	private static void addToEmpty(List<int> emptyPositions, int position)
 	{
-		emptyPositions.Remove(position);
+		if (emptyPositions.Remove(position))
+		{
+			return;
+		}
 		for (int i = 0; i < emptyPositions.Count; i++)
 		{
 			if (emptyPositions[i] > position)
@@ -67,13 +70,21 @@ public static class PileInsertHelper
 	}
 
 	/// <summary>
-	/// Returns -1 plus the number of negative gaps when the item is absent. Callers only use it
+	/// The result is not meaningful when the item is absent. Callers only use it
 	/// when Remove succeeds.
 	/// </summary>
 	private static int getItemRealPosition<T>(List<T> pileItems, List<int> emptyPositions, T hand)
 	{
 		int num = pileItems.IndexOf(hand);
-		return num + emptyPositions.Where((int pos) => pos < num).Count();
+		int real = num;
+		foreach (int pos in emptyPositions.OrderBy((int p) => p))
+		{
+			if (pos <= real)
+			{
+				real++;
+			}
+		}
+		return real;
 	}
 
 	/// <summary>
