@@ -85,6 +85,7 @@ namespace Game.BattleTable
                 // back from the game.
                 bool silence = varValue is bool v ? v : THHCard.isSilenced(card, table.game);
                 simpleAnim = silence ? servant.onSilenceTrue : servant.onSilenceFalse;
+                animator = servant.animator;
             }
         }
 
