@@ -26,7 +26,7 @@ namespace Game.BattleTable
             float startHeight = getCardStartHeight(table, card);
             // The local player's own hand card is already visible, so it starts face up and does
             // not flip.
-            bool faceup = player == table.player && card.pile.name == "Hand";
+            bool faceup = player == table.player && card.pile != null && card.pile.name == "Hand";
             Vector3 originPos = targetTrans?.position ?? Vector3.zero;
             var uiCard = table.createInvokeCard(card, table.WorldToTablePosition(originPos));
             uiCard.setFaceup(faceup, true);
