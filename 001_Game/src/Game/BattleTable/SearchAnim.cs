@@ -9,7 +9,7 @@ namespace Game.BattleTable
 {
     public class SearchAnim : EventAnimation<SelectCardEventDefine>
     {
-        private TableAnimation _anim;
+        private AnimAnim _anim;
         /// <summary>
         /// The opponent's search is shown here only; a search by the local player returns at once.
         /// </summary>
