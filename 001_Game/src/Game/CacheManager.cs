@@ -262,12 +262,12 @@ namespace Game
 			cacheIndexer.Clear();
 			cacheItems.Clear();
 			totalSize = 0;
-			// Files are added newest-access first, and each addLRU call pushes to the front, so
-			// the most recently accessed file ends up at the tail; a limit reached during the
-			// rebuild therefore evicts from the newest end.
+			// Files are added oldest-access first, and each addLRU call pushes to the front, so
+			// the most recently accessed file ends up at the front; a limit reached during the
+			// rebuild therefore evicts from the oldest end.
 			var result = Directory.EnumerateFiles(CacheDir, "*", SearchOption.AllDirectories)
 				.Select(p => new FileInfo(p))
-				.OrderByDescending(f => f.LastAccessTime);
+				.OrderBy(f => f.LastAccessTime);
 
 			foreach (var fileinfo in result)
 			{
