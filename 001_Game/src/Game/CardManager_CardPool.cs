@@ -535,13 +535,17 @@ namespace Game
 			foreach (CardPoolInfo poolInfo in getLocalCardPoolInfos())
 			{
 				// The assets of every local pool are gathered before anything is deleted. A pool
-				// that fails to load adds no entries, so its images and sounds are deleted as
-				// unused.
+				// that fails to load stops the cleanup, so none of its images and sounds are
+				// deleted.
 				var pool = (await getOrLoadCardPool(poolInfo, true)).Item2;
 				if (pool != null)
 				{
 					safeImages.AddRange(getCardPoolImages(poolInfo, pool));
 					safeSounds.AddRange(getCardPoolSounds(pool));
+				}
+				else
+				{
+					return;
 				}
 			}
 
@@ -1095,7 +1099,8 @@ namespace Game
 			var cardSkinList = seriPool.cardSkinList;
 			var buffSkinList = seriPool.buffSkinList;
 			// Skin lists may be null here, so the language list falls back to empty sequences. The
-			// grouping loops below still enumerate cardSkinList and buffSkinList directly.
+			// card skin loop below is skipped for a null list; the buff skin loop enumerates
+			// buffSkinList directly.
 			var langs = (cardSkinList?.Select(s => s._language) ?? Enumerable.Empty<string>()).Concat(buffSkinList?.Select(s => s.language) ?? Enumerable.Empty<string>());
 
 			// This stays "zh-Hans" only when no skin carries a language. Otherwise the most common
@@ -1104,7 +1109,7 @@ namespace Game
 			if (langs.Count() > 0)
 			{
 				// 选出使用最多的语言作为主语言
-				var cardSkinsWithLang = cardSkinList.GroupBy(s => s._language).ToArray();
+				var cardSkinsWithLang = cardSkinList?.GroupBy(s => s._language).ToArray();
 				var buffSkinsWithLang = buffSkinList.GroupBy(s => s.language).ToArray();
 
 				// The main language is the one used by the most skins. On a tie, "zh-Hans" wins,
@@ -1116,6 +1121,7 @@ namespace Game
 			var mainLang = zh_cn;
 
 			// 将所有的多语言重新加到同一个对象
+			if (cardSkinList != null)
 			foreach (var cardSkinGroup in cardSkinList.GroupBy(s => s._id).Distinct().ToArray())
 			{
 				foreach (var skinIdGroup in cardSkinGroup.GroupBy(s => s._skinId))
