@@ -173,7 +173,7 @@ namespace Game
                     NodeDefineType.Action,
                     define.category,
                     define.name,
-                    inputPorts.Concat(constPorts).ToArray(),
+                    (inputPorts ?? new PortDefine[0]).Concat(constPorts ?? new PortDefine[0]).ToArray(),
                     outputPorts
                 );
                 actDef.cardPoolId = poolId;
@@ -425,7 +425,7 @@ namespace Game
                     }
                     list.Add(pEffect);
                 }
-                for (int tIndex = 0; tIndex < effect.triggerList.Count; tIndex++)
+                if(effect.triggerList!=null) for (int tIndex = 0; tIndex < effect.triggerList.Count; tIndex++)
                 {
                     SerializableTrigger seriTri = effect.triggerList[tIndex];
                     if(seriTri != null){
@@ -628,7 +628,7 @@ namespace Game
                 // Const values go on the ports after the value inputs. For example, with 2 inputs,
                 // const 0 sets port index 2. The enter-port offset is added inside
                 // getActionNodeValueInput.
-                IPort inputPort = getActionNodeValueInput(result,node.inputs.Length+i);
+                IPort inputPort = getActionNodeValueInput(result,(node.inputs?.Length ?? 0)+i);
                 result.setInputDefaultValue(inputPort.name,obj);
             }
             if(node.branches!=null) for (int i = 0; i < node.branches.Length; i++)
@@ -799,7 +799,7 @@ namespace Game
                     CreateFreeNodeToGraphOld(node,param.graphInfo,param);
                 }
             }
-            else{
+            else if(param.graphInfo.freeNodeList!=null){
                 foreach (var node in param.graphInfo.freeNodeList)
                 {
                     CreateFreeNodeToGraph(node.id,param.graphInfo,param);
