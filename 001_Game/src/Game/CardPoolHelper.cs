@@ -136,7 +136,7 @@ namespace Game
 				foreach (var p in cardPoolFullSet)
 				{
 					// Detect dependencies
-					if (p.dependencies.Any(r => CardPoolReferenceHelper.CompareCardPool(poolPack, r)))
+					if (p.dependencies != null && p.dependencies.Any(r => CardPoolReferenceHelper.CompareCardPool(poolPack, r)))
 					{
 						// Add circle detection
 						if (pools.Contains(p))
