@@ -45,10 +45,11 @@ namespace Game
 			// clamping.
 			s = Mathf.Clamp01(s + saturation / 100);
 			v = Mathf.Clamp01(v + value / 100);
+			float a = color.a;
 			color = Color.HSVToRGB(h, s, v);
-			// Alpha is taken from HSVToRGB's result, not the input colour, and the offset is in
+			// Alpha is taken from the input colour, not HSVToRGB's result, and the offset is in
 			// 0..1 units.
-			color.a = Mathf.Clamp01(color.a + alpha);
+			color.a = Mathf.Clamp01(a + alpha);
 			return color;
 		}
 	}
