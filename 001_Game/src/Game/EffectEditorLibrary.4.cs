@@ -302,9 +302,9 @@ namespace Game
 			[ActionNodeParam("目标牌堆")] Pile targetPile,
 			[ActionNodeParam("位置")] int position = -1)
 		{
-			// Returns a null Task rather than a completed one, so a caller awaiting it must handle
-			// null.
-			if (card == null) return null;
+			// A null card gives a completed task holding null, so awaiting callers always get a
+			// task.
+			if (card == null) return Task.FromResult<Card>(null);
 			return THHCard.cloneCardTo(card, game, targetPile, position);
 		}
 
