@@ -249,10 +249,10 @@ namespace Game
                 {
                     await game.runActions(flow, condition);
                 }
-                flow.ExitScope();
                 // The pass flag is read from the first value output of the condition's node, after
                 // that element's actions have run.
                 var pass = flow.getValue<bool>(condition.node.getOutputPorts<ValueOutput>().FirstOrDefault());
+                flow.ExitScope();
                 if (pass)
                 {
                     results.Add(item);
@@ -301,7 +301,7 @@ namespace Game
                     var scope = flow.EnterScope();
                     flow.setValue(elementPort, e);
                     {
-                        game.runActions(flow, condition);
+                        game.runActions(flow, condition).Wait();
                     }
                     var result = flow.getValue(resultPort);
                     flow.ExitScope();
@@ -315,7 +315,7 @@ namespace Game
                     var scope = flow.EnterScope();
                     flow.setValue(elementPort, e);
                     {
-                        game.runActions(flow, condition);
+                        game.runActions(flow, condition).Wait();
                     }
                     var result = flow.getValue(resultPort);
                     flow.ExitScope();
