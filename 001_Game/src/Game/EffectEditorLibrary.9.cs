@@ -607,14 +607,14 @@ public static partial class EffectEditorLibrary
         for (int i = records.Length - 1; i >= 0; i--)
         {
             var evt = records[i];
-            if (turnsPassed >= nearer)
+            if (turnsPassed >= nearer && turnsPassed <= farther)
             {
                 // Inserting at the front keeps the results in chronological order even though the
                 // walk runs backwards.
                 results.Insert(0, evt);
             }
-            // This check comes after the insert, so the turn-start record that closes turn
-            // "farther" is kept, and the loop stops on the next record.
+            // The turn-start record that closes turn "farther" is kept, and the loop stops on the
+            // next record, which is not.
             if (turnsPassed > farther)
             {
                 break;
