@@ -77,6 +77,18 @@ namespace Tests.Rules
         }
 
         [Fact]
+        public void eventsThisTurnBeginAtItsTurnStart()
+        {
+            var game = createGame(new[] { servant(65, 1, 1, 1) }, new[] { servant(65, 1, 1, 1) });
+            var run = start(game);
+            game.player(1).cmdTurnEnd(game);
+            check(run);
+            var events = Game.EffectEditorLibrary.getEventsThisTurn(game);
+            Assert.IsType<TurnStartEventDefine>(events[0].define);
+            Assert.Single(events, e => e.define is TurnStartEventDefine);
+        }
+
+        [Fact]
         public void deathrattleRunsWhenTheServantDies()
         {
             var rattle = servant(66, 1, 1, 1);

@@ -31,12 +31,12 @@ namespace Game
                 var evt = events[i] as EventArg;
                 if (evt != null)
                 {
-                    if (turnCounter >= nearer)
+                    if (turnCounter >= nearer && turnCounter <= farther)
                     {
                         result.Insert(0, evt);
                     }
-                    // The first event seen once turnCounter exceeds farther has already been
-                    // checked against nearer; the loop stops after it.
+                    // The first event seen once turnCounter exceeds farther is not kept;
+                    // the loop stops at it.
                     if (turnCounter > farther)
                     {
                         break;
