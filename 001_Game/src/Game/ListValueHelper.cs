@@ -21,17 +21,16 @@ namespace Game
             object currentItemValue = value;
             foreach (var itemIndex in itemIndexes)
             {
-                // Reaching a Pair ends the walk: its key or value is returned even if more indexes
-                // follow.
+                // Reaching a Pair continues the walk into its key or value.
                 if (currentItemValue is Pair pair)
                 {
                     if (itemIndex == 0)
                     {
-                        return pair.key;
+                        currentItemValue = pair.key;
                     }
                     else if (itemIndex == 1)
                     {
-                        return pair.value;
+                        currentItemValue = pair.value;
                     }
                     else
                     {
