@@ -684,14 +684,14 @@ namespace Game.PVE
             if (property == null)
             {
                 // The inserted-gem array is kept as long as the slot list; a shorter one is
-                // extended with zeros, and a longer one makes CopyTo throw.
+                // extended with zeros, and a longer one is truncated.
                 property = new int[slotTags.Length];
                 define.setProp(CARD_PROP_INSERTED_GEMS, property);
             } 
             else if(property.Length !=  slotTags.Length)
             {
                 var new_ids = new int[slotTags.Length];
-                property.CopyTo(new_ids, 0);
+                Array.Copy(property, new_ids, Math.Min(property.Length, new_ids.Length));
                 property = new_ids;
 
                 define.setProp(CARD_PROP_INSERTED_GEMS, property);
