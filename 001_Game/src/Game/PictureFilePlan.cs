@@ -30,7 +30,7 @@ namespace Game
             if (path == null) throw new FileNotFoundException();
             var fm = game.fileManager;
             string path1 = Path.Combine(game.card.textureDirName, path);
-            if (Path.GetFullPath(path) == path1 && fm.isFileExist(path1))
+            if (fm.isFileExist(path1))
             {
                 return await fm.readBinaryFile(path1);
             }
