@@ -19,9 +19,9 @@ namespace Game
         public static System.Threading.Tasks.Task<AudioClip> loadAudio(this THHResourceManager manager,
             string path, string curDir = null, PlatformCompability platform = null)
         {
-            // Returns a null Task, not a Task holding null, so an await on it throws.
+            // Returns a Task holding null, so an await on it yields a null clip.
             if (string.IsNullOrEmpty(path))
-                return null;
+                return System.Threading.Tasks.Task.FromResult<AudioClip>(null);
 
             //如果是Resource路径
             if (path.isResourcesPath(out string rPath))
@@ -35,8 +35,8 @@ namespace Game
                 var se = manager.getManager<SEManager>().GetSE(path.Replace("se:", ""));
                 return System.Threading.Tasks.Task.FromResult(se);
             }
-            // Paths of any other form also give a null Task.
-            return null;
+            // Paths of any other form also give a Task holding null.
+            return System.Threading.Tasks.Task.FromResult<AudioClip>(null);
         }
     }
 }
