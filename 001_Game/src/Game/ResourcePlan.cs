@@ -44,10 +44,8 @@ namespace Game
                 throw new FileNotFoundException();
             var file = game.fileManager;
             var soundPath = Path.Combine(game.card.soundDirName, _path);
-            var fullPath = Path.GetFullPath(_path);
-            // The bundled file is read only when the path resolves to the same full path as the
-            // sound directory entry; in every other case the persistent copy is tried.
-            if (fullPath == soundPath && file.isFileExist(soundPath))
+            // The bundled file is read when it exists; otherwise the persistent copy is tried.
+            if (file.isFileExist(soundPath))
             {
                 return await file.readBinaryFile(soundPath);
             }
