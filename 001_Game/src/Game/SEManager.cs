@@ -80,6 +80,7 @@ namespace Game
                 if (source.clip == clip)
                 {
                     Destroy(source.gameObject);
+                    _frameSECache.Remove(clip);
                     // Unsubscribing stops onSourceFinished from handling a source this method
                     // already removed from the list.
                     source.onFinished -= onSourceFinished;
@@ -185,7 +186,7 @@ namespace Game
                 source.name = clip.name;
                 source.clip = clip;
                 _seSourceList.Add(source);
-                _frameSECache.Add(clip, source);
+                _frameSECache[clip] = source;
                 if (duration > 0f)
                 {
                     // Destroying the game object does not raise onFinished, so the list keeps a
