@@ -100,6 +100,10 @@ namespace Game
             var c = key.CompareTo(other.key);
             if (c != 0)
                 return c;
+            if (eventReference == null)
+                return other.eventReference == null ? 0 : 1;
+            if (other.eventReference == null)
+                return -1;
             return eventReference.CompareTo(other.eventReference);
         }
         /// <summary>
@@ -113,6 +117,10 @@ namespace Game
             var c = key.CompareTo(other.key);
             if (c != 0)
                 return c;
+            if (eventReference == null)
+                return other.eventReference == null ? 0 : 1;
+            if (other.eventReference == null)
+                return -1;
             return eventReference.CompareTo(other.eventReference, comparer);
         }
     }
