@@ -138,8 +138,15 @@ namespace Game
             Steamworks.Callback<GetTicketForWebApiResponse_t> callback = null;
             callback = Steamworks.Callback<GetTicketForWebApiResponse_t>.Create((data) =>
             {
-                var ticket = BitConverter.ToString(data.m_rgubTicket).Replace("-", string.Empty);
-                tcs.SetResult(ticket);
+                if (data.m_eResult != EResult.k_EResultOK)
+                {
+                    tcs.SetException(new Exception("GetTicketForWebApi failed: " + data.m_eResult));
+                }
+                else
+                {
+                    var ticket = BitConverter.ToString(data.m_rgubTicket, 0, data.m_cubTicket).Replace("-", string.Empty);
+                    tcs.SetResult(ticket);
+                }
 
                 // One-shot callback: dispose after the first response so later responses cannot
                 // call SetResult a second time.

@@ -18,9 +18,16 @@ namespace Steamworks
         public static readonly HAuthTicket Invalid = new HAuthTicket { m_HAuthTicket = 0 };
     }
 
+    public enum EResult
+    {
+        k_EResultOK = 1,
+    }
+
     public struct GetTicketForWebApiResponse_t
     {
+        public EResult m_eResult;
         public byte[] m_rgubTicket;
+        public int m_cubTicket;
     }
 
     public delegate void SteamAPIWarningMessageHook_t(int nSeverity, StringBuilder pchDebugText);
