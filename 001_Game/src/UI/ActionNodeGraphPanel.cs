@@ -755,7 +755,7 @@ namespace UI
                 return;
             }
 
-            if (isTouchZooming) return;
+            if (isTouchZooming || !_dragLine) return;
 
             setFocused();
             if (_isReadonly)
@@ -777,7 +777,7 @@ namespace UI
 
         private void onEndDragInputNode(ActionNodeItem item, ActionNodeItemInput input, BaseEventData eventData)
         {
-            if (_isReadonly)
+            if (_isReadonly || !_dragLine)
             {
                 return;
             }
@@ -899,7 +899,7 @@ namespace UI
                 return;
             }
 
-            if (isTouchZooming) return;
+            if (isTouchZooming || !_dragLine) return;
 
             setFocused();
             if (_isReadonly)
@@ -919,7 +919,7 @@ namespace UI
 
         private void onEndDragOutputNode(ActionNodeItem item, ActionNodeItemOutput output, BaseEventData eventData)
         {
-            if (_isReadonly)
+            if (_isReadonly || !_dragLine)
             {
                 return;
             }
