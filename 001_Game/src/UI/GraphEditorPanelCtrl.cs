@@ -960,7 +960,7 @@ namespace UI
                     object newProp;
                     if (Game.ListValueHelper.replaceListElementByIndexes(prop, itemIndexes, newDefRef, out newProp))
                     {
-                        _actionGraphCtrl.setEffectProp(name, newDefRef);
+                        _actionGraphCtrl.setEffectProp(name, newProp);
                         _actionGraphCtrl.updatePropertyItem(name);
                     }
                 });
