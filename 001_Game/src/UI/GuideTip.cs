@@ -65,8 +65,9 @@ public class GuideTip : MonoBehaviour {
 	}
 	
 	public void hide() {
-		// Once the target is cleared, update does nothing further and leaves rootObj as it is.
+		// Once the target is cleared, update does nothing further, so rootObj is hidden here.
 		this.targetTransform = null;
+		rootObj.SetActive(false);
 		resetDragFingerPosition();
 	}
 
