@@ -158,6 +158,7 @@ namespace UI
                 langItemList.Add(languageCenterCulture.Name);
                 langDropdown.options.Add(new Dropdown.OptionData(languageCenterCulture.NativeName));
             }
+            langDropdown.RefreshShownValue();
 
             _clearCacheButton.onClick.AddListener(() =>
             {
