@@ -664,7 +664,7 @@ namespace UI
 				
 				_typeDropdown.AddOptions(names.ToList());
 				// IndexOf returns -1 when the current type is not among the assignable ones.
-				_typeDropdown.value = Array.IndexOf(_valueTypeValues, _valueInfo.type);
+				_typeDropdown.SetValueWithoutNotify(Array.IndexOf(_valueTypeValues, _valueInfo.type));
 			}
 		}
 
