@@ -64,12 +64,12 @@ namespace NitoriNetwork.Common {
         }
 
         public override void setException(Exception e) {
-            tcsType.GetMethod("SetException").Invoke(tcs, new object[] { e });
+            tcsType.GetMethod("SetException", new Type[] { typeof(Exception) }).Invoke(tcs, new object[] { e });
         }
 
         public override void setCancel() {
             if (task.IsCompleted || task.IsFaulted || task.IsCanceled) { return; }
-            tcsType.GetMethod("SetCanceled").Invoke(tcs, null);
+            tcsType.GetMethod("SetCanceled", Type.EmptyTypes).Invoke(tcs, null);
         }
     }
 }
