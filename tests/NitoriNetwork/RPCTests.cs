@@ -31,7 +31,9 @@ namespace Tests.NitoriNetwork
         public class Host
         {
             public volatile string notified;
+            public Networking caller;
             public int add(int a, int b) => a + b;
+            public Task<int> relay(int a, int b) => caller.invoke<int>(caller.net.FirstPeer, nameof(add), a, b);
             public int fail() => throw new InvalidOperationException("boom");
             public int slow()
             {
@@ -63,8 +65,10 @@ namespace Tests.NitoriNetwork
 
         public RPCTests()
         {
-            foreach (var name in new[] { nameof(Host.add), nameof(Host.fail), nameof(Host.slow), nameof(Host.take), nameof(Host.ping) })
+            foreach (var name in new[] { nameof(Host.add), nameof(Host.relay), nameof(Host.fail), nameof(Host.slow), nameof(Host.take), nameof(Host.ping) })
                 server.addRPCMethod(host, name);
+            client.addRPCMethod(host, nameof(Host.add));
+            host.caller = server;
             Assert.True(server.start());
             client.net = new NetManager(client) { DisconnectTimeout = 2000 };
             Assert.True(client.start());
@@ -100,6 +104,8 @@ namespace Tests.NitoriNetwork
         public async Task InvokeReturnsTheMethodsResult()
         {
             Assert.Equal(5, await client.invoke<int>(peer, nameof(Host.add), 2, 3).WaitAsync(TimeSpan.FromSeconds(10)));
+            // a method that awaits a call back to its caller leaves the polling free for the reply
+            Assert.Equal(5, await client.invoke<int>(peer, nameof(Host.relay), 2, 3).WaitAsync(TimeSpan.FromSeconds(5)));
             Assert.Empty(pollErrors);
         }
 

@@ -30,13 +30,13 @@ namespace NitoriNetwork.Common {
             Result = reader.GetObject();
         }
 
-        public Task Wait() {
+        public async Task Wait() {
             if (Result != null) {
                 if (Result is Task task) {
-                    task.Wait();
+                    await task;
                     if (!Result.GetType().IsGenericType) {
                         Result = null;
-                        return Task.CompletedTask;
+                        return;
                     }
 
                     // 解析 Task.Result
@@ -52,7 +52,6 @@ namespace NitoriNetwork.Common {
                     }
                 }
             }
-            return Task.CompletedTask;
         }
     }
 }
