@@ -39,6 +39,7 @@ namespace NitoriNetwork.Common
 	{
 		this.Major = major;
 		this.Minor = minor;
+		this.Patch = -1;
 		this.Greater = greater;
 	}
 
