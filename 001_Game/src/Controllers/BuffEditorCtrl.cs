@@ -673,8 +673,8 @@ namespace Controllers
 
             public override void changeProp(VisualEffectDialogInfo info)
             {
-                // 第0项为无
-                var define = info.animIndex > 0 ? defines[info.animIndex - 1] : null;
+                // 第0项为无; the dialog already subtracts it, so it arrives as -1.
+                var define = info.animIndex >= 0 ? defines[info.animIndex] : null;
                 animRef.animRef = define != null ? new DefineReference(define.cardPoolId, define.id) : new DefineReference(0, 0);
                 _editor._ui.setPersistentAnim(_editor.getPersistentAnimName());
                 _editor.markUnsaved();
