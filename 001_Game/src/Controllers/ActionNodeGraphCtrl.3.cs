@@ -254,7 +254,7 @@ namespace Controllers
         }
         private void selectCardPoolForNodeInputDefaultValue(Node node, string name, int paramIndex, int[] itemIndexes, CardPoolReference poolRef)
         {
-            if (node == null)
+            if (node == null || poolRef == null)
             {
                 return;
             }

@@ -508,6 +508,7 @@ namespace Controllers {
         }
 
         private void selectCardPoolForEffectProperty(string propName, int[] itemIndexes, CardPoolReference cardPoolRef) {
+            if (cardPoolRef == null) return;
             // The pool is stored as a CardPoolIDProxy built from the reference's id, not as the
             // reference itself.
             if (ListValueHelper.replaceListElementByIndexes(_effect.getProp(propName), itemIndexes, new CardPoolIDProxy(cardPoolRef.cardPoolId), out var value)) {
