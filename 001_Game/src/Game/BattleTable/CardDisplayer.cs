@@ -33,23 +33,23 @@ namespace Game.BattleTable {
 		/// </summary>
 		public void limitCanvasHeight() {
 			LayoutRebuilder.ForceRebuildLayoutImmediate(_rootTransform);
-			RectTransform rectTransform = base.transform as RectTransform;
-			RectTransform rectTransform2 = base.transform.parent as RectTransform;
+			RectTransform rectTransform = transform as RectTransform;
+			RectTransform parentTransform = transform.parent as RectTransform;
 			// Parent bounds are turned into this object's local frame by subtracting its local y
 			// position.
-			float yMin = rectTransform2.rect.yMin - rectTransform.localPosition.y;
+			float yMin = parentTransform.rect.yMin - rectTransform.localPosition.y;
 			// Bottom edge of the root relative to the pivot. Example: pivot 0.5, height 400,
 			// anchorMin.y 0, offsetMin.y -20 gives -220, which is compared against yMin.
-			float num = (_rootTransform.anchorMin.y - rectTransform.pivot.y) * rectTransform.rect.height + _rootTransform.offsetMin.y;
-			if (num < yMin) {
-				rectTransform.anchoredPosition += Vector2.up * (yMin - num);
+			float rootBottom = (_rootTransform.anchorMin.y - rectTransform.pivot.y) * rectTransform.rect.height + _rootTransform.offsetMin.y;
+			if (rootBottom < yMin) {
+				rectTransform.anchoredPosition += Vector2.up * (yMin - rootBottom);
 			}
 			// The top check runs after the bottom shift, so when the content is taller than the
 			// parent, the top edge wins.
-			float yMax = rectTransform2.rect.yMax - rectTransform.localPosition.y;
-			float num2 = (_rootTransform.anchorMax.y - rectTransform.pivot.y) * rectTransform.rect.height + _rootTransform.offsetMax.y;
-			if (num2 > yMax) {
-				rectTransform.anchoredPosition += Vector2.down * (num2 - yMax);
+			float yMax = parentTransform.rect.yMax - rectTransform.localPosition.y;
+			float rootTop = (_rootTransform.anchorMax.y - rectTransform.pivot.y) * rectTransform.rect.height + _rootTransform.offsetMax.y;
+			if (rootTop > yMax) {
+				rectTransform.anchoredPosition += Vector2.down * (rootTop - yMax);
 			}
 		}
 	}

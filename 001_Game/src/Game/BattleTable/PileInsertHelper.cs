@@ -61,10 +61,10 @@ public static class PileInsertHelper
 		emptyPositions.Remove(position);
 		for (int i = 0; i < emptyPositions.Count; i++)
 		{
-			int num = emptyPositions[i];
-			if (position < num)
+			int gap = emptyPositions[i];
+			if (position < gap)
 			{
-				emptyPositions[i] = num - 1;
+				emptyPositions[i] = gap - 1;
 			}
 		}
 	}
@@ -73,10 +73,9 @@ public static class PileInsertHelper
 	/// The result is not meaningful when the item is absent. Callers only use it
 	/// when Remove succeeds.
 	/// </summary>
-	private static int getItemRealPosition<T>(List<T> pileItems, List<int> emptyPositions, T hand)
+	private static int getItemRealPosition<T>(List<T> pileItems, List<int> emptyPositions, T item)
 	{
-		int num = pileItems.IndexOf(hand);
-		int real = num;
+		int real = pileItems.IndexOf(item);
 		foreach (int pos in emptyPositions.OrderBy((int p) => p))
 		{
 			if (pos <= real)
@@ -93,18 +92,17 @@ public static class PileInsertHelper
 	/// </summary>
 	private static int getInsertPosition<T>(List<T> pileItems, List<int> emptyPositions, int position)
 	{
-		int num = position;
-		int num2 = emptyPositions.Where((int pos) => pos < position).Count();
-		num -= num2;
-		if (num > pileItems.Count)
+		int gapsBefore = emptyPositions.Where((int pos) => pos < position).Count();
+		int insertPosition = position - gapsBefore;
+		if (insertPosition > pileItems.Count)
 		{
-			num = pileItems.Count;
-			for (int i = pileItems.Count + num2; i < position; i++)
+			insertPosition = pileItems.Count;
+			for (int i = pileItems.Count + gapsBefore; i < position; i++)
 			{
 				emptyPositions.Add(i);
 			}
 		}
-		return num;
+		return insertPosition;
 	}
 }
 }

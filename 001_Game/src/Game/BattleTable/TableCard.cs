@@ -129,19 +129,19 @@ public class TableCard : MonoBehaviour, IPointerClickHandler, IEventSystemHandle
 	/// </summary>
 	public void setIgnoreRaycast(bool value)
 	{
-		int num = 0;
-		int num2 = LayerMask.NameToLayer("Ignore Raycast");
-		int num3 = LayerMask.NameToLayer("UI");
-		int num4 = LayerMask.NameToLayer("IgnoreRaycastUI");
-		bool flag = base.gameObject.layer == num3 || base.gameObject.layer == num4;
-		int num5 = (value ? (flag ? num4 : num2) : (flag ? num3 : num));
-		base.gameObject.layer = num5;
+		int defaultLayer = 0;
+		int ignoreRaycastLayer = LayerMask.NameToLayer("Ignore Raycast");
+		int uiLayer = LayerMask.NameToLayer("UI");
+		int ignoreRaycastUILayer = LayerMask.NameToLayer("IgnoreRaycastUI");
+		bool isUI = gameObject.layer == uiLayer || gameObject.layer == ignoreRaycastUILayer;
+		int layer = value ? (isUI ? ignoreRaycastUILayer : ignoreRaycastLayer) : (isUI ? uiLayer : defaultLayer);
+		gameObject.layer = layer;
 		// Inactive colliders are included, so children enabled later already carry the right
 		// layer.
-		Collider[] componentsInChildren = GetComponentsInChildren<Collider>(includeInactive: true);
-		foreach (Collider collider in componentsInChildren)
+		Collider[] colliders = GetComponentsInChildren<Collider>(includeInactive: true);
+		foreach (Collider collider in colliders)
 		{
-			collider.gameObject.layer = num5;
+			collider.gameObject.layer = layer;
 		}
 	}
 
