@@ -1,4 +1,4 @@
-// Named by a using of CardManager.4.cs; nothing in it is used.
+// Named by a using of CardManager.loading.cs; nothing in it is used.
 namespace BJSYGameCore.UI.Components
 {
 }
