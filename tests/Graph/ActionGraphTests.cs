@@ -185,6 +185,17 @@ namespace Tests.Graph
             Assert.Equal(new object[] { 5, 7 }, result);
         }
 
+        [Fact]
+        public async Task intersectionWithAnUnsetCollectionIsEmpty()
+        {
+            var array = node(ID.CreateArray);
+            array.setInputDefaultValue("elements", 0, 1);
+            var intersect = node(111020);
+            connect(array, "return", intersect, "first");
+
+            Assert.Empty(await game.getValue<object[]>(flow, intersect.getOutputPort<ValueOutput>("return")));
+        }
+
         [Theory]
         [InlineData(NodeDefineType.Action)]
         [InlineData(NodeDefineType.effect)]

@@ -547,7 +547,7 @@ namespace Game
         [return: ActionNodeParam("集合")]
         public static System.Array intersect([ActionNodeParam("集合A")] object[] first, [ActionNodeParam("集合B")] object[] second)
         {
-            if (first == null || second == null) return first ?? second ?? Array.Empty<object>();
+            if (first == null || second == null) return Array.Empty<object>();
             return first.Intersect(second, GraphTypeHelper.graphEqualityComparer).ToArray();
         }
 
