@@ -103,6 +103,7 @@ namespace Game
             var eventDefine = (EventDefine)new GeneratedEventDefine(actionRef);
             eventDefine.cardPoolId = actionDefine.cardPoolId;
             eventDefine.eventName = eventName;
+            eventDefine.childrenEvents = children.ToArray();
             eventDefine.beforeVariableInfos = actionDefine.getBeforeEventArgVarInfos();
             eventDefine.afterVariableInfos = actionDefine.getAfterEventArgVarInfos();
             return eventDefine;
