@@ -58,7 +58,7 @@ namespace Game {
         }
         public string[] getBuffNames() {
             var newBuffOtionName = game.lang._(DROPDOWN_NEW_BUFF);
-            return _currentBuffDefines.Select(b => game.card.getBuffName(getCurrentCardPoolReference(),b.id)).Prepend(newBuffOtionName).ToArray();
+            return _currentBuffDefines.Select(b => game.card.getBuffName(getCardPoolReference(b.cardPoolId),b.id)).Prepend(newBuffOtionName).ToArray();
         }
 
         private static readonly BuffReference newBuffOptionRef = new BuffReference(0,-1);
