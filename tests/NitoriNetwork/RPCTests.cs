@@ -129,6 +129,16 @@ namespace Tests.NitoriNetwork
         }
 
         [Fact]
+        public void BroadcastWithANullArgumentArrives()
+        {
+            host.notified = "before";
+            client.broadcastPorts = new[] { server.net.LocalPort };
+            client.invokeBroadcast(nameof(Host.ping), (string)null);
+            Assert.True(SpinWait.SpinUntil(() => host.notified == null, 5000));
+            Assert.Empty(pollErrors);
+        }
+
+        [Fact]
         public async Task ReplyAfterTimeoutIsIgnored()
         {
             var late = client.invoke<int>(peer, nameof(Host.slow));

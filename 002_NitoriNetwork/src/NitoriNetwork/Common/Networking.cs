@@ -274,7 +274,7 @@ namespace NitoriNetwork.Common
         public void invokeBroadcast(string method, params object[] args)
         {
 
-            string msg = name + "广播远程调用" + method + "(" + string.Join(",", args.Select(a => a.GetType().Name)) + ")";
+            string msg = name + "广播远程调用" + method + "(" + string.Join(",", args.Select(a => a?.GetType()?.Name)) + ")";
             log?.logTrace(msg);
 
             NetDataWriter writer = new();
