@@ -293,7 +293,7 @@ namespace NitoriNetwork.Common
             var result = executeRPCRequest(ip, null, reader);
             if (result == null) return;
 
-            net.SendUnconnectedMessage(createRPCResponseWriter(PacketType.rpcBroadcastResponse, result), ip);
+            net.SendUnconnectedMessage(createRPCResponseWriter(PacketType.rpcResponse, result), ip);
         }
 
         private async Task onReceiveRPCRequest(NetPeer peer, NetPacketReader reader)
