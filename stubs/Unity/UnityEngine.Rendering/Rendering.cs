@@ -60,10 +60,6 @@ namespace UnityEngine.Rendering
         [Serializable]
         public class PostProcessEffectSettings : ScriptableObject
         {
-            /// <summary>Sets a parameter by name (the game's settings override it).</summary>
-            public virtual void SetParameter(string name, object value) { }
-            /// <summary>A parameter's value by name, or null (the game's settings override it).</summary>
-            public virtual object GetParameter(string name) { return null; }
         }
 
         public sealed class PropertySheet
